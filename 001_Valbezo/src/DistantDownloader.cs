@@ -1,0 +1,36 @@
+/*
+ * Starts a WWW request for a URL and calls the callback given at construction when the request
+ * finishes. Coroutines need a MonoBehaviour, so the constructor creates a new GameObject with an
+ * empty CoroutineDownloader to run them on.
+ */
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class DistantDownloader
+{
+    private GameObject _coroutineDownloaderGameObject;
+    private System.Action<WWW> _callback;
+
+    public DistantDownloader(System.Action<WWW> callback)
+    {
+        _callback = callback;
+        _coroutineDownloaderGameObject = new GameObject("DistantDownloaderCoroutine");
+        _coroutineDownloaderGameObject.AddComponent<CoroutineDownloader>();
+    }
+
+    public void Download(string fileURL)
+    {
+        WWW www = new WWW(fileURL);
+        _coroutineDownloaderGameObject.GetComponent<CoroutineDownloader>().StartCoroutine(WaitForRequest(www));
+    }
+
+    private IEnumerator WaitForRequest(WWW www)
+    {
+        // Yielding the WWW resumes once the request ends, whether it succeeded or failed. The
+        // callback gets the WWW and must check its outcome.
+        yield return www;
+        _callback(www);
+    }
+}
+public class CoroutineDownloader : MonoBehaviour { }

@@ -1,0 +1,9 @@
+/*
+ * A MonoBehaviour whose OnGUI callback draws nothing.
+ */
+using UnityEngine;
+
+public class TwitterUIManager : MonoBehaviour {
+	void  OnGUI (){
+	}
+}

@@ -1,0 +1,7 @@
+/*
+ * MonoBehaviour with no members of its own.
+ */
+using UnityEngine;
+
+public class WebCoroutiner : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class AbstractCharacterHitFeedback : MonoBehaviour
+{
+	public abstract void Hit();
+	public abstract void Stop();
+}

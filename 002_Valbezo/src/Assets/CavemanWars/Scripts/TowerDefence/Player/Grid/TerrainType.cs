@@ -1,0 +1,9 @@
+namespace Assets.CavemanWars.Scripts.TowerDefence.Player.Grid
+{
+    public enum TerrainType
+    {
+        ePlain,
+        eForest,
+        eDesert
+    }
+}

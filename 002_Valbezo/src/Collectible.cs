@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class Collectible : MonoBehaviour {
+
+	public abstract void Collect();
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ContextualWeapon : MonoBehaviour 
+{
+
+    // Use this for initialisation
+    void Start() 
+    {
+    }
+}

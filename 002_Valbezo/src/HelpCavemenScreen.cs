@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class HelpCavemenScreen : MonoBehaviour {
+
+	[SerializeField]
+	private UIPanel _optionsPanel;
+	
+	public void Back()
+	{
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _optionsPanel, ETransitionType.E_PREV);
+	}
+	
+	void onSwitchFinished()
+	{
+		GetComponentInChildren<SlidingPanelPagedButtons>().InitPanel();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IMeshExposer
+{
+	Mesh OriginalMesh { get; } 
+}

@@ -1,0 +1,8 @@
+public interface IMission : IEventAnalyzerCaveman
+{
+    MissionProperties Properties { get; set; }
+
+    string Name { get; set; }
+    bool Succeeded { get; set; }
+
+}

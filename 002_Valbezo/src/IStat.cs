@@ -1,0 +1,7 @@
+using System;
+public interface IStat
+{
+    bool IsFixed();
+    string Guid { get; set; }
+    Type GetContentType();
+}

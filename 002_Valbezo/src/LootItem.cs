@@ -1,0 +1,14 @@
+using Valbezo.Game;
+using UnityEngine;
+using System;
+
+
+[Serializable]
+public abstract class LootItem
+{
+
+    protected LootItem()
+    {
+        
+    }
+};

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class LootSystemPath
+{
+    public static string PathBase = "Loot";
+}

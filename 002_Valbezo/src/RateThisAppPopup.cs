@@ -1,0 +1,30 @@
+using Valbezo.Game;
+using UnityEngine;
+
+public class RateThisAppPopup : AbstractValbezoPopup
+{
+    void OnClickNo()
+    {
+        OnFinish();
+    }
+
+    void OnClickYes()
+    {
+        OnFinish();
+
+        Valbezo.RateThisApp.Instance.LaunchRateThisApp();
+
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.ENVIRONMENT_LOCAL,
+                                          "AcceptedRateThisApp", true);
+    }
+
+    public override void ShowPopup(object[] args)
+    {
+        
+    }
+
+    public override void OnBackActionCalled()
+    {
+        OnClickNo();
+    }
+}

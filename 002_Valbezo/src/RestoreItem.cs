@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RestoreItem : MonoBehaviour
+{
+  void OnCLickOK()
+  {
+    Valbezo.Shop.Instance.RestoreNonConsumable();
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StaticMeshExposer : MonoBehaviour, IMeshExposer
+{
+	
+	public Mesh originalMesh;
+
+	public Mesh OriginalMesh { get { return originalMesh; } }
+}
