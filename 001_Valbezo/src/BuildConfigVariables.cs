@@ -82,7 +82,7 @@ public class BuildConfigVariables
     /// </summary>
     public int GetVariableAsInteger(string sVariableName, int iDefault)
     {
-        string result = PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+        string result = GetVariable(sVariableName);
         int value;
         if (!int.TryParse(result, out value))
         {
@@ -98,7 +98,7 @@ public class BuildConfigVariables
     /// </summary>
     public float GetVariableAsFloat(string sVariableName, float fDefault)
     {
-        string result = PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+        string result = GetVariable(sVariableName);
         float value;
         if (!float.TryParse(result, NumberStyles.Any,
                 NumberFormatInfo.InvariantInfo, out value))
@@ -116,7 +116,7 @@ public class BuildConfigVariables
     /// <param name="sVariableName"></param>
     public bool GetVariableAsBool(string sVariableName)
     {
-        string value = PlatformBridge.Instance.GetBuildConfigVariable(sVariableName);
+        string value = GetVariable(sVariableName);
 
         return value == "true";
     }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Names the edge a screen transition enters from; None means none.
+/// Names the edge a screen transition enters from; None means none, Fade fades instead.
 /// </summary>
 public enum ETransitionType
 {
@@ -7,5 +7,6 @@ public enum ETransitionType
 	FromTop,
 	FromBottom,
 	FromRight,
-	FromLeft
+	FromLeft,
+	Fade
 }

@@ -4,7 +4,6 @@
  * Permission and Graph requests take an int id, and GetRequestResult takes the same kind of id, so
  * a caller pairs each request with its result through that id.
  */
-using Facebook.MiniJSON;
 
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 /*
  * Selects which players and time window a leaderboard query covers.
  */
-using Facebook.MiniJSON;
 
 using UnityEngine;
 

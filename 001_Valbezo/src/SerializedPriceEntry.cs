@@ -139,7 +139,7 @@ public class SerializedPriceEntry : MonoBehaviour
             {
                 _normalPrice = label;
             }
-            else if (label.name.Equals("Label_NormalPrice"))
+            else if (label.name.Equals("Label_Promo_OldPrice"))
             {
                 _promotedOldPrice = label;
             }

@@ -233,7 +233,7 @@ public class ValbezoDebug
         foreach( IXMLNode child in parent.Children )
         {
             // Si es un tag.
-            if( child.type == XMLNodeType.Tag )
+            if( child.type == XMLNodeType.Text )
             {
                 // Separar los tags de la categoría por comas y limpiar los espacios.
                 string[] sCategoryTags = child.value.Split( ',' );
@@ -293,3 +293,4 @@ public class ValbezoDebug
 
     }
 }
+namespace Valbezo { public class ValbezoDebug : global::ValbezoDebug {} }

@@ -163,7 +163,7 @@ public class AchievementManager : MonoBehaviour
 		_achievementKillEnemy.Init();
 		
 		bool tutoEnded;
-		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.SAVE, "TutorialEnded", out tutoEnded);
+		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "TutorialEnded", out tutoEnded);
 		if (tutoEnded)
 		{
 			InitializeAchievementDetectors();

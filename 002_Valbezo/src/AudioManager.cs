@@ -38,13 +38,13 @@ public class AudioManager : MonoBehaviour, IAudioManager
     void Start()
     {
         Single val;
-        Boolean success = UserSettings.Instance.GetStoredValue(EEnvDict.eVIDEO, "SoundVolume", out val);
+        Boolean success = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "SoundVolume", out val);
         if (success)
         {
             _soundVolume = val;
         }
 
-        success = UserSettings.Instance.GetStoredValue(EEnvDict.eVIDEO, "MusicVolume", out val);
+        success = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "MusicVolume", out val);
         if (success)
         {
             _musicVolume = val;
@@ -137,7 +137,7 @@ public class AudioManager : MonoBehaviour, IAudioManager
     // sets the volume of all ongoing sound sources, changing a setting
     public static void SetVolume( Single newVal )
     {
-        UserSettings.Instance.SetStoredValue( EEnvDict.eVIDEO, "SoundVolume", newVal );
+        UserSettings.Instance.SetStoredValue( EEnvDict.Options, "SoundVolume", newVal );
 
         NGUITools.soundVolume = newVal;
 

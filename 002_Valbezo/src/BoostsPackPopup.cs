@@ -168,7 +168,7 @@ public class BoostsPackPopup : AbstractValbezoPopup {
 		objects.TryGetValue ( _gridPannel.GetComponentInChildren<UIDragPanelContents>().gameObject, out li);
 		
 		ChangeLabel (li);
-		UserSettings.Instance.Synchronize();
+		Valbezo.Game.UserSettings.Instance.Synchronize();
 	}
 
 	private void InitItem(GameObject go, LootItem item)

@@ -3,7 +3,6 @@ using UnityEngine;
 using TowerDefence;
 
 
-using CratePattern = CrateData.CratePattern;
 
 
 public class Bunker : Hittable

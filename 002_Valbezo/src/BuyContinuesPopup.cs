@@ -127,7 +127,7 @@ public class BuyContinuesPopup : AbstractValbezoPopup {
             _shopItem.OwnedCountHasChanged -= new GameItem.OwnedCountHasChangedEvent(HasBoughtContinues);
 
             CavemenSingleton.WaveManagerInstance.SurrenderMission();
-            NavigationManager.LaunchSwitchStatic(null, _resultScreen, ETransitionType.FadeOut);
+            NavigationManager.LaunchSwitchStatic(null, _resultScreen, ETransitionType.Fade);
         }
         // The money handler is detached on every exit path, bought or not.
         Shop.Instance.moneyHasChangedEvent -= MoneyTotalHasChanged;

@@ -31,7 +31,7 @@ public class CavemanTutorialLauncher : MonoBehaviour
   private void Start()
   {
     bool _tutoDone;
-    UserSettings.Instance.GetStoredValue( EEnvDict.eProgress, "TutorialEnded", out _tutoDone );
+    UserSettings.Instance.GetStoredValue( EEnvDict.Player, "TutorialEnded", out _tutoDone );
 
     if ( _tutoDone == true )
       return;
@@ -53,8 +53,8 @@ public class CavemanTutorialLauncher : MonoBehaviour
 
   public void TutorialHasEnded()
   {
-    UserSettings.Instance.SetStoredValue( EEnvDict.eProgress, "TutorialEnded", true );
-    UserSettings.Instance.SetStoredValue( EEnvDict.eProgress, "LevelToSelect", "Easy" );
+    UserSettings.Instance.SetStoredValue( EEnvDict.Player, "TutorialEnded", true );
+    UserSettings.Instance.SetStoredValue( EEnvDict.Player, "LevelToSelect", "Easy" );
 
     if ( _conditionalTutoManager != null )
     {

@@ -35,7 +35,7 @@ public class CoinsPopupManager : MonoBehaviour {
 	static void DisplayFloatingText(string keyLoc) {
 		if (_instance != null) {
 			if (_instance._floatingTextPrefab != null) {
-		        NotificationsManager.AskForFloatingText(_instance._floatingTextPrefab, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, ValbezoLocManager.GetLocalisation(keyLoc));
+		        NotificationsManager.AskForFloatingText(_instance._floatingTextPrefab, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, new object[] { ValbezoLocManager.GetLocalisation(keyLoc) });
 			} else {
 				Debug.LogError("[CoinsPopupManager] Cannot display null floating text.");
 			}
@@ -74,14 +74,13 @@ public class CoinsPopupManager : MonoBehaviour {
 	public static void DisplayShopResultPopup(PrivateShopInternalFacade.EPurchaseResult ePurchaseResult)  {
 		switch (ePurchaseResult) {
 		case PrivateShopInternalFacade.EPurchaseResult.SUCCESS:
-		case PrivateShopInternalFacade.EPurchaseResult.FORCED:
 			DisplayFloatingText(_instance._shopSuccessKeyLoc);
 			break;
 		case PrivateShopInternalFacade.EPurchaseResult.CANCEL:
 			DisplayFloatingText(_instance._shopCancelKeyLoc);
 			break;
-		case PrivateShopInternalFacade.EPurchaseResult.ERROR:
-		case PrivateShopInternalFacade.EPurchaseResult.ALREADY_PURCHASED:
+		case PrivateShopInternalFacade.EPurchaseResult.FAILED:
+		case PrivateShopInternalFacade.EPurchaseResult.ALREADY_BOUGHT:
 			DisplayFloatingText(_instance._shopErrorKeyLoc);
 			break;
 		}
@@ -103,7 +102,7 @@ public class CoinsPopupManager : MonoBehaviour {
 
                 text = text.Replace("@Number@", amount.ToString());
 
-                NotificationsManager.AskForFloatingText(_instance._floatingTextPrefab, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, text);
+                NotificationsManager.AskForFloatingText(_instance._floatingTextPrefab, UICamera.mainCamera.GetComponentInChildren<AnchorCenter>().transform, new object[] { text });
             }
             else {
                 Debug.LogError("[CoinsPopupManager] Cannot display null floating text.");

@@ -35,7 +35,7 @@ public class ConditionalTutoManager : MonoBehaviour
   private void Start()
   {
     bool _tutoDone;
-    UserSettings.Instance.GetStoredValue( EEnvDict.eProgress, "TutorialEnded", out _tutoDone );
+    UserSettings.Instance.GetStoredValue( EEnvDict.Player, "TutorialEnded", out _tutoDone );
 
     if ( _tutoDone == false )
       return;

@@ -71,7 +71,7 @@ public class ContinueCavemenScreen : MonoBehaviour {
 	void Surrender(){
 		_hasSurrended = true;
 		WaveManager.RescueTeamHasFinishedEvent -= TimerContinueHasFinishedEvent;
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _resultScreen, ETransitionType.FadeIn);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _resultScreen, ETransitionType.Fade);
 	}
 	
 	public void GetMoreCoins(){
@@ -125,6 +125,6 @@ public class ContinueCavemenScreen : MonoBehaviour {
 		ViewPortManagement.ChangeManualHeightInGame();
 		UIPanel inGamePanel = CavemenSingleton.LevelManager.HUDInGame;
 		NGUITools.SetActiveSelf(inGamePanel.gameObject, true);
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.FadeOutToGame);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.Fade);
 	}
 }

@@ -106,7 +106,7 @@ public class CrateManager : MonoBehaviour {
 	{
 		switch(eEventType)
 		{
-			case Character.ECharacterEventType.Death:
+			case Character.ECharacterEventType.E_CHARACTER_EVENT_DIED:
 			{
 				Character dyingCharacter = character.GetComponent<Character>();
 				break;

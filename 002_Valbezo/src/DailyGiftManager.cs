@@ -45,7 +45,7 @@ public class DailyGiftManager {
 			ResetSettings();
 		}
 		bool tutorialEnded = false;
-		UserSettings.Instance.GetStoredValue (EEnvDict.Global, "TutorialEnded", out tutorialEnded);
+		UserSettings.Instance.GetStoredValue (EEnvDict.Player, "TutorialEnded", out tutorialEnded);
 		if(!_sameDay && tutorialEnded){
 			_isADailyGift = true;
 			FindCurrentDay();

@@ -74,9 +74,9 @@ public class DebugConsoleCheats : MonoBehaviour
 		// value is written.
 		int gradeIndex = int.Parse(stringGradeIndex);
 		
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.USER_LOCAL, "playerLevelIndex", gradeIndex);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.Player, "playerLevelIndex", gradeIndex);
 		// The XP total is reset to 0 along with the new grade.
-		Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.USER_LOCAL, "totalXp", 0);
+		Valbezo.Game.UserSettings.Instance.SetStoredValue(EEnvDict.Player, "totalXp", 0);
 		
     }
 

@@ -20,27 +20,27 @@ public class DebugConsoleUtils : MonoBehaviour
 
 		if(langParam == "fre")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.FRENCH, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.French, true);
 		}
 		else if(langParam == "ita")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.ITALIAN, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.Italian, true);
 		}
 		else if(langParam == "spa")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.SPANISH, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.Spanish, true);
 		}
 		else if(langParam == "ger")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.GERMAN, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.German, true);
 		}
 		else if(langParam == "eng")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.ENGLISH, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.English, true);
 		}
 		else if(langParam == "bre")
 		{
-			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.MIP_DEV_1, true);
+			ValbezoLocManager.ForceCurrentLanguage(ValbezoLocManager.AvailableLanguages.Portuguese, true);
 		}
 	}
 
@@ -61,23 +61,23 @@ public class DebugConsoleUtils : MonoBehaviour
 
 	public void SetRandomValues(object[] args)
 	{
-	    UserSettings.Instance.SetStoredValue(EEnvDict.ePLAYER, "Vect", new Vector3(10,15,20));
-	    UserSettings.Instance.SetStoredValue(EEnvDict.ePLAYER, "booltest", true);
+	    UserSettings.Instance.SetStoredValue(EEnvDict.Player, "Vect", new Vector3(10,15,20));
+	    UserSettings.Instance.SetStoredValue(EEnvDict.Player, "booltest", true);
 
 	    Vector3 v;
-	    UserSettings.Instance.GetStoredValue(EEnvDict.ePLAYER, "Vect", out v);
+	    UserSettings.Instance.GetStoredValue(EEnvDict.Player, "Vect", out v);
 	    MonoBehaviour.print("vec " + v);
 	}
 
 	public void DisplayValues(object[] args)
 	{
 	    Vector3 v;
-	    UserSettings.Instance.GetStoredValue(EEnvDict.ePLAYER, "Vect", out v);
+	    UserSettings.Instance.GetStoredValue(EEnvDict.Player, "Vect", out v);
 	    MonoBehaviour.print("vec " + v);
 
 	    bool b;
 
-	    UserSettings.Instance.GetStoredValue(EEnvDict.ePLAYER, "booltest", out b);
+	    UserSettings.Instance.GetStoredValue(EEnvDict.Player, "booltest", out b);
 	    MonoBehaviour.print("booltest " + b);
 	}
 
@@ -85,7 +85,7 @@ public class DebugConsoleUtils : MonoBehaviour
 	{
 	    Dictionary<string, object> output;
 
-	    UserSettings.Instance.GetEnvironnementDict(EEnvDict.ePLAYER, out output);
+	    UserSettings.Instance.GetEnvironnementDict(EEnvDict.Player, out output);
 
 	    foreach (var item in output)
 	    {
@@ -183,13 +183,13 @@ public class DebugConsoleUtils : MonoBehaviour
         else if( clouds == "LoadFromCloud" )
         {
             Int32 level;
-            UserSettings.Instance.GetStoredValue(EEnvDict.ePLAYER, "playerLevelIndex", out level);
+            UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out level);
             ValbezoDebug.Log("[DebugConsoleUtils] TestClouds/LoadFromCloud. Current lvl:" + level);
             UserSettings.Instance.LoadFromCloud(delegate( EValbezoCloudError status )
                                                 {
                                                     ValbezoDebug.Log("[DebugConsoleUtils][LoadFromCloud] Finished with status: " + status);
 
-                                                    UserSettings.Instance.GetStoredValue(EEnvDict.ePLAYER, "playerLevelIndex", out level);
+                                                    UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out level);
                                                     ValbezoDebug.Log("[DebugConsoleUtils] Current lvl:" + level);
                                                 }, ConflictManager);
         }

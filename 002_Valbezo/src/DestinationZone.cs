@@ -57,7 +57,7 @@ public class DestinationZone: MonoBehaviour
     
     m_shootSpots = new ShootSpot[pointArray.Count];
     int i = 0;
-    foreach (var pos in pointArray) 
+    foreach (Vector3 pos in pointArray) 
     {
       m_shootSpots[i].position = pos;
       m_shootSpots[i].character = null;
@@ -143,7 +143,7 @@ public class DestinationZone: MonoBehaviour
   
   public void SomethingHappenedToACharacterInTheShootingZone(GameObject character, Character.ECharacterEventType eEventType)
   {
-    if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HAS_ARRIVED || 
+    if (eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_REALLY_DIED || 
         eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_HAS_ARRIVED_END) 
     {
       Character characterScript = character.GetComponent<Character>();

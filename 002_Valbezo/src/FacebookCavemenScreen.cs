@@ -75,7 +75,7 @@ public class FacebookCavemenScreen : MonoBehaviour
 
     public void OnBack()
     {
-        NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _mainMenuPanel, ETransitionType.E_PREV);
+        NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _mainMenuPanel, ETransitionType.FromLeft);
     }
 
     

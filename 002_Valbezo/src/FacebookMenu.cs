@@ -78,7 +78,7 @@ public class FacebookMenu : MonoBehaviour {
     void GiveBonusMoneyOnce(string page) {
         Debug.Log(page+" was liked !");
         int alreadyGiven;
-		bool data = UserSettings.Instance.GetStoredValue(EEnvDict.USER_PROFILE, page + "Given",out alreadyGiven);
+		bool data = UserSettings.Instance.GetStoredValue(EEnvDict.E_SAVED, page + "Given",out alreadyGiven);
 
         if (data && alreadyGiven == 1) // the bonus money has already been given
             return;
@@ -89,7 +89,7 @@ public class FacebookMenu : MonoBehaviour {
 			
 			alreadyGiven = 1; // the player won't be able to pick the reward next time
 			
-			UserSettings.Instance.SetStoredValue(EEnvDict.USER_PROFILE, page + "Given", alreadyGiven);
+			UserSettings.Instance.SetStoredValue(EEnvDict.E_SAVED, page + "Given", alreadyGiven);
 		}
     }
     

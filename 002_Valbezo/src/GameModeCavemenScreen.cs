@@ -58,7 +58,7 @@ public class GameModeCavemenScreen : MonoBehaviour
 	private void onSwitchMiddle()
 	{
 		string mode = string.Empty;
-		if(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SAVED, "LevelToSelect", out mode ))
+		if(Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "LevelToSelect", out mode ))
 		{
 			if(mode == EMode.Easy + string.Empty)
 			{
@@ -147,8 +147,8 @@ public class GameModeCavemenScreen : MonoBehaviour
 	{
 
 		CavemenSingleton.LevelManager.CheckMissionAvailability();
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_SAVED, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out _normalAvailable);
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_SAVED, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", out _hardAvailable);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out _normalAvailable);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", out _hardAvailable);
 
 
 		DisplayAvailability(1, _normalAvailable);
@@ -181,7 +181,7 @@ public class GameModeCavemenScreen : MonoBehaviour
 	#region USER_INTERACTION
 	private void OnBack()
 	{
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _mainMenu, ETransitionType.E_TO_UP);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _mainMenu, ETransitionType.FromBottom);
 	}
 
 	private void OnPlay()
@@ -228,8 +228,8 @@ public class GameModeCavemenScreen : MonoBehaviour
 
 
 			mission.LevelGround.SetActive(false);
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_SAVED, "SelectedLevel", title);
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_SAVED, "LevelToSelect", title);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", title);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "LevelToSelect", title);
 			mission = CavemenSingleton.LevelManager.GetSelectedMissionData();
 			mission.LevelGround.SetActive(true);
 
@@ -263,6 +263,6 @@ public class GameModeCavemenScreen : MonoBehaviour
 	void Start()
 	{
 
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_SAVED, "SelectedLevel", out _currentlySelected);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, "SelectedLevel", out _currentlySelected);
 	}
 }

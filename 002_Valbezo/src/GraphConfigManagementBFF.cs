@@ -227,22 +227,22 @@ public static class GraphConfigManagementBFF
         Valbezo.QualityConfig currentCapacity = Valbezo.QualityConfigSystem.Instance.CurrentConfig;
         switch (currentCapacity)
         {
-            case QualityConfig.E_ULTRA_HIGH:
+            case QualityConfig.UltraHighConfig:
                 CurrentUsedConfig = UltraHighConfigDesc;
                 break;
-            case QualityConfig.E_HIGH:
+            case QualityConfig.HighConfig:
                 CurrentUsedConfig = HighConfigDesc;
                 break;
-            case QualityConfig.E_NORMALPLUS:
+            case QualityConfig.NormalPlusConfig:
                 CurrentUsedConfig = NormalPlusConfigDesc;
                 break;
-            case QualityConfig.E_NORMAL:
+            case QualityConfig.NormalConfig:
                 CurrentUsedConfig = NormalConfigDesc;
                 break;
-            case QualityConfig.E_LOW:
+            case QualityConfig.LowConfig:
                 CurrentUsedConfig = LowConfigDesc;
                 break;
-            case QualityConfig.E_ULTRA_LOW:
+            case QualityConfig.UltraLowConfig:
                 CurrentUsedConfig = UltraLowConfigDesc;
                 break;
             default:

@@ -516,7 +516,7 @@ public class HUDInGameBFFControl : MonoBehaviour
       return;
     }
     PanelCommon();
-    NavigationManager.LaunchSwitchStatic( null, _pausePanel, ETransitionType.E_TRANSITION_ANCHORED_DEACTIVATE);
+    NavigationManager.LaunchSwitchStatic( null, _pausePanel, ETransitionType.None);
   }
   public void BunkerLifeButtonClick() {
         if (! CavemenSingleton.WaveManagerInstance.MissionIsFinished ) {
@@ -542,7 +542,7 @@ public class HUDInGameBFFControl : MonoBehaviour
       return;
     }
     PanelCommon();
-    NavigationManager.LaunchSwitchStatic(null, _airSupportMenuPanel, ETransitionType.E_TRANSITION_ANCHORED_DEACTIVATE);
+    NavigationManager.LaunchSwitchStatic(null, _airSupportMenuPanel, ETransitionType.None);
   }
 
 
@@ -561,7 +561,7 @@ public class HUDInGameBFFControl : MonoBehaviour
         return;
       }
         PanelCommon();
-      NavigationManager.LaunchSwitchStatic(null, _weaponPanel, ETransitionType.E_TRANSITION_ANCHORED_DEACTIVATE);
+      NavigationManager.LaunchSwitchStatic(null, _weaponPanel, ETransitionType.None);
     }
 
 
@@ -584,7 +584,7 @@ public class HUDInGameBFFControl : MonoBehaviour
 
     void DisplayResultScreen( bool bVictory, WaveManager.MissionDescription missionDescription) {
         PanelCommon();
-        NavigationManager.LaunchSwitchStatic(null, _resultScreenPanel, ETransitionType.E_TRANSITION_ANCHORED_NONE);
+        NavigationManager.LaunchSwitchStatic(null, _resultScreenPanel, ETransitionType.None);
         this._resultScreenPanel.transform.localPosition = new Vector3(0, 0, -0.5f);
     }
 

@@ -1069,11 +1069,11 @@ public class HUDInGameController : MonoBehaviour
         if (!_continueEnabled)
         {
             CavemenSingleton.WaveManagerInstance.SurrenderMission();
-            NavigationManager.LaunchSwitchStatic(null, _resultScreen, ETransitionType.NONE);
+            NavigationManager.LaunchSwitchStatic(null, _resultScreen, ETransitionType.None);
         }
         else
         {
-          NavigationManager.LaunchSwitchStatic(null, _continueScreen, ETransitionType.NONE);
+          NavigationManager.LaunchSwitchStatic(null, _continueScreen, ETransitionType.None);
         }
     }
 
@@ -1084,7 +1084,7 @@ public class HUDInGameController : MonoBehaviour
 		
         NGUITools.SetActiveSelf(transform.parent.gameObject, false);
 
-        NavigationManager.LaunchSwitchStatic(null, _pauseScreen, ETransitionType.NONE);
+        NavigationManager.LaunchSwitchStatic(null, _pauseScreen, ETransitionType.None);
     }
 
     #endregion

@@ -15,7 +15,7 @@ public class HUDPassiveCardBoostPack : HUDPassiveCardView
 
 	protected override void ExtraSetCard(PassiveCard passiveCard)
 	{
-		if(passiveCard.Rarity != PassiveCard.ERarity.E_NONE)
+		if(passiveCard.Rarity != PowerCard.ERarity.E_NONE)
 		{
 			_rarity.GetComponent<UILabelValbezo>().KeyLoc = CardsSpriteInfo.LockKeyRarity[(int)passiveCard.Rarity];
 		}

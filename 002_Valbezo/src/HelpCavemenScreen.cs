@@ -7,7 +7,7 @@ public class HelpCavemenScreen : MonoBehaviour {
 	
 	public void Back()
 	{
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _optionsPanel, ETransitionType.E_PREV);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), _optionsPanel, ETransitionType.FromLeft);
 	}
 	
 	void onSwitchFinished()

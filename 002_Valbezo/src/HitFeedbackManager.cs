@@ -19,7 +19,7 @@ public class HitFeedbackManager
         }
     }
 
-    public bool PlayHitFeedback<TFeedback>() where TFeedback : AbstractCharacterHitFeedback
+    public TFeedback PlayHitFeedback<TFeedback>() where TFeedback : AbstractCharacterHitFeedback
     {
         if (_currentFeedback != null)
         {
@@ -29,13 +29,13 @@ public class HitFeedbackManager
         AbstractCharacterHitFeedback feedback =  GetHitFeedback<TFeedback>();
         if (feedback == null) 
         { 
-            return false; 
+            return null; 
         } 
         
         feedback.Hit();
         _currentFeedback = feedback;
         
-        return true;
+        return (TFeedback)feedback;
     }
 
 

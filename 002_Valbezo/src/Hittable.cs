@@ -31,7 +31,7 @@ public abstract class Hittable : MonoBehaviour
     {
         if (_covered)
         {
-            if (info == null || info.PowerType != FXManager.powerType.E_NAPALM)
+            if (info == null || info.PowerType != PowerCard.EEffectType.FIRE)
             {
                 return StaticGameData.coverDamageRatio;
             }

@@ -318,7 +318,7 @@ public class InGameLootManager : MonoBehaviour
 	{
 		switch(eEventType)
 		{
-			case Character.ECharacterEventType.Death:
+			case Character.ECharacterEventType.E_CHARACTER_EVENT_DIED:
 			{
 				Character		monster = character.GetComponent<Character>();
 				

@@ -71,7 +71,7 @@ public class InterstitialManager : MonoBehaviour
 
 	private void OnChangedState(CavemenInGameFlow.E_INGAME_STATE newState)
 	{
-		if (newState == CavemenInGameFlow.E_INGAME_STATE.GAMEENDED)
+		if (newState == CavemenInGameFlow.E_INGAME_STATE.GAMEOVER)
 		{
 			++_missionCount;
 			_shouldDisplayAd = _bInterstitialActivated && CheckEndedTuto() && CheckMissionCount();

@@ -74,10 +74,10 @@ public class LeaderboardsScreen : MonoBehaviour
 	{	
 		showLoading(true);
 		
-		UserGameCenter.Instance.ReadRankingPage((int)_difficulty, ERankingPopulationFilter.E_RANKING_FRIENDS, iSize, nextPageToLoad, (EUserGameCenterResult result) =>
+		UserGameCenter.Instance.ReadRankingPage((int)_difficulty, ERankingPopulationFilter.Friend, iSize, nextPageToLoad, (EUserGameCenterResult result) =>
         {
         	Debug.Log("[LeaderboardsScreen] Tried to load page " + nextPageToLoad + ": " + result);
-            if (result == EUserGameCenterResult.E_USER_GAME_CENTER_RESULT_OK)
+            if (result == EUserGameCenterResult.Success)
 			{
 				for(int i = 0; i < iSize; ++i)
 				{

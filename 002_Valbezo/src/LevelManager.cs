@@ -85,15 +85,15 @@ public class LevelManager : MonoBehaviour
         int hardHighScore   = ScoreManager.HighScore(WaveManager.EDifficulty.E_DIFFICULTY_HARD);
 
         bool normalUnlocked;
-        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.DEVICE, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out normalUnlocked);
+        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out normalUnlocked);
         bool hardUnlocked;
-        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.DEVICE, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", out hardUnlocked);
+        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", out hardUnlocked);
 
         normalUnlocked = normalUnlocked || (easyHighScore >= _scoreToUnlockMedium);
         hardUnlocked = hardUnlocked || (normalHighScore >= _scoreToUnlockHard);
 
-        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.DEVICE, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", normalUnlocked);
-        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.DEVICE, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", hardUnlocked);
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", normalUnlocked);
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock", hardUnlocked);
     }
 
     private void Awake()
@@ -193,7 +193,7 @@ public class LevelManager : MonoBehaviour
         MissionManager.EMissionDifficulty missionDifficulty = MissionManager.EMissionDifficulty.E_EASY; // default level if there is a pb
 
 		string retrieveSelectedLevel = string.Empty;
-		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.LOCAL, "SelectedLevel", out retrieveSelectedLevel);
+		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "SelectedLevel", out retrieveSelectedLevel);
 		if (retrieveSelectedLevel != string.Empty)
 		{
 			retrieveSelectedLevel = "E_" + retrieveSelectedLevel.ToUpper(); // trick to match with enum declaration

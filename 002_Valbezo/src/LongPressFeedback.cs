@@ -202,7 +202,7 @@ public class LongPressFeedback : MonoBehaviour
 
     void AddMeshInLoadingCells()
     {
-        List<GridCell> cells = _power.GetTouchedCells(_startPosition, EffectRadius + 1);
+        IList<GridCell> cells = _power.GetTouchedCells(_startPosition, EffectRadius + 1);
 
         foreach (GridCell c in cells)
         {

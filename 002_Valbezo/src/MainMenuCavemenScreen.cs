@@ -159,7 +159,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
     private void HandleShopButton()
     {
         bool tutorialEnded = false;
-		bool shopVisible = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_Global, "TutorialEnded", out tutorialEnded) && tutorialEnded;
+		bool shopVisible = Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "TutorialEnded", out tutorialEnded) && tutorialEnded;
 
         _shopButton.SetActive(shopVisible);
     }
@@ -167,12 +167,12 @@ public class MainMenuCavemenScreen : MonoBehaviour
     public void StartLoadingInGame()
     {
         bool tutorialEnded;
-        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_Global, "TutorialEnded", out tutorialEnded);
+        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "TutorialEnded", out tutorialEnded);
 
         // LevelToSelect key is used for level selection
         if (tutorialEnded)
         {
-            NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _gameModeMenu, ETransitionType.PanelMove_up);
+            NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _gameModeMenu, ETransitionType.FromTop);
         }
         else
         {
@@ -184,7 +184,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
             if (_soundStartGame != null)
                 _soundStartGame.StartFx();
 
-            Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_Global, "LevelToSelect", "Tutorial");
+            Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.Player, "LevelToSelect", "Tutorial");
             CavemenSingleton.MenuFlow.StartSelectedLevel();
         }
     }
@@ -272,8 +272,8 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
     private void HandleGameCenterButtons()
     {
-        if (!Valbezo.UserGameCenter.Instance.HasFeature(Valbezo.EUserGameCenterSytemUI.E_Achievements) ||
-            !Valbezo.UserGameCenter.Instance.HasFeature(Valbezo.EUserGameCenterSytemUI.E_Leaderboards))
+        if (!Valbezo.UserGameCenter.Instance.HasFeature(Valbezo.EUserGameCenterSytemUI.Achievements) ||
+            !Valbezo.UserGameCenter.Instance.HasFeature(Valbezo.EUserGameCenterSytemUI.Leaderboards))
         {
             if (_achievementsBtn != null)
             {
@@ -335,12 +335,12 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
     void OnOptions()
     {
-        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _optionsMenu, ETransitionType.PanelMove_right);
+        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _optionsMenu, ETransitionType.FromRight);
     }
 
     void OnFacebook()
     {
-        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _facebookMenu, ETransitionType.PanelMove_right);
+        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _facebookMenu, ETransitionType.FromRight);
     }
 
     void OnGetMoreGames()
@@ -352,7 +352,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
     {
         Valbezo.UserGameCenter.Instance.SignIn((result) =>
         {
-            if (result == Valbezo.EUserGameCenterResult.E_Success)
+            if (result == Valbezo.EUserGameCenterResult.Success)
             {
                 HandleGameCenterButtons();
             }
@@ -361,7 +361,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
     void OnGoToAchievements()
     {
-        if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_Achievements))
+        if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.Achievements))
         {
             Valbezo.UserGameCenter.Instance.ShowAchievementsUI();
         }
@@ -369,7 +369,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
     void OnGoToLeaderboards()
     {
-        if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.E_Leaderboards))
+        if (Valbezo.UserGameCenter.Instance.HasExternalSystemUI(Valbezo.EUserGameCenterSytemUI.Leaderboards))
         {
             Valbezo.UserGameCenter.Instance.ShowAllLeaderboardsUI();
         }
@@ -389,7 +389,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
     void OnOffers()
     {
-        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _offersMenu, ETransitionType.PanelMove_right);
+        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _offersMenu, ETransitionType.FromRight);
     }
 
     private void MovePanelFromRight(UIPanel dest)

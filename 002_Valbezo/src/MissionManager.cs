@@ -95,7 +95,7 @@ public class MissionManager : MonoBehaviour
 		EMissionDifficulty	levelSelected = EMissionDifficulty.E_EASY;
 		
 		string	selectedLevel;
-		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS_GAME, "SelectedLevel", out selectedLevel);
+		Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "SelectedLevel", out selectedLevel);
 		
 		if (!selectedLevel.Equals(String.Empty))
 		{

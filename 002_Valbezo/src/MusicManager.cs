@@ -64,7 +64,7 @@ public class MusicManager : MonoBehaviour
 
 	private void Start ()
 	{
-		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", out _volume);
+		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.Options, "MusicVolume", out _volume);
 
 		if (!volume) _volume = 1.0f;
 		
@@ -125,7 +125,7 @@ public class MusicManager : MonoBehaviour
 		if (_currentMusicPlaying == MusicPlaying.MenuPlaying)
 			return;
 
-		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", out _volume);
+		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.Options, "MusicVolume", out _volume);
 		if(!volume)_volume = 1.0f;
 
 		audio.volume = _volume;
@@ -142,7 +142,7 @@ public class MusicManager : MonoBehaviour
 		if (_currentMusicPlaying == MusicPlaying.InGamePlaying)
 			return;
 
-		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", out _volume);
+		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.Options, "MusicVolume", out _volume);
 		if(!volume)_volume = 1.0f;
 
 		audio.loop = false;
@@ -158,7 +158,7 @@ public class MusicManager : MonoBehaviour
 		if (_currentMusicPlaying == MusicPlaying.InGamePlaying)
 			return;
 		
-		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", out _volume);
+		bool volume = UserSettings.Instance.GetStoredValue (EEnvDict.Options, "MusicVolume", out _volume);
 		if(!volume) _volume = 1.0f;
 
 		_volume = _volume * _percentageVolumeWithAmb / 100;
@@ -205,7 +205,7 @@ public class MusicManager : MonoBehaviour
 
 	public void SetVolume(float newVolume)
 	{
-		UserSettings.Instance.SetStoredValue (EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", newVolume);
+		UserSettings.Instance.SetStoredValue (EEnvDict.Options, "MusicVolume", newVolume);
 		audio.volume = newVolume;
 	}
 	

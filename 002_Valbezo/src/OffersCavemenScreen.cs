@@ -29,7 +29,7 @@ public class OffersCavemenScreen : MonoBehaviour
 
     public void OnBack()
     {
-        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _mainMenu, ETransitionType.PanelMove_left);
+        NavigationManager.LaunchSwitchStatic(this.gameObject.GetComponent<UIPanel>(), _mainMenu, ETransitionType.FromLeft);
     }
 
     private bool ShouldBeRemoved(Valbezo.ShopEntry shopEntry)

@@ -135,17 +135,17 @@ public class OptionsScreenEvents : MonoBehaviour
 
 	private void OnBack()
 	{
-		NavigationManager.LaunchSwitchStatic(_optionsMenu, _mainMenu, ETransitionType.ETT_PUSH_BOTTOM);
+		NavigationManager.LaunchSwitchStatic(_optionsMenu, _mainMenu, ETransitionType.FromBottom);
 	}
 
     private void OnCredits()
     {
-        NavigationManager.LaunchSwitchStatic(_optionsMenu, _creditsMenu, ETransitionType.ETT_PUSH_BOTTOM);
+        NavigationManager.LaunchSwitchStatic(_optionsMenu, _creditsMenu, ETransitionType.FromBottom);
     }
 
 	private void OnHelp()
 	{
-		NavigationManager.LaunchSwitchStatic(_optionsMenu, _panelHelp, ETransitionType.ETT_SLIDE_LEFT);
+		NavigationManager.LaunchSwitchStatic(_optionsMenu, _panelHelp, ETransitionType.FromRight);
 	}
 	
 	private void onSwitchMiddle()
@@ -153,21 +153,21 @@ public class OptionsScreenEvents : MonoBehaviour
 		float volume;
 		bool valueIsStored;
 		
-		valueIsStored = UserSettings.Instance.GetStoredValue<float>(EEnvDict.PERSISTENT, "SoundVolume", out volume);
+		valueIsStored = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "SoundVolume", out volume);
 		if (valueIsStored == false) volume = 0.5f; 
 		SoundSlide.sliderValue = volume;
 		NGUITools.soundVolume = volume;
 		
-		valueIsStored = UserSettings.Instance.GetStoredValue<float>(EEnvDict.PERSISTENT, "MusicVolume", out volume);
+		valueIsStored = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "MusicVolume", out volume);
 		if (valueIsStored == false) volume = 0.5f; 
 		MusicSlide.sliderValue = volume;
 
 		string HudOrientation;
-		valueIsStored = UserSettings.Instance.GetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", out HudOrientation);
+		valueIsStored = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "ScreenControl", out HudOrientation);
 		if (valueIsStored == false)
 		{
 			HudOrientation = "Left";
-			UserSettings.Instance.SetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", HudOrientation);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "ScreenControl", HudOrientation);
 		}
 		UpdateScreenControlsprite(HudOrientation);
 
@@ -199,23 +199,23 @@ public class OptionsScreenEvents : MonoBehaviour
 		string HudOrientation;
 		bool valueIsStored;
 		
-		valueIsStored = UserSettings.Instance.GetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", out HudOrientation);
+		valueIsStored = UserSettings.Instance.GetStoredValue(EEnvDict.Options, "ScreenControl", out HudOrientation);
 		if (valueIsStored)
 		{
 			if (HudOrientation == "Left")
 			{
-				UserSettings.Instance.SetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", "Right");
+				UserSettings.Instance.SetStoredValue(EEnvDict.Options, "ScreenControl", "Right");
 				UpdateScreenControlsprite("Right");
 			}
 			else
 			{
-				UserSettings.Instance.SetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", "Left");
+				UserSettings.Instance.SetStoredValue(EEnvDict.Options, "ScreenControl", "Left");
 				UpdateScreenControlsprite("Left");
 			}
 		}
 		else
 		{
-			UserSettings.Instance.SetStoredValue<string>(EEnvDict.PERSISTENT, "ScreenControl", "Left");
+			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "ScreenControl", "Left");
 			UpdateScreenControlsprite("Left");
 		}
 	}

@@ -92,7 +92,7 @@ public class PauseCavemenScreen : MonoBehaviour
   void onSwitchMiddle()
   {
     bool isTutoDone;
-    Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.ENVIRONMENT_LOCAL, "TutorialEnded", out isTutoDone);
+    Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.Player, "TutorialEnded", out isTutoDone);
     if (!isTutoDone)
     {
       EnablePauseTuto(true);

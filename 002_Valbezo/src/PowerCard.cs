@@ -9,6 +9,7 @@ public class PowerCard : LootItem
         STANDARD_2,
         STANDARD_3,
         ELITE,
+        E_NONE,
     }
 
     public enum EProjectileType

@@ -31,7 +31,7 @@ public class ProfilCavemenScreen : MonoBehaviour
         return;
       }
       _profil[_currentPanel].GetComponent<StaticClippingDuringTransitions>().Desactivate = true;
-      NavigationManager.LaunchSwitchStatic(_profil[ _currentPanel ], _mainMenu, ETransitionType.LINEAR_RIGHT);
+      NavigationManager.LaunchSwitchStatic(_profil[ _currentPanel ], _mainMenu, ETransitionType.FromRight);
       MovePanelShop();
     }
 
@@ -117,7 +117,7 @@ public class ProfilCavemenScreen : MonoBehaviour
       _sprite[1].enabled = true;
       _alreadyDesactivate = false;
       _statsPanel.GetComponent<StaticClippingDuringTransitions>().Desactivate = true;
-      NavigationManager.LaunchSwitchStatic(null, _profil[_currentPanel], ETransitionType.LINEAR_RIGHT);
+      NavigationManager.LaunchSwitchStatic(null, _profil[_currentPanel], ETransitionType.FromRight);
     }
 
     private void CheckDesactivateStaticClip()
@@ -138,11 +138,11 @@ public class ProfilCavemenScreen : MonoBehaviour
         _dragPanels[_currentPanel].RestrictWithinBounds(true);
         if (_currentPanel <= nextPanel)
         {
-          NavigationManager.LaunchSwitchStatic(_profil[_currentPanel], _profil[nextPanel], ETransitionType.LINEAR_RIGHT);
+          NavigationManager.LaunchSwitchStatic(_profil[_currentPanel], _profil[nextPanel], ETransitionType.FromRight);
         }
         else
         {
-          NavigationManager.LaunchSwitchStatic(_profil[_currentPanel], _profil[nextPanel], ETransitionType.LINEAR_LEFT);
+          NavigationManager.LaunchSwitchStatic(_profil[_currentPanel], _profil[nextPanel], ETransitionType.FromLeft);
         }
         _sprite[_currentPanel].enabled = false;
         _sprite[nextPanel].enabled = true;

@@ -14,7 +14,7 @@ public class RateThisAppPopup : AbstractValbezoPopup
 
         Valbezo.RateThisApp.Instance.LaunchRateThisApp();
 
-        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.ENVIRONMENT_LOCAL,
+        Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_ENVIRONMENT_SETTINGS,
                                           "AcceptedRateThisApp", true);
     }
 

@@ -230,7 +230,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 			if(OnCardPopup != null)
 				OnCardPopup();
 
-			NotificationsManager.AskForPopup(_boostsPackPopup, transform.parent, "Menu_Gained_Card_Title_InGame", "LoottablePopup");
+			NotificationsManager.AskForPopup(_boostsPackPopup, transform.parent, new object[] { "Menu_Gained_Card_Title_InGame", "LoottablePopup" });
 			_hasSubsribed2 = true;
 			
 			NotificationsManager.AllPopupAreFinished += StartCountingScore;
@@ -303,22 +303,22 @@ public class ResultsCavemenScreen : MonoBehaviour {
 		int stepHard = CavemenSingleton.LevelManager.ScoreToUnlockHard;
 		bool alreadyUnlock = false;
 
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out alreadyUnlock);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", out alreadyUnlock);
 		if(!alreadyUnlock && CavemenSingleton.WaveManagerInstance.CurrentDifficulty == WaveManager.EDifficulty.E_DIFFICULTY_EASY && score >= stepMedium)
 		{
 			_hasSubscribedUnlock = true;
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, "LevelToSelect", "Medium");
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", true);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "LevelToSelect", "Medium");
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_NORMAL + "Unlock", true);
 			NotificationsManager.AskForPopup(_levelUnlockPopup, transform, new string[]{"Medium"});
 		}
 
 		alreadyUnlock = false;
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock" , out alreadyUnlock);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock" , out alreadyUnlock);
 		if(!alreadyUnlock && CavemenSingleton.WaveManagerInstance.CurrentDifficulty == WaveManager.EDifficulty.E_DIFFICULTY_NORMAL && score >= stepHard)
 		{
 			_hasSubscribedUnlock = true;
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, "LevelToSelect", "Hard");
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock" , true);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "LevelToSelect", "Hard");
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, WaveManager.EDifficulty.E_DIFFICULTY_HARD + "Unlock" , true);
 			NotificationsManager.AskForPopup(_levelUnlockPopup, transform, new string[]{"Hard"});
 		}
 
@@ -455,7 +455,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 	{
 		bool tutorial;
 
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, "TutorialEnded", out tutorial);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out tutorial);
 
 		return HasShownOneRateThisApp("FirstRateThisApp", 1) ||
 				HasShownOneRateThisApp("SecondRateThisApp", 800) ||
@@ -468,7 +468,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 		bool hasBeenAccepted = false;
 		
 		bool tutorial;
-		UserSettings.Instance.GetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, "TutorialEnded", out tutorial);
+		UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out tutorial);
 		
 		if(RateThisApp.Instance.IsEnable()
 		   && !UserSettings.Instance.GetStoredValue(EEnvDict.E_ENVIRONMENT_SETTINGS, name, out hasBeenShown) 
@@ -543,14 +543,14 @@ public class ResultsCavemenScreen : MonoBehaviour {
 	
 	public void BackToMenu()
 	{
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.E_NAVIGATION_NO_TRANSITION);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.None);
 		_callback = () => { BackToMenuTransition(); };
 	}
 	
 	public void BackToMenuTransition()
 	{
 		DisplayLoading(false);
-		NavigationManager.LaunchSwitchStatic( null, _mainMenu, ETransitionType.E_NAVIGATION_NO_TRANSITION);
+		NavigationManager.LaunchSwitchStatic( null, _mainMenu, ETransitionType.None);
 	}
 	
 	public void OnShop()
@@ -558,7 +558,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 		if(OnShopButtonClicked != null)
 			OnShopButtonClicked();
 
-		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.E_NAVIGATION_NO_TRANSITION);
+		NavigationManager.LaunchSwitchStatic(GetComponent<UIPanel>(), null, ETransitionType.None);
 		_callback = () => { OnShopTransition(); };
 	}
 

@@ -4,7 +4,7 @@ public class RifleBulletRaycast
 {
     private static int _staticGameplayObjectMask = LayerMask.NameToLayer("StaticGameplayObject");
 
-    public static bool IsTargetOccluded(Vector3 start, Vector3 aimPosition, Hittable target)
+    public static bool IsTargetOccluded(Vector3 start, Vector3 aimPosition, Hittable target = null)
     {
         RifleHitResult result = Fire(start, aimPosition, target);
         Vector3 hitPosition = result.position;

@@ -4,9 +4,9 @@ public static class SaveInitializer
 {
 	public static void InitFirstSave()
 	{
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS_GAME, "LevelToSelect", "Easy");
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS_GAME, "SelectedLevel", "Tutorial");
-		UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS_GAME, "TutorialEnded", false);
+		UserSettings.Instance.SetStoredValue(EEnvDict.Player, "LevelToSelect", "Easy");
+		UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", "Tutorial");
+		UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", false);
 		UserSettings.Instance.Synchronize();
 	}
 

@@ -253,7 +253,7 @@ public class ScoreManager : MonoBehaviour {
 
 	void HandleCharacterSomethingHappenToAnyCharacter (GameObject character, Character.ECharacterEventType eEventType){
 
-		if ( eEventType == Character.ECharacterEventType.HITEVENT_DIED )
+		if ( eEventType == Character.ECharacterEventType.E_CHARACTER_EVENT_DIED )
 		{
 			Character c = character.GetComponent<Character>();
 
@@ -663,7 +663,7 @@ public class ScoreManager : MonoBehaviour {
 		get
 		{
 			int totalXp;
-			if ( UserSettings.Instance.GetStoredValue(EEnvDict.PUBLIC, "totalXp", out totalXp) )
+			if ( UserSettings.Instance.GetStoredValue(EEnvDict.Player, "totalXp", out totalXp) )
 			{
 				return totalXp;
 			}
@@ -671,7 +671,7 @@ public class ScoreManager : MonoBehaviour {
 		}
 		private set
 		{
-			UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "totalXp", value);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "totalXp", value);
 		}
 	}
 	
@@ -680,7 +680,7 @@ public class ScoreManager : MonoBehaviour {
 		get
 		{
 			int playerLevelIndex;
-			if ( UserSettings.Instance.GetStoredValue(EEnvDict.PUBLIC, "playerLevelIndex", out playerLevelIndex) )
+			if ( UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out playerLevelIndex) )
 			{
 				return playerLevelIndex;
 			}
@@ -688,7 +688,7 @@ public class ScoreManager : MonoBehaviour {
 		}
 		private set
 		{
-			UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "playerLevelIndex", value);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "playerLevelIndex", value);
 		}
 	}
 

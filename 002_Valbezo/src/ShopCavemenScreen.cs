@@ -99,7 +99,7 @@ public class ShopCavemenScreen : MonoBehaviour
     private void LeavePanel(UIPanel dest)
     {
         shop[_currentPanel].GetComponent<StaticClippingDuringTransitions>().Desactivate = true;
-        NavigationManager.LaunchSwitchStatic(shop[_currentPanel], dest, ETransitionType.SLIDE);
+        NavigationManager.LaunchSwitchStatic(shop[_currentPanel], dest, ETransitionType.FromRight);
         MovePanelShop(dest);
     }
 
@@ -235,7 +235,7 @@ public class ShopCavemenScreen : MonoBehaviour
         _packBoostsPanel.GetComponent<StaticClippingDuringTransitions>().Desactivate = true;
         _itemToOpenFirst = string.Empty;
 
-        NavigationManager.LaunchSwitchStatic(null, _packBoostsPanel, ETransitionType.SLIDE);
+        NavigationManager.LaunchSwitchStatic(null, _packBoostsPanel, ETransitionType.FromRight);
 
         //set color of the panel label
         _buttonNameLabel[0].color = _colorEnableButtons[0];
@@ -288,11 +288,11 @@ public class ShopCavemenScreen : MonoBehaviour
         {
             if (_currentPanel <= nextPanel)
             {
-                NavigationManager.LaunchSwitchStatic(shop[_currentPanel], shop[nextPanel], ETransitionType.SLIDE);
+                NavigationManager.LaunchSwitchStatic(shop[_currentPanel], shop[nextPanel], ETransitionType.FromRight);
             }
             else
             {
-                NavigationManager.LaunchSwitchStatic(shop[_currentPanel], shop[nextPanel], ETransitionType.SWIPE);
+                NavigationManager.LaunchSwitchStatic(shop[_currentPanel], shop[nextPanel], ETransitionType.FromLeft);
             }
 
             _currentPanel = nextPanel;

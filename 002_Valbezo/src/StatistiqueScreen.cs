@@ -46,13 +46,13 @@ public class StatistiqueItem : MonoBehaviour
         else if (name == "StatsMenu_GamesPlayed")
         {
             int val = 0;
-            Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_DICT_ACHIEVEMENT, "NumberGamedPlayed", out val);
+            Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.PUBLIC, "NumberGamedPlayed", out val);
             labelStat.GetComponent<UILabelValbezo>().KeyLoc = val.ToString();
         }
         else if (name == "StatsMenu_Missions")
         {
             int val = 0;
-            Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_DICT_ACHIEVEMENT, "MissionsSucceeded", out val);
+            Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_SETTINGS_GAME, "MissionsSucceeded", out val);
             labelStat.GetComponent<UILabelValbezo>().KeyLoc = val.ToString();
         }
         else if (name == "StatsMenu_TRex")

@@ -202,12 +202,12 @@ public class StatsManager : MonoBehaviour
         // Get the total number of free transactions 
         int totalNumberOfFreeTransactions = 0;
         int totalNumberOfCoinEarnedInFreeTransactions = 0;
-        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_DICT_ACHIEVEMENT, "totalNumberOfFreeTransactions", out totalNumberOfFreeTransactions))
+        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_USER, "totalNumberOfFreeTransactions", out totalNumberOfFreeTransactions))
         {
             totalNumberOfFreeTransactions = 0;
         }
         
-        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_DICT_ACHIEVEMENT, "totalNumberOfCoinsEarnedInFreeTransactions", out totalNumberOfCoinEarnedInFreeTransactions))
+        if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_USER, "totalNumberOfCoinsEarnedInFreeTransactions", out totalNumberOfCoinEarnedInFreeTransactions))
         {
             totalNumberOfCoinEarnedInFreeTransactions = 0;
         }
@@ -231,7 +231,7 @@ public class StatsManager : MonoBehaviour
     private Dictionary<string, string> EndGameInfo()
     {
         int count;
-        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_DICT_ACHIEVEMENT, "Achievement_TotalGamePlayed", out count);
+        Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.SAVE, "Achievement_TotalGamePlayed", out count);
 
         Dictionary<string, string> metrics = new Dictionary<string, string>();
         metrics.Add("PlayerDeckValue", GetPlayerDeckValue());

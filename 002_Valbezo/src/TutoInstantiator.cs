@@ -171,7 +171,7 @@ public class TutoInstantiator : MonoBehaviour {
 		}
 		else
 		{
-			if(!UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_VALUE_STORED, "hasFinishTuto3", out hasFinishBaseTuto) || !hasFinishBaseTuto)
+			if(!UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_GLOBAL, "hasFinishTuto3", out hasFinishBaseTuto) || !hasFinishBaseTuto)
 			{
 				if(levelName == "Map_02b" && _tutoThirdMissionPrefab != null)
 				{

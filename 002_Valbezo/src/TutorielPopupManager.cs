@@ -397,7 +397,7 @@ public class TutorielPopupManager : MonoBehaviour
 		foreach (IXMLNode tagNode in rootElement.Children)
 		{
 			// Skips text nodes, other node kinds and any element not named Tag.
-			if (tagNode.type != XMLNodeType.ELEMENT ||
+			if (tagNode.type != XMLNodeType.Element ||
 				!tagNode.value.Equals ("Tag"))
 			{
 				// Not a tag child, just carry on.
@@ -420,7 +420,7 @@ public class TutorielPopupManager : MonoBehaviour
 			{
 				IXMLNode valueTag = tagElement.Children[0];
 
-				if (valueTag.type == XMLNodeType.TEXT)
+				if (valueTag.type == XMLNodeType.Text)
 				{
 					tagKey = valueTag.value;
 				}

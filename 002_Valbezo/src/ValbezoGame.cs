@@ -97,7 +97,7 @@ public class ValbezoGame : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		
 		// Check if Video has been watched (If yes save coins reward)
-		Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.VIDEO, WatchVideo.CallbackToSaveCoins);
+		Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_VIDEO, WatchVideo.CallbackToSaveCoins);
 		
 		InitQualityConfig();
 		CheckMusicVolume();
@@ -107,10 +107,10 @@ public class ValbezoGame : MonoBehaviour
 
 	public static void CheckMusicVolume(){
 		float vol = 0.0f;
-		if(!UserSettings.Instance.GetStoredValue(EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume",out vol))
+		if(!UserSettings.Instance.GetStoredValue(EEnvDict.Options, "MusicVolume",out vol))
 		{
 			vol = 0.5f;
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_PLATFORM_SPECIFIC, "MusicVolume", vol);
+			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "MusicVolume", vol);
 		}
 
 		UICamera nav = NavigationManager.Instance.gameObject.GetComponentInChildren<UICamera>();

@@ -43,7 +43,7 @@ public class VictoryFlag : MonoBehaviour
         {
             if (
                 Valbezo.PlatformBridge.Instance.GetBuildConfigVariable("com.valbezo.russianmapavailable") == "true" &&
-                ValbezoLocManager.GetCurrentLanguage() == ValbezoLocManager.AvailableLanguages.RU &&
+                ValbezoLocManager.GetCurrentLanguage() == ValbezoLocManager.AvailableLanguages.Russian &&
                 _russianFlag != null)
             {
                 _russianFlag.SetActive(true);

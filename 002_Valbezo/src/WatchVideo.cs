@@ -48,21 +48,21 @@ public class WatchVideo : MonoBehaviour
                 // at once.
                 Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_USER, "HasAlreadyWatchFreeCoinsTuto", true);
                 if (_offerWall)
-                    Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.OfferWall, true, CallbackToCheckCoins);
-                else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.RewardedVideo, true, CallbackToCheckCoins);
+                    Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_WALL, true, CallbackToCheckCoins);
+                else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_VIDEO, true, CallbackToCheckCoins);
             }
         }
         else
         {
             if (_offerWall)
-                Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.OfferWall, true, CallbackToCheckCoins);
-            else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.RewardedVideo, true, CallbackToCheckCoins);
+                Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_WALL, true, CallbackToCheckCoins);
+            else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_VIDEO, true, CallbackToCheckCoins);
         }
     }
 
     void OnEnable()
     {
-        bool adAvailable = Valbezo.Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.CheckCoins);
+        bool adAvailable = Valbezo.Ads.Instance.IsRewardedAdsAvailable(ERewardedAdsType.E_REWARDED_ADS_TYPE_ANY);
         if (_toBeSetInactiveIfNoFreeCoins != null && !adAvailable)
         {
             _toBeSetInactiveIfNoFreeCoins.SetActive(false);
@@ -77,8 +77,8 @@ public class WatchVideo : MonoBehaviour
     {
         Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_USER, "HasAlreadyWatchFreeCoinsTuto", true);
         if (_offerWall)
-            Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.OfferWall, true, CallbackToCheckCoins);
-        else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.RewardedVideo, true, CallbackToCheckCoins);
+            Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_WALL, true, CallbackToCheckCoins);
+        else Valbezo.Ads.Instance.ShowRewardedAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_OFFER_VIDEO, true, CallbackToCheckCoins);
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ public class WatchVideo : MonoBehaviour
     {
         if (result)
         {
-            Valbezo.Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.CheckCoins, CallbackToSaveCoins);
+            Valbezo.Ads.Instance.CheckRewardedCoinsOnAds(ERewardedAdsType.E_REWARDED_ADS_TYPE_ANY, CallbackToSaveCoins);
         }
     }
 
@@ -132,7 +132,7 @@ public class WatchVideo : MonoBehaviour
         }
         // Coins are reported as spent only after the settings save returns OK.
         Valbezo.Game.ESaveValbezoError saveResult = Valbezo.Game.UserSettings.Instance.Synchronize();
-        if(saveResult == Valbezo.Game.ESaveValbezoError.OK)
+        if(saveResult == Valbezo.Game.ESaveValbezoError.NoError)
         {
             Valbezo.Ads.Instance.SpendRewardCoins(list);
         }

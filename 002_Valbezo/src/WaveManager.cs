@@ -1055,7 +1055,7 @@ public class WaveManager : MonoBehaviour
             HashSet<SpawnPoint> spawnpointList = spawnPoints[spType];
             foreach (SpawnPoint currentSp in spawnpointList)
             {
-                if (currentSp.SpawnPointState == SpawnPoint.ESpawnPointState.E_AVAILABLE && currentSp.CharacterClass == typeOfSpawnPoint)
+                if (currentSp.SpawnPointState == SpawnPoint.ESpawnPointState.E_SPAWN_POINT_STATE_IDLE && currentSp.CharacterClass == typeOfSpawnPoint)
                 {
                     sp = currentSp;
                     break;

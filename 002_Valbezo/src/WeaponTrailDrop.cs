@@ -208,7 +208,7 @@ public abstract class WeaponTrailDrop : AbstractWeapon
         _magazine.Start();
         _bulletDropAltitudeInit = _bulletDropAltitude;
 
-        if(Valbezo.QualityConfigSystem.Instance.CurrentConfig >= QualityConfigSystem.QualitySetting.High)
+        if(Valbezo.QualityConfigSystem.Instance.CurrentConfig >= QualityConfig.HighConfig)
         {
             _trailFeedback = Instantiate(_trailProjectorPrefab) as TrailFeedback;
         }

@@ -30,7 +30,7 @@ namespace Valbezo
 			}
 		} 
 
-		public void CreateNotification(string name, string description, DateTime fireDate, string iconResName, string soundResName)
+		public void CreateNotification(string name, string description, DateTime fireDate, string iconResName = null, string soundResName = null)
 		{
 			if(_driver != null)
 				_driver.CreateNotification(name,description,fireDate,iconResName,soundResName);

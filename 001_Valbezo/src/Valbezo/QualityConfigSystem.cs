@@ -396,7 +396,7 @@ namespace Valbezo
 				}
 				foreach(IXMLNode node in child.Children)
 				{
-					if(node.type == XMLNodeType.Data)
+					if(node.type == XMLNodeType.Text)
 					{
 						config = node.value;
 						break;

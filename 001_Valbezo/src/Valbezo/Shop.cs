@@ -282,7 +282,7 @@ namespace Valbezo
                 }
 
                 string price;
-                if (!XMLHelper.StringAttribute(element, "price", out price))
+                if (!XMLHelper.StringAttribute(element, "price", out price, "0"))
                 {
                     ValbezoDebug.LogError("[Shop] Unable to retrieve or parse the price from the item named " + name + "... Probably an error. Defaulting to 0.");
                 }

@@ -217,7 +217,7 @@ namespace Valbezo
 
         private void OnPurchaseCompleteEvent(string inAppName, PrivateShopInternalFacade.EPurchaseResult result)
         {
-            if (result == PrivateShopInternalFacade.EPurchaseResult.ALREADY_BOUGHT || result == PrivateShopInternalFacade.EPurchaseResult.FIRST_PURCHASED)
+            if (result == PrivateShopInternalFacade.EPurchaseResult.ALREADY_BOUGHT || result == PrivateShopInternalFacade.EPurchaseResult.SUCCESS)
             {
                 // A first purchase or an already-bought result gives one unit to the wrapped
                 // entry. It passes the proxy's own _quantityPromo field, which may be null, rather

@@ -388,7 +388,7 @@ namespace Valbezo
             return value;
 		}
 
-		public void SubmitRanking(uint leaderboardId, long score, Action<EUserGameCenterResult> completionCallback)
+		public void SubmitRanking(uint leaderboardId, long score, Action<EUserGameCenterResult> completionCallback = null)
 		{
 			if (this._driverInitializationReturnedValue != EUserGameCenterResult.Success)
 			{

@@ -69,7 +69,7 @@ namespace Valbezo
 			return true;
 		}
 
-        public static bool BooleanAttribute(XMLElement elementWithAttribute, string attributeName, out bool attributeValue, bool defaultValue, bool returnFalseIfNotFound)
+        public static bool BooleanAttribute(XMLElement elementWithAttribute, string attributeName, out bool attributeValue, bool defaultValue, bool returnFalseIfNotFound = false)
 		{
 			XMLAttribute? attribute = GetAttributeFromName(elementWithAttribute, attributeName);
 
@@ -90,7 +90,7 @@ namespace Valbezo
 			return true;
 		}
 
-		public static bool StringAttribute(XMLElement elementWithAttribute, string attributeName, out string attributeValue, string defaultValue)
+		public static bool StringAttribute(XMLElement elementWithAttribute, string attributeName, out string attributeValue, string defaultValue = "")
 		{
 			XMLAttribute? attribute = GetAttributeFromName(elementWithAttribute, attributeName);
 
@@ -106,7 +106,7 @@ namespace Valbezo
 			return true;
 		}
 
-		public static bool ElementFromNode(IXMLNode node, out XMLElement element, XMLElement defaultElement)
+		public static bool ElementFromNode(IXMLNode node, out XMLElement element, XMLElement defaultElement = null)
 		{
 			// A node of any other type yields defaultElement and false, and the cast is not
 			// attempted.

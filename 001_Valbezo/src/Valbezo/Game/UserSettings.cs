@@ -208,7 +208,7 @@ namespace Valbezo.Game
 			{
 				// A null state becomes UnknownError even if the driver reported success. The
 				// caller's callback runs before the reload event, and the event fires only when
-				// the final status is None.
+				// the final status is NoError.
 				_cloudDriver.GetDistantSave( ((EValbezoCloudError status, SaveDataReadOnlyWrapper obj) => {
 
 					// First reload state
@@ -228,7 +228,7 @@ namespace Valbezo.Game
 						onStateLoaded(status);
 					}
 
-					if((status == EValbezoCloudError.None) && (OnUserSettingsReloaded != null))
+					if((status == EValbezoCloudError.NoError) && (OnUserSettingsReloaded != null))
 					{
 						OnUserSettingsReloaded();
 					}
@@ -318,7 +318,10 @@ namespace Valbezo.Game
 		}
 		public bool GetStoredValue(EEnvDict env, string key, out Vector3 val)
 		{
-			return _saveDataRWWrapper.GetStoredValue(env, key, out val);
+			object obj;
+			Vector3Serializable v = _saveDataRWWrapper.GetStoredValue(env, key, out obj) ? obj as Vector3Serializable : null;
+			val = (v != null) ? new Vector3(v.x, v.y, v.z) : Vector3.zero;
+			return v != null;
 		}
 		public bool GetStoredValue(EEnvDict env, string key, out float val)
 		{

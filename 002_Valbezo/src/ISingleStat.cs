@@ -1,0 +1,4 @@
+public interface ISingleStat<T>
+{
+	T GetValue();
+}

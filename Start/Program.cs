@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>
+	/// The host's part of the engine: creates the root objects that the first scenes hold,
+	/// runs frames, and reads typed commands (one a line) from standard input or a file.
+	/// </summary>
+	public static class Program
+	{
+		public const float FrameSeconds = 1.0f / 30.0f;
+
+		public static int Main(string[] args)
+		{
+			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			Scenes.Boot();
+			RunFrames(1.0f);
+			Console.WriteLine("ready: click OBJECT [METHOD], back, wait SECONDS, look, gui TEXT, quit");
+
+			string line;
+			while((line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if(line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Console.WriteLine("> " + line);
+				if(!Execute(line))
+					break;
+			}
+			Quit();
+			return 0;
+		}
+
+		/// <summary>Runs one typed command; false when the program ends.</summary>
+		public static bool Execute(string line)
+		{
+			string[] words = line.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			switch(words[0])
+			{
+				case "wait":
+					RunFrames(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1.0f);
+					break;
+				case "click":
+					Click(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : null);
+					RunFrames(FrameSeconds * 3);
+					break;
+				case "back":
+					Input.PressKey(KeyCode.Escape);
+					RunFrames(FrameSeconds * 3);
+					break;
+				case "gui":
+					GUI.Press(line.Substring(3).Trim());
+					RunFrames(FrameSeconds * 3);
+					break;
+				case "look":
+					Look();
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("unknown command: " + words[0]);
+					break;
+			}
+			return !Application.QuitRequested;
+		}
+
+		public static void RunFrames(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Round(seconds / FrameSeconds));
+			for(int i = 0; i < frames && !Application.QuitRequested; i++)
+				EngineLoop.Frame(FrameSeconds);
+		}
+
+		/// <summary>A button tap: the object named (a name or a path) gets what the kit's camera sends, or the method that its UIButtonMessage names.</summary>
+		static void Click(string objectName, string method)
+		{
+			GameObject target = GameObject.Find(objectName);
+			if(target == null)
+			{
+				Console.WriteLine("no active object named " + objectName);
+				return;
+			}
+			if(method == null)
+				UICamera.Tap(target);
+			else
+				target.SendMessage(method, target, SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>Prints the active screens (panels) and the text of their active labels.</summary>
+		static void Look()
+		{
+			foreach(UIPanel panel in UnityEngine.Object.FindObjectsOfType(typeof(UIPanel)))
+			{
+				List<string> texts = new List<string>();
+				foreach(UILabel label in panel.GetComponentsInChildren<UILabel>(false))
+				{
+					if(!string.IsNullOrEmpty(label.text) && label.panelOwner() == panel)
+						texts.Add(label.name + ": " + label.text.Replace("\n", " "));
+				}
+				Console.WriteLine("[" + panel.name + "]");
+				foreach(string t in texts)
+					Console.WriteLine("  " + t);
+			}
+			if(GUI.LastDrawnTexts.Count > 0)
+				Console.WriteLine("[GUI] " + string.Join(" | ", GUI.LastDrawnTexts));
+		}
+
+
+		static UIPanel panelOwner(this UILabel label)
+		{
+			Transform t = label.transform;
+			while(t != null)
+			{
+				UIPanel p = t.GetComponent<UIPanel>();
+				if(p != null)
+					return p;
+				t = t.parent;
+			}
+			return null;
+		}
+
+		static void Quit()
+		{
+			EngineLoop.Quit();
+			Console.WriteLine("bye");
+		}
+	}
+}

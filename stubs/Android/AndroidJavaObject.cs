@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine's Android Java bridge objects (AndroidJavaObject, AndroidJavaClass): no Java runs here, so a call returns its type's empty value unless a plugin stand-in answers.
+using System;
+
+namespace UnityEngine
+{
+	public class AndroidJavaObject : IDisposable
+	{
+		private readonly string m_ClassName;
+
+		// Stands for an instance of the named Java class; nothing is created on this side.
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			m_ClassName = className;
+		}
+
+		internal string ClassName { get { return m_ClassName; } }
+
+		public void Call(string methodName, params object[] args)
+		{
+			object result;
+			BillingPluginStandIn.TryCall(m_ClassName, methodName, args, out result);
+		}
+
+		public ReturnType Call<ReturnType>(string methodName, params object[] args)
+		{
+			object result;
+			if (BillingPluginStandIn.TryCall(m_ClassName, methodName, args, out result) && result is ReturnType)
+			{
+				return (ReturnType)result;
+			}
+			return default(ReturnType);
+		}
+
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+		{
+			object result;
+			if (BillingPluginStandIn.TryCallStatic(m_ClassName, methodName, args, out result) && result is ReturnType)
+			{
+				return (ReturnType)result;
+			}
+			return default(ReturnType);
+		}
+
+		// No JNI class or object reference exists here.
+		public IntPtr GetRawClass()
+		{
+			return IntPtr.Zero;
+		}
+
+		public IntPtr GetRawObject()
+		{
+			return IntPtr.Zero;
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className)
+			: base(className)
+		{
+		}
+	}
+}

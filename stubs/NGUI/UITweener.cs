@@ -1,0 +1,169 @@
+// Stand-in for NGUI 2.x's UITweener: base of the tweens; advances each frame from 0 to 1 (after a delay) and reports the end.
+using UnityEngine;
+
+public abstract class UITweener : MonoBehaviour
+{
+	public enum Method
+	{
+		Linear,
+		EaseIn,
+		EaseOut,
+		EaseInOut,
+		BounceIn,
+		BounceOut,
+	}
+
+	public enum Style
+	{
+		Once,
+		Loop,
+		PingPong,
+	}
+
+	public delegate void OnFinished(UITweener tween);
+
+	public Method method = Method.Linear;
+	public Style style = Style.Once;
+	/// <summary>
+	/// Seconds waited before the tween moves, counted from its first frame or from Reset.
+	/// </summary>
+	public float delay = 0f;
+	/// <summary>
+	/// Seconds from one end to the other.
+	/// </summary>
+	public float duration = 1f;
+	/// <summary>
+	/// Called when a Once tween reaches its end.
+	/// </summary>
+	public OnFinished onFinished;
+	/// <summary>
+	/// Object sent SendMessage(callWhenFinished, this tween) when a Once tween reaches its end.
+	/// </summary>
+	public GameObject eventReceiver;
+	public string callWhenFinished;
+
+	float mFactor = 0f;
+	bool mForward = true;
+	bool mStarted = false;
+	float mDelayLeft = 0f;
+	int mPlays = 0;
+
+	void Update()
+	{
+		float delta = Time.deltaTime;
+
+		if (!mStarted)
+		{
+			mStarted = true;
+			mDelayLeft = delay;
+		}
+		if (mDelayLeft > 0f)
+		{
+			mDelayLeft -= delta;
+			if (mDelayLeft > 0f) return;
+			delta = -mDelayLeft;
+			mDelayLeft = 0f;
+		}
+
+		if (duration > 0f) mFactor += (mForward ? delta : -delta) / duration;
+		else mFactor = mForward ? 1f : 0f;
+
+		if (style == Style.Loop)
+		{
+			if (mFactor > 1f || mFactor < 0f) mFactor -= (float)System.Math.Floor(mFactor);
+		}
+		else if (style == Style.PingPong)
+		{
+			if (mFactor > 1f)
+			{
+				mFactor = 2f - mFactor;
+				mForward = false;
+			}
+			else if (mFactor < 0f)
+			{
+				mFactor = -mFactor;
+				mForward = true;
+			}
+			mFactor = Clamp01(mFactor);
+		}
+
+		if (style == Style.Once && ((mForward && mFactor >= 1f) || (!mForward && mFactor <= 0f)))
+		{
+			mFactor = mForward ? 1f : 0f;
+			Sample(mFactor, true);
+
+			// A receiver may play or reset the tween again; then it stays enabled.
+			int plays = mPlays;
+			if (onFinished != null) onFinished(this);
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
+			if (plays == mPlays) enabled = false;
+		}
+		else
+		{
+			Sample(mFactor, false);
+		}
+	}
+
+	/// <summary>
+	/// Plays the tween towards its end (forward) or back towards its start, from where it stands.
+	/// </summary>
+	public void Play(bool forward)
+	{
+		mForward = forward;
+		++mPlays;
+		enabled = true;
+	}
+
+	/// <summary>
+	/// Puts the tween back at the beginning of its current direction (the start when forward, the end when backward)
+	/// and applies that value; the delay is waited again.
+	/// </summary>
+	public void Reset()
+	{
+		mStarted = false;
+		mFactor = mForward ? 0f : 1f;
+		++mPlays;
+		Sample(mFactor, false);
+	}
+
+	void Sample(float factor, bool isFinished)
+	{
+		OnUpdate(Curve(method, Clamp01(factor)), isFinished);
+	}
+
+	/// <summary>
+	/// Applies the tweened value: factor 0 is "from", 1 is "to".
+	/// </summary>
+	protected abstract void OnUpdate(float factor, bool isFinished);
+
+	static float Clamp01(float v)
+	{
+		return (v < 0f) ? 0f : (v > 1f ? 1f : v);
+	}
+
+	static float Curve(Method m, float f)
+	{
+		const double halfPi = System.Math.PI * 0.5;
+		switch (m)
+		{
+			case Method.EaseIn: return (float)(1.0 - System.Math.Cos(f * halfPi));
+			case Method.EaseOut: return (float)System.Math.Sin(f * halfPi);
+			case Method.EaseInOut: return (float)(0.5 - 0.5 * System.Math.Cos(f * System.Math.PI));
+			case Method.BounceIn: return 1f - Bounce(1f - f);
+			case Method.BounceOut: return Bounce(f);
+			default: return f;
+		}
+	}
+
+	// A ball dropped from 1 that bounces three times, landing at 1 when f is 1.
+	static float Bounce(float f)
+	{
+		const float k = 7.5625f;
+		if (f < 1f / 2.75f) return k * f * f;
+		if (f < 2f / 2.75f) { f -= 1.5f / 2.75f; return k * f * f + 0.75f; }
+		if (f < 2.5f / 2.75f) { f -= 2.25f / 2.75f; return k * f * f + 0.9375f; }
+		f -= 2.625f / 2.75f;
+		return k * f * f + 0.984375f;
+	}
+}

@@ -1,0 +1,210 @@
+// Stand-in for the Unity engine's Application: data folders, platform and language, level loading, quitting, and the calls out of the game (URL, page script, screenshot), which are recorded.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		Android = 11,
+		LinuxPlayer = 13,
+	}
+
+	public enum SystemLanguage
+	{
+		English = 10,
+		French = 14,
+		German = 15,
+		Italian = 21,
+		Portuguese = 28,
+		Russian = 30,
+		Spanish = 34,
+	}
+
+	public static class Application
+	{
+		static string s_CreatedDataPath;
+		static bool s_LanguageSet;
+		static SystemLanguage s_Language;
+		static string s_LoadedLevelName = "";
+		// A level asked for during the frame, loaded at its end.
+		internal static string s_PendingLevel;
+		internal static readonly List<AsyncOperation> s_PendingLevelOperations = new List<AsyncOperation>();
+
+		// The folder for the game's saved files: VALBEZO_DATA when set, else a folder in the user's local application data. Created when missing.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = Environment.GetEnvironmentVariable("VALBEZO_DATA");
+				if (string.IsNullOrEmpty(path))
+				{
+					string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+					if (string.IsNullOrEmpty(local))
+					{
+						local = Path.GetTempPath();
+					}
+					path = Path.Combine(local, "Valbezo");
+				}
+				path = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+				if (path != s_CreatedDataPath)
+				{
+					Directory.CreateDirectory(path);
+					s_CreatedDataPath = path;
+				}
+				return path;
+			}
+		}
+
+		// The program's folder (where the game's data ships).
+		public static string dataPath
+		{
+			get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); }
+		}
+
+		// A desktop player of the system it runs on (never an editor, never a phone).
+		public static RuntimePlatform platform
+		{
+			get
+			{
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+				{
+					return RuntimePlatform.WindowsPlayer;
+				}
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+				{
+					return RuntimePlatform.OSXPlayer;
+				}
+				return RuntimePlatform.LinuxPlayer;
+			}
+		}
+
+		public static bool isEditor
+		{
+			get { return false; }
+		}
+
+		// The player's language: set by the host, or named by VALBEZO_LANGUAGE (e.g. "French"), else English.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				if (!s_LanguageSet)
+				{
+					SystemLanguage fromEnvironment;
+					string name = Environment.GetEnvironmentVariable("VALBEZO_LANGUAGE");
+					s_Language = !string.IsNullOrEmpty(name) && Enum.TryParse<SystemLanguage>(name.Trim(), true, out fromEnvironment) && Enum.IsDefined(typeof(SystemLanguage), fromEnvironment) ? fromEnvironment : SystemLanguage.English;
+					s_LanguageSet = true;
+				}
+				return s_Language;
+			}
+			set
+			{
+				s_Language = value;
+				s_LanguageSet = true;
+			}
+		}
+
+		// ---- levels ----
+
+		// The level is loaded at the end of the frame: every root object not kept by DontDestroyOnLoad is destroyed and the level's name recorded (the host builds its objects, see EngineLoop.LevelLoaded).
+		public static void LoadLevel(string name)
+		{
+			s_PendingLevel = name;
+		}
+
+		public static AsyncOperation LoadLevelAsync(string name)
+		{
+			AsyncOperation op = new AsyncOperation();
+			s_PendingLevel = name;
+			s_PendingLevelOperations.Add(op);
+			return op;
+		}
+
+		public static string loadedLevelName
+		{
+			get { return s_LoadedLevelName; }
+		}
+
+		internal static void LoadPendingLevel()
+		{
+			if (s_PendingLevel == null)
+			{
+				return;
+			}
+			string level = s_PendingLevel;
+			s_PendingLevel = null;
+			AsyncOperation[] operations = s_PendingLevelOperations.ToArray();
+			s_PendingLevelOperations.Clear();
+			EngineWorld.ProcessPendingDestroys();
+			EngineWorld.DestroyRoots(true);
+			s_LoadedLevelName = level;
+			EngineLoop.RaiseLevelLoaded(level);
+			foreach (AsyncOperation op in operations)
+			{
+				op.Complete();
+			}
+		}
+
+		// ---- quitting ----
+
+		// Asks to quit: the host reads QuitRequested, then ends the run (EngineLoop.Quit).
+		public static void Quit()
+		{
+			QuitRequested = true;
+		}
+
+		// HOST API: true once the game has called Quit.
+		public static bool QuitRequested { get; internal set; }
+
+		// ---- calls out of the game ----
+
+		// HOST API: the last URL that the game opened.
+		public static string LastOpenedURL { get; private set; }
+
+		// HOST API: the last page function that the game called, with its arguments ("name(a, b)").
+		public static string LastExternalCall { get; private set; }
+
+		// No browser here: the URL is recorded and printed.
+		public static void OpenURL(string url)
+		{
+			LastOpenedURL = url;
+			Console.Out.WriteLine("[OpenURL] " + url);
+		}
+
+		// No web page hosts the game here: the call is recorded and printed.
+		public static void ExternalCall(string functionName, params object[] args)
+		{
+			List<string> parts = new List<string>();
+			if (args != null)
+			{
+				foreach (object a in args)
+				{
+					parts.Add(a == null ? "null" : a.ToString());
+				}
+			}
+			LastExternalCall = functionName + "(" + string.Join(", ", parts) + ")";
+			Console.Out.WriteLine("[ExternalCall] " + LastExternalCall);
+		}
+
+		// Nothing is rendered here, so there is no screen to capture: no file is written.
+		public static void CaptureScreenshot(string filename)
+		{
+			Debug.LogWarning("CaptureScreenshot(" + filename + "): nothing is rendered, no screenshot written");
+		}
+
+		internal static void Clear()
+		{
+			QuitRequested = false;
+			s_PendingLevel = null;
+			s_PendingLevelOperations.Clear();
+			s_LoadedLevelName = "";
+		}
+	}
+}

@@ -1,0 +1,204 @@
+// Host API of the engine stand-in (not part of the Unity engine): runs frames in the engine's order, resets the world, quits, and lists the root objects.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace UnityEngine
+{
+	public static class EngineLoop
+	{
+		static double s_FixedTimeLeft;
+
+		// At the start of each frame, before the scripts run (input and GUI stand-ins take their new state here).
+		public static event Action BeforeUpdate;
+
+		// After Update and the coroutines, before LateUpdate.
+		public static event Action AfterUpdate;
+
+		// After a level load has destroyed the old level's objects: the host builds the named level's objects here.
+		public static event Action<string> LevelLoaded;
+
+		// The root objects of the scene (those without a parent), in creation order.
+		public static IList<GameObject> Roots
+		{
+			get
+			{
+				List<GameObject> roots = new List<GameObject>();
+				foreach (GameObject go in EngineWorld.s_Roots)
+				{
+					if (!go.m_Destroyed)
+					{
+						roots.Add(go);
+					}
+				}
+				return new ReadOnlyCollection<GameObject>(roots);
+			}
+		}
+
+		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
+		public static void Frame(float seconds)
+		{
+			if (seconds < 0f)
+			{
+				seconds = 0f;
+			}
+			Time.frameCount = Time.frameCount + 1;
+			Time.time = Time.time + seconds;
+			Time.realtimeSinceStartup = Time.realtimeSinceStartup + seconds;
+			Time.deltaTime = seconds;
+
+			Raise(BeforeUpdate);
+			RunStarts();
+
+			s_FixedTimeLeft += seconds;
+			float step = Time.fixedDeltaTime;
+			while (s_FixedTimeLeft >= step)
+			{
+				s_FixedTimeLeft -= step;
+				Time.deltaTime = step;
+				RunMessage(EngineWorld.s_FixedUpdates, m => m.FixedUpdate);
+			}
+			Time.deltaTime = seconds;
+
+			RunMessage(EngineWorld.s_Updates, m => m.Update);
+			CoroutineScheduler.RunAfterUpdate();
+			Raise(AfterUpdate);
+			RunMessage(EngineWorld.s_LateUpdates, m => m.LateUpdate);
+			RunMessage(EngineWorld.s_OnGUIs, m => m.OnGUI);
+
+			CoroutineScheduler.RunEndOfFrame();
+			EngineWorld.ProcessPendingDestroys();
+			Application.LoadPendingLevel();
+			EngineWorld.Compact();
+		}
+
+		// Start runs once, before a script's first Update, for the enabled scripts on active objects.
+		static void RunStarts()
+		{
+			if (EngineWorld.s_StartQueue.Count > 0)
+			{
+				MonoBehaviour[] queue = EngineWorld.s_StartQueue.ToArray();
+				EngineWorld.s_StartQueue.Clear();
+				foreach (MonoBehaviour mb in queue)
+				{
+					mb.m_StartQueued = false;
+					if (mb.m_Destroyed || mb.m_Started || !mb.m_Live)
+					{
+						continue;
+					}
+					mb.m_Started = true;
+					System.Reflection.MethodInfo start = mb.Messages.Start;
+					if (start != null && typeof(System.Collections.IEnumerator).IsAssignableFrom(start.ReturnType))
+					{
+						System.Collections.IEnumerator routine = null;
+						try
+						{
+							routine = (System.Collections.IEnumerator)start.Invoke(mb, System.Reflection.BindingFlags.DoNotWrapExceptions, null, null, null);
+						}
+						catch (Exception e)
+						{
+							Debug.LogException(e);
+						}
+						if (routine != null)
+						{
+							mb.StartCoroutine(routine);
+						}
+					}
+					else
+					{
+						EngineWorld.Call(start, mb, null);
+					}
+				}
+			}
+		}
+
+		// Calls one per-frame message on the scripts that have it and are started and live (scripts added meanwhile wait for the next frame).
+		static void RunMessage(List<MonoBehaviour> list, Func<MessageTable, System.Reflection.MethodInfo> which)
+		{
+			int count = list.Count;
+			for (int i = 0; i < count && i < list.Count; i++)
+			{
+				MonoBehaviour mb = list[i];
+				if (mb.m_Destroyed || !mb.m_Live || !mb.m_Started)
+				{
+					continue;
+				}
+				EngineWorld.Call(which(mb.Messages), mb, null);
+			}
+		}
+
+		static void Raise(Action hook)
+		{
+			if (hook == null)
+			{
+				return;
+			}
+			foreach (Delegate d in hook.GetInvocationList())
+			{
+				try
+				{
+					((Action)d)();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+
+		internal static void RaiseLevelLoaded(string level)
+		{
+			Action<string> hook = LevelLoaded;
+			if (hook == null)
+			{
+				return;
+			}
+			foreach (Delegate d in hook.GetInvocationList())
+			{
+				try
+				{
+					((Action<string>)d)(level);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+
+		// Destroys every object at once (OnDisable/OnDestroy run), stops the coroutines and sets Time back to zero.
+		public static void Reset()
+		{
+			EngineWorld.Clear();
+			Application.Clear();
+			Time.Clear();
+			s_FixedTimeLeft = 0;
+		}
+
+		// Sends OnApplicationQuit to every script on an active object, then saves PlayerPrefs.
+		public static void Quit()
+		{
+			foreach (MonoBehaviour mb in EngineWorld.s_Behaviours.ToArray())
+			{
+				if (!mb.m_Destroyed && mb.m_GameObject != null && mb.m_GameObject.m_ActiveInHierarchy)
+				{
+					EngineWorld.Call(mb.Messages.OnApplicationQuit, mb, null);
+				}
+			}
+			PlayerPrefs.Save();
+		}
+
+		// Sends OnApplicationPause(paused) to every script on an active object, as the engine does when the app goes to or comes back from the background.
+		public static void Pause(bool paused)
+		{
+			object[] args = new object[] { paused };
+			foreach (MonoBehaviour mb in EngineWorld.s_Behaviours.ToArray())
+			{
+				if (!mb.m_Destroyed && mb.m_GameObject != null && mb.m_GameObject.m_ActiveInHierarchy)
+				{
+					EngineWorld.Call(mb.Messages.OnApplicationPause, mb, args);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,334 @@
+// Stand-in for the Unity engine's object copy behind Instantiate (not a public engine class): copies a GameObject tree as a prefab is copied, or a single asset.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+	internal static class ObjectCloner
+	{
+		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
+		static readonly Dictionary<Type, bool> s_StructHasReferences = new Dictionary<Type, bool>();
+
+		// The engine's own classes: their state is copied by hand (name, enabled, transform values), not field by field.
+		static bool IsCoreType(Type t)
+		{
+			return t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)
+				|| t == typeof(GameObject) || t == typeof(Transform) || t == typeof(ScriptableObject);
+		}
+
+		internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
+		{
+			if (Object.IsNull(original))
+			{
+				throw new ArgumentException("The Object you want to instantiate is null.");
+			}
+			// Copied objects by original: the tree's objects, and the plain serializable objects met on the way.
+			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+			GameObject sourceRoot = original as GameObject;
+			if (sourceRoot == null && original is Component)
+			{
+				sourceRoot = ((Component)original).m_GameObject;
+			}
+			if (sourceRoot == null)
+			{
+				return CloneAsset(original, map);
+			}
+
+			List<KeyValuePair<Component, Component>> components = new List<KeyValuePair<Component, Component>>();
+			GameObject root = CloneTree(sourceRoot, null, map, components);
+			foreach (KeyValuePair<Component, Component> pair in components)
+			{
+				pair.Value.m_HideFlags = pair.Key.m_HideFlags;
+				Behaviour sourceBehaviour = pair.Key as Behaviour;
+				if (sourceBehaviour != null)
+				{
+					((Behaviour)pair.Value).m_Enabled = sourceBehaviour.m_Enabled;
+				}
+				CopyFields(pair.Key, pair.Value, map);
+			}
+			root.m_Name = sourceRoot.m_Name + "(Clone)";
+			if (place)
+			{
+				root.m_Transform.m_LocalPosition = position;
+				root.m_Transform.m_LocalRotation = rotation;
+			}
+
+			// The copy is built: it joins the scene, and its scripts wake up (Awake, then OnEnable) where active.
+			List<GameObject> built = new List<GameObject>();
+			Collect(root, built);
+			foreach (GameObject go in built)
+			{
+				go.m_Building = false;
+			}
+			EngineWorld.s_Roots.Add(root);
+			EngineWorld.UpdateActive(root);
+
+			object copy;
+			return map.TryGetValue(original, out copy) ? (Object)copy : root;
+		}
+
+		static void Collect(GameObject go, List<GameObject> into)
+		{
+			into.Add(go);
+			foreach (Transform child in go.m_Transform.m_Children)
+			{
+				Collect(child.m_GameObject, into);
+			}
+		}
+
+		// The GameObjects, their transforms and empty components of the same classes; the fields are filled afterwards.
+		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> components)
+		{
+			GameObject copy = new GameObject(source.m_Name, true);
+			map[source] = copy;
+			map[source.m_Transform] = copy.m_Transform;
+			copy.m_ActiveSelf = source.m_ActiveSelf;
+			copy.tag = source.tag;
+			copy.layer = source.layer;
+			copy.isStatic = source.isStatic;
+			copy.m_HideFlags = source.m_HideFlags;
+			Transform t = copy.m_Transform;
+			t.m_LocalPosition = source.m_Transform.m_LocalPosition;
+			t.m_LocalRotation = source.m_Transform.m_LocalRotation;
+			t.m_LocalScale = source.m_Transform.m_LocalScale;
+			if (parent != null)
+			{
+				t.m_Parent = parent;
+				parent.m_Children.Add(t);
+			}
+			foreach (Component c in source.m_Components)
+			{
+				if (c is Transform || c.m_Destroyed)
+				{
+					continue;
+				}
+				Component cc = Component.Create(c.GetType(), copy);
+				copy.m_Components.Add(cc);
+				map[c] = cc;
+				components.Add(new KeyValuePair<Component, Component>(c, cc));
+				MonoBehaviour mb = cc as MonoBehaviour;
+				if (mb != null)
+				{
+					EngineWorld.RegisterBehaviour(mb);
+				}
+			}
+			foreach (Transform child in source.m_Transform.m_Children)
+			{
+				CloneTree(child.m_GameObject, t, map, components);
+			}
+			return copy;
+		}
+
+		// A single object that is not part of a scene (a scriptable object, a material...): a new one with the same field values.
+		static Object CloneAsset(Object original, Dictionary<object, object> map)
+		{
+			Type type = original.GetType();
+			Object copy;
+			try
+			{
+				copy = (Object)Activator.CreateInstance(type, true);
+			}
+			catch (MissingMethodException)
+			{
+				copy = (Object)RuntimeHelpers.GetUninitializedObject(type);
+				EngineWorld.RegisterAsset(copy);
+			}
+			map[original] = copy;
+			copy.m_HideFlags = original.m_HideFlags;
+			CopyFields(original, copy, map);
+			copy.m_Name = original.m_Name + "(Clone)";
+			return copy;
+		}
+
+		// Every instance field below the engine's own classes (public or private), delegates aside.
+		static FieldInfo[] FieldsOf(Type type)
+		{
+			FieldInfo[] fields;
+			if (!s_Fields.TryGetValue(type, out fields))
+			{
+				List<FieldInfo> list = new List<FieldInfo>();
+				for (Type t = type; t != null && t != typeof(object) && !IsCoreType(t); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(Declared))
+					{
+						if (!f.IsLiteral && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+						{
+							list.Add(f);
+						}
+					}
+				}
+				fields = list.ToArray();
+				s_Fields[type] = fields;
+			}
+			return fields;
+		}
+
+		static void CopyFields(object source, object target, Dictionary<object, object> map)
+		{
+			foreach (FieldInfo f in FieldsOf(source.GetType()))
+			{
+				object value = f.GetValue(source);
+				if (value is Delegate)
+				{
+					continue;
+				}
+				f.SetValue(target, CopyValue(value, map));
+			}
+		}
+
+		// One field's value in the copy: the tree's objects become their copies, arrays and lists and plain serializable objects are copied, the rest is kept.
+		static object CopyValue(object value, Dictionary<object, object> map)
+		{
+			if (value == null || value is string)
+			{
+				return value;
+			}
+			Type type = value.GetType();
+			if (type.IsValueType)
+			{
+				return StructHasReferences(type) ? CopyStruct(value, map) : value;
+			}
+			object done;
+			if (map.TryGetValue(value, out done))
+			{
+				return done;
+			}
+			if (value is Object)
+			{
+				// outside the copied tree: the same object
+				return value;
+			}
+			if (value is Delegate)
+			{
+				return null;
+			}
+			if (type.IsArray)
+			{
+				Array source = (Array)value;
+				Array copy;
+				if (source.Rank == 1)
+				{
+					copy = Array.CreateInstance(type.GetElementType(), source.Length);
+					map[value] = copy;
+					for (int i = 0; i < source.Length; i++)
+					{
+						copy.SetValue(CopyValue(source.GetValue(i), map), i);
+					}
+				}
+				else
+				{
+					copy = (Array)source.Clone();
+					map[value] = copy;
+					int[] index = new int[source.Rank];
+					for (int n = 0; n < source.Length; n++)
+					{
+						int rest = n;
+						for (int d = source.Rank - 1; d >= 0; d--)
+						{
+							int len = source.GetLength(d);
+							index[d] = source.GetLowerBound(d) + rest % len;
+							rest /= len;
+						}
+						copy.SetValue(CopyValue(source.GetValue(index), map), index);
+					}
+				}
+				return copy;
+			}
+			if (!IsCopiedClass(type))
+			{
+				return value;
+			}
+			object clone = RuntimeHelpers.GetUninitializedObject(type);
+			map[value] = clone;
+			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(Declared))
+				{
+					if (f.IsLiteral)
+					{
+						continue;
+					}
+					object v = f.GetValue(value);
+					if (v is Delegate)
+					{
+						continue;
+					}
+					f.SetValue(clone, CopyValue(v, map));
+				}
+			}
+			return clone;
+		}
+
+		// Serializable classes of the game and the stand-ins, and the serializable collections; other library objects are shared.
+		static bool IsCopiedClass(Type type)
+		{
+			if (!type.IsSerializable || type.IsCOMObject || type.IsPointer || typeof(Delegate).IsAssignableFrom(type))
+			{
+				return false;
+			}
+			if (IsLibraryType(type))
+			{
+				string ns = type.Namespace ?? "";
+				return ns == "System.Collections" || ns == "System.Collections.Generic" || ns == "System.Collections.ObjectModel";
+			}
+			return true;
+		}
+
+		static bool IsLibraryType(Type type)
+		{
+			string assembly = type.Assembly.GetName().Name ?? "";
+			return assembly == "mscorlib" || assembly == "netstandard" || assembly.StartsWith("System", StringComparison.Ordinal) || assembly.StartsWith("Microsoft", StringComparison.Ordinal);
+		}
+
+		static bool StructHasReferences(Type type)
+		{
+			if (type.IsPrimitive || type.IsEnum)
+			{
+				return false;
+			}
+			bool has;
+			if (!s_StructHasReferences.TryGetValue(type, out has))
+			{
+				// assumed false while looking, for self-referencing layouts
+				s_StructHasReferences[type] = false;
+				has = false;
+				for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(Declared))
+					{
+						Type ft = f.FieldType;
+						if (!ft.IsValueType || StructHasReferences(ft))
+						{
+							if (ft != typeof(string))
+							{
+								has = true;
+							}
+						}
+					}
+				}
+				s_StructHasReferences[type] = has;
+			}
+			return has;
+		}
+
+		static object CopyStruct(object boxed, Dictionary<object, object> map)
+		{
+			// a boxed copy whose reference fields follow the copy rules
+			object copy = RuntimeHelpers.GetObjectValue(boxed);
+			foreach (FieldInfo f in boxed.GetType().GetFields(Declared))
+			{
+				if (f.IsLiteral)
+				{
+					continue;
+				}
+				object v = f.GetValue(boxed);
+				f.SetValue(copy, v is Delegate ? null : CopyValue(v, map));
+			}
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,114 @@
+// Stand-in for the Unity engine's immediate-mode GUI (GUI, GUIStyle, GUIStyleState, TextAnchor, FontStyle): nothing is drawn, but each OnGUI pass records the texts it shows, and a button pressed by the host (GUI.Press) answers true once in the next pass.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TextAnchor
+	{
+		UpperLeft = 0,
+		UpperCenter = 1,
+		UpperRight = 2,
+		MiddleLeft = 3,
+		MiddleCenter = 4,
+		MiddleRight = 5,
+		LowerLeft = 6,
+		LowerCenter = 7,
+		LowerRight = 8
+	}
+
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3
+	}
+
+	public class GUIStyleState
+	{
+		public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f);
+	}
+
+	public class GUIStyle
+	{
+		private GUIStyleState m_Normal = new GUIStyleState();
+
+		public GUIStyleState normal
+		{
+			get { return m_Normal; }
+			set { m_Normal = value; }
+		}
+
+		public TextAnchor alignment { get; set; }
+
+		public int fontSize { get; set; }
+
+		public FontStyle fontStyle { get; set; }
+	}
+
+	public static class GUI
+	{
+		// Texts drawn during this frame's pass.
+		private static List<string> s_Drawn = new List<string>();
+		// Presses waiting for the next pass, and those that the pass under way can still answer.
+		private static List<string> s_Queued = new List<string>();
+		private static List<string> s_Active = new List<string>();
+
+		static GUI()
+		{
+			EngineLoop.BeforeUpdate += BeginFrame;
+		}
+
+		public static Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+
+		public static Color backgroundColor { get; set; } = new Color(1f, 1f, 1f, 1f);
+
+		public static Color contentColor { get; set; } = new Color(1f, 1f, 1f, 1f);
+
+		public static void Label(Rect position, string text, GUIStyle style)
+		{
+			Record(text);
+		}
+
+		public static void Box(Rect position, string text)
+		{
+			Record(text);
+		}
+
+		// True once, in the pass after the host pressed the button showing this text.
+		public static bool Button(Rect position, string text)
+		{
+			Record(text);
+			return s_Active.Remove(text ?? string.Empty);
+		}
+
+		// HOST API: presses the button that shows `text`, during the next OnGUI pass.
+		public static void Press(string text)
+		{
+			s_Queued.Add(text ?? string.Empty);
+		}
+
+		// HOST API: the texts of the labels, boxes and buttons drawn during the last frame's OnGUI pass, in drawing order (read it between frames).
+		public static IList<string> LastDrawnTexts
+		{
+			get
+			{
+				return new List<string>(s_Drawn).AsReadOnly();
+			}
+		}
+
+		private static void Record(string text)
+		{
+			s_Drawn.Add(text ?? string.Empty);
+		}
+
+		// A new frame: its pass starts empty, and the presses queued so far go to it.
+		private static void BeginFrame()
+		{
+			s_Drawn = new List<string>();
+			s_Active = s_Queued;
+			s_Queued = new List<string>();
+		}
+	}
+}

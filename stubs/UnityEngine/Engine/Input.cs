@@ -1,0 +1,248 @@
+// Stand-in for the Unity engine's Input, Touch, TouchPhase and KeyCode: the touches, mouse and keys that the host feeds in (SetMouse, SetTouches, PressKey) are what the game reads, one frame at a time as the engine reports them (a press or release is seen for the one frame after it happens).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Backspace = 8,
+		Tab = 9,
+		Return = 13,
+		Escape = 27,
+		Space = 32,
+		Alpha0 = 48,
+		Alpha1 = 49,
+		Alpha2 = 50,
+		Alpha3 = 51,
+		Alpha4 = 52,
+		Alpha5 = 53,
+		Alpha6 = 54,
+		Alpha7 = 55,
+		Alpha8 = 56,
+		Alpha9 = 57,
+		A = 97,
+		B = 98,
+		C = 99,
+		D = 100,
+		E = 101,
+		F = 102,
+		G = 103,
+		H = 104,
+		I = 105,
+		J = 106,
+		K = 107,
+		L = 108,
+		M = 109,
+		N = 110,
+		O = 111,
+		P = 112,
+		Q = 113,
+		R = 114,
+		S = 115,
+		T = 116,
+		U = 117,
+		V = 118,
+		W = 119,
+		X = 120,
+		Y = 121,
+		Z = 122,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276,
+		Menu = 319
+	}
+
+	public static class Input
+	{
+		private const int MouseButtons = 3;
+
+		// What the game sees during the current frame.
+		private static Vector3 s_MousePosition;
+		private static readonly bool[] s_MouseHeld = new bool[MouseButtons];
+		private static readonly bool[] s_MouseDown = new bool[MouseButtons];
+		private static readonly bool[] s_MouseUp = new bool[MouseButtons];
+		private static Touch[] s_Touches = new Touch[0];
+		private static HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+
+		// What the host has fed in since, for the next frame.
+		private static Vector3 s_PendingMousePosition;
+		private static readonly bool[] s_PendingMouseHeld = new bool[MouseButtons];
+		private static readonly bool[] s_PendingMouseDown = new bool[MouseButtons];
+		private static readonly bool[] s_PendingMouseUp = new bool[MouseButtons];
+		private static Touch[] s_PendingTouches;
+		private static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
+
+		static Input()
+		{
+			EngineLoop.BeforeUpdate += BeginFrame;
+		}
+
+		public static Vector3 mousePosition
+		{
+			get { return s_MousePosition; }
+		}
+
+		public static bool GetMouseButton(int button)
+		{
+			return button >= 0 && button < MouseButtons && s_MouseHeld[button];
+		}
+
+		public static bool GetMouseButtonDown(int button)
+		{
+			return button >= 0 && button < MouseButtons && s_MouseDown[button];
+		}
+
+		public static bool GetMouseButtonUp(int button)
+		{
+			return button >= 0 && button < MouseButtons && s_MouseUp[button];
+		}
+
+		public static int touchCount
+		{
+			get { return s_Touches.Length; }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			if (index < 0 || index >= s_Touches.Length)
+			{
+				throw new ArgumentException("Index out of bounds.");
+			}
+			return s_Touches[index];
+		}
+
+		public static Touch[] touches
+		{
+			get { return (Touch[])s_Touches.Clone(); }
+		}
+
+		public static bool GetKey(KeyCode key)
+		{
+			return s_KeysHeld.Contains(key);
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return s_KeysDown.Contains(key);
+		}
+
+		// The two axes of the default input settings, from the arrow keys and WASD: -1, 0 or 1.
+		public static float GetAxis(string axisName)
+		{
+			switch (axisName)
+			{
+				case "Horizontal":
+					return Axis(KeyCode.RightArrow, KeyCode.D, KeyCode.LeftArrow, KeyCode.A);
+				case "Vertical":
+					return Axis(KeyCode.UpArrow, KeyCode.W, KeyCode.DownArrow, KeyCode.S);
+				default:
+					throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+			}
+		}
+
+		private static float Axis(KeyCode positive, KeyCode altPositive, KeyCode negative, KeyCode altNegative)
+		{
+			float value = 0f;
+			if (GetKey(positive) || GetKey(altPositive))
+			{
+				value += 1f;
+			}
+			if (GetKey(negative) || GetKey(altNegative))
+			{
+				value -= 1f;
+			}
+			return value;
+		}
+
+		// HOST API: the mouse is at `position` (pixels from the bottom left) with its left button down or up, from the next frame on.
+		public static void SetMouse(Vector2 position, bool buttonDown)
+		{
+			s_PendingMousePosition = new Vector3(position.x, position.y, 0f);
+			if (buttonDown && !s_PendingMouseHeld[0])
+			{
+				s_PendingMouseDown[0] = true;
+			}
+			else if (!buttonDown && s_PendingMouseHeld[0])
+			{
+				s_PendingMouseUp[0] = true;
+			}
+			s_PendingMouseHeld[0] = buttonDown;
+		}
+
+		// HOST API: the touches of the next frame, as given; in the frames after, a touch that began or moved stands still, and an ended or cancelled one is gone.
+		public static void SetTouches(params Touch[] touches)
+		{
+			s_PendingTouches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
+		}
+
+		// HOST API: the key goes down for the next frame only, and is up again the frame after.
+		public static void PressKey(KeyCode key)
+		{
+			s_PendingKeys.Add(key);
+		}
+
+		// At the start of each frame, what was fed in becomes what the game sees.
+		private static void BeginFrame()
+		{
+			s_MousePosition = s_PendingMousePosition;
+			for (int i = 0; i < MouseButtons; i++)
+			{
+				s_MouseDown[i] = s_PendingMouseDown[i];
+				s_MouseUp[i] = s_PendingMouseUp[i];
+				s_MouseHeld[i] = s_PendingMouseHeld[i];
+				s_PendingMouseDown[i] = false;
+				s_PendingMouseUp[i] = false;
+			}
+
+			s_KeysDown = s_PendingKeys;
+			s_KeysHeld = new HashSet<KeyCode>(s_PendingKeys);
+			s_PendingKeys = new HashSet<KeyCode>();
+
+			if (s_PendingTouches != null)
+			{
+				s_Touches = s_PendingTouches;
+				s_PendingTouches = null;
+			}
+			else
+			{
+				List<Touch> still = new List<Touch>();
+				foreach (Touch touch in s_Touches)
+				{
+					if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+					{
+						continue;
+					}
+					Touch next = touch;
+					next.phase = TouchPhase.Stationary;
+					next.deltaPosition = new Vector2(0f, 0f);
+					next.deltaTime = Time.deltaTime;
+					still.Add(next);
+				}
+				s_Touches = still.ToArray();
+			}
+		}
+	}
+}

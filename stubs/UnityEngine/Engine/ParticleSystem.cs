@@ -1,0 +1,151 @@
+// Stand-in for the Unity engine's ParticleSystem: keeps its settings and tracks its play state as frame time passes, scaled by playbackSpeed (a non-looping system stops after its duration); no particle is simulated or drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+		private bool m_Loop = true;
+		private float m_PlaybackSpeed = 1f;
+		private bool m_Playing;
+		private float m_Time;
+		private float m_LastTime;
+
+		public bool loop
+		{
+			get { return m_Loop; }
+			set
+			{
+				Advance();
+				m_Loop = value;
+			}
+		}
+
+		public bool enableEmission { get; set; } = true;
+
+		public float playbackSpeed
+		{
+			get { return m_PlaybackSpeed; }
+			set
+			{
+				Advance();
+				m_PlaybackSpeed = value;
+			}
+		}
+
+		public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
+
+		public float startSize { get; set; } = 1f;
+
+		// Seconds one cycle of the system lasts.
+		public float duration
+		{
+			get { return 5f; }
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				Advance();
+				return m_Playing;
+			}
+		}
+
+		public void Play()
+		{
+			Play(true);
+		}
+
+		public void Play(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				system.StartPlaying();
+			}
+		}
+
+		public void Stop()
+		{
+			Stop(true);
+		}
+
+		public void Stop(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				system.Advance();
+				system.m_Playing = false;
+				system.m_Time = 0f;
+			}
+		}
+
+		// Removes the live particles; none are simulated here, so there is nothing to remove.
+		public void Clear(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				system.Advance();
+			}
+		}
+
+		public bool IsAlive(bool withChildren)
+		{
+			foreach (ParticleSystem system in Systems(withChildren))
+			{
+				if (system.isPlaying)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private void StartPlaying()
+		{
+			Advance();
+			if (!m_Playing)
+			{
+				m_Time = 0f;
+			}
+			m_Playing = true;
+		}
+
+		private ParticleSystem[] Systems(bool withChildren)
+		{
+			if (!withChildren)
+			{
+				return new ParticleSystem[] { this };
+			}
+			List<ParticleSystem> systems = new List<ParticleSystem>();
+			systems.Add(this);
+			foreach (ParticleSystem child in GetComponentsInChildren<ParticleSystem>())
+			{
+				if (!ReferenceEquals(child, this))
+				{
+					systems.Add(child);
+				}
+			}
+			return systems.ToArray();
+		}
+
+		// Moves the system's time on by the frame time that has passed since the last look.
+		private void Advance()
+		{
+			float now = Time.time;
+			float elapsed = Math.Max(0f, now - m_LastTime);
+			m_LastTime = now;
+			if (!m_Playing || elapsed <= 0f)
+			{
+				return;
+			}
+			m_Time += elapsed * m_PlaybackSpeed;
+			if (!m_Loop && m_Time >= duration)
+			{
+				m_Playing = false;
+				m_Time = 0f;
+			}
+		}
+	}
+}

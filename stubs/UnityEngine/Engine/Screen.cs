@@ -1,0 +1,60 @@
+// Stand-in for the Unity engine's Screen, ScreenOrientation and SleepTimeout: the screen's size (1280x720 until SetResolution changes it), orientation and sleep settings, kept as set; there is no display.
+using System;
+
+namespace UnityEngine
+{
+	public enum ScreenOrientation
+	{
+		Unknown = 0,
+		Portrait = 1,
+		PortraitUpsideDown = 2,
+		LandscapeLeft = 3,
+		LandscapeRight = 4,
+		AutoRotation = 5
+	}
+
+	public sealed class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class Screen
+	{
+		private static int s_Width = 1280;
+		private static int s_Height = 720;
+
+		public static int width
+		{
+			get { return s_Width; }
+		}
+
+		public static int height
+		{
+			get { return s_Height; }
+		}
+
+		// The host (start program, tests) sets the screen size here too; there is no display to make full-screen.
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			if (width <= 0 || height <= 0)
+			{
+				throw new ArgumentException("Screen size must be positive");
+			}
+			s_Width = width;
+			s_Height = height;
+		}
+
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+
+		public static bool autorotateToPortrait { get; set; } = true;
+
+		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
+
+		public static bool autorotateToLandscapeLeft { get; set; } = true;
+
+		public static bool autorotateToLandscapeRight { get; set; } = true;
+
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+}

@@ -1,0 +1,225 @@
+// Stand-in for the Unity engine's Texture, Texture2D, RenderTexture and TextureFormat: textures know their size; a Texture2D keeps its pixels in memory and encodes them to a real PNG. Nothing is uploaded to a graphics device.
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace UnityEngine
+{
+	public enum TextureFormat
+	{
+		RGB24 = 3,
+		ARGB32 = 5
+	}
+
+	public class Texture : Object
+	{
+		protected int m_Width;
+		protected int m_Height;
+
+		public Texture()
+		{
+			name = string.Empty;
+		}
+
+		public virtual int width
+		{
+			get { return m_Width; }
+		}
+
+		public virtual int height
+		{
+			get { return m_Height; }
+		}
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		private readonly TextureFormat m_Format;
+		private Color[] m_Pixels;
+		private bool m_Readable = true;
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			if (width < 0 || height < 0)
+			{
+				throw new ArgumentException("Texture size can't be negative");
+			}
+			m_Width = width;
+			m_Height = height;
+			m_Format = format;
+			m_Pixels = new Color[width * height];
+		}
+
+		public void SetPixel(int x, int y, Color color)
+		{
+			CheckReadable();
+			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
+			{
+				return;
+			}
+			m_Pixels[y * m_Width + x] = color;
+		}
+
+		public Color GetPixel(int x, int y)
+		{
+			CheckReadable();
+			if (m_Width == 0 || m_Height == 0)
+			{
+				return default(Color);
+			}
+			x = Math.Min(Math.Max(x, 0), m_Width - 1);
+			y = Math.Min(Math.Max(y, 0), m_Height - 1);
+			return m_Pixels[y * m_Width + x];
+		}
+
+		// Copies a block of the screen into the texture at (destX, destY). Nothing is ever drawn here, so the screen is black.
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			CheckReadable();
+			int w = (int)source.width;
+			int h = (int)source.height;
+			Color black = new Color(0f, 0f, 0f, 1f);
+			for (int y = 0; y < h; y++)
+			{
+				for (int x = 0; x < w; x++)
+				{
+					SetPixel(destX + x, destY + y, black);
+				}
+			}
+		}
+
+		// There is no device to upload to; `makeNoLongerReadable` drops the pixels as the engine does.
+		public void Apply()
+		{
+			Apply(true, false);
+		}
+
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
+		{
+			CheckReadable();
+			if (makeNoLongerReadable)
+			{
+				m_Readable = false;
+				m_Pixels = null;
+			}
+		}
+
+		// The pixels as a PNG file: 8-bit RGB for RGB24, RGBA otherwise; the first row written is the texture's top.
+		public byte[] EncodeToPNG()
+		{
+			CheckReadable();
+			bool alpha = m_Format != TextureFormat.RGB24;
+			int channels = alpha ? 4 : 3;
+			byte[] raw = new byte[m_Height * (1 + m_Width * channels)];
+			int p = 0;
+			for (int row = m_Height - 1; row >= 0; row--)
+			{
+				raw[p++] = 0;
+				for (int x = 0; x < m_Width; x++)
+				{
+					Color c = m_Pixels[row * m_Width + x];
+					raw[p++] = ToByte(c.r);
+					raw[p++] = ToByte(c.g);
+					raw[p++] = ToByte(c.b);
+					if (alpha)
+					{
+						raw[p++] = ToByte(c.a);
+					}
+				}
+			}
+			byte[] compressed;
+			using (MemoryStream data = new MemoryStream())
+			{
+				using (ZLibStream zlib = new ZLibStream(data, CompressionLevel.Optimal, true))
+				{
+					zlib.Write(raw, 0, raw.Length);
+				}
+				compressed = data.ToArray();
+			}
+			using (MemoryStream png = new MemoryStream())
+			{
+				png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+				byte[] header = new byte[13];
+				WriteBigEndian(header, 0, (uint)m_Width);
+				WriteBigEndian(header, 4, (uint)m_Height);
+				header[8] = 8;
+				header[9] = (byte)(alpha ? 6 : 2);
+				WriteChunk(png, "IHDR", header);
+				WriteChunk(png, "IDAT", compressed);
+				WriteChunk(png, "IEND", new byte[0]);
+				return png.ToArray();
+			}
+		}
+
+		private void CheckReadable()
+		{
+			if (!m_Readable)
+			{
+				throw new InvalidOperationException("Texture '" + name + "' is not readable.");
+			}
+		}
+
+		private static byte ToByte(float value)
+		{
+			return (byte)Math.Round(Math.Min(Math.Max(value, 0f), 1f) * 255f);
+		}
+
+		private static void WriteBigEndian(byte[] buffer, int offset, uint value)
+		{
+			buffer[offset] = (byte)(value >> 24);
+			buffer[offset + 1] = (byte)(value >> 16);
+			buffer[offset + 2] = (byte)(value >> 8);
+			buffer[offset + 3] = (byte)value;
+		}
+
+		private static void WriteChunk(Stream stream, string type, byte[] data)
+		{
+			byte[] length = new byte[4];
+			WriteBigEndian(length, 0, (uint)data.Length);
+			stream.Write(length, 0, 4);
+			byte[] typeBytes = System.Text.Encoding.ASCII.GetBytes(type);
+			stream.Write(typeBytes, 0, 4);
+			stream.Write(data, 0, data.Length);
+			uint crc = Crc32(typeBytes, 0xFFFFFFFFu);
+			crc = Crc32(data, crc) ^ 0xFFFFFFFFu;
+			byte[] crcBytes = new byte[4];
+			WriteBigEndian(crcBytes, 0, crc);
+			stream.Write(crcBytes, 0, 4);
+		}
+
+		private static uint[] s_CrcTable;
+
+		private static uint Crc32(byte[] data, uint crc)
+		{
+			if (s_CrcTable == null)
+			{
+				uint[] table = new uint[256];
+				for (uint n = 0; n < 256; n++)
+				{
+					uint c = n;
+					for (int k = 0; k < 8; k++)
+					{
+						c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+					}
+					table[n] = c;
+				}
+				s_CrcTable = table;
+			}
+			foreach (byte b in data)
+			{
+				crc = s_CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+			}
+			return crc;
+		}
+	}
+
+	public class RenderTexture : Texture
+	{
+		// `depth` is the depth buffer's bit count; nothing is rendered into it here.
+		public RenderTexture(int width, int height, int depth)
+		{
+			m_Width = width;
+			m_Height = height;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine's RaycastHit: what a physics ray cast found (filled in by the Physics stand-in).
+using System;
+
+namespace UnityEngine
+{
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+	}
+}
