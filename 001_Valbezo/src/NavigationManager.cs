@@ -3,9 +3,10 @@
  * LaunchSwitchStatic(from, to, transition): the from screen gets onSwitchStartExit, leaves (slides
  * out, fades out, or goes at once when the transition is None), gets onSwitchFinishExit and is
  * deactivated; then the to screen is activated, gets onSwitchMiddle, comes in (from the edge that
- * the transition names, or fading in) and gets onSwitchFinished. Either screen can be null. The steps advance in Update, so even
- * a switch without transition ends on a later frame, and the colliders of both screens stay off
- * until it ends. A switch asked for while another runs starts when that one ends.
+ * the transition names, or fading in) and gets onSwitchFinished. Either screen can be null. The
+ * messages go to the screen's own object. The steps advance in Update, so even a switch without
+ * transition ends on a later frame, and the colliders of both screens stay off until it ends. A
+ * switch asked for while another runs starts when that one ends.
  * Update also takes the device back key: the handler set in BackNavigationAndroidHandler gets it
  * first (an ad is on screen), otherwise the popup on screen gets OnBackActionCalled.
  */

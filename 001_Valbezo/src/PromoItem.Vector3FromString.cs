@@ -9,7 +9,7 @@ public partial class PromoItem
         /// Reads a vector written as Unity writes one, "(x, y, z)" (the parentheses may be left
         /// out), with '.' as the decimal point. False when the text is not three numbers.
         /// </summary>
-        private static bool Vector3FromString(string s, out Vector3 v)
+        internal static bool Vector3FromString(string s, out Vector3 v)
         {
             v = Vector3.zero;
             if (s == null)
