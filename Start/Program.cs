@@ -89,35 +89,38 @@ namespace Start
 				target.SendMessage(method, target, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>Prints the active screens (panels) and the text of their active labels.</summary>
+		/// <summary>Prints the active screens (panels), the text of their active labels and the names of their active buttons.</summary>
 		static void Look()
 		{
 			foreach(UIPanel panel in UnityEngine.Object.FindObjectsOfType(typeof(UIPanel)))
 			{
-				List<string> texts = new List<string>();
+				Console.WriteLine("[" + panel.name + "]");
 				foreach(UILabel label in panel.GetComponentsInChildren<UILabel>(false))
 				{
-					if(!string.IsNullOrEmpty(label.text) && label.panelOwner() == panel)
-						texts.Add(label.name + ": " + label.text.Replace("\n", " "));
+					if(label.enabled && !string.IsNullOrEmpty(label.text) && Owner(label) == panel)
+						Console.WriteLine("  " + label.name + ": " + label.text.Replace("\n", " "));
 				}
-				Console.WriteLine("[" + panel.name + "]");
-				foreach(string t in texts)
-					Console.WriteLine("  " + t);
+				List<string> buttons = new List<string>();
+				foreach(UIButton button in panel.GetComponentsInChildren<UIButton>(false))
+				{
+					if(Owner(button) == panel)
+						buttons.Add(button.name);
+				}
+				if(buttons.Count > 0)
+					Console.WriteLine("  buttons: " + string.Join(", ", buttons));
 			}
 			if(GUI.LastDrawnTexts.Count > 0)
 				Console.WriteLine("[GUI] " + string.Join(" | ", GUI.LastDrawnTexts));
 		}
 
-
-		static UIPanel panelOwner(this UILabel label)
+		/// <summary>The panel that draws the widget: the nearest one above it.</summary>
+		static UIPanel Owner(Component widget)
 		{
-			Transform t = label.transform;
-			while(t != null)
+			for(Transform t = widget.transform; t != null; t = t.parent)
 			{
 				UIPanel p = t.GetComponent<UIPanel>();
 				if(p != null)
 					return p;
-				t = t.parent;
 			}
 			return null;
 		}

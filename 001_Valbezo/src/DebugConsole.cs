@@ -118,7 +118,7 @@ public class DebugConsole : MonoBehaviour
 
 	void	Awake()
 	{	
-		bool	debugOn = ( PlatformBridge.Instance.GetBuildConfigVariable( "com.valbezo.game.debug.displayConsole" ) == "true"  );
+		bool	debugOn = ( BuildConfigVariables.Instance.GetVariable( "com.valbezo.game.debug.displayConsole" ) == "true"  );
 
 		if( !debugOn )
 		{
@@ -126,7 +126,7 @@ public class DebugConsole : MonoBehaviour
 			return;
 		}	
 
-		_showFPS = PlatformBridge.Instance.GetBuildConfigVariable("com.valbezo.game.debug.displayFPS") == "true";
+		_showFPS = BuildConfigVariables.Instance.GetVariable("com.valbezo.game.debug.displayFPS") == "true";
 
 		ComputeSize ();
 

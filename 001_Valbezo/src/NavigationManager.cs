@@ -8,7 +8,8 @@
  * transition ends on a later frame, and the colliders of both screens stay off until it ends. A
  * switch asked for while another runs starts when that one ends.
  * Update also takes the device back key: the handler set in BackNavigationAndroidHandler gets it
- * first (an ad is on screen), otherwise the popup on screen gets OnBackActionCalled.
+ * first (an ad is on screen), otherwise the popup on screen gets OnBackActionCalled, and with no
+ * popup the screen switched to last gets OnBack, as its back button sends.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -169,6 +170,10 @@ public class NavigationManager : MonoBehaviour
 		if (NotificationsManager.DisplayingPopup && popup != null)
 		{
 			popup.OnBackActionCalled();
+		}
+		else if (_currentScreen != null)
+		{
+			_currentScreen.gameObject.SendMessage("OnBack", null, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

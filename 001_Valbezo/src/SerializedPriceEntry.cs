@@ -273,6 +273,7 @@ public class SerializedPriceEntry : MonoBehaviour
         if (_promotedOldPrice != null && isMultipleBuyAndPriceIsInGold)
         {
             _promotedOldPrice.KeyLoc = string.Empty;
+            _promotedOldPrice.text = ((_entry.Price as VirtualPrice) * _quantity).DisplayedPrice(null);
         }
 
         if (_ownedCountLabel != null && isShopItem && Shop.Instance.GetGameItem(_entry.Name).Consumable)

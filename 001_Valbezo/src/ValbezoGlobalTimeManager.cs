@@ -33,7 +33,7 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
 	{
 		_nTimerCount = 0;
 		
-		string	timeFactor = Valbezo.PlatformBridge.Instance.GetBuildConfigVariable("com.valbezo.game.debug.timeFactor");
+		string	timeFactor = BuildConfigVariables.Instance.GetVariable("com.valbezo.game.debug.timeFactor");
        
 		if ( timeFactor != null && timeFactor != string.Empty )
 		{

@@ -681,13 +681,10 @@ public class DeckManager : MonoBehaviour
             return false;
 
 
+        int index = _previousTopCard is PassiveCard ? Math.Max(0, _playerPile.FindIndex(c => !(c is PassiveCard))) : 0;
         LootItem card;
-        card = _playerPile[0];
-        _playerPile.RemoveAt(0);
-        for (int i = 1; _previousTopCard is PassiveCard && card is PassiveCard && i < _playerPile.Count; card = _playerPile[i], i++)
-        {
-
-        }
+        card = _playerPile[index];
+        _playerPile.RemoveAt(index);
 
         InternalChangeTopCard(card); 
         return true;

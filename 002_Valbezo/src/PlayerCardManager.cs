@@ -9,7 +9,7 @@ public class PlayerCardManager : UnityEngine.MonoBehaviour
 
     private PlayerCardDatabase _cardDatabase;
 
-    public List<LootItemGen> _starterCardsTemplate;
+    public List<LootItemGen> _starterCardsTemplate = new List<LootItemGen>();
 
     public static string SAVE_ENTRY_NAME = "playerCard";
 
@@ -23,6 +23,7 @@ public class PlayerCardManager : UnityEngine.MonoBehaviour
         if ( !found || _cardDatabase.IsEmpty())
         {
            _cardDatabase = new PlayerCardDatabase();
+           CreatePlayerFirstCards();
 
            SetDatabaseInSave();
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Android Java bridge objects (AndroidJavaObject, AndroidJavaClass): no Java runs here, so a call returns its type's empty value unless a plugin stand-in answers.
+// Stand-in for the Unity engine's Android Java bridge objects (AndroidJavaObject, AndroidJavaClass): no Java runs here, so a call returns its type's empty value (a plugin class's "instance" gives the plugin object) unless a plugin stand-in answers.
 using System;
 
 namespace UnityEngine
@@ -37,6 +37,11 @@ namespace UnityEngine
 			if (BillingPluginStandIn.TryCallStatic(m_ClassName, methodName, args, out result) && result is ReturnType)
 			{
 				return (ReturnType)result;
+			}
+			// A plugin class gives its plugin object, whose calls return their empty values.
+			if (methodName == "instance" && typeof(ReturnType) == typeof(AndroidJavaObject))
+			{
+				return (ReturnType)(object)new AndroidJavaObject(m_ClassName);
 			}
 			return default(ReturnType);
 		}

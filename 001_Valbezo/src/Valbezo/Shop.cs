@@ -49,7 +49,7 @@ namespace Valbezo
         private Shop() {}
 
         #region shop loading
-        private static readonly string ShopDistantServer = "https://shop.example/distantshop/";
+        private static string ShopDistantServer { get { return BuildConfigVariables.Instance["valbezo.shop.distant.base.url"]; } }
 		public event Action<int> moneyHasChangedEvent;
         
         private XMLElement ParseShop(string shopContentAsString)

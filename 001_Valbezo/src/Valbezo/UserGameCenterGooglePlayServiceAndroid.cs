@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace Valbezo
 {
-    public class UserGameCenterGooglePlayServiceAndroid : IUserGameCenter,
+    public partial class UserGameCenterGooglePlayServiceAndroid : IUserGameCenter,
                                                           IUserSignIn,
                                                           IUserSystemUI,
                                                           IUserAchievementWriter,

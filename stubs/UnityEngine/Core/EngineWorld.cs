@@ -141,7 +141,25 @@ namespace UnityEngine
 		}
 
 		// Brings go's active-in-hierarchy state in line with its own flag and its parent's state, calling the messages on the way.
+		// As the engine does, a tree that becomes active is all marked active before any Awake/OnEnable runs (parents first).
 		internal static void UpdateActive(GameObject go)
+		{
+			List<GameObject> activated = new List<GameObject>();
+			UpdateActive(go, activated);
+			foreach (GameObject g in activated)
+			{
+				foreach (Component c in g.m_Components.ToArray())
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb != null && !mb.m_Destroyed && g.m_ActiveInHierarchy && ReferenceEquals(mb.m_GameObject, g))
+					{
+						Activate(mb);
+					}
+				}
+			}
+		}
+
+		static void UpdateActive(GameObject go, List<GameObject> activated)
 		{
 			if (go.m_Destroyed || go.m_Building)
 			{
@@ -155,21 +173,13 @@ namespace UnityEngine
 				return;
 			}
 			go.m_ActiveInHierarchy = active;
-			Component[] components = go.m_Components.ToArray();
 			if (active)
 			{
-				foreach (Component c in components)
-				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed && go.m_ActiveInHierarchy && ReferenceEquals(mb.m_GameObject, go))
-					{
-						Activate(mb);
-					}
-				}
+				activated.Add(go);
 			}
 			else
 			{
-				foreach (Component c in components)
+				foreach (Component c in go.m_Components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
 					if (mb != null && !mb.m_Destroyed)
@@ -185,7 +195,7 @@ namespace UnityEngine
 			}
 			foreach (Transform child in go.m_Transform.m_Children.ToArray())
 			{
-				UpdateActive(child.m_GameObject);
+				UpdateActive(child.m_GameObject, activated);
 			}
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Resources: loads the data files that ship in the program folder's Resources/ as TextAssets, and lists loaded objects.
+// Stand-in for the Unity engine's Resources: loads the data files that ship in the program folder's Resources/ as TextAssets (and the assets a host sets with SetAsset), and lists loaded objects.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,23 @@ namespace UnityEngine
 	{
 		// Loaded assets by path, so that a path loads one asset as the engine does.
 		static readonly Dictionary<string, TextAsset> s_Loaded = new Dictionary<string, TextAsset>();
+
+		// Host API (not the engine's): assets that the built game holds under Resources/ and no data file gives
+		// (a designer's ScriptableObject, a prefab), set by a test or the start; they outlive UnloadUnusedAssets, as files do.
+		static readonly Dictionary<string, Object> s_HeldAssets = new Dictionary<string, Object>();
+
+		// Resources.Load(path) gives this asset from now on; null takes it back.
+		public static void SetAsset(string path, Object asset)
+		{
+			if (asset == null)
+			{
+				s_HeldAssets.Remove(path);
+			}
+			else
+			{
+				s_HeldAssets[path] = asset;
+			}
+		}
 
 		static string Folder
 		{
@@ -21,6 +38,11 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(path))
 			{
 				return null;
+			}
+			Object held;
+			if (s_HeldAssets.TryGetValue(path, out held) && !held.m_Destroyed)
+			{
+				return held;
 			}
 			TextAsset asset;
 			if (s_Loaded.TryGetValue(path, out asset) && !asset.m_Destroyed)

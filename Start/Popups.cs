@@ -1,0 +1,245 @@
+using UnityEngine;
+using static Start.Kit;
+
+namespace Start
+{
+	/// <summary>
+	/// The popup and item prefabs that the scene's scripts point at: each holds its class, the
+	/// children that its code reads (by reference or by name) and its buttons. Art (atlases, meshes,
+	/// sounds) is left out: a reference to it gets a blank object.
+	/// </summary>
+	public static class Popups
+	{
+		/// <summary>A popup prefab: a panel holding T, its title and text labels and its buttons (name, handler).</summary>
+		public static T Popup<T>(string name, params string[] buttons) where T : AbstractValbezoPopup
+		{
+			GameObject root = Prefab(name);
+			root.Add<UIPanel>();
+			T popup = root.Add<T>();
+			LocLabel("Title", root);
+			LocLabel("Desc", root);
+			for (int i = 0; i + 1 < buttons.Length; i += 2)
+				Button(buttons[i], root, root, buttons[i + 1]);
+			return popup;
+		}
+
+		static UILabel Title(Component popup)
+		{
+			return popup.transform.Find("Title").GetComponent<UILabel>();
+		}
+
+		static UILabel Desc(Component popup)
+		{
+			return popup.transform.Find("Desc").GetComponent<UILabel>();
+		}
+
+		/// <summary>A blank object standing for art (a mesh, an effect, a banner) that isn't there.</summary>
+		public static GameObject Blank(string name)
+		{
+			return Prefab(name);
+		}
+
+		/// <summary>The game-services sign-in question: title, text, then the handler named on a scene object.</summary>
+		public static AbstractValbezoPopup Confirm
+		{
+			get
+			{
+				PopupConfirm confirm = Popup<PopupConfirm>("PopupConfirm", "Yes", "OnClickYes", "No", "OnClickNo");
+				confirm.titleLabel = Title(confirm);
+				confirm.descLabel = Desc(confirm);
+				confirm.yesButton = confirm.transform.Find("Yes").GetComponent<UIButtonMessage>();
+				return confirm;
+			}
+		}
+
+		public static AbstractValbezoPopup ExitGame
+		{
+			get
+			{
+				PopupConfirmExitGame exit = Popup<PopupConfirmExitGame>("PopupConfirmExitGame", "Yes", "OnClickYes", "No", "OnClickNo");
+				exit.titleLabel = Title(exit);
+				exit.descLabel = Desc(exit);
+				return exit;
+			}
+		}
+
+		/// <summary>The daily gift: the day tiles and checks that it looks up by name (the gifts are data assets, not here).</summary>
+		public static AbstractValbezoPopup DailyGift
+		{
+			get
+			{
+				DailyGiftCavemenPopup gift = Popup<DailyGiftCavemenPopup>("DailyGiftPopup", "Ok", "ExitPopup");
+				for (int day = 1; day <= 5; day++)
+				{
+					Sprite("Sprite_Gift" + day, gift.gameObject);
+					Sprite("Sprite_CheckDay" + day, gift.gameObject);
+				}
+				Sprite("Sprite_GiftDay", gift.gameObject);
+				Label("Label_GiftCoins", gift.gameObject);
+				Label("Label_GiftCard", Obj("CardGift", gift.gameObject));
+				return gift.Set("_giftsLottery", Lottery);
+			}
+		}
+
+		public static AbstractValbezoPopup Lottery
+		{
+			get
+			{
+				LotteryCavemenPopup lottery = Popup<LotteryCavemenPopup>("LotteryPopup", "Ok", "ExitPopup");
+				GameObject receive = Panel("Receive", lottery.gameObject).gameObject;
+				return lottery.Set("_title", Title(lottery))
+					.Set("_receive", receive.GetComponent<UIPanel>())
+					.Set("_button", lottery.transform.Find("Ok").GetComponent<UIButton>())
+					.Set("_lottery", lottery.gameObject.Add<Lottery>())
+					.Set("_passiveCardPrefab", PassiveCard)
+					.Set("_powerCardPrefab", PowerCard)
+					.Set("_coinsPrefab", Blank("Coins"));
+			}
+		}
+
+		/// <summary>The gold offers popup (CoinsPopupManager's): the money label and the shop list it fills.</summary>
+		public static AbstractValbezoPopup GetMoreCoins
+		{
+			get
+			{
+				GetMoreCoinsCavemenPopup coins = Popup<GetMoreCoinsCavemenPopup>("GetMoreCoinsPopup", "Close", "ExitPopup");
+				ShopItem(coins.gameObject);
+				return coins.Set("_labelMoney", Label("Label_Money", coins.gameObject));
+			}
+		}
+
+		/// <summary>A real-money offer bought at once (its price button names the shop entry).</summary>
+		public static AbstractValbezoPopup Inapp
+		{
+			get
+			{
+				InappCavemenPopup inapp = Popup<InappCavemenPopup>("InappPopup", "Close", "ExitPopup");
+				PriceEntry(inapp.gameObject);
+				return inapp.Set("_title", Title(inapp)).Set("_desc", Desc(inapp)).Set("_sprite", Sprite("Sprite_Item", inapp.gameObject));
+			}
+		}
+
+		/// <summary>A message that slides in, stays, fades and goes.</summary>
+		public static SkippableFloatingText FloatingText
+		{
+			get
+			{
+				GameObject text = Prefab("FloatingText");
+				text.Add<UIPanel>();
+				return text.Add<SkippableFloatingText>().Set("_text", LocLabel("Label_Text", text)).Set("_background", Sprite("Background", text));
+			}
+		}
+
+		/// <summary>A shop list (ShopItemCavemenScreen) with its table and item prefab.</summary>
+		public static ShopItemCavemenScreen ShopItem(GameObject panel)
+		{
+			return panel.Add<ShopItemCavemenScreen>().Set("_tablePannel", Table(panel)).Set("_promoItemPrefab", PromoItem);
+		}
+
+		/// <summary>A scrolled list on panel (a clipped panel that drags) and the table that lays out its items.</summary>
+		public static UITable Table(GameObject panel)
+		{
+			GameObject list = Obj("List", panel);
+			list.Add<UIPanel>();
+			list.Add<UIDraggablePanel>();
+			return Make<UITable>("Table", list);
+		}
+
+		/// <summary>An offer of the shop: the labels that PromoItem fills by name.</summary>
+		public static PromoItem PromoItem
+		{
+			get
+			{
+				GameObject item = Prefab("PromoItem");
+				foreach (string label in new string[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
+					LocLabel(label, item);
+				Label("Label_Page", item);
+				item.Add<UIDragPanelContents>();
+				PromoItem promo = item.Add<PromoItem>();
+				return promo.Set("entries", new System.Collections.Generic.List<SerializedPriceEntry> { PriceEntry(item) });
+			}
+		}
+
+		/// <summary>The price of a shop entry and its buy button, with the labels that it looks up by name.</summary>
+		public static SerializedPriceEntry PriceEntry(GameObject parent)
+		{
+			GameObject price = Obj("PriceEntry", parent);
+			LocLabel("Label_NormalPrice", Obj("NormalPrice", price));
+			GameObject promo = Obj("PromoPrice", price);
+			LocLabel("Label_Promo_OldPrice", promo);
+			LocLabel("Label_Promo_NewPrice", promo);
+			LocLabel("Label_Promo_Badge", Obj("PromoBadge", price));
+			LocLabel("Label_Availability", price);
+			Sprite("Sprite_Dollar", price);
+			Obj("PartiallyOwnedBadge", price);
+			Button("Button_Buy", price, price, "OnBuyButtonClick");
+			return price.Add<SerializedPriceEntry>();
+		}
+
+		public static GameObject PowerCard
+		{
+			get { return Card<HUDPowerCardView>("PowerCard", "_powerType"); }
+		}
+
+		public static GameObject PassiveCard
+		{
+			get { return Card<HUDPassiveCardView>("PassiveCard", "_passiveType"); }
+		}
+
+		/// <summary>A card view with its sprites.</summary>
+		static GameObject Card<T>(string name, string typeSprite) where T : MonoBehaviour
+		{
+			GameObject card = Prefab(name);
+			card.Add<UIDragPanelContents>();
+			T view = card.Add<T>();
+			foreach (string sprite in new string[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", typeSprite, "_bgUniqueUse" })
+				view.Set(sprite, Sprite(sprite.TrimStart('_'), card));
+			return card;
+		}
+
+		/// <summary>The tutorial popups that TutorielPopupManager keeps one of each, shown under parent.</summary>
+		public static void TutorialPopups(TutorielPopupManager manager, Transform parent)
+		{
+			manager.Set("_popupTransformParent", parent)
+				.Set("_popupText", Tuto<PopupTutoText>("PopupTutoText"))
+				.Set("_popupLongText", Tuto<PopupTutoText>("PopupTutoLongText"))
+				.Set("_popupSprite", TutoSprite("PopupTutoSprite"))
+				.Set("_popupLongTextSprite", TutoSprite("PopupTutoLongTextSprite"))
+				.Set("_popupMesh", TutoMesh());
+		}
+
+		static GameObject Tuto<T>(string name) where T : PopupTuto
+		{
+			GameObject root = Prefab(name);
+			root.Add<UIPanel>();
+			root.Add<T>()
+				.Set("_title", LocLabel("Title", root))
+				.Set("_desc", LocLabel("Desc", root))
+				.Set("_background", Sprite("Background", root))
+				.Set("_button", Button("Ok", root, root, "OnClickOK"));
+			return root;
+		}
+
+		static GameObject TutoSprite(string name)
+		{
+			GameObject root = Tuto<PopupTutoSprite>(name);
+			GameObject card = Prefab("TutoCard");
+			Card<HUDPowerCardView>("PowerCard", "_powerType").transform.parent = card.transform;
+			Card<HUDPassiveCardView>("PassiveCard", "_passiveType").transform.parent = card.transform;
+			root.GetComponent<PopupTutoSprite>()
+				.Set("_cardGO", card)
+				.Set("_cardTransform", Obj("Cards", root).transform)
+				.Set("_cardAloneTransform", Obj("CardAlone", root).transform);
+			return root;
+		}
+
+		static GameObject TutoMesh()
+		{
+			GameObject root = Tuto<PopupTutoMesh>("PopupTutoMesh");
+			PopupTutoMesh mesh = root.GetComponent<PopupTutoMesh>().Set("_meshTransform", Obj("Mesh", root).transform);
+			foreach (string character in new string[] { "_human", "_thrower", "_triceratops", "_tRex", "_mammouth", "_tiger", "_elite", "_super" })
+				mesh.Set(character, Blank(character.TrimStart('_')));
+			return root;
+		}
+	}
+}

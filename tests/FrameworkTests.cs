@@ -1,0 +1,700 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Valbezo;
+using Valbezo.Game;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	/// <summary>The framework's remaining jobs: stages, effects, camera shake, timers, sound routing, pause signals, web bridge, asset-bundle loader, debug console.</summary>
+	public class FrameworkTests : IDisposable
+	{
+		const float Step = 1f / 30f;
+
+		/// <summary>Leaves no override, forced language or static signal behind for the next tests.</summary>
+		public void Dispose()
+		{
+			Fresh();
+			SetStatic(typeof(ValbezoLocManager), "bForceLanguage", false);
+			SetStatic(typeof(ValbezoLocManager), "_locMap", null);
+		}
+
+		// ---------------------------------------------------------------- stages (J12)
+
+		[Fact]
+		public void BootStrapEntersTheRootStageAndItsChildrenAndAButtonSwitchesMenus()
+		{
+			Fresh();
+			GameObject transitions = new GameObject("MenuTransitionManager");
+			MenuTransitionManager manager = transitions.AddComponent<MenuTransitionManager>();
+			Set(manager, "_uiRoot", transitions.AddComponent<UIRoot>());
+			Set(manager, "_uiCamera", transitions.AddComponent<Camera>());
+			manager.SetTransition(MenuTransitionManager.EMenuTransition.FROM_BOTTOM);
+
+			MenuStage menuA = new GameObject("MenuA").AddComponent<MenuStage>();
+			MenuStage menuB = new GameObject("MenuB").AddComponent<MenuStage>();
+			menuB.gameObject.SetActive(false);
+			GameObject button = new GameObject("GoToB");
+			button.transform.parent = menuA.transform;
+			button.AddComponent<BoxCollider>();
+			ButtonMenuTransition click = button.AddComponent<ButtonMenuTransition>();
+			Set(click, "_currentStage", menuA);
+			Set(click, "_nextStageName", "B");
+			Set(click, "_transition", MenuTransitionManager.EMenuTransition.FROM_LEFT);
+
+			NamedSubStageStage menus = new GameObject("Menus").AddComponent<NamedSubStageStage>();
+			AddNamedStage(menus, "A", menuA);
+			AddNamedStage(menus, "B", menuB);
+			ConcurentStages root = new GameObject("Root").AddComponent<ConcurentStages>();
+			((IList)Get(root, "_concurrentStages")).Add(menus);
+			Set(new GameObject("Boot").AddComponent<StageBootStrap>(), "_rootStage", root);
+
+			EngineLoop.Frame(Step);
+			Assert.True(root.Active && menus.Active && menuA.Active);
+			Assert.False(menuB.Active);
+			Assert.Same(menus, menuA.ParentStage);
+			Assert.False(button.GetComponent<Collider>().enabled); // buttons wait for the slide in
+
+			Run(0.5f);
+			Assert.True(button.GetComponent<Collider>().enabled);
+			UICamera.Tap(button);
+			Assert.False(menuA.Active);
+			Assert.True(menuB.Active && menuB.gameObject.activeSelf);
+			Assert.True(menuA.gameObject.activeSelf); // still sliding out
+
+			Run(0.5f);
+			Assert.False(menuA.gameObject.activeSelf);
+			Assert.Equal(manager.CameraWidth, menuA.transform.localPosition.x, 3); // slid out one camera width to the right
+			Assert.True(manager.CameraWidth > 0f);
+			Assert.Equal(0f, menuB.transform.localPosition.x, 3);
+		}
+
+		[Fact]
+		public void NamedStageSkipsDuplicateNamesAndRefusesUnknownOrEarlyMoves()
+		{
+			Fresh();
+			ConcurentStages first = new GameObject("First").AddComponent<ConcurentStages>();
+			ConcurentStages twin = new GameObject("Twin").AddComponent<ConcurentStages>();
+			ConcurentStages second = new GameObject("Second").AddComponent<ConcurentStages>();
+			NamedSubStageStage named = new GameObject("Named").AddComponent<NamedSubStageStage>();
+			AddNamedStage(named, "one", first);
+			AddNamedStage(named, "one", twin);
+			AddNamedStage(named, "two", second);
+			int entered = 0;
+			named.onEnterStageEvent += () => entered++;
+
+			named.Init(null);
+			Assert.True(first.Initialized && second.Initialized);
+			Assert.False(twin.Initialized);
+
+			named.GoToStage("two"); // not entered yet
+			Assert.False(second.Active);
+
+			named.EnterStage();
+			named.EnterStage(); // a second enter is refused
+			Assert.Equal(1, entered);
+			Assert.True(first.Active);
+
+			named.GoToStage("three");
+			Assert.True(first.Active);
+			named.GoToStage("two");
+			Assert.False(first.Active);
+			Assert.True(second.Active);
+
+			named.LeaveStage();
+			Assert.False(second.Active);
+		}
+
+		// ---------------------------------------------------------------- effects (J14) and pause signals (J13)
+
+		[Fact]
+		public void EffectPlaysUntilStoppedThenSignalsItsEnd()
+		{
+			Fresh();
+			ParticleSystem particles;
+			SimpleFx fx = ParticleFx(out particles);
+			Assert.False(particles.gameObject.activeSelf); // hidden until played
+
+			int ended = 0, stopped = 0, endEvents = 0;
+			fx.fXEndEvent += go => endEvents++;
+			fx.StartFx(go => ended++);
+			Assert.True(fx.Playing);
+			Assert.True(particles.gameObject.activeSelf && particles.isPlaying);
+
+			Run(1f);
+			Assert.True(fx.Playing);
+			Assert.Equal(0, ended);
+
+			fx.StopFx(go => stopped++);
+			EngineLoop.Frame(Step);
+			Assert.False(fx.Playing);
+			Assert.Equal(1, stopped);
+			Assert.Equal(1, ended);
+			Assert.Equal(1, endEvents);
+			Assert.False(particles.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void EffectHoldsWhilePausedAndForgetsItsHandlerWhenTheSceneExits()
+		{
+			Fresh();
+			ParticleSystem particles;
+			SimpleFx fx = ParticleFx(out particles);
+			int ended = 0;
+			fx.StartFx(go => ended++);
+
+			InGameStageHelper.Pause();
+			Assert.True(InGameStageHelper.Paused);
+			Assert.Equal(0f, particles.playbackSpeed);
+			Run(10f); // twice the particles' own duration
+			Assert.True(fx.Playing);
+
+			InGameStageHelper.Resume();
+			Assert.Equal(1f, particles.playbackSpeed);
+			Run(5.2f);
+			Assert.False(fx.Playing);
+			Assert.Equal(1, ended);
+
+			int endEvents = 0;
+			fx.fXEndEvent += go => endEvents++;
+			fx.StartFx(go => ended++);
+			InGameStageHelper.StartExit();
+			InGameStageHelper.Pause(); // no longer followed
+			Assert.Equal(1f, particles.playbackSpeed);
+			InGameStageHelper.Resume();
+			fx.StopImmediate();
+			Assert.Equal(1, ended); // the start handler was dropped on exit
+			Assert.Equal(1, endEvents);
+		}
+
+		[Fact]
+		public void ProjectileSignalsItsHitThenItsEnd()
+		{
+			Fresh();
+			SimpleProjectile stone = new GameObject("Stone").AddComponent<SimpleProjectile>();
+			stone.Speed = 30f; // one unit a frame
+			stone.SetSource(Vector3.zero);
+			stone.SetTarget(new Vector3(4.5f, 0f, 0f));
+			List<string> signals = new List<string>();
+			stone.fXHitEvent += go => signals.Add("hit event");
+			stone.StartFx(go => signals.Add("end"), go => signals.Add("hit"));
+
+			Run(4 * Step);
+			Assert.Empty(signals);
+			Assert.Equal(4f, stone.transform.position.x, 3);
+			EngineLoop.Frame(Step);
+			Assert.Equal(new[] { "hit", "hit event", "end" }, signals);
+		}
+
+		// ---------------------------------------------------------------- camera shake (J16)
+
+		[Fact]
+		public void CameraShakeFromALoopingEffectMovesTheCameraUntilStoppedThenSettles()
+		{
+			Fresh();
+			CameraController camera = InGameCamera();
+			EngineLoop.Frame(Step);
+			Vector3 rest = camera.transform.position;
+
+			SimpleFx fx = NewFx("Quake", "CameraShakeInfo", "_cameraShakeAtStart", "_inheritLooping", true);
+			fx.Loop = true;
+			fx.StartFx();
+			float farthest = 0f;
+			for (float t = 0f; t < 2f; t += Step)
+			{
+				EngineLoop.Frame(Step);
+				farthest = Mathf.Max(farthest, (camera.transform.position - rest).magnitude);
+			}
+			Assert.True(farthest > 0.5f, "the camera did not shake: " + farthest);
+			Assert.True(fx.Playing);
+
+			fx.StopFx();
+			EngineLoop.Frame(Step);
+			Assert.False(fx.Playing);
+			Run(1.2f); // the shake's duration to die out
+			Assert.True((camera.transform.position - rest).magnitude < 1e-4f, "the camera did not settle: " + camera.transform.position);
+		}
+
+		// ---------------------------------------------------------------- timers (J17)
+
+		[Fact]
+		public void GameplayTimerFiresAfterItsTimeAndNotWhileTheGameIsPaused()
+		{
+			Fresh();
+			CavemenSingleton.InGameFlow.Start();
+			CavemenSingleton.InGameFlow.StartingEnd();
+			HutMission mission = new HutMission();
+			mission.HutProperties = new HutMission.HutMissionProperties { Duration = 3f };
+			mission.Init();
+			int fired = 0;
+			mission.Timer.timerEndedEvent += () => fired++;
+			mission.Timer.StartTimer();
+
+			RunWith(2f, mission.Update);
+			CavemenSingleton.InGameFlow.Pause();
+			RunWith(5f, mission.Update);
+			Assert.Equal(0, fired);
+			CavemenSingleton.InGameFlow.Resume();
+			RunWith(0.9f, mission.Update);
+			Assert.Equal(0, fired);
+			RunWith(0.2f, mission.Update);
+			Assert.Equal(1, fired);
+			RunWith(5f, mission.Update); // one-shot
+			Assert.Equal(1, fired);
+		}
+
+		[Fact]
+		public void GlobalTimerRunsAtTheDebugTimeFactorAndAStoppedTimerNeverFires()
+		{
+			Fresh();
+			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.timeFactor", "2");
+			new GameObject("TimeManager").AddComponent<ValbezoGlobalTimeManager>();
+			List<int> elapsed = new List<int>();
+			Action<int> onElapsed = n => elapsed.Add(n);
+			ValbezoGlobalTimeManager.OnTimeElapsed += onElapsed;
+			try
+			{
+				int fired = 0, stoppedFired = 0;
+				ValbezoGlobalTimeManager.StartTimer(4, t => fired++);
+				ValbezoTimer stopped = ValbezoGlobalTimeManager.StartTimer(1, t => stoppedFired++);
+				EngineLoop.Frame(Step);
+				Assert.Equal(2f, ValbezoGlobalTimeManager.TimeFactor);
+				ValbezoGlobalTimeManager.StopTimer(stopped);
+
+				Run(1.8f);
+				Assert.Equal(0, fired);
+				Run(0.3f); // 4 game seconds pass in 2 real ones
+				Assert.Equal(1, fired);
+				Assert.Equal(0, stoppedFired);
+				Assert.Empty(elapsed);
+				Run(3.1f); // past 10 game seconds
+				Assert.Equal(new[] { 10 }, elapsed);
+			}
+			finally
+			{
+				ValbezoGlobalTimeManager.OnTimeElapsed -= onElapsed;
+			}
+		}
+
+		// ---------------------------------------------------------------- sound routing (J15)
+
+		[Fact]
+		public void EffectSoundPlaysThroughTheRegisteredAudioManager()
+		{
+			Fresh();
+			AudioClip roar = AudioClip.Create("Roar", 44100, 1, 44100, false, false); // one second
+			Assert.Null(AudioManagerHelper.PlaySoundAtPos(roar, Vector3.zero, false)); // nobody registered
+
+			GameObject sourcePrefab = new GameObject("AudioSourcePrefab");
+			sourcePrefab.AddComponent<AudioSource>();
+			GameObject audio = new GameObject("AudioManager");
+			audio.SetActive(false);
+			AudioManager manager = audio.AddComponent<AudioManager>();
+			Set(manager, "audioSourcePool", new Pool { Prefab = sourcePrefab, PoolSize = 2 });
+			Set(manager, "_audioConfig", new List<AudioConfiguration>());
+			audio.SetActive(true);
+			EngineLoop.Frame(Step);
+
+			SimpleFx fx = NewFx("RoarFx", "RandomSound", "_soundsAtStart", "_randomSoundToPlay", new List<AudioClip> { roar });
+			fx.transform.position = new Vector3(3f, 0f, 0f);
+			int ended = 0;
+			fx.StartFx(go => ended++);
+			AudioSource played = fx.GetComponentInChildren<AudioSource>();
+			Assert.NotNull(played);
+			Assert.Same(roar, played.clip);
+			Assert.True(played.isPlaying);
+			Assert.Equal(3f, played.transform.position.x, 3);
+
+			Run(0.8f);
+			Assert.Equal(0, ended);
+			Run(0.4f);
+			Assert.Equal(1, ended);
+			Assert.False(played.isPlaying);
+		}
+
+		// ---------------------------------------------------------------- web-page bridge (J25)
+
+		[Fact]
+		public void WebBridgeCallsThePageAndKeepsItsAnswerAcrossTheSceneItLoads()
+		{
+			Fresh();
+			JavaScriptBridge bridge = new GameObject("JavaScriptBridge").AddComponent<JavaScriptBridge>();
+			Assert.Same(bridge, JavaScriptBridge.Instance);
+
+			JavaScriptBridge.DoPayment("coins", 100, "EUR", "Coins", "A bag of coins");
+			Assert.Equal("doPayment(coins, 100, EUR, Coins, A bag of coins)", Application.LastExternalCall);
+			JavaScriptBridge.GetWindowLocation();
+			Assert.Equal("getWindowLocation()", Application.LastExternalCall);
+			Assert.Null(JavaScriptBridge.WindowLocationUrl);
+
+			bridge.gameObject.SendMessage("GetWindowLocationCallback", "http://127.0.0.1:8080/game");
+			EngineLoop.Frame(Step);
+			Assert.Equal("http://127.0.0.1:8080/game", JavaScriptBridge.WindowLocationUrl);
+			Assert.Equal("UserSettingsLoader", Application.loadedLevelName);
+			Assert.True(bridge != null); // kept across the load
+		}
+
+		// ---------------------------------------------------------------- asset bundles (J31)
+
+		[Fact]
+		public void LoaderFetchesItsBundlesWhereTheBuildConfigSaysThenOpensTheFirstScene()
+		{
+			Fresh();
+			using (BundleServer server = new BundleServer(HttpStatusCode.OK))
+			{
+				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
+				Loader loader = NewLoader("levels");
+
+				RunUntil(() => server.Requests.Count == 1 && Get(loader, "_assetBundlesAreReady").Equals(true));
+				Assert.Equal("/ama/index.php?key=local&file=v1levels", server.Requests[0]);
+				Assert.NotEqual("MainMenu", Application.loadedLevelName);
+
+				loader.ValbezoGameInitIsDone();
+				Run(2 * Step);
+				Assert.Equal("MainMenu", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void LoaderRetriesAFailedBundleAfterItsDelay()
+		{
+			Fresh();
+			using (BundleServer server = new BundleServer(HttpStatusCode.NotFound, HttpStatusCode.OK))
+			{
+				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
+				Loader loader = NewLoader("levels");
+				loader.ValbezoGameInitIsDone();
+
+				RunUntil(() => server.Requests.Count == 1);
+				Run(0.5f);
+				Assert.Single(server.Requests); // waits out the retry delay
+				RunUntil(() => server.Requests.Count == 2 && Application.loadedLevelName == "MainMenu");
+			}
+		}
+
+		// ---------------------------------------------------------------- debug console (J32, J35)
+
+		[Fact]
+		public void DebugConsoleIsRemovedUnlessTheBuildConfigTurnsItOn()
+		{
+			Fresh();
+			GameObject console = NewConsole();
+			EngineLoop.Frame(Step);
+			Assert.True(console == null);
+			EngineLoop.Frame(Step);
+			Assert.DoesNotContain("Debug", GUI.LastDrawnTexts);
+		}
+
+		[Fact]
+		public void DebugConsoleRunsCommandsFromItsDataFile()
+		{
+			Fresh();
+			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
+			NewConsole();
+			EngineLoop.Frame(Step);
+			Assert.Equal(new[] { "Debug" }, GUI.LastDrawnTexts);
+
+			Gui("Debug"); // open
+			Assert.Equal(new[] { "Cheats", "Utils", "Shop", "Business", "Facebook", "GameCenter", "Leaks" }, Grid());
+
+			Gui("Cheats", "FreeMoney");
+			Assert.Equal(new[] { "100", "1000", "10000" }, Grid());
+			int money = Shop.Instance.CurrentMoney;
+			Gui("1000");
+			Assert.Equal(money + 1000, Shop.Instance.CurrentMoney);
+			Assert.Contains("Cheats", Grid()); // back to the categories
+
+			Gui("Utils", "SwitchLang", "fre");
+			Assert.Equal(ValbezoLocManager.AvailableLanguages.French, ValbezoLocManager.GetCurrentLanguage());
+
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "consoleKey", "kept");
+			Gui("Utils", "SaveGame");
+			string value;
+			Assert.True(new UserSettings().GetStoredValue(EEnvDict.Player, "consoleKey", out value));
+			Assert.Equal("kept", value);
+			Gui("Utils", "DeleteSaveFile");
+			Assert.False(new UserSettings().GetStoredValue(EEnvDict.Player, "consoleKey", out value));
+
+			Gui("Utils", "SetRandomValues");
+			string printed = Printed(() => Gui("Utils", "DisplayValues"));
+			Assert.Contains("vec (10.0, 15.0, 20.0)", printed);
+			Assert.Contains("booltest True", printed);
+
+			Gui("Utils", "Back");
+			Assert.Contains("Cheats", Grid());
+			Gui("Debug"); // close
+			EngineLoop.Frame(Step);
+			Assert.Equal(new[] { "Debug" }, GUI.LastDrawnTexts);
+		}
+
+		// ---------------------------------------------------------------- helpers
+
+		static readonly string[] ConsoleControls = { "Back", "Previous", "Next", "Debug" };
+
+		/// <summary>The console object as the start builds it: inactive until its data file and the command components are in place.</summary>
+		static GameObject NewConsole()
+		{
+			GameObject go = new GameObject("DebugConsole");
+			go.SetActive(false);
+			DebugConsole console = go.AddComponent<DebugConsole>();
+			console._consoleCommandsJson = (TextAsset)Resources.Load("DebugConsole/DebugConsoleCommands");
+			Assert.NotNull(console._consoleCommandsJson);
+			go.AddComponent<DebugConsoleCheats>();
+			go.AddComponent<DebugConsoleUtils>();
+			go.AddComponent<DebugConsoleShop>();
+			go.AddComponent<DebugConsoleBusiness>();
+			go.AddComponent<DebugConsoleFacebook>();
+			go.AddComponent<DebugConsoleGameCenter>();
+			go.AddComponent<DebugConsoleLeaks>();
+			go.SetActive(true);
+			return go;
+		}
+
+		/// <summary>Presses each immediate-mode button in turn, one frame each.</summary>
+		static void Gui(params string[] texts)
+		{
+			foreach (string text in texts)
+			{
+				GUI.Press(text);
+				EngineLoop.Frame(Step);
+			}
+		}
+
+		/// <summary>The console's entries drawn by the last frame, without its control buttons.</summary>
+		static List<string> Grid()
+		{
+			EngineLoop.Frame(Step);
+			List<string> grid = new List<string>(GUI.LastDrawnTexts);
+			grid.RemoveAll(t => Array.IndexOf(ConsoleControls, t) >= 0);
+			return grid;
+		}
+
+		static string Printed(Action action)
+		{
+			TextWriter previous = Console.Out;
+			StringWriter captured = new StringWriter();
+			Console.SetOut(captured);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(previous);
+			}
+			return captured.ToString();
+		}
+
+		static Loader NewLoader(string bundle)
+		{
+			GameObject go = new GameObject("Loader");
+			go.SetActive(false);
+			Loader loader = go.AddComponent<Loader>();
+			Set(loader, "_assetBundleNames", new[] { bundle });
+			Set(loader, "_retryDelay", 1f);
+			go.SetActive(true);
+			return loader;
+		}
+
+		/// <summary>The in-game camera over a level ground holding the hut, with the game running.</summary>
+		static CameraController InGameCamera()
+		{
+			GameObject ground = new GameObject("LevelGround");
+			ground.SetActive(false);
+			GameObject hut = new GameObject("Hut");
+			hut.transform.parent = ground.transform;
+			Set(hut.AddComponent<Hut>(), "_onomatopoeiaList", new List<GameObject>());
+			LevelManager levels = new GameObject("LevelManager").AddComponent<LevelManager>();
+			Array missions = (Array)Get(levels, "_missionData");
+			for (int i = 0; i < missions.Length; i++)
+			{
+				missions.SetValue(new LevelManager.MissionData { LevelGround = ground }, i);
+			}
+
+			GameObject go = new GameObject("Camera");
+			go.transform.position = new Vector3(0f, 10f, -10f);
+			go.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+			CameraController camera = go.AddComponent<CameraController>();
+			CavemenSingleton.InGameFlow.Start();
+			CavemenSingleton.InGameFlow.StartingEnd();
+			return camera;
+		}
+
+		/// <summary>An effect whose one element is a particle system on a child object.</summary>
+		static SimpleFx ParticleFx(out ParticleSystem particles)
+		{
+			GameObject sparks = new GameObject("Sparks");
+			particles = sparks.AddComponent<ParticleSystem>();
+			SimpleFx fx = NewFx("SparksFx", "ParticleSystemInfo", "_particleSystemsAtStart", "_particleSytem", particles);
+			sparks.transform.parent = fx.transform;
+			return fx;
+		}
+
+		/// <summary>A SimpleFx holding one element of the named kind, its fields set as the inspector would, before its Awake.</summary>
+		static SimpleFx NewFx(string name, string elementType, string listField, params object[] fields)
+		{
+			object element = Activator.CreateInstance(typeof(SimpleFx).GetNestedType(elementType, BindingFlags.NonPublic), true);
+			for (int i = 0; i < fields.Length; i += 2)
+			{
+				Set(element, (string)fields[i], fields[i + 1]);
+			}
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			SimpleFx fx = go.AddComponent<SimpleFx>();
+			((IList)Get(fx, listField)).Add(element);
+			go.SetActive(true);
+			return fx;
+		}
+
+		static void AddNamedStage(NamedSubStageStage parent, string name, AbstractStage stage)
+		{
+			object named = Activator.CreateInstance(typeof(NamedSubStageStage).GetNestedType("NamedStage", BindingFlags.NonPublic), true);
+			Set(named, "_name", name);
+			Set(named, "_stage", stage);
+			((IList)Get(parent, "_subStages")).Add(named);
+		}
+
+		static void Run(float seconds)
+		{
+			RunWith(seconds, null);
+		}
+
+		static void RunWith(float seconds, Action eachFrame)
+		{
+			for (int i = 0; i < (int)Math.Round(seconds / Step); i++)
+			{
+				EngineLoop.Frame(Step);
+				if (eachFrame != null)
+				{
+					eachFrame();
+				}
+			}
+		}
+
+		static void RunUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 500 && !done(); i++)
+			{
+				EngineLoop.Frame(Step);
+				Thread.Sleep(10);
+			}
+			Assert.True(done(), "timed out");
+		}
+
+		/// <summary>An empty world, and the static state of the parts under test set back as a new run has it.</summary>
+		static void Fresh()
+		{
+			EngineLoop.Reset();
+			SetStatic(typeof(CavemenSingleton), "_instance", null);
+			SetStatic(typeof(BuildConfigVariables), "_instance", null);
+			SetStatic(typeof(UserSettings), "_instance", null);
+			SetStatic(typeof(ShackableCameraController), "_driver", null);
+			SetStatic(typeof(AudioManagerHelper), "_audioManager", null);
+			SetStatic(typeof(InGameStageHelper), "_paused", false);
+			SetStatic(typeof(MenuTransitionManager), "_instance", null);
+			SetStatic(typeof(JavaScriptBridge), "_instance", null);
+			SetStatic(typeof(JavaScriptBridge), "_windowLocationUrl", null);
+			SetStatic(typeof(ValbezoGlobalTimeManager), "_fTimeFactor", 1f);
+			((IList)GetStatic(typeof(ValbezoGlobalTimeManager), "_TimerList")).Clear();
+		}
+
+		static FieldInfo Field(Type type, string name, BindingFlags flags)
+		{
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					return f;
+				}
+			}
+			throw new MissingFieldException(type.Name, name);
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			Field(target.GetType(), field, BindingFlags.Instance).SetValue(target, value);
+		}
+
+		static object Get(object target, string field)
+		{
+			return Field(target.GetType(), field, BindingFlags.Instance).GetValue(target);
+		}
+
+		static void SetStatic(Type type, string field, object value)
+		{
+			Field(type, field, BindingFlags.Static).SetValue(null, value);
+		}
+
+		static object GetStatic(Type type, string field)
+		{
+			return Field(type, field, BindingFlags.Static).GetValue(null);
+		}
+
+		/// <summary>A download server on this machine: answers each request with the next status (the last one repeats) and records the paths asked for.</summary>
+		sealed class BundleServer : IDisposable
+		{
+			readonly HttpListener _listener = new HttpListener();
+			readonly HttpStatusCode[] _answers;
+			public readonly List<string> Requests = new List<string>();
+			public readonly string BaseUrl;
+
+			public BundleServer(params HttpStatusCode[] answers)
+			{
+				_answers = answers;
+				int port = FreePort();
+				BaseUrl = "http://127.0.0.1:" + port + "/";
+				_listener.Prefixes.Add(BaseUrl);
+				_listener.Start();
+				new Thread(Serve) { IsBackground = true }.Start();
+			}
+
+			static int FreePort()
+			{
+				System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				return port;
+			}
+
+			void Serve()
+			{
+				try
+				{
+					while (_listener.IsListening)
+					{
+						HttpListenerContext context = _listener.GetContext();
+						int index;
+						lock (Requests)
+						{
+							Requests.Add(context.Request.RawUrl);
+							index = Math.Min(Requests.Count, _answers.Length) - 1;
+						}
+						context.Response.StatusCode = (int)_answers[index];
+						byte[] body = new byte[] { 1, 2, 3 };
+						context.Response.OutputStream.Write(body, 0, body.Length);
+						context.Response.Close();
+					}
+				}
+				catch (HttpListenerException)
+				{
+				}
+				catch (ObjectDisposedException)
+				{
+				}
+			}
+
+			public void Dispose()
+			{
+				_listener.Close();
+			}
+		}
+	}
+}

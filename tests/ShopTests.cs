@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Valbezo.Game;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	/// <summary>The shop: catalogue, buying with coins, in-app purchases, promos, the daily catalogue update.</summary>
+	public class ShopTests
+	{
+		const float FrameTime = 1f / 30f;
+
+		// ---------------------------------------------------------------- helpers
+
+		static void SetStatic(Type type, string field, object value)
+		{
+			type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+		}
+
+		/// <summary>A new player: empty world, no save, no downloaded catalogue, every shop singleton rebuilt on next use.</summary>
+		static void Fresh()
+		{
+			EngineLoop.Reset();
+			for (int i = 0; PlayerPrefs.HasKey(i == 0 ? "MainSave" : "MainSave" + i); i++)
+			{
+				PlayerPrefs.DeleteKey(i == 0 ? "MainSave" : "MainSave" + i);
+			}
+			File.Delete(Path.Combine(Application.persistentDataPath, "Shopversion"));
+			File.Delete(Path.Combine(Application.persistentDataPath, "Shopdownloaded.xml"));
+			SetStatic(typeof(UserSettings), "_instance", null);
+			SetStatic(typeof(BuildConfigVariables), "_instance", null);
+			SetStatic(typeof(Shop), "_instance", null);
+			SetStatic(typeof(Shop), "_versionedFileManager", null);
+			SetStatic(typeof(PrivateShopInternalFacade), "_instance", null);
+			SetStatic(typeof(Ads), "_instance", null);
+			SetStatic(typeof(Ads), "_isEnable", true);
+			BillingPluginStandIn.PayNextPurchaseForTest = false;
+		}
+
+		static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				EngineLoop.Frame(FrameTime);
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		/// <summary>A buy widget as the shop's prefabs hold it: price labels in their containers and a buy button sending OnBuyButtonClick.</summary>
+		class PriceWidget
+		{
+			public SerializedPriceEntry entry;
+			public GameObject normalContainer, promoContainer, buyButton;
+			public UILabelValbezo normalPrice, newPrice, oldPrice;
+
+			public PriceWidget(string shopEntryName)
+			{
+				GameObject root = new GameObject("PriceEntry_" + shopEntryName);
+				normalContainer = Child(root, "NormalPrice");
+				normalPrice = Child(normalContainer, "Label_NormalPrice").AddComponent<UILabelValbezo>();
+				promoContainer = Child(root, "PromoPrice");
+				newPrice = Child(promoContainer, "Label_Promo_NewPrice").AddComponent<UILabelValbezo>();
+				oldPrice = Child(promoContainer, "Label_Promo_OldPrice").AddComponent<UILabelValbezo>();
+				buyButton = Child(root, "Button_Buy");
+				buyButton.AddComponent<UIButton>();
+				UIButtonMessage message = buyButton.AddComponent<UIButtonMessage>();
+				message.target = root;
+				message.functionName = "OnBuyButtonClick";
+				entry = root.AddComponent<SerializedPriceEntry>();
+				entry.ShopEntryName = shopEntryName;
+				EngineLoop.Frame(FrameTime);
+			}
+
+			public void Tap()
+			{
+				UICamera.Tap(buyButton);
+			}
+		}
+
+		static int Owned(string item)
+		{
+			return Shop.Instance.GetGameItem(item).OwnedCount;
+		}
+
+		static int Coins
+		{
+			get { return Owned(Shop.Instance.MoneyName); }
+		}
+
+		static void GiveCoins(int count)
+		{
+			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(count);
+		}
+
+		/// <summary>The game's root object, as the first scene holds it, and the object receiving the store's replies.</summary>
+		static void StartGame()
+		{
+			new GameObject("ShopManager").AddComponent<ShopManager>();
+			new GameObject("ValbezoGame").AddComponent<ValbezoGame>();
+			EngineLoop.Frame(FrameTime);
+		}
+
+		static string Day(DateTime date)
+		{
+			return date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+		}
+
+		// ---------------------------------------------------------------- one test a job
+
+		[Fact]
+		public void CatalogueIsReadFromItsDataFileWithEveryNameTheGameUses()
+		{
+			Fresh();
+			Shop shop = Shop.Instance;
+
+			Assert.Equal("Coins", shop.MoneyName);
+			string[] items = { "Continue", "LotteryBox", "ConsumableCard", "CommonPack", "RarePack", "VeryRarePack", "CoinMultiplierItem1", "NoAdvertisementItem" };
+			foreach (string name in items.Concat(Enumerable.Range(1, 6).SelectMany(i => new[] { "FoodTokenLevel" + i, "LongerPowersTokenLevel" + i })))
+			{
+				Assert.NotNull(shop.GetGameItem(name));
+			}
+			Assert.True(shop.GetGameItem("Continue").Consumable);
+			Assert.False(shop.GetGameItem("NoAdvertisementItem").Consumable);
+
+			Assert.Equal("100", shop.GetShopItem("Continue").DisplayedPrice);
+			Assert.NotNull(shop.GetShopInApp("NoAdvertisement"));
+			Assert.NotNull(shop.GetShopInApp("CoinDoubler"));
+			Assert.NotNull(shop.GetShopInApp("CoinsPack2"));
+			Assert.Equal("500", shop.GetShopInApp("CoinsPack2").GetTagValue("FreeMoney"));
+			// the money and the real-money-only items are not sold for coins
+			Assert.Null(shop.GetShopEntry("Coins"));
+			Assert.Null(shop.GetShopEntry("NoAdvertisementItem"));
+
+			Assert.Equal(new[] { "Continue", "LotteryBox", "ConsumableCard" },
+				shop.GetShopEntriesWithTag("AppearInConsums").OrderBy(e => int.Parse(e.GetTagValue("AppearInConsums"))).Select(e => e.Name));
+			Assert.Equal(3, shop.GetShopEntriesWithTag("AppearInGoldMenu").Count(e => e.IsShopInApp));
+			Assert.IsType<PercentagePricePromo>(shop.GetShopItem("RarePack").PricePromo);
+		}
+
+		[Fact]
+		public void BuyingWithCoinsTakesThePriceGivesTheItemAndTheGameSavesIt()
+		{
+			Fresh();
+			BuildConfigVariables.Instance["com.valbezo.game.debug.moneyOnStart"] = "500";
+			StartGame();
+			Assert.Equal(500, Coins);
+
+			new PriceWidget("Continue").Tap();
+
+			Assert.Equal(400, Coins);
+			Assert.Equal(1, Owned("Continue"));
+
+			EngineLoop.Quit();
+			UserSettings reloaded = new UserSettings();
+			int saved;
+			Assert.True(reloaded.GetStoredValue(EEnvDict.Shop, "Continue", out saved));
+			Assert.Equal(1, saved);
+			Assert.True(reloaded.GetStoredValue(EEnvDict.Shop, "Coins", out saved));
+			Assert.Equal(400, saved);
+		}
+
+		[Fact]
+		public void InAppIsAnsweredUnpaidByTheStoreSoNothingIsGivenAndTheShopIsFreeAgain()
+		{
+			Fresh();
+			StartGame();
+			List<PrivateShopInternalFacade.EPurchaseResult> results = new List<PrivateShopInternalFacade.EPurchaseResult>();
+			int busy = 0;
+			Action<PrivateShopInternalFacade.EPurchaseResult> onResult = r => results.Add(r);
+			Action onBusy = () => busy++;
+			SerializedPriceEntry.needShopResultPopup += onResult;
+			SerializedPriceEntry.needShopBusyPopup += onBusy;
+			try
+			{
+				PriceWidget pack1 = new PriceWidget("CoinsPack1");
+				PriceWidget pack2 = new PriceWidget("CoinsPack2");
+
+				pack1.Tap();
+				Assert.True(PrivateShopInternalFacade.Instance.Buying);
+				pack2.Tap(); // a second purchase while the store has not answered
+				Assert.Equal(1, busy);
+
+				Frames(3);
+
+				Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.CANCEL }, results);
+				Assert.False(PrivateShopInternalFacade.Instance.Buying);
+				Assert.Equal(0, Coins);
+			}
+			finally
+			{
+				SerializedPriceEntry.needShopResultPopup -= onResult;
+				SerializedPriceEntry.needShopBusyPopup -= onBusy;
+			}
+		}
+
+		[Fact]
+		public void PaidNoAdvertisementPurchaseTurnsTheAdsOff()
+		{
+			Fresh();
+			StartGame();
+			PriceWidget noAds = new PriceWidget("NoAdvertisement");
+			Assert.True(Ads.IsEnable);
+
+			BillingPluginStandIn.PayNextPurchaseForTest = true;
+			noAds.Tap();
+			Frames(3);
+
+			Assert.True(Shop.Instance.GetGameItem("NoAdvertisementItem").IsOwned);
+			Assert.False(Ads.IsEnable);
+			Assert.False(noAds.buyButton.activeSelf); // owned, and its ads dependency no longer holds
+			Assert.False(PrivateShopInternalFacade.Instance.Buying);
+		}
+
+		[Fact]
+		public void TimedPromoChangesThePriceOnlyInsideItsDates()
+		{
+			Fresh();
+			GiveCoins(1000);
+			PriceWidget lottery = new PriceWidget("LotteryBox");
+			DateTime today = DateTime.Now.Date;
+
+			lottery.entry.ShopEntry.PricePromo = (PricePromo)PromoFactory.CreatePromo("50%", Day(today.AddDays(-1)) + ":" + Day(today.AddDays(1)), "LotteryBox");
+			lottery.entry.ReInit();
+			Assert.False(lottery.normalContainer.activeSelf);
+			Assert.True(lottery.promoContainer.activeSelf);
+			Assert.Equal("100", lottery.newPrice.text);
+			Assert.Equal("200", lottery.oldPrice.text);
+			lottery.Tap();
+			Assert.Equal(900, Coins);
+
+			lottery.entry.ShopEntry.PricePromo = (PricePromo)PromoFactory.CreatePromo("50%", Day(today.AddDays(-3)) + ":" + Day(today.AddDays(-1)), "LotteryBox");
+			lottery.entry.ReInit();
+			Assert.True(lottery.normalContainer.activeSelf);
+			Assert.False(lottery.promoContainer.activeSelf);
+			Assert.Equal("200", lottery.normalPrice.text);
+			lottery.Tap();
+			Assert.Equal(700, Coins);
+
+			// the catalogue's own promo: boost packs at 80% on Sundays, by the device clock
+			bool sunday = DateTime.Now.DayOfWeek == DayOfWeek.Sunday;
+			Assert.Equal(sunday ? "400" : "500", Shop.Instance.GetShopItem("CommonPack").DisplayedPrice);
+		}
+
+		[Fact]
+		public void DailyUpdateWithNoNewerVersionKeepsTheBundledCatalogue()
+		{
+			Fresh();
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			List<string> requested = new List<string>();
+			using (HttpListener server = new HttpListener())
+			{
+				server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				server.Start();
+				Thread serving = new Thread(() =>
+				{
+					try
+					{
+						while (server.IsListening)
+						{
+							HttpListenerContext context = server.GetContext();
+							lock (requested) { requested.Add(context.Request.Url.AbsolutePath); }
+							byte[] body = System.Text.Encoding.UTF8.GetBytes("-1"); // no distant catalogue: use the bundled one
+							context.Response.OutputStream.Write(body, 0, body.Length);
+							context.Response.Close();
+						}
+					}
+					catch (Exception) { } // the listener was stopped
+				});
+				serving.IsBackground = true;
+				serving.Start();
+
+				BuildConfigVariables.Instance["valbezo.shop.distant.base.url"] = "http://127.0.0.1:" + port + "/distantshop/";
+				Shop shop = Shop.Instance;
+				string versionFile = Path.Combine(Application.persistentDataPath, "Shopversion");
+				for (int i = 0; i < 500 && !File.Exists(versionFile); i++)
+				{
+					EngineLoop.Frame(FrameTime);
+					Thread.Sleep(10);
+				}
+				Frames(2);
+				Assert.Same(shop, Shop.Instance); // a later access the same day asks nothing more
+				Frames(2);
+				server.Stop();
+
+				Assert.Equal("-1", File.ReadAllText(versionFile));
+				lock (requested) { Assert.Equal(new[] { "/distantshop/Shopversion" }, requested); }
+				Assert.Equal("100", Shop.Instance.GetShopItem("Continue").DisplayedPrice);
+			}
+		}
+
+		// ---------------------------------------------------------------- rules the shop rests on
+
+		[Fact]
+		public void NotEnoughCoinsTakesNothingAndAsksForTheMissingCoins()
+		{
+			Fresh();
+			GiveCoins(60);
+			List<int[]> asked = new List<int[]>();
+#pragma warning disable 618 // the game's popup manager listens to this event
+			Action<int, int> onNeedCoins = (price, missing) => asked.Add(new[] { price, missing });
+			SerializedPriceEntry.needCoinsPopup += onNeedCoins;
+			try
+			{
+				new PriceWidget("Continue").Tap();
+			}
+			finally
+			{
+				SerializedPriceEntry.needCoinsPopup -= onNeedCoins;
+			}
+#pragma warning restore 618
+
+			Assert.Equal(new[] { 100, 40 }, asked.Single());
+			Assert.Equal(60, Coins);
+			Assert.Equal(0, Owned("Continue"));
+		}
+
+		[Fact]
+		public void UnmetDependencyRefusesThePurchaseUntilThePreviousLevelIsOwned()
+		{
+			Fresh();
+			GiveCoins(5000);
+			PriceWidget level1 = new PriceWidget("FoodTokenLevel1");
+			PriceWidget level2 = new PriceWidget("FoodTokenLevel2");
+
+			Assert.False(level2.buyButton.activeSelf);
+			Assert.False(level2.entry.ShopEntry.Buy());
+			Assert.Equal(5000, Coins);
+			Assert.False(Shop.Instance.GetGameItem("FoodTokenLevel2").IsOwned);
+
+			level1.Tap();
+			Assert.False(level1.buyButton.activeSelf); // a level is bought once
+			level2.entry.ReInit(); // the tokens tab shows the next level again
+			Assert.True(level2.buyButton.activeSelf);
+			level2.Tap();
+
+			Assert.Equal(3500, Coins);
+			Assert.True(Shop.Instance.GetGameItem("FoodTokenLevel2").IsOwned);
+		}
+
+		[Fact]
+		public void ConsumablesAddUpWithEachPurchaseAndTheQuantityBought()
+		{
+			Fresh();
+			GiveCoins(1000);
+			PriceWidget continues = new PriceWidget("Continue");
+			continues.entry.Quantity = 3;
+			Assert.Equal("300", continues.normalPrice.text);
+
+			continues.Tap();
+			continues.Tap();
+
+			Assert.Equal(6, Owned("Continue"));
+			Assert.Equal(400, Coins);
+			Assert.True(Shop.Instance.GetGameItem("Continue").Use());
+			Assert.Equal(5, Owned("Continue"));
+		}
+	}
+}

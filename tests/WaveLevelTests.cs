@@ -1,0 +1,245 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	/// <summary>Issue 14: in a level, waves spawn and walk the hexagonal grid to the hut (jobs-game J5).</summary>
+	public class WaveLevelTests
+	{
+		static Character OnlyEnemy(LevelBuilder level)
+		{
+			GameObject go = level.WaveManager.ActiveEnnemies.FirstOrDefault();
+			return go == null ? null : go.GetComponent<Character>();
+		}
+
+		// A sound effect of the hut (a SimpleFx that plays one clip), set in the hut's field of that name.
+		static AudioClip HutSound(Hut hut, string field)
+		{
+			GameObject go = new GameObject(field);
+			go.transform.parent = hut.transform;
+			SimpleFx fx = LevelBuilder.Loaded(go.AddComponent<SimpleFx>());
+			AudioClip clip = AudioClip.Create(field, 44100, 1, 44100, false, false);
+			object sound = LevelBuilder.Loaded(Activator.CreateInstance(typeof(SimpleFx).GetNestedType("RandomSound", BindingFlags.NonPublic), true));
+			LevelBuilder.Set(sound, "_randomSoundToPlay", new List<AudioClip> { clip });
+			((IList)LevelBuilder.Get(fx, "_soundsAtStart")).Add(sound);
+			LevelBuilder.Set(hut, field, fx);
+			return clip;
+		}
+
+		static bool Playing(Pool sources, AudioClip clip)
+		{
+			return sources.ActiveInstances.Any(go => go.GetComponent<AudioSource>().clip == clip && go.GetComponent<AudioSource>().isPlaying);
+		}
+
+		[Fact]
+		public void WavesWalkTheGridCellByCellToTheHutUntilItDiesAndTheLevelEnds()
+		{
+			LevelBuilder level = LevelBuilder.Build(4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
+				new LevelBuilder.WaveSpec(2, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
+				new LevelBuilder.WaveSpec(1));
+			List<string> log = new List<string>();
+			level.WaveManager.newWaveHappened += () => log.Add("wave");
+			Action<SpawnPoint, Character> onSpawn = (sp, ch) => log.Add("spawn");
+			SpawnPoint.characterIsSpawned += onSpawn;
+			level.Hut.HitPointHasChanged += h => log.Add("hut " + h.hitPointProperties.hitPoint);
+			bool? victory = null;
+			WaveManager.MissionHasFinished onEnd = (v, d) => victory = v;
+			WaveManager.MissionHasFinishedEvent += onEnd;
+			try
+			{
+				// The scene gets ready, the first wave starts and its first enemy lands on the path's first cell.
+				Character first = null;
+				Assert.True(level.RunUntil(() => (first = OnlyEnemy(level)) != null
+					&& first.controller.GetCurrentControllerType() == typeof(CharacterControllerWaitNextTurn), 5f));
+				Assert.Equal(0, level.PathIndexOf(first));
+
+				// It enters one cell a turn: each cell of the path on the turn after the previous one.
+				List<int> cells = new List<int> { 0 };
+				List<int> turns = new List<int> { level.TurnManager.NBTurnElapsed };
+				level.RunUntil(() =>
+				{
+					int index = level.PathIndexOf(first);
+					if (index > cells[cells.Count - 1])
+					{
+						cells.Add(index);
+						turns.Add(level.TurnManager.NBTurnElapsed);
+					}
+					return index == level.PathCells.Count - 1;
+				}, 10f);
+				Assert.Equal(new[] { 0, 1, 2, 3 }, cells);
+				Assert.Equal(Enumerable.Range(turns[1], 3), turns.Skip(1));
+
+				// Each enemy that reaches the hut takes its damage (5) off the hut's 15 hit points; the second wave
+				// starts as the last enemy of the first arrives; the third hit kills the hut and the level ends in defeat.
+				Assert.True(level.RunUntil(() => victory != null, 60f));
+				Assert.Equal(new[] { "wave", "spawn", "spawn", "hut 10", "wave", "hut 5", "spawn", "hut 0" }, log);
+				Assert.False(victory.Value);
+				Assert.True(CavemenSingleton.InGameFlow.InContinueMode);
+			}
+			finally
+			{
+				WaveManager.MissionHasFinishedEvent -= onEnd;
+				SpawnPoint.characterIsSpawned -= onSpawn;
+			}
+		}
+
+		[Fact]
+		public void TheGridFindsTheCellUnderAPointAndGivesEachCellItsSixNeighbours()
+		{
+			HexagonalGrid grid = LevelBuilder.Build(4).Grid;
+
+			// The hexagons tile the grid's area: a point lies in the cell whose centre is nearest.
+			for (float x = 0.05f; x < 3f; x += 0.137f)
+			{
+				for (float z = 0.05f; z < 3 * LevelBuilder.CellHeight; z += 0.131f)
+				{
+					Assert.Same(grid.GetClosestCellToPoint(new Vector3(x, 0f, z)), grid.GetCellAtCoordinates(x, z));
+				}
+			}
+
+			// A cell's neighbours are the cells one cell height away, in both kinds of column; at the edge the missing ones are null.
+			foreach (GridCell cell in grid.GridCells())
+			{
+				HashSet<GridCell> adjacent = grid.GridCells().Where(other => other != cell
+					&& Mathf.Abs((other.transform.position - cell.transform.position).magnitude - LevelBuilder.CellHeight) < 0.01f).ToHashSet();
+				Assert.Equal(6, cell.NeighbourCells.Length);
+				Assert.Equal(adjacent, cell.NeighbourCells.Where(n => n != null).ToHashSet());
+			}
+		}
+
+		[Fact]
+		public void AnEnemyWaitsWhileTheNextCellIsTakenAndNoneSpawnsOnATakenFirstCell()
+		{
+			LevelBuilder level = LevelBuilder.Build(4);
+			Character slow = level.SpawnEnemy();
+			slow.TurnToWaitBetweenMove = 3; // a slow kind: four turns a cell
+			level.RunFrames(1f);
+			Assert.Equal(0, level.PathIndexOf(slow));
+			Assert.Null(level.SpawnEnemy());
+
+			Assert.True(level.RunUntil(() => level.PathIndexOf(slow) == 1, 10f));
+			Character fast = level.SpawnEnemy();
+			Assert.NotNull(fast);
+			Assert.True(level.RunUntil(() => fast.controller.GetCurrentControllerType() == typeof(CharacterControllerWaitNextTurn), 2f));
+			int landed = level.TurnManager.NBTurnElapsed;
+
+			int slowLeft = -1;
+			int fastMoved = -1;
+			level.RunUntil(() =>
+			{
+				Assert.NotEqual(level.PathIndexOf(slow), level.PathIndexOf(fast));
+				if (slowLeft < 0 && level.PathIndexOf(slow) == 2) slowLeft = level.TurnManager.NBTurnElapsed;
+				if (fastMoved < 0 && level.PathIndexOf(fast) == 1) fastMoved = level.TurnManager.NBTurnElapsed;
+				return fastMoved >= 0;
+			}, 15f);
+			// The fast one stayed on the first cell for turns, and followed on the turn after the slow one left.
+			Assert.True(slowLeft - landed >= 2, "waited " + (slowLeft - landed) + " turns");
+			Assert.Equal(slowLeft + 1, fastMoved);
+		}
+
+		[Fact]
+		public void TheSlowPassiveLocksTurnsSoEnemiesMoveEveryOtherTurn()
+		{
+			LevelBuilder level = LevelBuilder.Build(5, l =>
+			{
+				PassiveCardManager cards = LevelBuilder.Loaded(l.Root.AddComponent<PassiveCardManager>());
+				PassiveCardManager.SlowStrengthAssociation slow = new PassiveCardManager.SlowStrengthAssociation();
+				LevelBuilder.Set(slow, "_strength", 1);
+				LevelBuilder.Set(slow, "_nbTurnsToLock", 2);
+				LevelBuilder.Set(slow, "_percentWeight", 100);
+				LevelBuilder.Set(cards, "_slow", new List<PassiveCardManager.SlowStrengthAssociation> { slow });
+			});
+			PassiveCard card = new PassiveCard();
+			card.Strength = 1;
+			card.PassiveEffect = PassiveCard.EPassiveEffect.SLOW;
+			PassiveSlowController controller = new PassiveSlowController();
+			controller.Item = card;
+			controller.Init();
+			controller.Activate(null);
+			int locks = 0;
+			level.TurnManager.OnTurnLocked += () => locks++;
+
+			Character enemy = level.SpawnEnemy();
+			List<int> turns = new List<int>();
+			level.RunUntil(() =>
+			{
+				if (level.PathIndexOf(enemy) == turns.Count + 1) turns.Add(level.TurnManager.NBTurnElapsed);
+				return turns.Count == 3;
+			}, 20f);
+
+			Assert.Equal(3, turns.Count);
+			Assert.Equal(turns[0] + 2, turns[1]);
+			Assert.Equal(turns[1] + 2, turns[2]);
+			Assert.True(locks >= 3);
+		}
+
+		[Fact]
+		public void DifficultyRaisesTheHitPointsAndDamageOfLaterWaves()
+		{
+			LevelBuilder level = LevelBuilder.Build(3, l =>
+			{
+				LevelBuilder.Set(l.Difficulty, "WaveIndexesIncreaseDifficulty", new List<int> { 2 });
+				l.EnemySettings.HPPercentagePerDifficulty = new List<float> { 50f };
+				l.EnemySettings.DamagePercentagePerDifficulty = new List<float> { 100f };
+				l.EnemySettings.LoopHPPercentage = 25f;
+			},
+				new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
+				new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_MANUAL));
+			List<int> hitPoints = new List<int>();
+			Action<SpawnPoint, Character> onSpawn = (sp, ch) => hitPoints.Add(ch.hitPointProperties.hitPoint);
+			SpawnPoint.characterIsSpawned += onSpawn;
+			List<int> hut = new List<int>();
+			level.Hut.HitPointHasChanged += h => hut.Add(h.hitPointProperties.hitPoint);
+			try
+			{
+				Assert.True(level.RunUntil(() => hut.Count == 2, 30f));
+			}
+			finally
+			{
+				SpawnPoint.characterIsSpawned -= onSpawn;
+			}
+
+			// Wave 2 raises the difficulty: +50 % hit points, +100 % damage.
+			Assert.Equal(new[] { 20, 30 }, hitPoints);
+			Assert.Equal(new[] { 15, 5 }, hut);
+
+			// Past the table, each further step adds the loop percentage: the next step comes 5 waves later (75 %).
+			for (int i = 0; i < 5; i++)
+			{
+				level.Difficulty.NewWave();
+			}
+			Assert.Equal(2, level.Difficulty.CurrentDifficulty);
+			Assert.Equal(35, level.EnemySettings.GetIncreasedHP(20));
+		}
+
+		[Fact]
+		public void TheHutPlaysTheAttackSoundOfTheKindThatReachesItThenItsImpactSound()
+		{
+			AudioClip human = null, female = null, impact = null;
+			Pool sources = null;
+			LevelBuilder level = LevelBuilder.Build(2, l =>
+			{
+				AudioManager audio = LevelBuilder.Loaded(l.Root.AddComponent<AudioManager>());
+				sources = (Pool)LevelBuilder.Get(audio, "audioSourcePool");
+				sources.Prefab = new GameObject("Source");
+				sources.Prefab.SetActive(false);
+				sources.Prefab.AddComponent<AudioSource>();
+				human = HutSound(l.Hut, "_humanMeleeAttack");
+				female = HutSound(l.Hut, "_femaleMeleeAttack");
+				impact = HutSound(l.Hut, "_soundImpact");
+			}, new LevelBuilder.WaveSpec(1));
+
+			Assert.True(level.RunUntil(() => level.Hut.hitPointProperties.hitPoint < level.Hut.hitPointProperties.maxHitPoint, 15f));
+			Assert.True(Playing(sources, human));
+			Assert.False(Playing(sources, female));
+			Assert.False(Playing(sources, impact));
+			level.RunFrames(0.3f);
+			Assert.True(Playing(sources, impact));
+		}
+	}
+}
