@@ -16,29 +16,7 @@ namespace Valbezo.Tests
 		public void Dispose()
 		{
 			EngineLoop.Reset();
-			DropDeadListeners();
-		}
-
-		/// <summary>Takes the handlers of destroyed scripts (e.g. StatsManager's) out of the game's static events.</summary>
-		static void DropDeadListeners()
-		{
-			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (type.ContainsGenericParameters || !typeof(Delegate).IsAssignableFrom(field.FieldType) || field.IsInitOnly)
-						continue;
-					Delegate handlers = (Delegate)field.GetValue(null);
-					if (handlers == null)
-						continue;
-					foreach (Delegate handler in handlers.GetInvocationList())
-					{
-						if (handler.Target is UnityEngine.Object target && target == null)
-							handlers = Delegate.Remove(handlers, handler);
-					}
-					field.SetValue(null, handlers);
-				}
-			}
+			TestSetup.DropDeadListeners();
 		}
 
 		/// <summary>
@@ -55,7 +33,7 @@ namespace Valbezo.Tests
 		static void NewProcess()
 		{
 			EngineLoop.Reset();
-			DropDeadListeners();
+			TestSetup.DropDeadListeners();
 			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
 			{
 				FieldInfo instance = type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);

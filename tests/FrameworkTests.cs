@@ -600,6 +600,7 @@ namespace Valbezo.Tests
 			SetStatic(typeof(MenuTransitionManager), "_instance", null);
 			SetStatic(typeof(JavaScriptBridge), "_instance", null);
 			SetStatic(typeof(JavaScriptBridge), "_windowLocationUrl", null);
+			SetStatic(typeof(LoadingSceneManager), "_currentLevelName", null);
 			SetStatic(typeof(ValbezoGlobalTimeManager), "_fTimeFactor", 1f);
 			((IList)GetStatic(typeof(ValbezoGlobalTimeManager), "_TimerList")).Clear();
 		}

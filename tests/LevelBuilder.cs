@@ -68,6 +68,7 @@ namespace Valbezo.Tests
 		public static LevelBuilder Build(int cellsLong, Action<LevelBuilder> configure, params WaveSpec[] waves)
 		{
 			EngineLoop.Reset();
+			TestSetup.DropDeadListeners();
 			ResetStatic(typeof(CavemenSingleton), "_instance");
 			ResetStatic(typeof(EventManagerCaveman), "_instance");
 			ResetStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
