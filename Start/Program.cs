@@ -15,7 +15,11 @@ namespace Start
 
 		public static int Main(string[] args)
 		{
-			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			List<string> files = new List<string>(args);
+			// A debug build: the build config's switch that shows the debug console.
+			if(files.Remove("--debug-console"))
+				BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
+			TextReader input = files.Count > 0 ? new StreamReader(files[0]) : Console.In;
 			Scenes.Boot();
 			RunFrames(1.0f);
 			Console.WriteLine("ready: click OBJECT [METHOD], back, wait SECONDS, look, gui TEXT, quit");
