@@ -52,6 +52,16 @@ namespace Start
 			}
 		}
 
+		/// <summary>A level unlocked on the results: its title and text keys come from the level's name.</summary>
+		public static AbstractValbezoPopup LevelUnlock
+		{
+			get
+			{
+				LevelUnlockPopup unlock = Popup<LevelUnlockPopup>("LevelUnlockPopup", "Ok", "OnClickOk");
+				return unlock.Set("titleLabel", Title(unlock)).Set("descLabel", Desc(unlock));
+			}
+		}
+
 		public static AbstractValbezoPopup ExitGame
 		{
 			get

@@ -92,16 +92,18 @@ namespace Start
 			world.tag = "MainCamera";
 			world.Add<Camera>();
 			world.Add<CameraController>();
+			world.Add<TouchInputController>();
 
 			GameObject grounds = Root("Level Grounds");
 			LevelManager.MissionData[] missions = new LevelManager.MissionData[System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)).Length];
+			GameObject level = Level.Blank;
 			foreach (MissionManager.EMissionDifficulty difficulty in System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)))
 			{
 				GameObject ground = Obj("LevelGround_" + difficulty, grounds, false);
 				GameObject hut = Obj("Hut", ground);
-				hut.Add<MeshRenderer>();
+				hut.Add<MeshRenderer>().material = new Material(new Shader());
 				hut.Add<Hut>();
-				missions[(int)difficulty] = new LevelManager.MissionData { LevelGround = ground, LevelPrefab = new List<GameObject>() };
+				missions[(int)difficulty] = new LevelManager.MissionData { LevelGround = ground, LevelPrefab = new List<GameObject> { level } };
 			}
 
 			GameObject managers = Root("Managers");
@@ -110,7 +112,10 @@ namespace Start
 				.Set("_loadingPanel", Screens.Loading)
 				.Set("_pauseScreen", Screens.Pause)
 				.Set("_continueScreen", Screens.Continue)
-				.Set("_resultScreen", Screens.Results);
+				.Set("_resultScreen", Screens.Results)
+				.Set("_HUDInGamePrefab", Level.Hud)
+				.Set("_powerPrefab", Level.Powers)
+				.Set("_turnManagerPrefab", Level.Turns);
 			Make<MissionManager>("MissionManager", managers);
 			PlayerCardManager cards = Make<PlayerCardManager>("PlayerCardManager", managers);
 			cards.gameObject.Add<PlayerCardAutoSelection>().Set("_manager", cards);

@@ -289,19 +289,25 @@ namespace Start
 				.Set("_filledSprite", Make<UIFilledSprite>("Timer", screen));
 		}
 
+		/// <summary>A counter that counts up on its label.</summary>
+		static void Counter(UILabel label)
+		{
+			label.gameObject.Add<TextCounter>().CounterLabel = label;
+		}
+
 		static void ResultsScreen(GameObject screen)
 		{
 			Buttons(screen, screen, "Skip", "Skip", "MoreCoins", "GetMoreCoins", "BuyDoubler", "OnBuyCoinsDoubler", "PlayAgain", "PlayAgain", "BackToMenu", "BackToMenu");
 			foreach (string name in new string[] { "Label_ScoreCount", "Label_TimeSpent", "Label_Money", "Label_MoneyTotal", "Label_Death", "Label_Record" })
-				Label(name, screen).gameObject.Add<TextCounter>();
+				Counter(Label(name, screen));
 			LocLabel("Label_Rank", screen);
-			Label("Label_MoneyDoubler", Obj("DoublerOn", screen));
+			Counter(Label("Label_MoneyDoubler", Obj("DoublerOn", screen)));
 			Label("Label_BuyDoubler", Obj("DoublerOff", screen));
 			screen.Add<ResultsCavemenScreen>().Set("_shop", s_Shop).Set("_loadingPanel", Loading).Set("_modeMenu", s_GameMode).Set("_mainMenu", s_MainMenu)
 				.Set("_rateThisApp", Popups.Popup<RateThisAppPopup>("RateThisAppPopup", "Yes", "OnClickYes", "No", "OnClickNo"))
 				.Set("_buyCoinsDoubler", Popups.Inapp)
 				.Set("_boostsPackPopup", Popups.Popup<BoostsPackPopup>("BoostsPackPopup", "Ok", "OnExit"))
-				.Set("_levelUnlockPopup", Popups.Popup<LevelUnlockPopup>("LevelUnlockPopup", "Ok", "OnClickOk"))
+				.Set("_levelUnlockPopup", Popups.LevelUnlock)
 				.Set("_skipButton", ButtonOf(screen, "Skip")).Set("_moreCoinsButton", ButtonOf(screen, "MoreCoins"));
 			screen.GetComponent<ResultsCavemenScreen>().ShopButton = Button("Shop", screen, screen, "OnShop");
 			TopBanner(screen);

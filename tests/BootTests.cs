@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 using Valbezo;
 using Valbezo.Game;
@@ -25,31 +23,9 @@ namespace Valbezo.Tests
 		/// </summary>
 		static void Launch()
 		{
-			NewProcess();
+			TestSetup.NewProcess();
 			Start.Scenes.Boot();
 			Start.Program.RunFrames(1.0f);
-		}
-
-		static void NewProcess()
-		{
-			EngineLoop.Reset();
-			TestSetup.DropDeadListeners();
-			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
-			{
-				FieldInfo instance = type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);
-				if (instance != null && !type.ContainsGenericParameters && !typeof(UnityEngine.Object).IsAssignableFrom(instance.FieldType))
-					instance.SetValue(null, null);
-			}
-			// The popup queue lives in statics of its own: a new process starts with none shown or waiting.
-			foreach (FieldInfo field in typeof(NotificationsManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-			{
-				if (field.GetValue(null) is IList list)
-					list.Clear();
-				else if (!field.FieldType.IsValueType)
-					field.SetValue(null, null);
-				else
-					field.SetValue(null, Activator.CreateInstance(field.FieldType));
-			}
 		}
 
 		/// <summary>A launch on a device that has never run the game.</summary>
@@ -112,7 +88,7 @@ namespace Valbezo.Tests
 			UserSettings.Instance.SetStoredValue(EEnvDict.Global, "LastDate", DateTime.Now.AddDays(-1).ToBinary().ToString());
 			EngineLoop.Quit();
 
-			NewProcess();
+			TestSetup.NewProcess();
 			Start.Scenes.Boot();
 			EngineLoop.LevelLoaded += FillGiftTable;
 			try
@@ -136,11 +112,7 @@ namespace Valbezo.Tests
 			LootItemGen[] gifts = new LootItemGen[5];
 			for (int day = 0; day < gifts.Length; day++)
 			{
-				StoneCoinsTokenGen heap = new StoneCoinsTokenGen();
-				heap.Names.Add("stoneCoin");
-				heap.Guids.Add("00000000-0000-4000-8000-000000000302");
-				heap.LoadAllStats();
-				gifts[day] = heap;
+				gifts[day] = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
 			}
 			foreach (DailyGiftCavemenPopup popup in Resources.FindObjectsOfTypeAll(typeof(DailyGiftCavemenPopup)))
 				Start.Kit.Set(popup, "_gifts", gifts);
@@ -178,7 +150,7 @@ namespace Valbezo.Tests
 		public void AssetBundleBuildWaitsInTheLoaderForTheGameThenOpensTheMenu()
 		{
 			UserSettingsSerialization.CleanSave();
-			NewProcess();
+			TestSetup.NewProcess();
 			BuildConfigVariables.Instance.SetOverrideVariable("valbezo.authoring.asset.bundle.not.used", "false");
 			try
 			{

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -18,7 +16,7 @@ namespace Valbezo.Tests
 
 		public void Dispose()
 		{
-			EngineLoop.AfterUpdate -= TriggerContacts;
+			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
 			Console.SetError(_stderr);
 			string errors = _errors.ToString();
 			_errors = new System.IO.StringWriter();
@@ -185,7 +183,7 @@ namespace Valbezo.Tests
 			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
 
 			// The next session loads it from the save.
-			ClearStatic(typeof(UserSettings), "_instance");
+			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 			PlayerCardManager next = new GameObject("NextSession").AddComponent<PlayerCardManager>();
 			PowerCard loaded = Assert.Single(next.GetPowerCards(), c => c.Damage == 42);
 			Assert.Equal(PowerCard.ERarity.STANDARD_3, loaded.Rarity);
@@ -199,8 +197,8 @@ namespace Valbezo.Tests
 		public void ANewPlayerGetsTheStarterCardsOnce()
 		{
 			EngineLoop.Reset();
-			ClearStatic(typeof(CavemenSingleton), "_instance");
-			ClearStatic(typeof(UserSettings), "_instance");
+			TestSetup.ClearStatic(typeof(CavemenSingleton), "_instance");
+			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 			Dictionary<string, object> saved;
 			UserSettings.Instance.GetEnvironnementDict(EEnvDict.GameConfig, out saved);
 			saved.Remove(PlayerCardManager.SAVE_ENTRY_NAME);
@@ -208,7 +206,7 @@ namespace Valbezo.Tests
 			Assert.Equal(new[] { 7, 8 }, Starter().GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
 
 			// The next session loads them from the save and gets no more.
-			ClearStatic(typeof(UserSettings), "_instance");
+			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 			Assert.Equal(new[] { 7, 8 }, Starter().GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
 		}
 
@@ -218,8 +216,8 @@ namespace Valbezo.Tests
 			GameObject scene = new GameObject("Cards");
 			scene.SetActive(false);
 			PlayerCardManager collection = scene.AddComponent<PlayerCardManager>();
-			collection._starterCardsTemplate.Add(StarterPower(7));
-			collection._starterCardsTemplate.Add(StarterPower(8));
+			collection._starterCardsTemplate.Add(TestWorld.CardGen(7));
+			collection._starterCardsTemplate.Add(TestWorld.CardGen(8));
 			scene.SetActive(true);
 			return collection;
 		}
@@ -361,20 +359,10 @@ namespace Valbezo.Tests
 			return new PassiveCard { PassiveEffect = effect, Strength = strength, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = unique };
 		}
 
-		// A starter card asset: a power card generator with fixed stats.
-		static PowerCardGen StarterPower(int damage)
-		{
-			PowerCardGen gen = new PowerCardGen();
-			gen.CreateAllStats();
-			((FixedStat<int>)gen.GetStat("damage")).Value = damage;
-			((FixedStat<int>)gen.GetStat("strength")).Value = 1;
-			return gen;
-		}
-
 		// The player's collection as a previous session saved it; the next UserSettings loads it from the file.
 		static void SaveCollection(params LootItem[] cards)
 		{
-			ClearStatic(typeof(UserSettings), "_instance");
+			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 			PlayerCardDatabase database = new PlayerCardDatabase();
 			foreach (LootItem card in cards)
 			{
@@ -389,12 +377,7 @@ namespace Valbezo.Tests
 			}
 			UserSettings.Instance.SetStoredValue(EEnvDict.GameConfig, PlayerCardManager.SAVE_ENTRY_NAME, database);
 			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
-			ClearStatic(typeof(UserSettings), "_instance");
-		}
-
-		static void ClearStatic(Type type, string field)
-		{
-			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 		}
 
 		/// <summary>
@@ -414,10 +397,10 @@ namespace Valbezo.Tests
 				// Enemies are on the layer the cursor's ray looks for.
 				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 			});
-			ClearStatic(typeof(InputStateMachine), "_instance");
+			TestSetup.ClearStatic(typeof(InputStateMachine), "_instance");
 			Console.SetError(_errors);
-			EngineLoop.AfterUpdate -= TriggerContacts;
-			EngineLoop.AfterUpdate += TriggerContacts;
+			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
+			EngineLoop.AfterUpdate += LevelBuilder.TriggerContacts;
 			Input.SetMouse(Vector2.zero, false);
 
 			GameObject scene = new GameObject("Cards");
@@ -427,112 +410,33 @@ namespace Valbezo.Tests
 
 			GameObject powers = new GameObject("Powers");
 			powers.SetActive(false);
-			PowerTables(LevelBuilder.Loaded(powers.AddComponent<PowerManager>()));
-			PassiveTables(LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>()));
-			ProjectilesRain rain = LevelBuilder.Loaded(powers.AddComponent<ProjectilesRain>());
-			((Pool)LevelBuilder.Get(rain, "_explosionDetectionPool")).Prefab = Prefab("Explosion", typeof(SphereCollider), typeof(TriggersAreaDetection));
+			// The powers' tables: rock projectiles for piercing and fire cards, their cooldown, their flight, the duration
+			// of a card by rarity; the passives' table: a slow of strength 1 locks 2 turns.
+			PowerManager powerTables = LevelBuilder.Loaded(powers.AddComponent<PowerManager>());
+			LevelBuilder.PowerTables(powerTables, RockCooldown, PowerCard.EEffectType.PIERCING, PowerCard.EEffectType.FIRE);
+			LevelBuilder.PowerFlight(powerTables, 60f, rarity => StandardDuration + 5f * (int)rarity,
+				new[] { PowerCard.ERarity.STANDARD_1, PowerCard.ERarity.STANDARD_2, PowerCard.ERarity.STANDARD_3, PowerCard.ERarity.ELITE });
+			LevelBuilder.SlowTable(LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>()), 2);
+			LevelBuilder.Rain(powers);
 			LevelBuilder.Loaded(powers.AddComponent<LongerPowerTokenManager>());
-			FloatingTexts(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()));
+			// The floating damage texts that characters write when hit.
+			LevelBuilder.FloatingTexts<UILabel>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()), "HitNormalAnimation", "HitCritiqueAnimation");
 			powers.SetActive(true);
 
-			GameObject camera = new GameObject("GameCamera");
-			camera.transform.position = new Vector3(1.5f, 30f, 4f * LevelBuilder.CellHeight);
-			camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-			game.Camera = camera.AddComponent<Camera>();
+			game.Camera = LevelBuilder.GameCamera(4f * LevelBuilder.CellHeight, 90f);
 			// The test holds the camera still.
-			camera.AddComponent<CameraController>().enabled = false;
-			camera.AddComponent<InGameInputController>();
+			game.Camera.gameObject.AddComponent<CameraController>().enabled = false;
+			game.Camera.gameObject.AddComponent<InGameInputController>();
 
 			game.Deck = new GameObject("Deck").AddComponent<DeckManager>();
 			game.Hud = Hud();
 
-			GameObject gestures = new GameObject("Gestures");
-			gestures.SetActive(false);
-			LevelBuilder.Set(LevelBuilder.Loaded(gestures.AddComponent<TapGesture>()), "LinkedPowerType", PowerController.EPowerType.E_LOCAL);
-			LongPressGesture longPress = LevelBuilder.Loaded(gestures.AddComponent<LongPressGesture>());
-			LevelBuilder.Set(longPress, "LinkedPowerType", PowerController.EPowerType.E_AREA);
-			LevelBuilder.Set(longPress, "CircleRadiusIncreasingSpeed", new float[] { 2f, 2f, 0.5f, 0.5f });
-			LevelBuilder.Set(longPress, "_nbBulletRain", new int[] { 150, 200, 250 });
-			GameObject highlight = Prefab("HexHighlight", typeof(MeshRenderer));
-			highlight.GetComponent<MeshRenderer>().material = new Material(new Shader());
-			((Pool)LevelBuilder.Get(LevelBuilder.Loaded(gestures.GetComponent<LongPressFeedback>()), "_meshFeedBackPool")).Prefab = highlight;
-			gestures.SetActive(true);
+			LevelBuilder.Gestures(false);
 
 			// Every Start has run, the card views' too.
 			EngineLoop.Frame(Frame);
 			EngineLoop.Frame(Frame);
 			return game;
-		}
-
-		// The powers' tables: rock projectiles for piercing and fire cards (with the fire's effect), their cooldown, their
-		// flight, the duration of a card by rarity.
-		static void PowerTables(PowerManager manager)
-		{
-			List<PowerManager.PowerEffectsMeshAssociation> meshes = new List<PowerManager.PowerEffectsMeshAssociation>();
-			foreach (PowerCard.EEffectType effect in new[] { PowerCard.EEffectType.PIERCING, PowerCard.EEffectType.FIRE })
-			{
-				PowerManager.PowerEffectsTypeMeshAssociation rock = new PowerManager.PowerEffectsTypeMeshAssociation();
-				LevelBuilder.Set(rock, "_type", PowerCard.EProjectileType.ROCK);
-				LevelBuilder.Set(rock, "_prefabMeshModel", Prefab("Rock", typeof(MeshFilter), typeof(MeshRenderer)));
-				PowerManager.PowerEffectsMeshAssociation byEffect = new PowerManager.PowerEffectsMeshAssociation();
-				LevelBuilder.Set(byEffect, "_effectType", effect);
-				LevelBuilder.Set(byEffect, "_prefabMeshEffectsType", new List<PowerManager.PowerEffectsTypeMeshAssociation> { rock });
-				meshes.Add(byEffect);
-			}
-			LevelBuilder.Set(manager, "_powerEffectsMeshes", meshes);
-			PowerManager.SimpleFxStrengthAssociation flames = new PowerManager.SimpleFxStrengthAssociation();
-			LevelBuilder.Set(flames, "_prefabFXModel", Prefab("Flames", typeof(SimpleFx)));
-			PowerManager.SimpleFXGameObjectsAssociation fire = new PowerManager.SimpleFXGameObjectsAssociation();
-			LevelBuilder.Set(fire, "_effectType", PowerCard.EEffectType.FIRE);
-			LevelBuilder.Set(fire, "_prefabFXModel", flames);
-			LevelBuilder.Set(manager, "_fxPrefabs", new List<PowerManager.SimpleFXGameObjectsAssociation> { fire });
-			LevelBuilder.Set(manager.Infos, "_projectileSpeed", 60f);
-
-			PowerManager.PowerTypeFloatAssociation cooldown = new PowerManager.PowerTypeFloatAssociation();
-			LevelBuilder.Set(cooldown, "_type", PowerCard.EProjectileType.ROCK);
-			LevelBuilder.Set(cooldown, "_value", RockCooldown);
-			LevelBuilder.Set(manager.Infos, "_powerCooldowns", new List<PowerManager.PowerTypeFloatAssociation> { cooldown });
-			List<PowerManager.PowerRarityFloatAssociation> durations = new List<PowerManager.PowerRarityFloatAssociation>();
-			foreach (PowerCard.ERarity rarity in new[] { PowerCard.ERarity.STANDARD_1, PowerCard.ERarity.STANDARD_2, PowerCard.ERarity.STANDARD_3, PowerCard.ERarity.ELITE })
-			{
-				PowerManager.PowerRarityFloatAssociation duration = new PowerManager.PowerRarityFloatAssociation();
-				LevelBuilder.Set(duration, "_rarity", rarity);
-				LevelBuilder.Set(duration, "_value", StandardDuration + 5f * (int)rarity);
-				durations.Add(duration);
-			}
-			LevelBuilder.Set(manager.Infos, "_powerDurationByRarity", durations);
-		}
-
-		// The passives' tables: a slow of strength 1 locks 2 turns, every time.
-		static void PassiveTables(PassiveCardManager manager)
-		{
-			PassiveCardManager.SlowStrengthAssociation slow = new PassiveCardManager.SlowStrengthAssociation();
-			LevelBuilder.Set(slow, "_strength", 1);
-			LevelBuilder.Set(slow, "_nbTurnsToLock", 2);
-			LevelBuilder.Set(slow, "_percentWeight", 100);
-			LevelBuilder.Set(manager, "_slow", new List<PassiveCardManager.SlowStrengthAssociation> { slow });
-		}
-
-		// The floating damage texts that characters write when hit.
-		static void FloatingTexts(AnimatedTextManager manager)
-		{
-			Type poolById = typeof(AnimatedTextManager).GetNestedType("PoolById", BindingFlags.NonPublic);
-			IList pools = (IList)LevelBuilder.Get(manager, "_textStyleControllerById");
-			foreach (string style in new[] { "HitNormalAnimation", "HitCritiqueAnimation" })
-			{
-				GameObject text = Prefab("FloatingText");
-				GameObject label = new GameObject("Label");
-				label.transform.parent = text.transform;
-				TextStyleController controller = LevelBuilder.Loaded(text.AddComponent<TextStyleController>());
-				LevelBuilder.Set(controller, "_degats", label.AddComponent<UILabel>());
-				LevelBuilder.Set(controller, "_animation", LevelBuilder.Loaded(text.AddComponent<SimpleFx>()));
-				CyclicPoolWrapper pool = new CyclicPoolWrapper();
-				((Pool)LevelBuilder.Get(pool, "_pool")).Prefab = text;
-				object entry = Activator.CreateInstance(poolById, true);
-				LevelBuilder.Set(entry, "_styleId", style);
-				LevelBuilder.Set(entry, "_pool", pool);
-				pools.Add(entry);
-			}
 		}
 
 		// The HUD prefab: the hand's four sockets (a button, a power view and a passive view each), the top card's views, the
@@ -545,157 +449,65 @@ namespace Valbezo.Tests
 			root.AddComponent<HUDInGameCardEffectManager>();
 			for (int i = 0; i < 4; i++)
 			{
-				HandButton button = Part(root, "HandButton" + i, typeof(BoxCollider)).AddComponent<HandButton>();
+				HandButton button = TestWorld.Child(root, "HandButton" + i, typeof(BoxCollider)).AddComponent<HandButton>();
 				LevelBuilder.Set(button, "_hudInGame", hud);
-				LevelBuilder.Set(button, "_selectionGlow", Part(button.gameObject, "Glow").AddComponent<UISprite>());
-				LevelBuilder.Set(button, "_emptySocketSprite", Part(button.gameObject, "EmptySocket").AddComponent<UISprite>());
+				LevelBuilder.Set(button, "_selectionGlow", TestWorld.Child(button.gameObject, "Glow").AddComponent<UISprite>());
+				LevelBuilder.Set(button, "_emptySocketSprite", TestWorld.Child(button.gameObject, "EmptySocket").AddComponent<UISprite>());
 				hud._handButtons[i] = button;
 				hud._powerCardViews[i] = PowerView(root, hud, "PowerCard" + i);
 				hud._passiveViews[i] = PassiveView(root, "PassiveCard" + i);
 			}
 			hud._powerControllerTop = PowerView(root, hud, "PowerTopCard");
 			hud._passiveControllerTop = PassiveView(root, "PassiveTopCard");
-			hud._cardFaceDownTop = Part(root, "FaceDownTop");
-			hud._cardFaceDownBottom = Part(root, "FaceDownBottom").AddComponent<UISprite>();
-			CardButtonHeap heap = Part(root, "Pile", typeof(BoxCollider)).AddComponent<CardButtonHeap>();
+			hud._cardFaceDownTop = TestWorld.Child(root, "FaceDownTop");
+			hud._cardFaceDownBottom = TestWorld.Child(root, "FaceDownBottom").AddComponent<UISprite>();
+			CardButtonHeap heap = TestWorld.Child(root, "Pile", typeof(BoxCollider)).AddComponent<CardButtonHeap>();
 			LevelBuilder.Set(heap, "_hudIngameController", hud);
-			LevelBuilder.Set(heap, "_highlight", Part(heap.gameObject, "Highlight").AddComponent<UISprite>());
+			LevelBuilder.Set(heap, "_highlight", TestWorld.Child(heap.gameObject, "Highlight").AddComponent<UISprite>());
 			hud._topCardButton = heap;
-			LevelBuilder.Set(hud, "_spriteTimerTopCard", Part(root, "PileTimer").AddComponent<UIFilledSprite>());
+			LevelBuilder.Set(hud, "_spriteTimerTopCard", TestWorld.Child(root, "PileTimer").AddComponent<UIFilledSprite>());
 			root.SetActive(true);
 			return hud;
 		}
 
 		static HUDPowerCardView PowerView(GameObject root, HUDInGameController hud, string name)
 		{
-			GameObject view = Part(root, name, typeof(SimpleFx));
+			GameObject view = TestWorld.Child(root, name, typeof(SimpleFx));
 			HUDPowerCardView card = view.AddComponent<HUDPowerCardView>();
 			foreach (string sprite in new[] { "_cardBackground", "_strength", "_strengthBackground", "_powerType" })
 			{
-				LevelBuilder.Set(card, sprite, Part(view, sprite).AddComponent<UISprite>());
+				LevelBuilder.Set(card, sprite, TestWorld.Child(view, sprite).AddComponent<UISprite>());
 			}
 			HUDPowerControllerView controller = LevelBuilder.Loaded(view.AddComponent<HUDPowerControllerView>());
 			foreach (string sprite in new[] { "_durationTimer", "_globalCountdown", "_feedbackBlocked" })
 			{
-				LevelBuilder.Set(controller, sprite, Part(view, sprite).AddComponent<UIFilledSprite>());
+				LevelBuilder.Set(controller, sprite, TestWorld.Child(view, sprite).AddComponent<UIFilledSprite>());
 			}
 			LevelBuilder.Set(controller, "_hudInGameController", hud);
-			Part(view, "Glow").AddComponent<TweenColor>();
+			TestWorld.Child(view, "Glow").AddComponent<TweenColor>();
 			view.SetActive(false);
 			return card;
 		}
 
 		static HUDPassiveCardView PassiveView(GameObject root, string name)
 		{
-			GameObject view = Part(root, name);
+			GameObject view = TestWorld.Child(root, name);
 			HUDPassiveCardView card = view.AddComponent<HUDPassiveCardView>();
 			foreach (string sprite in new[] { "_cardBackground", "_strength", "_strengthBackground", "_passiveType" })
 			{
-				LevelBuilder.Set(card, sprite, Part(view, sprite).AddComponent<UISprite>());
+				LevelBuilder.Set(card, sprite, TestWorld.Child(view, sprite).AddComponent<UISprite>());
 			}
-			LevelBuilder.Set(view.AddComponent<HUDPassiveControllerView>(), "_passiveFeedback", Part(view, "Feedback").AddComponent<SimpleFx>());
+			LevelBuilder.Set(view.AddComponent<HUDPassiveControllerView>(), "_passiveFeedback", TestWorld.Child(view, "Feedback").AddComponent<SimpleFx>());
 			view.SetActive(false);
 			return card;
 		}
 
-		static GameObject Part(GameObject parent, string name, params Type[] components)
+		sealed class Cards : PlayedLevel
 		{
-			GameObject part = new GameObject(name);
-			part.transform.parent = parent.transform;
-			foreach (Type type in components)
-			{
-				part.AddComponent(type);
-			}
-			return part;
-		}
-
-		// A prefab: an inactive object outside the level with those components.
-		static GameObject Prefab(string name, params Type[] components)
-		{
-			GameObject prefab = new GameObject(name);
-			prefab.SetActive(false);
-			foreach (Type type in components)
-			{
-				prefab.AddComponent(type);
-			}
-			return prefab;
-		}
-
-		/// <summary>
-		/// The engine's physics, which the stand-in does not simulate: an enabled trigger sphere of an area detection
-		/// (the rain's explosions) gets OnTriggerEnter from each enabled character collider that it overlaps.
-		/// </summary>
-		static readonly Action TriggerContacts = () =>
-		{
-			foreach (TriggersAreaDetection area in UnityEngine.Object.FindObjectsOfType(typeof(TriggersAreaDetection)))
-			{
-				SphereCollider sphere = area.GetComponent<SphereCollider>();
-				if (sphere == null || !sphere.enabled)
-				{
-					continue;
-				}
-				foreach (Character character in UnityEngine.Object.FindObjectsOfType(typeof(Character)))
-				{
-					if (!character.collider.enabled)
-					{
-						continue;
-					}
-					Bounds box = character.collider.bounds;
-					Vector3 c = sphere.bounds.center;
-					Vector3 closest = new Vector3(Mathf.Clamp(c.x, box.min.x, box.max.x), Mathf.Clamp(c.y, box.min.y, box.max.y), Mathf.Clamp(c.z, box.min.z, box.max.z));
-					if ((closest - c).magnitude <= sphere.bounds.extents.x)
-					{
-						area.SendMessage("OnTriggerEnter", character.collider);
-					}
-				}
-			}
-		};
-
-		sealed class Cards
-		{
-			public LevelBuilder Level;
 			public PlayerCardManager Collection;
 			public PlayerCardAutoSelection AutoSelection;
 			public DeckManager Deck;
 			public HUDInGameController Hud;
-			public Camera Camera;
-
-			public void Wait(float seconds)
-			{
-				Level.RunFrames(seconds);
-			}
-
-			public Vector2 ScreenPoint(Vector3 world)
-			{
-				Vector3 p = Camera.WorldToScreenPoint(world);
-				return new Vector2(p.x, p.y);
-			}
-
-			/// <summary>An enemy landed on the path's first cell.</summary>
-			public Character Enemy()
-			{
-				Character enemy = Level.SpawnEnemy();
-				Assert.NotNull(enemy);
-				Assert.True(Level.RunUntil(() => enemy.CurrentGridCell != null, 3f));
-				return enemy;
-			}
-
-			/// <summary>A finger down on that point of the ground for a frame, then up.</summary>
-			public void Tap(Vector3 world)
-			{
-				Input.SetMouse(ScreenPoint(world), true);
-				EngineLoop.Frame(Frame);
-				Input.SetMouse(ScreenPoint(world), false);
-				EngineLoop.Frame(Frame);
-			}
-
-			public void LongPress(Vector3 world, float seconds)
-			{
-				Input.SetMouse(ScreenPoint(world), true);
-				Wait(seconds);
-				Input.SetMouse(ScreenPoint(world), false);
-				EngineLoop.Frame(Frame);
-			}
 
 			/// <summary>The kills that powers report to missions, achievements and statistics.</summary>
 			public List<PowerKillEventData> Kills()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -9,6 +8,7 @@ using UnityEngine;
 using Valbezo;
 using Valbezo.Game;
 using Xunit;
+using static Valbezo.Tests.TestSetup;
 
 namespace Valbezo.Tests
 {
@@ -21,8 +21,7 @@ namespace Valbezo.Tests
 		public void Dispose()
 		{
 			Fresh();
-			SetStatic(typeof(ValbezoLocManager), "bForceLanguage", false);
-			SetStatic(typeof(ValbezoLocManager), "_locMap", null);
+			ResetLocalisation();
 		}
 
 		// ---------------------------------------------------------------- stages (J12)
@@ -346,7 +345,7 @@ namespace Valbezo.Tests
 		public void LoaderFetchesItsBundlesWhereTheBuildConfigSaysThenOpensTheFirstScene()
 		{
 			Fresh();
-			using (BundleServer server = new BundleServer(HttpStatusCode.OK))
+			using (TestWorld.LocalServer server = BundleServer(HttpStatusCode.OK))
 			{
 				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
 				Loader loader = NewLoader("levels");
@@ -365,7 +364,7 @@ namespace Valbezo.Tests
 		public void LoaderRetriesAFailedBundleAfterItsDelay()
 		{
 			Fresh();
-			using (BundleServer server = new BundleServer(HttpStatusCode.NotFound, HttpStatusCode.OK))
+			using (TestWorld.LocalServer server = BundleServer(HttpStatusCode.NotFound, HttpStatusCode.OK))
 			{
 				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
 				Loader loader = NewLoader("levels");
@@ -422,7 +421,7 @@ namespace Valbezo.Tests
 			Assert.False(new UserSettings().GetStoredValue(EEnvDict.Player, "consoleKey", out value));
 
 			Gui("Utils", "SetRandomValues");
-			string printed = Printed(() => Gui("Utils", "DisplayValues"));
+			string printed = TestWorld.Captured(() => Gui("Utils", "DisplayValues"), false);
 			Assert.Contains("vec (10.0, 15.0, 20.0)", printed);
 			Assert.Contains("booltest True", printed);
 
@@ -473,22 +472,6 @@ namespace Valbezo.Tests
 			List<string> grid = new List<string>(GUI.LastDrawnTexts);
 			grid.RemoveAll(t => Array.IndexOf(ConsoleControls, t) >= 0);
 			return grid;
-		}
-
-		static string Printed(Action action)
-		{
-			TextWriter previous = Console.Out;
-			StringWriter captured = new StringWriter();
-			Console.SetOut(captured);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(previous);
-			}
-			return captured.ToString();
 		}
 
 		static Loader NewLoader(string bundle)
@@ -605,97 +588,10 @@ namespace Valbezo.Tests
 			((IList)GetStatic(typeof(ValbezoGlobalTimeManager), "_TimerList")).Clear();
 		}
 
-		static FieldInfo Field(Type type, string name, BindingFlags flags)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f;
-				}
-			}
-			throw new MissingFieldException(type.Name, name);
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			Field(target.GetType(), field, BindingFlags.Instance).SetValue(target, value);
-		}
-
-		static object Get(object target, string field)
-		{
-			return Field(target.GetType(), field, BindingFlags.Instance).GetValue(target);
-		}
-
-		static void SetStatic(Type type, string field, object value)
-		{
-			Field(type, field, BindingFlags.Static).SetValue(null, value);
-		}
-
-		static object GetStatic(Type type, string field)
-		{
-			return Field(type, field, BindingFlags.Static).GetValue(null);
-		}
-
 		/// <summary>A download server on this machine: answers each request with the next status (the last one repeats) and records the paths asked for.</summary>
-		sealed class BundleServer : IDisposable
+		static TestWorld.LocalServer BundleServer(params HttpStatusCode[] answers)
 		{
-			readonly HttpListener _listener = new HttpListener();
-			readonly HttpStatusCode[] _answers;
-			public readonly List<string> Requests = new List<string>();
-			public readonly string BaseUrl;
-
-			public BundleServer(params HttpStatusCode[] answers)
-			{
-				_answers = answers;
-				int port = FreePort();
-				BaseUrl = "http://127.0.0.1:" + port + "/";
-				_listener.Prefixes.Add(BaseUrl);
-				_listener.Start();
-				new Thread(Serve) { IsBackground = true }.Start();
-			}
-
-			static int FreePort()
-			{
-				System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				return port;
-			}
-
-			void Serve()
-			{
-				try
-				{
-					while (_listener.IsListening)
-					{
-						HttpListenerContext context = _listener.GetContext();
-						int index;
-						lock (Requests)
-						{
-							Requests.Add(context.Request.RawUrl);
-							index = Math.Min(Requests.Count, _answers.Length) - 1;
-						}
-						context.Response.StatusCode = (int)_answers[index];
-						byte[] body = new byte[] { 1, 2, 3 };
-						context.Response.OutputStream.Write(body, 0, body.Length);
-						context.Response.Close();
-					}
-				}
-				catch (HttpListenerException)
-				{
-				}
-				catch (ObjectDisposedException)
-				{
-				}
-			}
-
-			public void Dispose()
-			{
-				_listener.Close();
-			}
+			return new TestWorld.LocalServer(new byte[] { 1, 2, 3 }, answers);
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 namespace Valbezo.Tests
 {
@@ -69,9 +70,8 @@ namespace Valbezo.Tests
 		{
 			EngineLoop.Reset();
 			TestSetup.DropDeadListeners();
-			ResetStatic(typeof(CavemenSingleton), "_instance");
-			ResetStatic(typeof(EventManagerCaveman), "_instance");
-			ResetStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
+			TestSetup.ClearInstances(typeof(CavemenSingleton), typeof(EventManagerCaveman));
+			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
 
 			LevelBuilder l = new LevelBuilder();
 			l.Root = new GameObject("Level");
@@ -172,15 +172,15 @@ namespace Valbezo.Tests
 			return character.CurrentGridCell == null ? -1 : PathCells.IndexOf(character.CurrentGridCell);
 		}
 
-		/// <summary>Sets a field as the inspector would (private serialized fields included).</summary>
+		/// <summary>Sets a field as the inspector would (private serialized fields included): TestSetup.Set, under the name the level's callers use.</summary>
 		public static void Set(object target, string field, object value)
 		{
-			FindField(target.GetType(), field).SetValue(target, value);
+			TestSetup.Set(target, field, value);
 		}
 
 		public static object Get(object target, string field)
 		{
-			return FindField(target.GetType(), field).GetValue(target);
+			return TestSetup.Get(target, field);
 		}
 
 		/// <summary>
@@ -192,6 +192,185 @@ namespace Valbezo.Tests
 			Fill(obj, 0);
 			return obj;
 		}
+
+		// ---- what the game scene and the level's prefabs add, as several tests build it ----
+
+		/// <summary>The powers' tables: rock projectiles for the cards of those effects (the fire's with its flames), the rock's cooldown.</summary>
+		public static void PowerTables(PowerManager manager, float rockCooldown, params PowerCard.EEffectType[] effects)
+		{
+			List<PowerManager.PowerEffectsMeshAssociation> meshes = new List<PowerManager.PowerEffectsMeshAssociation>();
+			foreach (PowerCard.EEffectType effect in effects)
+			{
+				PowerManager.PowerEffectsTypeMeshAssociation rock = new PowerManager.PowerEffectsTypeMeshAssociation();
+				Set(rock, "_type", PowerCard.EProjectileType.ROCK);
+				Set(rock, "_prefabMeshModel", TestWorld.Prefab("Rock", typeof(MeshFilter), typeof(MeshRenderer)));
+				PowerManager.PowerEffectsMeshAssociation byEffect = new PowerManager.PowerEffectsMeshAssociation();
+				Set(byEffect, "_effectType", effect);
+				Set(byEffect, "_prefabMeshEffectsType", new List<PowerManager.PowerEffectsTypeMeshAssociation> { rock });
+				meshes.Add(byEffect);
+			}
+			Set(manager, "_powerEffectsMeshes", meshes);
+
+			PowerManager.SimpleFxStrengthAssociation flames = new PowerManager.SimpleFxStrengthAssociation();
+			Set(flames, "_prefabFXModel", TestWorld.Prefab("Flames", typeof(SimpleFx)));
+			PowerManager.SimpleFXGameObjectsAssociation fire = new PowerManager.SimpleFXGameObjectsAssociation();
+			Set(fire, "_effectType", PowerCard.EEffectType.FIRE);
+			Set(fire, "_prefabFXModel", flames);
+			Set(manager, "_fxPrefabs", new List<PowerManager.SimpleFXGameObjectsAssociation> { fire });
+
+			PowerManager.PowerTypeFloatAssociation cooldown = new PowerManager.PowerTypeFloatAssociation();
+			Set(cooldown, "_type", PowerCard.EProjectileType.ROCK);
+			Set(cooldown, "_value", rockCooldown);
+			Set(manager.Infos, "_powerCooldowns", new List<PowerManager.PowerTypeFloatAssociation> { cooldown });
+		}
+
+		/// <summary>The projectiles' speed, and the duration of a card of each of those rarities.</summary>
+		public static void PowerFlight(PowerManager manager, float projectileSpeed, Func<PowerCard.ERarity, float> duration, IEnumerable<PowerCard.ERarity> rarities)
+		{
+			Set(manager.Infos, "_projectileSpeed", projectileSpeed);
+			List<PowerManager.PowerRarityFloatAssociation> durations = new List<PowerManager.PowerRarityFloatAssociation>();
+			foreach (PowerCard.ERarity rarity in rarities)
+			{
+				PowerManager.PowerRarityFloatAssociation entry = new PowerManager.PowerRarityFloatAssociation();
+				Set(entry, "_rarity", rarity);
+				Set(entry, "_value", duration(rarity));
+				durations.Add(entry);
+			}
+			Set(manager.Infos, "_powerDurationByRarity", durations);
+		}
+
+		/// <summary>The passives' table: a slow of strength 1 locks that many turns, every time.</summary>
+		public static void SlowTable(PassiveCardManager manager, int turnsToLock)
+		{
+			PassiveCardManager.SlowStrengthAssociation slow = new PassiveCardManager.SlowStrengthAssociation();
+			Set(slow, "_strength", 1);
+			Set(slow, "_nbTurnsToLock", turnsToLock);
+			Set(slow, "_percentWeight", 100);
+			Set(manager, "_slow", new List<PassiveCardManager.SlowStrengthAssociation> { slow });
+		}
+
+		/// <summary>The floating texts of those styles (hits, collected coins, mission progress...), each a label of that kind.</summary>
+		public static void FloatingTexts<TLabel>(AnimatedTextManager manager, params string[] styles) where TLabel : UILabel
+		{
+			Type poolById = typeof(AnimatedTextManager).GetNestedType("PoolById", BindingFlags.NonPublic);
+			System.Collections.IList pools = (System.Collections.IList)Get(manager, "_textStyleControllerById");
+			foreach (string style in styles)
+			{
+				GameObject text = TestWorld.Prefab("FloatingText");
+				TextStyleController controller = Loaded(text.AddComponent<TextStyleController>());
+				Set(controller, "_degats", TestWorld.Child(text, "Label").AddComponent<TLabel>());
+				Set(controller, "_animation", Loaded(text.AddComponent<SimpleFx>()));
+				CyclicPoolWrapper pool = new CyclicPoolWrapper();
+				((Pool)Get(pool, "_pool")).Prefab = text;
+				object entry = Activator.CreateInstance(poolById, true);
+				Set(entry, "_styleId", style);
+				Set(entry, "_pool", pool);
+				pools.Add(entry);
+			}
+		}
+
+		/// <summary>The rain of an area power, whose explosions are trigger spheres (see <see cref="TriggerContacts"/>).</summary>
+		public static ProjectilesRain Rain(GameObject powers)
+		{
+			ProjectilesRain rain = Loaded(powers.AddComponent<ProjectilesRain>());
+			((Pool)Get(rain, "_explosionDetectionPool")).Prefab = TestWorld.Prefab("Explosion", typeof(SphereCollider), typeof(TriggersAreaDetection));
+			return rain;
+		}
+
+		static readonly string[] LootPoolNames = { "_powerCardPool", "_passiveCardPool", "_foodTokenPool", "_longerPowerTokenPool",
+			"_stoneCoinsTokenPoolSmall", "_stoneCoinsTokenPoolMedium", "_stoneCoinsTokenPoolBig" };
+
+		/// <summary>The loot manager's pools: the prefab given for a pool, an empty prefab for the others.</summary>
+		public static void LootPools(InGameLootManager loot, Dictionary<string, GameObject> prefabs)
+		{
+			foreach (string pool in LootPoolNames)
+			{
+				GameObject prefab;
+				((Pool)Get(loot, pool)).Prefab = prefabs.TryGetValue(pool, out prefab) ? prefab : TestWorld.Prefab(pool);
+			}
+		}
+
+		/// <summary>A prefab of loot lying on the ground: a collider on the layer that the cursor looks for, and its controller.</summary>
+		public static GameObject Lootable<T>(string name) where T : Component
+		{
+			GameObject prefab = TestWorld.Prefab(name, typeof(BoxCollider));
+			prefab.layer = LayerMask.NameToLayer("Lootable");
+			Loaded(prefab.AddComponent<T>());
+			return prefab;
+		}
+
+		/// <summary>Loot tables of the level that always drop what the asset gives.</summary>
+		public static LootTableSet Drops(GameObject level, LootItemGen drop)
+		{
+			LootTableSet tables = TestWorld.Child(level, "LootTables").AddComponent<LootTableSet>();
+			Set(tables, "_lootTableList", new List<LootTable> { new LootTable(new List<LootTable.LootTableEntry> { new LootTable.LootTableEntry(drop, 1f) }, 0f, 1) });
+			return tables;
+		}
+
+		/// <summary>The game camera over the level's middle column, that far along it, looking down at that angle.</summary>
+		public static Camera GameCamera(float z, float pitch, bool active = true)
+		{
+			GameObject camera = new GameObject("GameCamera");
+			if (!active)
+			{
+				camera.SetActive(false);
+			}
+			camera.transform.position = new Vector3(1.5f, 30f, z);
+			camera.transform.rotation = Quaternion.Euler(pitch, 0f, 0f);
+			return camera.AddComponent<Camera>();
+		}
+
+		/// <summary>The power gestures: a tap fires a local power, a long press an area one (with its highlight of the cells), two fingers slid down a global one if asked.</summary>
+		public static GameObject Gestures(bool doubleSlideDown)
+		{
+			GameObject gestures = new GameObject("Gestures");
+			gestures.SetActive(false);
+			Set(Loaded(gestures.AddComponent<TapGesture>()), "LinkedPowerType", PowerController.EPowerType.E_LOCAL);
+			if (doubleSlideDown)
+			{
+				Set(Loaded(gestures.AddComponent<DoubleSlideDownGesture>()), "LinkedPowerType", PowerController.EPowerType.E_GLOBAL);
+			}
+			LongPressGesture longPress = Loaded(gestures.AddComponent<LongPressGesture>());
+			Set(longPress, "LinkedPowerType", PowerController.EPowerType.E_AREA);
+			Set(longPress, "CircleRadiusIncreasingSpeed", new float[] { 2f, 2f, 0.5f, 0.5f });
+			Set(longPress, "_nbBulletRain", new int[] { 150, 200, 250 });
+			GameObject highlight = TestWorld.Prefab("HexHighlight", typeof(MeshRenderer));
+			highlight.GetComponent<MeshRenderer>().material = new Material(new Shader());
+			((Pool)Get(Loaded(gestures.GetComponent<LongPressFeedback>()), "_meshFeedBackPool")).Prefab = highlight;
+			gestures.SetActive(true);
+			return gestures;
+		}
+
+		/// <summary>
+		/// The engine's physics, which the stand-in does not simulate: an enabled trigger sphere of an area detection
+		/// (the rain's explosions) gets OnTriggerEnter from each enabled character collider that it overlaps.
+		/// For EngineLoop.AfterUpdate.
+		/// </summary>
+		public static readonly Action TriggerContacts = () =>
+		{
+			foreach (TriggersAreaDetection area in UnityEngine.Object.FindObjectsOfType(typeof(TriggersAreaDetection)))
+			{
+				SphereCollider sphere = area.GetComponent<SphereCollider>();
+				if (sphere == null || !sphere.enabled)
+				{
+					continue;
+				}
+				foreach (Character character in UnityEngine.Object.FindObjectsOfType(typeof(Character)))
+				{
+					if (!character.collider.enabled)
+					{
+						continue;
+					}
+					Bounds box = character.collider.bounds;
+					Vector3 c = sphere.bounds.center;
+					Vector3 closest = new Vector3(Mathf.Clamp(c.x, box.min.x, box.max.x), Mathf.Clamp(c.y, box.min.y, box.max.y), Mathf.Clamp(c.z, box.min.z, box.max.z));
+					if ((closest - c).magnitude <= sphere.bounds.extents.x)
+					{
+						area.SendMessage("OnTriggerEnter", character.collider);
+					}
+				}
+			}
+		};
 
 		// ---- the parts ----
 
@@ -309,8 +488,7 @@ namespace Valbezo.Tests
 
 		static GameObject Child(GameObject parent, string name, Vector3 position)
 		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
+			GameObject go = TestWorld.Child(parent, name);
 			go.transform.position = position;
 			return go;
 		}
@@ -318,25 +496,6 @@ namespace Valbezo.Tests
 		static T Add<T>(GameObject go) where T : Component
 		{
 			return Loaded(go.AddComponent<T>());
-		}
-
-		static void ResetStatic(Type type, string field)
-		{
-			FieldInfo f = type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic);
-			f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		}
-
-		static FieldInfo FindField(Type type, string name)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f;
-				}
-			}
-			throw new MissingFieldException(type.Name, name);
 		}
 
 		static void Fill(object obj, int depth)
@@ -391,6 +550,51 @@ namespace Valbezo.Tests
 		{
 			return type.IsClass && !type.IsAbstract && !type.IsArray && type != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(type)
 				&& type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly;
+		}
+	}
+
+	/// <summary>A level that the player plays through the game camera: frames, a finger on the ground, the enemies that come.</summary>
+	public class PlayedLevel
+	{
+		public LevelBuilder Level;
+		public Camera Camera;
+
+		public void Wait(float seconds)
+		{
+			Level.RunFrames(seconds);
+		}
+
+		public Vector2 ScreenPoint(Vector3 world)
+		{
+			Vector3 p = Camera.WorldToScreenPoint(world);
+			return new Vector2(p.x, p.y);
+		}
+
+		/// <summary>A finger down on that point of the ground for a frame, then up.</summary>
+		public void Tap(Vector3 world)
+		{
+			Input.SetMouse(ScreenPoint(world), true);
+			EngineLoop.Frame(LevelBuilder.FrameSeconds);
+			Input.SetMouse(ScreenPoint(world), false);
+			EngineLoop.Frame(LevelBuilder.FrameSeconds);
+		}
+
+		/// <summary>A finger held on that point of the ground for that long, then lifted.</summary>
+		public void LongPress(Vector3 world, float seconds)
+		{
+			Input.SetMouse(ScreenPoint(world), true);
+			Wait(seconds);
+			Input.SetMouse(ScreenPoint(world), false);
+			EngineLoop.Frame(LevelBuilder.FrameSeconds);
+		}
+
+		/// <summary>A new enemy, landed on the path's first cell.</summary>
+		public Character Enemy()
+		{
+			Character enemy = Level.SpawnEnemy();
+			Assert.NotNull(enemy);
+			Assert.True(Level.RunUntil(() => enemy.CurrentGridCell != null, 3f));
+			return enemy;
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -23,7 +22,7 @@ namespace Valbezo.Tests
 			for (int i = 0; i < 3; i++)
 			{
 				Character enemy = game.Enemy();
-				Assert.True(game.Tap(enemy.transform.position));
+				Assert.True(game.FireAt(enemy.transform.position));
 				Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
 				Assert.Equal(i + 1, fire.BeatCount);
 			}
@@ -51,7 +50,7 @@ namespace Valbezo.Tests
 				int money = Valbezo.Shop.Instance.GetCurrentMoney(0);
 				int achievementCoins = game.Achievements.TotalCoinCollected;
 				Character enemy = game.Enemy();
-				Assert.True(game.Tap(enemy.transform.position));
+				Assert.True(game.FireAt(enemy.transform.position));
 				Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
 				game.Level.RunFrames(1f);
 
@@ -79,10 +78,10 @@ namespace Valbezo.Tests
 		public void StatDatabaseFileGivesTheValuesItsGeneratorsDraw()
 		{
 			Reset();
-			StoneCoinsTokenGen heap = Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
+			StoneCoinsTokenGen heap = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
 			Assert.Equal(10, ((StoneCoinsToken)heap.Generate()).StoneCoins);
 
-			PowerCardGen cards = Gen<PowerCardGen>(
+			PowerCardGen cards = TestWorld.Gen<PowerCardGen>(
 				"rarity", "00000000-0000-4000-8000-000000000101", "projectileType", "00000000-0000-4000-8000-000000000102",
 				"effectType", "00000000-0000-4000-8000-000000000103", "strength", "00000000-0000-4000-8000-000000000104",
 				"damage", "00000000-0000-4000-8000-000000000105", "cooldownGlobal", "00000000-0000-4000-8000-000000000106",
@@ -222,41 +221,31 @@ namespace Valbezo.Tests
 				LevelBuilder.Set(l.Missions, "_missionNameToLoad", new List<string> { "Mission_Easy_Fire3", "Mission_Easy_Coins50" });
 				if (coinsLoot)
 				{
-					LootTableSet tables = new GameObject("LootTables").AddComponent<LootTableSet>();
-					tables.transform.parent = l.Root.transform;
-					LootItemGen coins = Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
-					LevelBuilder.Set(tables, "_lootTableList", new List<LootTable> { new LootTable(new List<LootTable.LootTableEntry> { new LootTable.LootTableEntry(coins, 1f) }, 0f, 1) });
-					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", tables);
+					LootItemGen coins = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
+					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, coins));
 				}
 			});
-			ClearStatic(typeof(InGameCursor), "_instance");
+			TestSetup.ClearStatic(typeof(InGameCursor), "_instance");
 
 			GameObject powers = new GameObject("Powers");
 			powers.SetActive(false);
-			PowerTables(LevelBuilder.Loaded(powers.AddComponent<PowerManager>()));
-			FloatingTexts(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()));
-			InGameLootManager loot = LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>());
-			GameObject coinsToken = Prefab("StoneCoins", typeof(BoxCollider));
-			coinsToken.layer = LayerMask.NameToLayer("Lootable");
-			LevelBuilder.Loaded(coinsToken.AddComponent<LootableStoneCoinsTokenController>());
-			foreach (string pool in new[] { "_stoneCoinsTokenPoolSmall", "_stoneCoinsTokenPoolMedium", "_stoneCoinsTokenPoolBig" })
+			// The powers' tables: a rock projectile for fire cards, with no cooldown.
+			LevelBuilder.PowerTables(LevelBuilder.Loaded(powers.AddComponent<PowerManager>()), 0f, PowerCard.EEffectType.FIRE);
+			// The floating texts that hits, collected coins and mission progress write.
+			LevelBuilder.FloatingTexts<UILabel>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()),
+				"HitNormalAnimation", "HitCritiqueAnimation", "LootMoneyFeedback", "MissionProgressFeedback");
+			GameObject coinsToken = LevelBuilder.Lootable<LootableStoneCoinsTokenController>("StoneCoins");
+			LevelBuilder.LootPools(LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>()), new Dictionary<string, GameObject>
 			{
-				((Pool)LevelBuilder.Get(loot, pool)).Prefab = coinsToken;
-			}
-			foreach (string pool in new[] { "_powerCardPool", "_passiveCardPool", "_foodTokenPool", "_longerPowerTokenPool" })
-			{
-				((Pool)LevelBuilder.Get(loot, pool)).Prefab = Prefab(pool);
-			}
+				{ "_stoneCoinsTokenPoolSmall", coinsToken }, { "_stoneCoinsTokenPoolMedium", coinsToken }, { "_stoneCoinsTokenPoolBig", coinsToken },
+			});
 			game.Coins = LevelBuilder.Loaded(powers.AddComponent<StoneCoinsTokenManager>());
 			LevelBuilder.Set(game.Coins, "_tokenSettings", new List<float> { 1f, 2f });
 			LevelBuilder.Set(game.Coins, "_lootTokenFromLevel0", true);
 			powers.SetActive(true);
 
-			GameObject camera = new GameObject("GameCamera");
-			camera.transform.position = new Vector3(1.5f, 30f, 2f * LevelBuilder.CellHeight);
-			camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-			game.Camera = camera.AddComponent<Camera>();
-			camera.AddComponent<CameraController>().enabled = false;
+			game.Camera = LevelBuilder.GameCamera(2f * LevelBuilder.CellHeight, 90f);
+			game.Camera.gameObject.AddComponent<CameraController>().enabled = false;
 			InGameCursor.Instance.Init(game.Camera);
 
 			game.Achievements = new GameObject("Achievements").AddComponent<AchievementManager>();
@@ -272,64 +261,6 @@ namespace Valbezo.Tests
 			return game;
 		}
 
-		// The powers' tables: a rock projectile for fire cards, with no cooldown.
-		static void PowerTables(PowerManager manager)
-		{
-			PowerManager.PowerEffectsTypeMeshAssociation rock = new PowerManager.PowerEffectsTypeMeshAssociation();
-			LevelBuilder.Set(rock, "_type", PowerCard.EProjectileType.ROCK);
-			LevelBuilder.Set(rock, "_prefabMeshModel", Prefab("Rock", typeof(MeshFilter), typeof(MeshRenderer)));
-			PowerManager.PowerEffectsMeshAssociation fire = new PowerManager.PowerEffectsMeshAssociation();
-			LevelBuilder.Set(fire, "_effectType", PowerCard.EEffectType.FIRE);
-			LevelBuilder.Set(fire, "_prefabMeshEffectsType", new List<PowerManager.PowerEffectsTypeMeshAssociation> { rock });
-			LevelBuilder.Set(manager, "_powerEffectsMeshes", new List<PowerManager.PowerEffectsMeshAssociation> { fire });
-
-			PowerManager.SimpleFxStrengthAssociation flames = new PowerManager.SimpleFxStrengthAssociation();
-			LevelBuilder.Set(flames, "_prefabFXModel", Prefab("Flames", typeof(SimpleFx)));
-			PowerManager.SimpleFXGameObjectsAssociation fireFx = new PowerManager.SimpleFXGameObjectsAssociation();
-			LevelBuilder.Set(fireFx, "_effectType", PowerCard.EEffectType.FIRE);
-			LevelBuilder.Set(fireFx, "_prefabFXModel", flames);
-			LevelBuilder.Set(manager, "_fxPrefabs", new List<PowerManager.SimpleFXGameObjectsAssociation> { fireFx });
-
-			PowerManager.PowerTypeFloatAssociation cooldown = new PowerManager.PowerTypeFloatAssociation();
-			LevelBuilder.Set(cooldown, "_type", PowerCard.EProjectileType.ROCK);
-			LevelBuilder.Set(cooldown, "_value", 0f);
-			LevelBuilder.Set(manager.Infos, "_powerCooldowns", new List<PowerManager.PowerTypeFloatAssociation> { cooldown });
-		}
-
-		// The floating texts that hits, collected coins and mission progress write.
-		static void FloatingTexts(AnimatedTextManager manager)
-		{
-			Type poolById = typeof(AnimatedTextManager).GetNestedType("PoolById", BindingFlags.NonPublic);
-			System.Collections.IList pools = (System.Collections.IList)LevelBuilder.Get(manager, "_textStyleControllerById");
-			foreach (string style in new[] { "HitNormalAnimation", "HitCritiqueAnimation", "LootMoneyFeedback", "MissionProgressFeedback" })
-			{
-				GameObject text = Prefab("FloatingText");
-				GameObject label = new GameObject("Label");
-				label.transform.parent = text.transform;
-				TextStyleController controller = LevelBuilder.Loaded(text.AddComponent<TextStyleController>());
-				LevelBuilder.Set(controller, "_degats", label.AddComponent<UILabel>());
-				LevelBuilder.Set(controller, "_animation", LevelBuilder.Loaded(text.AddComponent<SimpleFx>()));
-				CyclicPoolWrapper pool = new CyclicPoolWrapper();
-				((Pool)LevelBuilder.Get(pool, "_pool")).Prefab = text;
-				object entry = Activator.CreateInstance(poolById, true);
-				LevelBuilder.Set(entry, "_styleId", style);
-				LevelBuilder.Set(entry, "_pool", pool);
-				pools.Add(entry);
-			}
-		}
-
-		// A prefab: an inactive object outside the level with those components.
-		static GameObject Prefab(string name, params Type[] components)
-		{
-			GameObject prefab = new GameObject(name);
-			prefab.SetActive(false);
-			foreach (Type type in components)
-			{
-				prefab.AddComponent(type);
-			}
-			return prefab;
-		}
-
 		static int Stored(EEnvDict env, string key)
 		{
 			int value;
@@ -337,62 +268,25 @@ namespace Valbezo.Tests
 			return value;
 		}
 
-		sealed class Game
+		sealed class Game : PlayedLevel
 		{
-			public LevelBuilder Level;
-			public Camera Camera;
 			public PowerController Fire;
 			public StoneCoinsTokenManager Coins;
 			public AchievementManager Achievements;
 			public ScoreManager Score;
 
-			public Vector2 ScreenPoint(Vector3 world)
-			{
-				Vector3 p = Camera.WorldToScreenPoint(world);
-				return new Vector2(p.x, p.y);
-			}
-
 			/// <summary>A tap with the fire card selected: the cursor finds what is under the finger, and the power goes there.</summary>
-			public bool Tap(Vector3 world)
+			public bool FireAt(Vector3 world)
 			{
 				InGameCursor.Instance.ComputeInGameTarget(ScreenPoint(world));
 				return Fire.Start(PowerController.EPowerType.E_LOCAL, ScreenPoint(world));
-			}
-
-			/// <summary>An enemy landed on the path's first cell.</summary>
-			public Character Enemy()
-			{
-				Character enemy = Level.SpawnEnemy();
-				Assert.NotNull(enemy);
-				Assert.True(Level.RunUntil(() => enemy.CurrentGridCell != null, 3f));
-				return enemy;
 			}
 		}
 
 		static void Reset()
 		{
 			EngineLoop.Reset();
-			ClearStatic(typeof(CavemenSingleton), "_instance");
-			ClearStatic(typeof(EventManagerCaveman), "_instance");
-			ClearStatic(typeof(StatDatabase), "_instance");
-		}
-
-		static void ClearStatic(Type type, string field)
-		{
-			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-
-		// A generator asset: its serialized stat names and Guids, loaded as the engine does on enable.
-		static T Gen<T>(params string[] namesAndGuids) where T : StatItemGen, new()
-		{
-			T gen = new T();
-			for (int i = 0; i < namesAndGuids.Length; i += 2)
-			{
-				gen.Names.Add(namesAndGuids[i]);
-				gen.Guids.Add(namesAndGuids[i + 1]);
-			}
-			gen.LoadAllStats();
-			return gen;
+			TestSetup.ClearInstances(typeof(CavemenSingleton), typeof(EventManagerCaveman), typeof(StatDatabase));
 		}
 
 		// The scene's MissionManager with its list of mission files, then the missions of a game drawn.

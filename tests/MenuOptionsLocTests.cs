@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Valbezo;
 using Valbezo.Game;
 using Xunit;
+using static Valbezo.Tests.TestSetup;
 
 namespace Valbezo.Tests
 {
@@ -67,14 +67,14 @@ namespace Valbezo.Tests
 			Assert.True(keys.Count > 100);
 			foreach (ValbezoLocManager.AvailableLanguages lang in Enum.GetValues(typeof(ValbezoLocManager.AvailableLanguages)))
 			{
-				string log = Captured(() =>
+				string log = TestWorld.Captured(() =>
 				{
 					ValbezoLocManager.ForceCurrentLanguage(lang, true);
 					foreach (string key in keys)
 					{
 						ValbezoLocManager.GetLocalisation(key);
 					}
-				});
+				}, true);
 				Assert.DoesNotContain("NOT FOUND", log);
 				Assert.DoesNotContain("Could not", log);
 			}
@@ -86,7 +86,7 @@ namespace Valbezo.Tests
 		public void LogCategoriesFilterMessagesByTheLevelOfTheirTag()
 		{
 			Reset(SystemLanguage.English);
-			string log = Captured(() =>
+			string log = TestWorld.Captured(() =>
 			{
 				ValbezoDebug.LogWarning("[Chartboost] warning of an ad network");
 				ValbezoDebug.LogError("[Chartboost] error of an ad network");
@@ -94,7 +94,7 @@ namespace Valbezo.Tests
 				ValbezoDebug.LogWarning("[Loc] warning of localisation");
 				ValbezoDebug.LogWarning("[NoSuchTag] warning without category");
 				ValbezoDebug.Log("[Loc] plain message");
-			});
+			}, true);
 			Assert.DoesNotContain("warning of an ad network", log);
 			Assert.Contains("error of an ad network", log);
 			Assert.DoesNotContain("without its own level", log);
@@ -109,11 +109,10 @@ namespace Valbezo.Tests
 		public void CreditsAreReadFromTheirFileAndScrollUp()
 		{
 			Reset(SystemLanguage.English);
-			GameObject root = new GameObject("UI Root");
-			root.AddComponent<UIRoot>();
-			GameObject screen = Child(root, "Credits");
+			GameObject root = TestWorld.UiRoot();
+			GameObject screen = TestWorld.Child(root, "Credits");
 			screen.AddComponent<UIPanel>();
-			UIPanel scroll = Child(screen, "Scroll").AddComponent<UIPanel>();
+			UIPanel scroll = TestWorld.Child(screen, "Scroll").AddComponent<UIPanel>();
 			CreditsMenu credits = screen.AddComponent<CreditsMenu>();
 			Set(credits, "_creditsPanel", scroll);
 
@@ -228,26 +227,6 @@ namespace Valbezo.Tests
 
 		// ---- helpers ----
 
-		// What the engine's logger writes while the action runs.
-		static string Captured(Action action)
-		{
-			TextWriter output = Console.Out;
-			TextWriter error = Console.Error;
-			StringWriter writer = new StringWriter();
-			Console.SetOut(writer);
-			Console.SetError(writer);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(output);
-				Console.SetError(error);
-			}
-			return writer.ToString();
-		}
-
 		class Menu
 		{
 			public UIPanel Main;
@@ -267,13 +246,10 @@ namespace Valbezo.Tests
 		static Menu BuildMenu()
 		{
 			Menu menu = new Menu();
-			GameObject root = new GameObject("UI Root");
-			root.AddComponent<UIRoot>();
+			GameObject root = TestWorld.UiRoot();
 			GameObject nav = new GameObject("NavigationManager");
 			nav.AddComponent<NavigationManager>();
-			GameObject camera = Child(nav, "Camera");
-			camera.AddComponent<Camera>();
-			camera.AddComponent<UICamera>();
+			GameObject camera = TestWorld.Child(nav, "Camera", typeof(Camera), typeof(UICamera));
 			menu.MenuMusicSource = camera.AddComponent<AudioSource>();
 
 			new GameObject("InterstitialManager").AddComponent<InterstitialManager>();
@@ -291,18 +267,18 @@ namespace Valbezo.Tests
 			Set(menu.Audio, "_audioConfig", new List<AudioConfiguration>());
 			sounds.SetActive(true);
 
-			GameObject main = Child(root, "MainMenu");
+			GameObject main = TestWorld.Child(root, "MainMenu");
 			main.SetActive(false);
 			menu.Main = main.AddComponent<UIPanel>();
 			MainMenuCavemenScreen mainScreen = main.AddComponent<MainMenuCavemenScreen>();
-			menu.Options = Child(root, "Options").AddComponent<UIPanel>();
+			menu.Options = TestWorld.Child(root, "Options").AddComponent<UIPanel>();
 			menu.Options.gameObject.SetActive(false);
 			OptionsScreenEvents options = menu.Options.gameObject.AddComponent<OptionsScreenEvents>();
 			menu.MusicSlider = Slider(menu.Options, "Music", "OnSliderMusicChange");
 			menu.SoundSlider = Slider(menu.Options, "Sound", "OnSliderSoundChange");
 			menu.QualitySlider = Slider(menu.Options, "Quality", "OnSliderQualityChange");
-			menu.QualityText = Child(menu.Options.gameObject, "QualityText").AddComponent<UILabelValbezo>();
-			menu.HudText = Child(menu.Options.gameObject, "HudText").AddComponent<UILabelValbezo>();
+			menu.QualityText = TestWorld.Child(menu.Options.gameObject, "QualityText").AddComponent<UILabelValbezo>();
+			menu.HudText = TestWorld.Child(menu.Options.gameObject, "HudText").AddComponent<UILabelValbezo>();
 			Set(options, "_mainMenu", menu.Main);
 			Set(options, "_optionsMenu", menu.Options);
 			Set(options, "MusicSlide", menu.MusicSlider);
@@ -311,13 +287,13 @@ namespace Valbezo.Tests
 			Set(options, "_QualityText", menu.QualityText);
 			Set(options, "HUDOrientControlText", menu.HudText);
 			Set(options, "_sliderContainerQuality", menu.QualitySlider.gameObject);
-			Set(options, "_musicOffSprite", Child(menu.Options.gameObject, "MusicOff").AddComponent<UISprite>());
-			Set(options, "_soundOffSprite", Child(menu.Options.gameObject, "SoundOff").AddComponent<UISprite>());
+			Set(options, "_musicOffSprite", TestWorld.Child(menu.Options.gameObject, "MusicOff").AddComponent<UISprite>());
+			Set(options, "_soundOffSprite", TestWorld.Child(menu.Options.gameObject, "SoundOff").AddComponent<UISprite>());
 			Set(mainScreen, "_optionsMenu", menu.Options);
-			Set(mainScreen, "_money", Child(main, "Money").AddComponent<UILabel>());
-			Set(mainScreen, "_bestScore", Child(main, "BestScore").AddComponent<UILabel>());
-			Set(mainScreen, "_shopButton", Child(main, "Shop"));
-			Set(mainScreen, "_leaveButton", Child(main, "Leave"));
+			Set(mainScreen, "_money", TestWorld.Child(main, "Money").AddComponent<UILabel>());
+			Set(mainScreen, "_bestScore", TestWorld.Child(main, "BestScore").AddComponent<UILabel>());
+			Set(mainScreen, "_shopButton", TestWorld.Child(main, "Shop"));
+			Set(mainScreen, "_leaveButton", TestWorld.Child(main, "Leave"));
 			main.SetActive(true);
 			mainScreen.EnableMenu(true);
 			return menu;
@@ -325,17 +301,10 @@ namespace Valbezo.Tests
 
 		static UISlider Slider(UIPanel screen, string name, string function)
 		{
-			UISlider slider = Child(screen.gameObject, name).AddComponent<UISlider>();
+			UISlider slider = TestWorld.Child(screen.gameObject, name).AddComponent<UISlider>();
 			slider.eventReceiver = screen.gameObject;
 			slider.functionName = function;
 			return slider;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
 		}
 
 		static void Frames(float seconds)
@@ -351,25 +320,8 @@ namespace Valbezo.Tests
 		{
 			EngineLoop.Reset();
 			Application.systemLanguage = language;
-			SetStatic(typeof(ValbezoLocManager), "_locMap", null);
-			SetStatic(typeof(ValbezoLocManager), "bForceLanguage", false);
-			SetStatic(typeof(UserSettings), "_instance", null);
-			SetStatic(typeof(QualityConfigSystem), "_instance", null);
-		}
-
-		static void Set(object target, string name, object value)
-		{
-			FieldInfo field = null;
-			for (Type t = target.GetType(); field == null && t != null; t = t.BaseType)
-			{
-				field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			}
-			field.SetValue(target, value);
-		}
-
-		static void SetStatic(Type type, string name, object value)
-		{
-			type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+			ResetLocalisation();
+			ClearInstances(typeof(UserSettings), typeof(QualityConfigSystem));
 		}
 	}
 }

@@ -1,10 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
+using static Valbezo.Tests.TestSetup;
 
 namespace Valbezo.Tests
 {
@@ -158,7 +157,7 @@ namespace Valbezo.Tests
 		{
 			Fresh();
 			Ads.Instance.InitAllAds();
-			AbstractValbezoPopup help = Prefab("FreeCoinsHelp").AddComponent<AbstractValbezoPopup>();
+			AbstractValbezoPopup help = TestWorld.Prefab("FreeCoinsHelp").AddComponent<AbstractValbezoPopup>();
 			GameObject button = Button("FreeCoins", new GameObject("Shop"), null, "OnWatchVideoClick");
 			Set(button.AddComponent<WatchVideo>(), "_tutoFree", help);
 
@@ -214,7 +213,7 @@ namespace Valbezo.Tests
 		public void RatePopupYesOpensTheStorePageOfTheBuildConfigAndIsRemembered()
 		{
 			Fresh();
-			GameObject root = Prefab("RateThisAppPopup");
+			GameObject root = TestWorld.Prefab("RateThisAppPopup");
 			root.AddComponent<RateThisAppPopup>();
 			Button("Yes", root, root, "OnClickYes");
 			Button("No", root, root, "OnClickNo");
@@ -241,13 +240,13 @@ namespace Valbezo.Tests
 			screen.AddComponent<UIPanel>();
 			foreach (string page in new[] { "GARTARO", "Valbezo" })
 			{
-				Obj("Label_Amount" + page, screen).AddComponent<UILabel>();
-				Obj("Label_Free" + page, screen).AddComponent<UILabel>();
-				Obj("Sprite_Coins" + page, screen).AddComponent<UISprite>();
-				Obj("Sprite_Container" + page, screen).AddComponent<UISprite>();
+				TestWorld.Child(screen, "Label_Amount" + page).AddComponent<UILabel>();
+				TestWorld.Child(screen, "Label_Free" + page).AddComponent<UILabel>();
+				TestWorld.Child(screen, "Sprite_Coins" + page).AddComponent<UISprite>();
+				TestWorld.Child(screen, "Sprite_Container" + page).AddComponent<UISprite>();
 				Button("Like" + page, screen, screen, "On" + page + "LikeClick");
 			}
-			Obj("Label", Button("Button_Connect", screen, screen, "OnConnectClick")).AddComponent<UILabelValbezo>();
+			TestWorld.Child(Button("Button_Connect", screen, screen, "OnConnectClick"), "Label").AddComponent<UILabelValbezo>();
 			screen.AddComponent<FacebookCavemenScreen>();
 			screen.SetActive(true);
 			EngineLoop.Frame(FrameTime);
@@ -274,9 +273,9 @@ namespace Valbezo.Tests
 		{
 			Fresh();
 			// The reader is the game-services driver itself: UserGameCenter takes it as such.
-			object reader = GetField(UserGameCenter.Instance, "_rankingReader");
+			object reader = Get(UserGameCenter.Instance, "_rankingReader");
 			Assert.IsType<UserGameCenterGooglePlayServiceAndroid>(reader);
-			Assert.Same(reader, GetField(UserGameCenter.Instance, "_achievementReader"));
+			Assert.Same(reader, Get(UserGameCenter.Instance, "_achievementReader"));
 
 			Type rankings = typeof(UserGameCenter).Assembly.GetType("Valbezo.IUserRankingReader");
 			EUserGameCenterResult answered = EUserGameCenterResult.None;
@@ -328,38 +327,19 @@ namespace Valbezo.Tests
 		// ---------------------------------------------------------------- helpers
 
 		const float FrameTime = 1f / 30f;
-		static GameObject s_Prefabs;
 
 		/// <summary>A new player in an empty world, with the popup anchor of the UI; every singleton these jobs use rebuilt on next use.</summary>
 		static void Fresh()
 		{
-			EngineLoop.Reset();
-			for (int i = 0; PlayerPrefs.HasKey(i == 0 ? "MainSave" : "MainSave" + i); i++)
-			{
-				PlayerPrefs.DeleteKey(i == 0 ? "MainSave" : "MainSave" + i);
-			}
-			foreach (Type type in new[] { typeof(UserSettings), typeof(BuildConfigVariables), typeof(Shop), typeof(PrivateShopInternalFacade), typeof(Ads),
-				typeof(CavemenSingleton), typeof(DailyGiftManager), typeof(UserGameCenter) })
-			{
-				SetStatic(type, "_instance", null);
-			}
-			SetStatic(typeof(Shop), "_versionedFileManager", null);
-			SetStatic(typeof(Ads), "_isEnable", true);
-			SetStatic(typeof(NotificationsManager), "_bDisplayingPopup", false);
-			SetStatic(typeof(NotificationsManager), "_CurrentPopup", null);
-			((IList)GetStatic(typeof(NotificationsManager), "_waitingPopup")).Clear();
-			((IList)GetStatic(typeof(NotificationsManager), "_activatedpopup")).Clear();
-			NotificationsManager.AllPopupAreFinished = null;
-			NotificationsManager.PopupStatutChanged = null;
+			NewPlayer();
+			ClearInstances(typeof(CavemenSingleton), typeof(DailyGiftManager), typeof(UserGameCenter));
+			ClearPopupQueue();
 			WatchVideo.OnFreeCoinOfferReceived = null;
 			// Loads the catalogue again (an older shop's language refresh reads it).
 			Assert.Equal(0, Shop.Instance.CurrentMoney);
 
-			s_Prefabs = new GameObject("(prefabs)");
-			s_Prefabs.SetActive(false);
 			GameObject root = new GameObject("UI Root");
-			new GameObject("Anchor").transform.parent = root.transform;
-			root.transform.Find("Anchor").gameObject.AddComponent<AnchorCenter>();
+			TestWorld.Child(root, "Anchor", typeof(AnchorCenter));
 		}
 
 		/// <summary>What MainMenuCavemenScreen.ShowDailyGift does.</summary>
@@ -394,44 +374,27 @@ namespace Valbezo.Tests
 
 		// ---- what the prefabs and assets hold ----
 
-		static GameObject Prefab(string name)
-		{
-			return Obj(name, s_Prefabs);
-		}
-
-		static GameObject Obj(string name, GameObject parent)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
-		}
-
+		/// <summary>A button of these prefabs: a collider, NGUI's button and the message that it sends.</summary>
 		static GameObject Button(string name, GameObject parent, GameObject target, string function)
 		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<UIButton>();
-			UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-			message.target = target;
-			message.functionName = function;
-			return go;
+			return TestWorld.Button(parent, name, target, function, typeof(BoxCollider), typeof(UIButton));
 		}
 
 		static DailyGiftCavemenPopup DailyGiftPopup(AbstractValbezoPopup lottery)
 		{
-			GameObject root = Prefab("DailyGiftPopup");
+			GameObject root = TestWorld.Prefab("DailyGiftPopup");
 			root.AddComponent<UIPanel>();
 			DailyGiftCavemenPopup popup = root.AddComponent<DailyGiftCavemenPopup>();
 			LootItemGen[] gifts = new LootItemGen[5];
 			for (int day = 1; day <= 5; day++)
 			{
-				Obj("Sprite_Gift" + day, root).AddComponent<UISprite>().spriteName = "gift" + day;
-				Obj("Sprite_CheckDay" + day, root).AddComponent<UISprite>();
+				TestWorld.Child(root, "Sprite_Gift" + day).AddComponent<UISprite>().spriteName = "gift" + day;
+				TestWorld.Child(root, "Sprite_CheckDay" + day).AddComponent<UISprite>();
 				gifts[day - 1] = StoneCoinsGen(10 * day);
 			}
-			Obj("Sprite_GiftDay", root).AddComponent<UISprite>();
-			Obj("Label_GiftCoins", root).AddComponent<UILabel>();
-			Obj("Label_GiftCard", Obj("CardGift", root)).AddComponent<UILabel>();
+			TestWorld.Child(root, "Sprite_GiftDay").AddComponent<UISprite>();
+			TestWorld.Child(root, "Label_GiftCoins").AddComponent<UILabel>();
+			TestWorld.Child(TestWorld.Child(root, "CardGift"), "Label_GiftCard").AddComponent<UILabel>();
 			Button("Ok", root, root, "ExitPopup");
 			Set(popup, "_gifts", gifts);
 			Set(popup, "_giftsLottery", lottery);
@@ -440,19 +403,19 @@ namespace Valbezo.Tests
 
 		static LotteryCavemenPopup LotteryPopup(LootTable table)
 		{
-			GameObject root = Prefab("LotteryPopup");
+			GameObject root = TestWorld.Prefab("LotteryPopup");
 			root.AddComponent<UIPanel>();
 			LotteryCavemenPopup popup = root.AddComponent<LotteryCavemenPopup>();
 			GameObject accept = Button("Accept", root, root, "OnAccept");
-			Obj("Background", accept).AddComponent<UISprite>();
-			GameObject coins = Prefab("Coins");
-			Obj("Amount", coins).AddComponent<UILabel>();
-			Set(popup, "_title", Obj("Title", root).AddComponent<UILabelValbezo>());
-			Set(popup, "_receive", Obj("Receive", root).AddComponent<UIPanel>());
+			TestWorld.Child(accept, "Background").AddComponent<UISprite>();
+			GameObject coins = TestWorld.Prefab("Coins");
+			TestWorld.Child(coins, "Amount").AddComponent<UILabel>();
+			Set(popup, "_title", TestWorld.Child(root, "Title").AddComponent<UILabelValbezo>());
+			Set(popup, "_receive", TestWorld.Child(root, "Receive").AddComponent<UIPanel>());
 			Set(popup, "_button", accept.GetComponent<UIButton>());
 			Set(popup, "_lottery", root.AddComponent<Lottery>());
 			Set(popup, "_powerCardPrefab", PowerCardView());
-			Set(popup, "_passiveCardPrefab", Prefab("PassiveCard"));
+			Set(popup, "_passiveCardPrefab", TestWorld.Prefab("PassiveCard"));
 			Set(popup, "_coinsPrefab", coins);
 			LootTable[] tables = new LootTable[8];
 			for (int i = 0; i < tables.Length; i++)
@@ -465,15 +428,15 @@ namespace Valbezo.Tests
 
 		static GameObject PowerCardView()
 		{
-			GameObject card = Prefab("PowerCard");
+			GameObject card = TestWorld.Prefab("PowerCard");
 			HUDPowerCardBoostPack view = card.AddComponent<HUDPowerCardBoostPack>();
 			foreach (string sprite in new[] { "_cardBackground", "_strength", "_strengthBackground", "_powerType" })
 			{
-				Set(view, sprite, Obj(sprite.TrimStart('_'), card).AddComponent<UISprite>());
+				Set(view, sprite, TestWorld.Child(card, sprite.TrimStart('_')).AddComponent<UISprite>());
 			}
-			Set(view, "_rarity", Obj("Rarity", Obj("RarityBox", card)).AddComponent<UILabelValbezo>());
-			Set(view, "_addDeck", Obj("AddDeck", card));
-			Set(view, "_noAddDeck", Obj("NoAddDeck", card));
+			Set(view, "_rarity", TestWorld.Child(TestWorld.Child(card, "RarityBox"), "Rarity").AddComponent<UILabelValbezo>());
+			Set(view, "_addDeck", TestWorld.Child(card, "AddDeck"));
+			Set(view, "_noAddDeck", TestWorld.Child(card, "NoAddDeck"));
 			card.transform.Find("AddDeck").gameObject.SetActive(false);
 			return card;
 		}
@@ -531,41 +494,6 @@ namespace Valbezo.Tests
 		static void Stat<T>(StatItemGen gen, string name, T value)
 		{
 			gen.Stats[name] = new StatItemGen.StatInfo(new FixedStat<T>(value));
-		}
-
-		// ---- reflection on what a scene file or a new run sets ----
-
-		static FieldInfo Field(Type type, string name, BindingFlags flags)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, flags | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f;
-				}
-			}
-			throw new MissingFieldException(type.Name, name);
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			Field(target.GetType(), field, BindingFlags.Instance).SetValue(target, value);
-		}
-
-		static object GetField(object target, string field)
-		{
-			return Field(target.GetType(), field, BindingFlags.Instance).GetValue(target);
-		}
-
-		static void SetStatic(Type type, string field, object value)
-		{
-			Field(type, field, BindingFlags.Static).SetValue(null, value);
-		}
-
-		static object GetStatic(Type type, string field)
-		{
-			return Field(type, field, BindingFlags.Static).GetValue(null);
 		}
 	}
 }

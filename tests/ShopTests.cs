@@ -4,8 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Valbezo.Game;
@@ -20,28 +18,12 @@ namespace Valbezo.Tests
 
 		// ---------------------------------------------------------------- helpers
 
-		static void SetStatic(Type type, string field, object value)
-		{
-			type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
-		}
-
 		/// <summary>A new player: empty world, no save, no downloaded catalogue, every shop singleton rebuilt on next use.</summary>
 		static void Fresh()
 		{
-			EngineLoop.Reset();
-			for (int i = 0; PlayerPrefs.HasKey(i == 0 ? "MainSave" : "MainSave" + i); i++)
-			{
-				PlayerPrefs.DeleteKey(i == 0 ? "MainSave" : "MainSave" + i);
-			}
+			TestSetup.NewPlayer();
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopversion"));
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopdownloaded.xml"));
-			SetStatic(typeof(UserSettings), "_instance", null);
-			SetStatic(typeof(BuildConfigVariables), "_instance", null);
-			SetStatic(typeof(Shop), "_instance", null);
-			SetStatic(typeof(Shop), "_versionedFileManager", null);
-			SetStatic(typeof(PrivateShopInternalFacade), "_instance", null);
-			SetStatic(typeof(Ads), "_instance", null);
-			SetStatic(typeof(Ads), "_isEnable", true);
 			BillingPluginStandIn.PayNextPurchaseForTest = false;
 		}
 
@@ -51,13 +33,6 @@ namespace Valbezo.Tests
 			{
 				EngineLoop.Frame(FrameTime);
 			}
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			return child;
 		}
 
 		/// <summary>A buy widget as the shop's prefabs hold it: price labels in their containers and a buy button sending OnBuyButtonClick.</summary>
@@ -70,16 +45,12 @@ namespace Valbezo.Tests
 			public PriceWidget(string shopEntryName)
 			{
 				GameObject root = new GameObject("PriceEntry_" + shopEntryName);
-				normalContainer = Child(root, "NormalPrice");
-				normalPrice = Child(normalContainer, "Label_NormalPrice").AddComponent<UILabelValbezo>();
-				promoContainer = Child(root, "PromoPrice");
-				newPrice = Child(promoContainer, "Label_Promo_NewPrice").AddComponent<UILabelValbezo>();
-				oldPrice = Child(promoContainer, "Label_Promo_OldPrice").AddComponent<UILabelValbezo>();
-				buyButton = Child(root, "Button_Buy");
-				buyButton.AddComponent<UIButton>();
-				UIButtonMessage message = buyButton.AddComponent<UIButtonMessage>();
-				message.target = root;
-				message.functionName = "OnBuyButtonClick";
+				normalContainer = TestWorld.Child(root, "NormalPrice");
+				normalPrice = TestWorld.Child(normalContainer, "Label_NormalPrice").AddComponent<UILabelValbezo>();
+				promoContainer = TestWorld.Child(root, "PromoPrice");
+				newPrice = TestWorld.Child(promoContainer, "Label_Promo_NewPrice").AddComponent<UILabelValbezo>();
+				oldPrice = TestWorld.Child(promoContainer, "Label_Promo_OldPrice").AddComponent<UILabelValbezo>();
+				buyButton = TestWorld.Button(root, "Button_Buy", root, "OnBuyButtonClick", typeof(UIButton));
 				entry = root.AddComponent<SerializedPriceEntry>();
 				entry.ShopEntryName = shopEntryName;
 				EngineLoop.Frame(FrameTime);
@@ -259,34 +230,11 @@ namespace Valbezo.Tests
 		public void DailyUpdateWithNoNewerVersionKeepsTheBundledCatalogue()
 		{
 			Fresh();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			List<string> requested = new List<string>();
-			using (HttpListener server = new HttpListener())
+			// No distant catalogue: use the bundled one.
+			using (TestWorld.LocalServer server = new TestWorld.LocalServer(System.Text.Encoding.UTF8.GetBytes("-1"), HttpStatusCode.OK))
 			{
-				server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-				server.Start();
-				Thread serving = new Thread(() =>
-				{
-					try
-					{
-						while (server.IsListening)
-						{
-							HttpListenerContext context = server.GetContext();
-							lock (requested) { requested.Add(context.Request.Url.AbsolutePath); }
-							byte[] body = System.Text.Encoding.UTF8.GetBytes("-1"); // no distant catalogue: use the bundled one
-							context.Response.OutputStream.Write(body, 0, body.Length);
-							context.Response.Close();
-						}
-					}
-					catch (Exception) { } // the listener was stopped
-				});
-				serving.IsBackground = true;
-				serving.Start();
-
-				BuildConfigVariables.Instance["valbezo.shop.distant.base.url"] = "http://127.0.0.1:" + port + "/distantshop/";
+				List<string> requested = server.Requests;
+				BuildConfigVariables.Instance["valbezo.shop.distant.base.url"] = server.BaseUrl + "distantshop/";
 				Shop shop = Shop.Instance;
 				string versionFile = Path.Combine(Application.persistentDataPath, "Shopversion");
 				for (int i = 0; i < 500 && !File.Exists(versionFile); i++)

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -29,8 +27,8 @@ namespace Valbezo.Tests
 			LootableItemController<LongerPowerToken>.LootCanDisappear = true;
 			LootablePowerCardController.OverrideLootMethod = false;
 			LootablePowerCardController.OverridedLootMethod = null;
-			EngineLoop.AfterUpdate -= TriggerContacts;
-			DropDeadListeners();
+			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
+			TestSetup.DropDeadListeners();
 		}
 
 		// ---- one test a job ----
@@ -91,7 +89,7 @@ namespace Valbezo.Tests
 				Tutorial.Step<TutorialFinishedCardGift>((s, l) => LevelBuilder.Set(s, "_cardsToGive", new List<PowerCardGen> { Tutorial.Gift(100), Tutorial.Gift(100), Tutorial.Gift(100), Tutorial.Gift(100) })),
 				Tutorial.Step<TutorialSwapCard>(),
 				Tutorial.Step<TutorielDrawPileIntro>(),
-				Tutorial.Step<TutorielDrawPileUse>((s, l) => LevelBuilder.Set(s, "_cardChangeFeedbackPrefab", Tutorial.Prefab("CardChangeFeedback").transform)),
+				Tutorial.Step<TutorielDrawPileUse>((s, l) => LevelBuilder.Set(s, "_cardChangeFeedbackPrefab", TestWorld.Prefab("CardChangeFeedback").transform)),
 				Tutorial.Step<TutorialShopPause>(),
 				Tutorial.Step<TutorialBasicAttack2>((s, l) => { LevelBuilder.Set(s, "_characterPrefab", l.EnemyPrefab(Tutorial.Gift(100))); LevelBuilder.Set(s, "_spawnPoint", l.Level.PathCells[2].transform); }),
 				Tutorial.Step<TutorialLoot>(),
@@ -102,7 +100,7 @@ namespace Valbezo.Tests
 					LevelBuilder.Set(s, "_enemyPrefabTwo", l.EnemyPrefab());
 					LevelBuilder.Set(s, "_spawnPoints", new List<Transform> { l.Level.PathCells[3].transform, l.Level.PathCells[4].transform });
 					LevelBuilder.Set(s, "_arrowDummy", l.Level.PathCells[3].transform);
-					LevelBuilder.Set(s, "_lastCharacterTableSet", Tutorial.Drops(l.Level.Root, new LongerPowerTokenGen()));
+					LevelBuilder.Set(s, "_lastCharacterTableSet", LevelBuilder.Drops(l.Level.Root, new LongerPowerTokenGen()));
 				}),
 				Tutorial.Step<TutorialFreezeToken>(),
 				Tutorial.Step<TutorialSecondFight>((s, l) => LevelBuilder.Set(s, "_tutorialDuration", 5f)),
@@ -117,7 +115,7 @@ namespace Valbezo.Tests
 				Tutorial.Step<TutorialThirdFight>((s, l) => LevelBuilder.Set(s, "_tutorialDuration", 5f)),
 				Tutorial.Step<TutorialThirdFightGift>((s, l) => LevelBuilder.Set(s, "_cardsToGive", new List<PowerCardGen> { Tutorial.Gift(100) })),
 				Tutorial.Step<TutorialTigerIntro>((s, l) => { LevelBuilder.Set(s, "_characterPrefab", l.EnemyPrefab()); LevelBuilder.Set(s, "_spawnPoint", l.Level.PathCells[4].transform); }),
-				Tutorial.Step<TutorialCardTypeIntro>((s, l) => { LevelBuilder.Set(s, "_card", Tutorial.Gift(100)); LevelBuilder.Set(s, "_cardChangeFeedbackPrefab", Tutorial.Prefab("CardChangeFeedback").transform); }),
+				Tutorial.Step<TutorialCardTypeIntro>((s, l) => { LevelBuilder.Set(s, "_card", Tutorial.Gift(100)); LevelBuilder.Set(s, "_cardChangeFeedbackPrefab", TestWorld.Prefab("CardChangeFeedback").transform); }),
 				Tutorial.Step<TutorialCardTypeResult>(),
 				Tutorial.Step<TutorialFourthFight>((s, l) => LevelBuilder.Set(s, "_tutorialDuration", 5f)),
 				Tutorial.Step<TutorialLootPassive>((s, l) => LevelBuilder.Set(s, "_passiveCardGift", Tutorial.SlowGift())),
@@ -136,7 +134,7 @@ namespace Valbezo.Tests
 			// A tap on the enemy that the step brings kills it.
 			t.Wait(2f);
 			t.Ok("4-BasicAttack");
-			t.Tap(t.Enemy().transform.position);
+			t.Tap(t.OnlyEnemy().transform.position);
 			t.Wait(2f);
 			// The fight goes on until the first card is used up.
 			t.Ok("5-FirstFight");
@@ -156,7 +154,7 @@ namespace Valbezo.Tests
 			t.Ok("10-PauseShop");
 			t.Wait(2f);
 			t.Ok("11-BasicAttack2");
-			t.Tap(t.Enemy().transform.position);
+			t.Tap(t.OnlyEnemy().transform.position);
 			// The enemy drops a card, which the camera shows: a tap takes it into the deck.
 			t.Wait(3f);
 			LootablePowerCardController drop = t.Drop();
@@ -193,7 +191,7 @@ namespace Valbezo.Tests
 			UICamera.Tap(t.Hud._topCardButton.gameObject);
 			UICamera.Tap(t.Hud._handButtons[2].gameObject);
 			t.Wait(1f);
-			t.Tap(t.Enemy().transform.position);
+			t.Tap(t.OnlyEnemy().transform.position);
 			t.Wait(3f);
 			t.Ok("19c-CardTypeResult");
 			t.Ok("19d-FourthFight");
@@ -203,7 +201,7 @@ namespace Valbezo.Tests
 			t.Ok("20a-RareEnemies");
 			t.Level.SpawnEnemy();
 			t.Wait(1f);
-			t.Tap(t.Enemy().transform.position);
+			t.Tap(t.OnlyEnemy().transform.position);
 			t.Wait(3f);
 			t.Tap(t.Drop().transform.position);
 			t.Ok("20b-RareCard");
@@ -326,8 +324,7 @@ namespace Valbezo.Tests
 			}
 			finally
 			{
-				ClearStatic(typeof(ValbezoLocManager), "_locMap");
-				typeof(ValbezoLocManager).GetField("bForceLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+				TestSetup.ResetLocalisation();
 			}
 		}
 
@@ -409,26 +406,15 @@ namespace Valbezo.Tests
 				controller._tutoPopups = new GameObject[pages];
 				for (int i = 0; i < pages; i++)
 				{
-					GameObject page = Tutorial.Prefab("Page" + i);
+					GameObject page = TestWorld.Prefab("Page" + i);
 					TutoPopup popup = page.AddComponent<TutoPopup>();
-					popup._buttonOkLabel = Button(page, "Next", "OnClickNext").AddComponent<UILabelValbezo>();
-					popup._buttonBack = Button(page, "Back", "OnClickBack").AddComponent<UIButton>();
+					popup._buttonOkLabel = TestWorld.Button(page, "Next", page, "OnClickNext", typeof(BoxCollider)).AddComponent<UILabelValbezo>();
+					popup._buttonBack = TestWorld.Button(page, "Back", page, "OnClickBack", typeof(BoxCollider)).AddComponent<UIButton>();
 					controller._tutoPopups[i] = page;
 				}
 				holder.AddComponent<TutoPopupsManager>();
 				holder.SetActive(true);
 				return new PagedPopups();
-			}
-
-			static GameObject Button(GameObject page, string name, string function)
-			{
-				GameObject button = new GameObject(name);
-				button.transform.parent = page.transform;
-				button.AddComponent<BoxCollider>();
-				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-				message.target = page;
-				message.functionName = function;
-				return button;
 			}
 
 			public TutoPopup Shown
@@ -457,72 +443,19 @@ namespace Valbezo.Tests
 			Assert.Equal(ended, value);
 		}
 
-		/// <summary>Takes the handlers of destroyed scripts out of the game's static events.</summary>
-		static void DropDeadListeners()
-		{
-			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (type.ContainsGenericParameters || !typeof(Delegate).IsAssignableFrom(field.FieldType) || field.IsInitOnly)
-						continue;
-					Delegate handlers = (Delegate)field.GetValue(null);
-					if (handlers == null)
-						continue;
-					foreach (Delegate handler in handlers.GetInvocationList())
-					{
-						if (handler.Target is UnityEngine.Object target && target == null)
-							handlers = Delegate.Remove(handlers, handler);
-					}
-					field.SetValue(null, handlers);
-				}
-			}
-		}
-
-		/// <summary>
-		/// The engine's physics, which the stand-in does not simulate: an enabled trigger sphere of an area detection
-		/// (the rain's explosions) gets OnTriggerEnter from each enabled character collider that it overlaps.
-		/// </summary>
-		static readonly Action TriggerContacts = () =>
-		{
-			foreach (TriggersAreaDetection area in UnityEngine.Object.FindObjectsOfType(typeof(TriggersAreaDetection)))
-			{
-				SphereCollider sphere = area.GetComponent<SphereCollider>();
-				if (sphere == null || !sphere.enabled)
-					continue;
-				foreach (Character character in UnityEngine.Object.FindObjectsOfType(typeof(Character)))
-				{
-					if (!character.collider.enabled)
-						continue;
-					Bounds box = character.collider.bounds;
-					Vector3 c = sphere.bounds.center;
-					Vector3 closest = new Vector3(Mathf.Clamp(c.x, box.min.x, box.max.x), Mathf.Clamp(c.y, box.min.y, box.max.y), Mathf.Clamp(c.z, box.min.z, box.max.z));
-					if ((closest - c).magnitude <= sphere.bounds.extents.x)
-						area.SendMessage("OnTriggerEnter", character.collider);
-				}
-			}
-		};
-
-		static void ClearStatic(Type type, string field)
-		{
-			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-
 		/// <summary>
 		/// The tutorial's level on a new save: a level (LevelBuilder, whose waves' enemies drop a card) with what the game
 		/// scene and the level add for the tutorial: the UI root with its two cameras and the main menu, the tutorial popups,
 		/// the arrows, the level manager, the game camera with its input and gestures, the player's cards, the powers and
 		/// the loot, the HUD, and the tutorial launcher with its sequence of steps (prefabs, in order) and its tips.
 		/// </summary>
-		sealed class Tutorial
+		sealed class Tutorial : PlayedLevel
 		{
-			public LevelBuilder Level;
 			public TutorielPopupManager Popups;
 			public SequentialTutoManager Sequence;
 			public ConditionalTutoManager Tips;
 			public DeckManager Deck;
 			public HUDInGameController Hud;
-			public Camera Camera;
 			public GameObject Ui;
 			public MainMenu Menu;
 
@@ -550,28 +483,17 @@ namespace Valbezo.Tests
 			public Character EnemyPrefab(LootItemGen drop = null)
 			{
 				GameObject prefab = (GameObject)UnityEngine.Object.Instantiate(Level.EnemyPrefab);
-				prefab.transform.parent = Prefab("Enemies").transform;
+				prefab.transform.parent = TestWorld.Prefab("Enemies").transform;
 				prefab.SetActive(true);
 				Character enemy = prefab.GetComponent<Character>();
-				LevelBuilder.Set(enemy, "_lootTableSet", drop == null ? null : Drops(Level.Root, drop));
+				LevelBuilder.Set(enemy, "_lootTableSet", drop == null ? null : LevelBuilder.Drops(Level.Root, drop));
 				return enemy;
-			}
-
-			/// <summary>Loot tables of the level that always drop what the asset gives.</summary>
-			public static LootTableSet Drops(GameObject level, LootItemGen drop)
-			{
-				LootTableSet tables = Child(level, "LootTables").AddComponent<LootTableSet>();
-				LevelBuilder.Set(tables, "_lootTableList", new List<LootTable> { new LootTable(new List<LootTable.LootTableEntry> { new LootTable.LootTableEntry(drop, 1f) }, 0f, 1) });
-				return tables;
 			}
 
 			/// <summary>A card asset that gives a fire rock card of that damage.</summary>
 			public static PowerCardGen Gift(int damage)
 			{
-				PowerCardGen gen = new PowerCardGen();
-				gen.CreateAllStats();
-				((FixedStat<int>)gen.GetStat("damage")).Value = damage;
-				((FixedStat<int>)gen.GetStat("strength")).Value = 1;
+				PowerCardGen gen = TestWorld.CardGen(damage);
 				((FixedStat<PowerCard.EEffectType>)gen.GetStat("effectType")).Value = PowerCard.EEffectType.FIRE;
 				((FixedStat<float>)gen.GetStat("cooldownGlobal")).Value = 30f;
 				return gen;
@@ -605,9 +527,9 @@ namespace Valbezo.Tests
 				{
 					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 					// The waves' enemies drop a card.
-					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", Drops(l.Root, Gift(100)));
+					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
 				});
-				ClearStatic(typeof(InputStateMachine), "_instance");
+				TestSetup.ClearStatic(typeof(InputStateMachine), "_instance");
 				Input.SetMouse(Vector2.zero, false);
 
 				t.BuildUi();
@@ -622,19 +544,12 @@ namespace Valbezo.Tests
 			/// <summary>As the game's first launch does: an empty save, then the first save's values.</summary>
 			static void NewSave()
 			{
-				ClearStatic(typeof(UserSettings), "_instance");
+				TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 				UserSettingsSerialization.CleanSave();
-				ClearStatic(typeof(UserSettings), "_instance");
-				ClearStatic(typeof(DailyGiftManager), "_instance");
+				TestSetup.ClearInstances(typeof(UserSettings), typeof(DailyGiftManager));
 				SaveInitializer.InitFirstSave();
 				// No popup of an earlier game is shown or waiting.
-				foreach (FieldInfo field in typeof(NotificationsManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (field.GetValue(null) is IList list)
-						list.Clear();
-					else if (field.FieldType == typeof(bool))
-						field.SetValue(null, false);
-				}
+				TestSetup.ClearPopupQueue();
 			}
 
 			/// <summary>A tip's prefab (made with the level): the save entry that records it was seen, the popup it shows.</summary>
@@ -642,7 +557,7 @@ namespace Valbezo.Tests
 			{
 				return () =>
 				{
-					T tip = LevelBuilder.Loaded(Prefab(typeof(T).Name).AddComponent<T>());
+					T tip = LevelBuilder.Loaded(TestWorld.Prefab(typeof(T).Name).AddComponent<T>());
 					LevelBuilder.Set(tip, "_saveEntry", saveEntry);
 					LevelBuilder.Set(tip, "_popupName", popup);
 					return tip;
@@ -651,27 +566,23 @@ namespace Valbezo.Tests
 
 			void BuildUi()
 			{
-				Ui = new GameObject("UI Root");
-				Ui.AddComponent<UIRoot>();
-				GameObject camera = Child(Ui, "Camera_HUD");
-				camera.AddComponent<Camera>();
-				camera.AddComponent<UICamera>();
-				GameObject anchor = Child(camera, "Anchor");
-				anchor.AddComponent<AnchorCenter>();
+				Ui = TestWorld.UiRoot();
+				GameObject camera = TestWorld.Child(Ui, "Camera_HUD", typeof(Camera), typeof(UICamera));
+				GameObject anchor = TestWorld.Child(camera, "Anchor", typeof(AnchorCenter));
 				Ui.AddComponent<NavigationManager>();
 
-				GameObject menu = Child(anchor, "MainMenu");
+				GameObject menu = TestWorld.Child(anchor, "MainMenu");
 				menu.SetActive(false);
 				menu.AddComponent<UIPanel>();
-				Menu = new MainMenu { Screen = menu.AddComponent<MainMenuCavemenScreen>(), ShopButton = Child(menu, "Shop") };
-				Menu.GameModes = Child(anchor, "GameMode").AddComponent<UIPanel>();
+				Menu = new MainMenu { Screen = menu.AddComponent<MainMenuCavemenScreen>(), ShopButton = TestWorld.Child(menu, "Shop") };
+				Menu.GameModes = TestWorld.Child(anchor, "GameMode").AddComponent<UIPanel>();
 				Menu.GameModes.gameObject.SetActive(false);
 				LevelBuilder.Set(Menu.Screen, "_shopButton", Menu.ShopButton);
 				LevelBuilder.Set(Menu.Screen, "_gameModeMenu", Menu.GameModes);
-				LevelBuilder.Set(Menu.Screen, "_loadingPanel", Child(anchor, "Loading").AddComponent<UIPanel>());
-				LevelBuilder.Set(Menu.Screen, "_money", Child(menu, "Money").AddComponent<UILabel>());
-				LevelBuilder.Set(Menu.Screen, "_bestScore", Child(menu, "BestScore").AddComponent<UILabel>());
-				LevelBuilder.Set(Menu.Screen, "_leaveButton", Child(menu, "Leave"));
+				LevelBuilder.Set(Menu.Screen, "_loadingPanel", TestWorld.Child(anchor, "Loading").AddComponent<UIPanel>());
+				LevelBuilder.Set(Menu.Screen, "_money", TestWorld.Child(menu, "Money").AddComponent<UILabel>());
+				LevelBuilder.Set(Menu.Screen, "_bestScore", TestWorld.Child(menu, "BestScore").AddComponent<UILabel>());
+				LevelBuilder.Set(Menu.Screen, "_leaveButton", TestWorld.Child(menu, "Leave"));
 				menu.SetActive(true);
 
 				Popups = LevelBuilder.Loaded(new GameObject("TutorielPopupManager").AddComponent<TutorielPopupManager>());
@@ -682,16 +593,16 @@ namespace Valbezo.Tests
 				LevelBuilder.Set(Popups, "_popupLongTextSprite", SpritePopupPrefab("PopupTutoLongTextSprite"));
 				GameObject mesh = PopupPrefab<PopupTutoMesh>("PopupTutoMesh");
 				PopupTutoMesh meshPopup = mesh.GetComponent<PopupTutoMesh>();
-				LevelBuilder.Set(meshPopup, "_meshTransform", Child(mesh, "Mesh").transform);
+				LevelBuilder.Set(meshPopup, "_meshTransform", TestWorld.Child(mesh, "Mesh").transform);
 				foreach (string character in new[] { "_human", "_thrower", "_triceratops", "_tRex", "_mammouth", "_tiger", "_elite", "_super" })
 				{
-					LevelBuilder.Set(meshPopup, character, Prefab(character));
+					LevelBuilder.Set(meshPopup, character, TestWorld.Prefab(character));
 				}
 				LevelBuilder.Set(Popups, "_popupMesh", mesh);
 
 				FeedbackArrowManager arrows = LevelBuilder.Loaded(new GameObject("FeedbackArrowManager").AddComponent<FeedbackArrowManager>());
 				Pool arrowPool = (Pool)LevelBuilder.Get(arrows, "_arrowPool");
-				arrowPool.Prefab = Prefab("Arrow");
+				arrowPool.Prefab = TestWorld.Prefab("Arrow");
 				arrowPool.PoolSize = 4;
 			}
 
@@ -718,39 +629,27 @@ namespace Valbezo.Tests
 			{
 				GameObject powers = new GameObject("Powers");
 				powers.SetActive(false);
-				PowerTables(LevelBuilder.Loaded(powers.AddComponent<PowerManager>()));
-				PassiveCardManager passives = LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>());
-				PassiveCardManager.SlowStrengthAssociation slow = new PassiveCardManager.SlowStrengthAssociation();
-				LevelBuilder.Set(slow, "_strength", 1);
-				LevelBuilder.Set(slow, "_nbTurnsToLock", 1);
-				LevelBuilder.Set(slow, "_percentWeight", 100);
-				LevelBuilder.Set(passives, "_slow", new List<PassiveCardManager.SlowStrengthAssociation> { slow });
-				ProjectilesRain rain = LevelBuilder.Loaded(powers.AddComponent<ProjectilesRain>());
-				((Pool)LevelBuilder.Get(rain, "_explosionDetectionPool")).Prefab = Prefab("Explosion", typeof(SphereCollider), typeof(TriggersAreaDetection));
+				// The powers' tables: rock projectiles (fire ones with their flames), their cooldown and flight, the duration of
+				// a card by rarity; the passives': a slow of strength 1 locks a turn.
+				PowerManager powerTables = LevelBuilder.Loaded(powers.AddComponent<PowerManager>());
+				LevelBuilder.PowerTables(powerTables, 1f, PowerCard.EEffectType.FIRE);
+				LevelBuilder.PowerFlight(powerTables, 60f, rarity => 20f, (PowerCard.ERarity[])Enum.GetValues(typeof(PowerCard.ERarity)));
+				LevelBuilder.SlowTable(LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>()), 1);
+				LevelBuilder.Rain(powers);
 				LongerPowerTokenManager tokens = LevelBuilder.Loaded(powers.AddComponent<LongerPowerTokenManager>());
 				LevelBuilder.Set(tokens, "_tokenSettings", new List<float> { 3f });
 				LevelBuilder.Set(tokens, "_lootTokenFromLevel0", true);
-				InGameLootManager loot = LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>());
-				GameObject card = Prefab("LootableCard", typeof(BoxCollider));
-				card.layer = LayerMask.NameToLayer("Lootable");
-				LevelBuilder.Loaded(card.AddComponent<LootablePowerCardController>());
-				((Pool)LevelBuilder.Get(loot, "_powerCardPool")).Prefab = card;
-				GameObject token = Prefab("LootableToken", typeof(BoxCollider));
-				token.layer = LayerMask.NameToLayer("Lootable");
-				LevelBuilder.Loaded(token.AddComponent<LootableLongerPowerTokenController>());
-				((Pool)LevelBuilder.Get(loot, "_longerPowerTokenPool")).Prefab = token;
-				foreach (string pool in new[] { "_passiveCardPool", "_foodTokenPool", "_stoneCoinsTokenPoolSmall", "_stoneCoinsTokenPoolMedium", "_stoneCoinsTokenPoolBig" })
+				LevelBuilder.LootPools(LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>()), new Dictionary<string, GameObject>
 				{
-					((Pool)LevelBuilder.Get(loot, pool)).Prefab = Prefab(pool);
-				}
-				FloatingTexts(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()));
+					{ "_powerCardPool", LevelBuilder.Lootable<LootablePowerCardController>("LootableCard") },
+					{ "_longerPowerTokenPool", LevelBuilder.Lootable<LootableLongerPowerTokenController>("LootableToken") },
+				});
+				// The floating damage texts that characters write when hit.
+				LevelBuilder.FloatingTexts<UILabelValbezo>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()), "HitNormalAnimation", "HitCritiqueAnimation", "FreezePowerFeedback");
 				powers.SetActive(true);
 
-				GameObject camera = new GameObject("GameCamera");
-				camera.SetActive(false);
-				camera.transform.position = new Vector3(1.5f, 30f, 4f * LevelBuilder.CellHeight);
-				camera.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
-				Camera = camera.AddComponent<Camera>();
+				Camera = LevelBuilder.GameCamera(4f * LevelBuilder.CellHeight, 60f, false);
+				GameObject camera = Camera.gameObject;
 				LevelBuilder.Loaded(camera.AddComponent<CameraController>());
 				camera.AddComponent<InGameInputController>();
 				LevelBuilder.Loaded(camera.AddComponent<TouchInputController>());
@@ -758,54 +657,43 @@ namespace Valbezo.Tests
 
 				Deck = LevelBuilder.Loaded(new GameObject("Deck").AddComponent<DeckManager>());
 
-				GameObject gestures = new GameObject("Gestures");
-				gestures.SetActive(false);
-				LevelBuilder.Set(LevelBuilder.Loaded(gestures.AddComponent<TapGesture>()), "LinkedPowerType", PowerController.EPowerType.E_LOCAL);
-				LevelBuilder.Set(LevelBuilder.Loaded(gestures.AddComponent<DoubleSlideDownGesture>()), "LinkedPowerType", PowerController.EPowerType.E_GLOBAL);
-				LongPressGesture longPress = LevelBuilder.Loaded(gestures.AddComponent<LongPressGesture>());
-				LevelBuilder.Set(longPress, "LinkedPowerType", PowerController.EPowerType.E_AREA);
-				LevelBuilder.Set(longPress, "CircleRadiusIncreasingSpeed", new float[] { 2f, 2f, 0.5f, 0.5f });
-				LevelBuilder.Set(longPress, "_nbBulletRain", new int[] { 150, 200, 250 });
-				GameObject highlight = Prefab("HexHighlight", typeof(MeshRenderer));
-				highlight.GetComponent<MeshRenderer>().material = new Material(new Shader());
-				((Pool)LevelBuilder.Get(LevelBuilder.Loaded(gestures.GetComponent<LongPressFeedback>()), "_meshFeedBackPool")).Prefab = highlight;
-				EngineLoop.AfterUpdate -= TriggerContacts;
-				EngineLoop.AfterUpdate += TriggerContacts;
-				gestures.SetActive(true);
+				EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
+				EngineLoop.AfterUpdate += LevelBuilder.TriggerContacts;
+				LevelBuilder.Gestures(true);
 			}
 
 			/// <summary>The in-game HUD: the hut's gauge, the hand (four sockets of a power and a passive view), the draw pile.</summary>
 			void BuildHud()
 			{
-				GameObject hud = Child(Ui, "HUDInGame");
+				GameObject hud = TestWorld.Child(Ui, "HUDInGame");
 				hud.SetActive(false);
 				Hud = LevelBuilder.Loaded(hud.AddComponent<HUDInGameController>());
 				Hud.HUDInGamePanel = hud.AddComponent<UIPanel>();
 				LevelBuilder.Loaded(hud.AddComponent<HUDInGameCardEffectManager>());
-				Hud._hutLifeController = Child(hud, "HutLife").AddComponent<HUDLifeController>();
-				Hud._hutLifeController._hpBar = Child(Hud._hutLifeController.gameObject, "HitPoints").AddComponent<UIFilledSprite>();
+				Hud._hutLifeController = TestWorld.Child(hud, "HutLife").AddComponent<HUDLifeController>();
+				Hud._hutLifeController._hpBar = TestWorld.Child(Hud._hutLifeController.gameObject, "HitPoints").AddComponent<UIFilledSprite>();
 				for (int i = 0; i < 4; i++)
 				{
-					GameObject socket = Child(hud, "Hand" + i);
+					GameObject socket = TestWorld.Child(hud, "Hand" + i);
 					socket.AddComponent<BoxCollider>();
 					HandButton button = socket.AddComponent<HandButton>();
 					LevelBuilder.Set(button, "_hudInGame", Hud);
-					LevelBuilder.Set(button, "_selectionGlow", Child(socket, "Glow").AddComponent<UISprite>());
+					LevelBuilder.Set(button, "_selectionGlow", TestWorld.Child(socket, "Glow").AddComponent<UISprite>());
 					Hud._handButtons[i] = button;
 					Hud._powerCardViews[i] = PowerView(socket, "Power");
 					Hud._passiveViews[i] = PassiveView(socket, "Passive");
 				}
-				GameObject pile = Child(hud, "DrawPile");
+				GameObject pile = TestWorld.Child(hud, "DrawPile");
 				Hud._powerControllerTop = PowerView(pile, "PowerTopCard");
 				Hud._passiveControllerTop = PassiveView(pile, "PassiveTopCard");
-				Hud._cardFaceDownTop = Child(pile, "FaceDownTop");
-				Hud._cardFaceDownBottom = Child(pile, "FaceDownBottom").AddComponent<UISprite>();
-				Hud._cardNumber = Child(pile, "CardNumber").AddComponent<UILabel>();
-				LevelBuilder.Set(Hud, "_spriteTimerTopCard", Child(pile, "Timer").AddComponent<UIFilledSprite>());
+				Hud._cardFaceDownTop = TestWorld.Child(pile, "FaceDownTop");
+				Hud._cardFaceDownBottom = TestWorld.Child(pile, "FaceDownBottom").AddComponent<UISprite>();
+				Hud._cardNumber = TestWorld.Child(pile, "CardNumber").AddComponent<UILabel>();
+				LevelBuilder.Set(Hud, "_spriteTimerTopCard", TestWorld.Child(pile, "Timer").AddComponent<UIFilledSprite>());
 				pile.AddComponent<BoxCollider>();
 				Hud._topCardButton = pile.AddComponent<CardButtonHeap>();
 				LevelBuilder.Set(Hud._topCardButton, "_hudIngameController", Hud);
-				LevelBuilder.Set(Hud._topCardButton, "_highlight", Child(pile, "Highlight").AddComponent<UISprite>());
+				LevelBuilder.Set(Hud._topCardButton, "_highlight", TestWorld.Child(pile, "Highlight").AddComponent<UISprite>());
 				// The card views start before the HUD hides those that hold no card.
 				Hud.enabled = false;
 				hud.SetActive(true);
@@ -815,35 +703,35 @@ namespace Valbezo.Tests
 
 			HUDPowerCardView PowerView(GameObject parent, string name)
 			{
-				GameObject card = Child(parent, name);
+				GameObject card = TestWorld.Child(parent, name);
 				card.SetActive(false);
 				HUDPowerCardView view = card.AddComponent<HUDPowerCardView>();
 				foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_powerType", "_bgUniqueUse" })
 				{
-					LevelBuilder.Set(view, sprite, Child(card, sprite).AddComponent<UISprite>());
+					LevelBuilder.Set(view, sprite, TestWorld.Child(card, sprite).AddComponent<UISprite>());
 				}
 				LevelBuilder.Loaded(card.AddComponent<SimpleFx>());
 				HUDPowerControllerView controller = LevelBuilder.Loaded(card.AddComponent<HUDPowerControllerView>());
 				LevelBuilder.Set(controller, "_hudInGameController", Hud);
 				foreach (string sprite in new[] { "_durationTimer", "_globalCountdown", "_feedbackBlocked" })
 				{
-					LevelBuilder.Set(controller, sprite, Child(card, sprite).AddComponent<UIFilledSprite>());
+					LevelBuilder.Set(controller, sprite, TestWorld.Child(card, sprite).AddComponent<UIFilledSprite>());
 				}
-				Child(card, "Glow").AddComponent<TweenColor>();
+				TestWorld.Child(card, "Glow").AddComponent<TweenColor>();
 				card.SetActive(true);
 				return view;
 			}
 
 			HUDPassiveCardView PassiveView(GameObject parent, string name)
 			{
-				GameObject card = Child(parent, name);
+				GameObject card = TestWorld.Child(parent, name);
 				card.SetActive(false);
 				HUDPassiveCardView view = card.AddComponent<HUDPassiveCardView>();
 				foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_passiveType", "_bgUniqueUse" })
 				{
-					LevelBuilder.Set(view, sprite, Child(card, sprite).AddComponent<UISprite>());
+					LevelBuilder.Set(view, sprite, TestWorld.Child(card, sprite).AddComponent<UISprite>());
 				}
-				LevelBuilder.Set(LevelBuilder.Loaded(card.AddComponent<HUDPassiveControllerView>()), "_passiveFeedback", LevelBuilder.Loaded(Child(card, "Feedback").AddComponent<SimpleFx>()));
+				LevelBuilder.Set(LevelBuilder.Loaded(card.AddComponent<HUDPassiveControllerView>()), "_passiveFeedback", LevelBuilder.Loaded(TestWorld.Child(card, "Feedback").AddComponent<SimpleFx>()));
 				card.SetActive(true);
 				return view;
 			}
@@ -858,7 +746,7 @@ namespace Valbezo.Tests
 				List<AbstractTuto> prefabs = new List<AbstractTuto>();
 				foreach (StepPrefab step in steps)
 				{
-					GameObject prefab = Prefab(step.Type.Name);
+					GameObject prefab = TestWorld.Prefab(step.Type.Name);
 					AbstractTuto tuto = (AbstractTuto)LevelBuilder.Loaded(prefab.AddComponent(step.Type));
 					step.Configure(tuto, this);
 					prefabs.Add(tuto);
@@ -870,73 +758,16 @@ namespace Valbezo.Tests
 				tutorials.SetActive(true);
 			}
 
-			// The powers' tables: rock projectiles (fire ones with their flames), their cooldown and flight, the duration of
-			// a card by rarity.
-			static void PowerTables(PowerManager manager)
-			{
-				PowerManager.PowerEffectsTypeMeshAssociation rock = new PowerManager.PowerEffectsTypeMeshAssociation();
-				LevelBuilder.Set(rock, "_type", PowerCard.EProjectileType.ROCK);
-				LevelBuilder.Set(rock, "_prefabMeshModel", Prefab("Rock", typeof(MeshFilter), typeof(MeshRenderer)));
-				PowerManager.PowerEffectsMeshAssociation fire = new PowerManager.PowerEffectsMeshAssociation();
-				LevelBuilder.Set(fire, "_effectType", PowerCard.EEffectType.FIRE);
-				LevelBuilder.Set(fire, "_prefabMeshEffectsType", new List<PowerManager.PowerEffectsTypeMeshAssociation> { rock });
-				LevelBuilder.Set(manager, "_powerEffectsMeshes", new List<PowerManager.PowerEffectsMeshAssociation> { fire });
-				PowerManager.SimpleFxStrengthAssociation flames = new PowerManager.SimpleFxStrengthAssociation();
-				LevelBuilder.Set(flames, "_prefabFXModel", Prefab("Flames", typeof(SimpleFx)));
-				PowerManager.SimpleFXGameObjectsAssociation fireFx = new PowerManager.SimpleFXGameObjectsAssociation();
-				LevelBuilder.Set(fireFx, "_effectType", PowerCard.EEffectType.FIRE);
-				LevelBuilder.Set(fireFx, "_prefabFXModel", flames);
-				LevelBuilder.Set(manager, "_fxPrefabs", new List<PowerManager.SimpleFXGameObjectsAssociation> { fireFx });
-				LevelBuilder.Set(manager.Infos, "_projectileSpeed", 60f);
-				PowerManager.PowerTypeFloatAssociation cooldown = new PowerManager.PowerTypeFloatAssociation();
-				LevelBuilder.Set(cooldown, "_type", PowerCard.EProjectileType.ROCK);
-				LevelBuilder.Set(cooldown, "_value", 1f);
-				LevelBuilder.Set(manager.Infos, "_powerCooldowns", new List<PowerManager.PowerTypeFloatAssociation> { cooldown });
-				List<PowerManager.PowerRarityFloatAssociation> durations = new List<PowerManager.PowerRarityFloatAssociation>();
-				foreach (PowerCard.ERarity rarity in Enum.GetValues(typeof(PowerCard.ERarity)))
-				{
-					PowerManager.PowerRarityFloatAssociation duration = new PowerManager.PowerRarityFloatAssociation();
-					LevelBuilder.Set(duration, "_rarity", rarity);
-					LevelBuilder.Set(duration, "_value", 20f);
-					durations.Add(duration);
-				}
-				LevelBuilder.Set(manager.Infos, "_powerDurationByRarity", durations);
-			}
-
-			// The floating damage texts that characters write when hit.
-			static void FloatingTexts(AnimatedTextManager manager)
-			{
-				Type poolById = typeof(AnimatedTextManager).GetNestedType("PoolById", BindingFlags.NonPublic);
-				IList pools = (IList)LevelBuilder.Get(manager, "_textStyleControllerById");
-				foreach (string style in new[] { "HitNormalAnimation", "HitCritiqueAnimation", "FreezePowerFeedback" })
-				{
-					GameObject text = Prefab("FloatingText");
-					TextStyleController controller = LevelBuilder.Loaded(text.AddComponent<TextStyleController>());
-					LevelBuilder.Set(controller, "_degats", Child(text, "Label").AddComponent<UILabelValbezo>());
-					LevelBuilder.Set(controller, "_animation", LevelBuilder.Loaded(text.AddComponent<SimpleFx>()));
-					CyclicPoolWrapper pool = new CyclicPoolWrapper();
-					((Pool)LevelBuilder.Get(pool, "_pool")).Prefab = text;
-					object entry = Activator.CreateInstance(poolById, true);
-					LevelBuilder.Set(entry, "_styleId", style);
-					LevelBuilder.Set(entry, "_pool", pool);
-					pools.Add(entry);
-				}
-			}
-
 			// A tutorial popup as its prefab holds it: title, text, background and the OK button.
 			static GameObject PopupPrefab<T>(string name) where T : PopupTuto
 			{
-				GameObject root = Prefab(name);
+				GameObject root = TestWorld.Prefab(name);
 				root.AddComponent<UIPanel>();
 				T popup = root.AddComponent<T>();
-				LevelBuilder.Set(popup, "_title", Child(root, "Title").AddComponent<UILabelValbezo>());
-				LevelBuilder.Set(popup, "_desc", Child(root, "Desc").AddComponent<UILabelValbezo>());
-				LevelBuilder.Set(popup, "_background", Child(root, "Background").AddComponent<UISprite>());
-				GameObject ok = Child(root, "Ok");
-				ok.AddComponent<BoxCollider>();
-				UIButtonMessage message = ok.AddComponent<UIButtonMessage>();
-				message.target = root;
-				message.functionName = "OnClickOK";
+				LevelBuilder.Set(popup, "_title", TestWorld.Child(root, "Title").AddComponent<UILabelValbezo>());
+				LevelBuilder.Set(popup, "_desc", TestWorld.Child(root, "Desc").AddComponent<UILabelValbezo>());
+				LevelBuilder.Set(popup, "_background", TestWorld.Child(root, "Background").AddComponent<UISprite>());
+				GameObject ok = TestWorld.Button(root, "Ok", root, "OnClickOK", typeof(BoxCollider));
 				LevelBuilder.Set(popup, "_button", ok.AddComponent<UIButton>());
 				return root;
 			}
@@ -945,13 +776,13 @@ namespace Valbezo.Tests
 			static GameObject SpritePopupPrefab(string name)
 			{
 				GameObject root = PopupPrefab<PopupTutoSprite>(name);
-				GameObject card = Prefab("TutoCard");
+				GameObject card = TestWorld.Prefab("TutoCard");
 				foreach (string view in new[] { "PowerCard", "PassiveCard" })
 				{
-					GameObject face = Child(card, view);
+					GameObject face = TestWorld.Child(card, view);
 					foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_type", "_bgUniqueUse" })
 					{
-						Child(face, sprite).AddComponent<UISprite>();
+						TestWorld.Child(face, sprite).AddComponent<UISprite>();
 					}
 				}
 				HUDPowerCardView power = card.transform.Find("PowerCard").gameObject.AddComponent<HUDPowerCardView>();
@@ -965,34 +796,9 @@ namespace Valbezo.Tests
 				LevelBuilder.Set(passive, "_passiveType", passive.transform.Find("_type").GetComponent<UISprite>());
 				PopupTutoSprite popup = root.GetComponent<PopupTutoSprite>();
 				LevelBuilder.Set(popup, "_cardGO", card);
-				LevelBuilder.Set(popup, "_cardTransform", Child(root, "Cards").transform);
-				LevelBuilder.Set(popup, "_cardAloneTransform", Child(root, "CardAlone").transform);
+				LevelBuilder.Set(popup, "_cardTransform", TestWorld.Child(root, "Cards").transform);
+				LevelBuilder.Set(popup, "_cardAloneTransform", TestWorld.Child(root, "CardAlone").transform);
 				return root;
-			}
-
-			static GameObject s_Prefabs;
-
-			/// <summary>A prefab: an object under an inactive holder outside the level, with those components.</summary>
-			public static GameObject Prefab(string name, params Type[] components)
-			{
-				if (s_Prefabs == null)
-				{
-					s_Prefabs = new GameObject("(prefabs)");
-					s_Prefabs.SetActive(false);
-				}
-				GameObject prefab = Child(s_Prefabs, name);
-				foreach (Type type in components)
-				{
-					prefab.AddComponent(type);
-				}
-				return prefab;
-			}
-
-			static GameObject Child(GameObject parent, string name)
-			{
-				GameObject go = new GameObject(name);
-				go.transform.parent = parent.transform;
-				return go;
 			}
 
 			// ---- what the player sees and does ----
@@ -1046,7 +852,7 @@ namespace Valbezo.Tests
 			}
 
 			/// <summary>The only enemy in the level.</summary>
-			public Character Enemy()
+			public Character OnlyEnemy()
 			{
 				return (Character)UnityEngine.Object.FindObjectsOfType(typeof(Character)).Single();
 			}
@@ -1062,17 +868,6 @@ namespace Valbezo.Tests
 			{
 				UICamera.Tap(Shown.transform.Find("Ok").gameObject);
 				EngineLoop.Frame(Frame);
-			}
-
-			public void Wait(float seconds)
-			{
-				Level.RunFrames(seconds);
-			}
-
-			public Vector2 ScreenPoint(Vector3 world)
-			{
-				Vector3 p = Camera.WorldToScreenPoint(world);
-				return new Vector2(p.x, p.y);
 			}
 
 			/// <summary>A finger down on the screen, slid for a while, then up: the camera moves.</summary>
@@ -1104,24 +899,6 @@ namespace Valbezo.Tests
 					new Touch { fingerId = 1, position = new Vector2(500f, 300f), phase = TouchPhase.Ended });
 				EngineLoop.Frame(Frame);
 				Input.SetTouches();
-				EngineLoop.Frame(Frame);
-			}
-
-			/// <summary>A finger held on that point of the ground for that long, then lifted.</summary>
-			public void LongPress(Vector3 world, float seconds)
-			{
-				Input.SetMouse(ScreenPoint(world), true);
-				Wait(seconds);
-				Input.SetMouse(ScreenPoint(world), false);
-				EngineLoop.Frame(Frame);
-			}
-
-			/// <summary>A finger down on that point of the ground for a frame, then up.</summary>
-			public void Tap(Vector3 world)
-			{
-				Input.SetMouse(ScreenPoint(world), true);
-				EngineLoop.Frame(Frame);
-				Input.SetMouse(ScreenPoint(world), false);
 				EngineLoop.Frame(Frame);
 			}
 		}

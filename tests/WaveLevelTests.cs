@@ -147,12 +147,7 @@ namespace Valbezo.Tests
 		{
 			LevelBuilder level = LevelBuilder.Build(5, l =>
 			{
-				PassiveCardManager cards = LevelBuilder.Loaded(l.Root.AddComponent<PassiveCardManager>());
-				PassiveCardManager.SlowStrengthAssociation slow = new PassiveCardManager.SlowStrengthAssociation();
-				LevelBuilder.Set(slow, "_strength", 1);
-				LevelBuilder.Set(slow, "_nbTurnsToLock", 2);
-				LevelBuilder.Set(slow, "_percentWeight", 100);
-				LevelBuilder.Set(cards, "_slow", new List<PassiveCardManager.SlowStrengthAssociation> { slow });
+				LevelBuilder.SlowTable(LevelBuilder.Loaded(l.Root.AddComponent<PassiveCardManager>()), 2);
 			});
 			PassiveCard card = new PassiveCard();
 			card.Strength = 1;

@@ -238,7 +238,7 @@ public class PauseCavemenScreen : MonoBehaviour
   {
     if (!BuildConfigVariables.Instance.GetVariableAsBool("valbezo.displayQuitButton"))
     {
-      Destroy(_tutoLeaveButton);
+      Destroy(_tutoLeaveButton.gameObject);
     }
   }
 

@@ -776,6 +776,7 @@ public class WaveManager : MonoBehaviour
     // Handle the events on the timer end
     private void HandleRescueTeamEndTimer()
     {
+        CavemenSingleton.InGameFlow.GameOver();
         _rescueTeamTimerEnd = true;
         _rescueTeamTimer.timerEndedEvent -= HandleRescueTeamEndTimer;
         if (RescueTeamHasFinishedEvent != null)

@@ -1,0 +1,522 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Valbezo.Game;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	/// <summary>
+	/// Issue 13: from the menu into a level and back (jobs-game J4, J5's flow, J11, J13–J15, J31). The game runs from
+	/// the start's scene (its HUD, its level managers); the level that the scene's LevelManager loads is built here through
+	/// the game's own types: LevelBuilder's parts (grid, spawn point and path, enemy prefab, waves), called on a prefab
+	/// instead of a live level.
+	/// </summary>
+	public class LevelFlowTests : IDisposable
+	{
+		const float Frame = 1f / 30f;
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+			TestSetup.DropDeadListeners();
+			Resources.SetAsset("Waves/WavePatterns/WavePatternList", null);
+			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
+		}
+
+		// ================================================================ the game
+
+		/// <summary>The started game: frames, taps and what the screens show.</summary>
+		sealed class Game
+		{
+			public LevelManager Levels;
+
+			public void Wait(float seconds)
+			{
+				for (float t = 0f; t < seconds - 0.0001f; t += Frame)
+				{
+					EngineLoop.Frame(Frame);
+				}
+			}
+
+			public bool WaitUntil(Func<bool> condition, float maxSeconds)
+			{
+				for (float t = 0f; t < maxSeconds; t += Frame)
+				{
+					if (condition())
+					{
+						return true;
+					}
+					EngineLoop.Frame(Frame);
+				}
+				return condition();
+			}
+
+			/// <summary>A tap on the active object of that path, then frames for the screens to switch.</summary>
+			public void Tap(string path)
+			{
+				GameObject target = GameObject.Find(path);
+				Assert.True(target != null, "no active " + path);
+				UICamera.Tap(target);
+				Wait(0.7f);
+			}
+
+			public string Text(string path)
+			{
+				return GameObject.Find(path).GetComponent<UILabel>().text;
+			}
+
+			public GameObject Level
+			{
+				get { return Levels.GetLevelPrefab(); }
+			}
+
+			public Hut Hut
+			{
+				get { return CavemenSingleton.Hut; }
+			}
+
+			/// <summary>An enemy of the level that has landed on the path (null when none has).</summary>
+			public Character LandedEnemy()
+			{
+				foreach (GameObject go in CavemenSingleton.WaveManagerInstance.ActiveEnnemies)
+				{
+					Character c = go.GetComponent<Character>();
+					if (c.CurrentGridCell != null && c.IsAlive)
+					{
+						return c;
+					}
+				}
+				return null;
+			}
+
+			/// <summary>A hit that kills the enemy, as a card's projectile lands.</summary>
+			public void Kill(Character enemy)
+			{
+				DamageProperties hit = new DamageProperties();
+				hit.DamageMin = hit.DamageMax = 10000;
+				enemy.Hit(hit);
+			}
+
+			public bool Shown(string screen)
+			{
+				GameObject go = GameObject.Find(screen);
+				return go != null && go.activeInHierarchy;
+			}
+
+			/// <summary>Frames until that screen is shown and the switch to it has ended (its buttons take taps).</summary>
+			public bool WaitForScreen(string screen, float maxSeconds)
+			{
+				return WaitUntil(() => Shown(screen) && !NavigationManager.IsSwitching, maxSeconds);
+			}
+		}
+
+		/// <summary>A first launch of the start; the sign-in question is declined; the tutorial has ended unless said.</summary>
+		static Game Launch(bool tutorialEnded = true, params LevelBuilder.WaveSpec[] waves)
+		{
+			return Launch(tutorialEnded, null, waves);
+		}
+
+		/// <summary>The same, with <c>buildConfig</c> run on the new process before the start boots.</summary>
+		static Game Launch(bool tutorialEnded, Action buildConfig, params LevelBuilder.WaveSpec[] waves)
+		{
+			UserSettingsSerialization.CleanSave();
+			Game game = Boot(buildConfig, waves);
+			game.Tap("PopupConfirm(Clone)/No");
+			if (tutorialEnded)
+			{
+				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			}
+			return game;
+		}
+
+		/// <summary>The next launch: a new process on the same save.</summary>
+		static Game Relaunch(params LevelBuilder.WaveSpec[] waves)
+		{
+			return Boot(null, waves);
+		}
+
+		static Game Boot(Action buildConfig, LevelBuilder.WaveSpec[] waves)
+		{
+			NewProcess();
+			if (buildConfig != null)
+			{
+				buildConfig();
+			}
+			Start.Scenes.Boot();
+			Start.Program.RunFrames(1f);
+			Game game = new Game();
+			game.Levels = CavemenSingleton.LevelManager;
+			LevelTables(game.Levels, waves);
+			return game;
+		}
+
+		/// <summary>The huts of the levels' grounds (in the scene) with that many hit points (an enemy's hit takes 5).</summary>
+		static void HutHitPoints(int hitPoints)
+		{
+			foreach (Hut hut in Resources.FindObjectsOfTypeAll(typeof(Hut)))
+			{
+				hut.hitPointProperties.maxHitPoint = hitPoints;
+			}
+		}
+
+		/// <summary>The scene's list of mission files (its inspector table), which the mission manager reads as it wakes up.</summary>
+		static void MissionsOfTheScene(params string[] names)
+		{
+			MissionManager missions = CavemenSingleton.MissionManager;
+			List<MissionManager.MissionAssocation> list = new List<MissionManager.MissionAssocation>();
+			foreach (string name in names)
+			{
+				string type = name.Contains("Hut") ? "HutMission+HutMissionProperties" : "BeatMission+BeatMissionProperties";
+				list.Add(new MissionManager.MissionAssocation { XMLFileName = name, propertiesType = type });
+			}
+			LevelBuilder.Set(missions, "_missions", list);
+			LevelBuilder.Set(missions, "_nbMissionsPerGame", names.Length);
+			missions.LoadFromXML();
+		}
+
+		/// <summary>The main menu's Play, the game-mode screen's easy mode, then its Play: the level loads and the game starts.</summary>
+		static void PlayEasy(Game game)
+		{
+			game.Tap("MainMenu/Play");
+			game.Tap("GameMode/Easy/Button_Easy");
+			game.Tap("GameMode/PlayLevel");
+			LevelLoads(game, null);
+		}
+
+		/// <summary>Frames until a new level (not <c>previous</c>) is loaded and its HUD is shown.</summary>
+		static void LevelLoads(Game game, GameObject previous)
+		{
+			Assert.True(game.WaitUntil(() => game.Level != null && game.Level != previous, 10f));
+			// The splines between the cells, which the editor builds into the level prefab.
+			game.Level.GetComponentInChildren<HexagonalPath>().RebuildSpline();
+			Assert.True(game.WaitUntil(() => game.Levels.HUDInGame != null && CavemenSingleton.InGameFlow.InGame, 10f));
+		}
+
+		// ================================================================ the level's prefabs
+
+		/// <summary>
+		/// The level that the scene's LevelManager loads for each difficulty (its inspector table), in place of the start's
+		/// blank one; the passives' table that the level's managers hold: a slow of strength 1 locks 2 turns.
+		/// </summary>
+		static void LevelTables(LevelManager levels, LevelBuilder.WaveSpec[] waves)
+		{
+			GameObject level = LevelPrefab(4, waves);
+			foreach (LevelManager.MissionData data in (LevelManager.MissionData[])LevelBuilder.Get(levels, "_missionData"))
+			{
+				data.LevelPrefab = new List<GameObject> { level };
+			}
+			LevelBuilder.SlowTable((PassiveCardManager)Resources.FindObjectsOfTypeAll(typeof(PassiveCardManager))[0], 2);
+		}
+
+		static GameObject s_Prefabs;
+
+		/// <summary>A prefab: an object under an inactive holder outside the scene (a copy wakes up).</summary>
+		static GameObject Prefab(string name, GameObject parent = null)
+		{
+			if (s_Prefabs == null)
+			{
+				s_Prefabs = new GameObject("(test prefabs)");
+				s_Prefabs.SetActive(false);
+			}
+			GameObject go = new GameObject(name);
+			go.transform.parent = (parent ?? s_Prefabs).transform;
+			return go;
+		}
+
+		static T Add<T>(GameObject go) where T : Component
+		{
+			return LevelBuilder.Loaded(go.AddComponent<T>());
+		}
+
+		/// <summary>The level: a path material, LevelBuilder's grid, spawn point, enemy pool and waves.</summary>
+		static GameObject LevelPrefab(int cells, LevelBuilder.WaveSpec[] waves)
+		{
+			LevelBuilder parts = new LevelBuilder();
+			parts.Root = Prefab("Level");
+			Add<MeshRenderer>(parts.Root).material = new Material(new Shader());
+			Part(parts, "BuildGrid", cells);
+			Part(parts, "BuildSpawnPoint", cells);
+			parts.EnemyPrefab = (GameObject)Part(null, "BuildEnemyPrefab");
+			GameObject wm = Prefab("WaveManager", parts.Root);
+			parts.WaveManager = Add<WaveManager>(wm);
+			CharacterPoolManager poolManager = LevelBuilder.Loaded(wm.GetComponent<CharacterPoolManager>());
+			Pool pool = new Pool();
+			pool.Prefab = parts.EnemyPrefab;
+			pool.PoolSize = 4;
+			((List<Pool>)LevelBuilder.Get(poolManager, "_characterPools")).Add(pool);
+			Part(parts, "SetWaves", (object)waves);
+			Add<DifficultyManager>(parts.Root);
+			Add<EnemiesGlobalSettings>(parts.Root);
+			return parts.Root;
+		}
+
+		static object Part(LevelBuilder parts, string method, params object[] args)
+		{
+			return typeof(LevelBuilder).GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).Invoke(parts, args);
+		}
+
+		/// <summary>A launch as a new process makes it (TestSetup), with no level started before (the wave manager's count).</summary>
+		static void NewProcess()
+		{
+			TestSetup.NewProcess();
+			s_Prefabs = null;
+			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
+		}
+
+		// ================================================================ the tests
+
+		[Fact]
+		public void DefeatWithoutContinueEndsOnTheResultsWhichCountTheGameAndTheNextLaunchShowsItsScore()
+		{
+			Game game = Launch(true, new LevelBuilder.WaveSpec(3));
+			HutHitPoints(10);
+			LevelBuilder.Set(game.Levels, "_scoreToUnlockMedium", 10);
+			LevelBuilder.Set(Resources.FindObjectsOfTypeAll(typeof(ResultsCavemenScreen))[0], "_StepForRank", new[] { 5, 10, 20, 40, 80 });
+			PlayEasy(game);
+
+			// One enemy is killed on the path, the two others reach the hut: its hit points reach zero.
+			Character first = null;
+			Assert.True(game.WaitUntil(() => (first = game.LandedEnemy()) != null, 10f));
+			game.Kill(first);
+			Assert.True(game.WaitForScreen("Continue", 30f));
+			Assert.Equal(0, game.Hut.hitPointProperties.hitPoint);
+			Assert.True(CavemenSingleton.InGameFlow.InContinueMode);
+			Assert.False(game.Levels.HUDInGame.gameObject.activeSelf);
+			Assert.Equal("0/1", game.Text("Continue/Label_NbContinues"));
+
+			// Declined: the rescue timer ends, the results count the score (which unlocks the medium level), the kill,
+			// the time; the rank comes from the score's step; the top banner shows the experience that it gave.
+			Assert.True(game.WaitForScreen("Results", 3f));
+			ScoreManager score = CavemenSingleton.ScoreManagerInstance;
+			int points = score.NbPoints;
+			Assert.InRange(points, 10, 19);
+			Assert.True(game.WaitUntil(() => game.Shown("LevelUnlockPopup(Clone)"), 5f));
+			game.Tap("LevelUnlockPopup(Clone)/Ok");
+			Assert.True(game.WaitUntil(() => game.Shown("RateThisAppPopup(Clone)"), 15f));
+			game.Tap("RateThisAppPopup(Clone)/No");
+			Assert.Equal(points.ToString(), game.Text("Results/Label_ScoreCount"));
+			Assert.Equal("1", game.Text("Results/Label_Death"));
+			Assert.Equal(new TextCounter.TimeFormatter().Format((int)score.MissionTime), game.Text("Results/Label_TimeSpent"));
+			Assert.InRange(score.MissionTime, 5f, 30f);
+			Assert.Equal(ValbezoLocManager.GetLocalisation("ScoreMenu_Rank_3"), game.Text("Results/Label_Rank"));
+			Assert.Equal(points.ToString(), game.Text("Results/TopBanner/Label_Xp"));
+			Assert.True(GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled);
+
+			game.Tap("Results/BackToMenu");
+			Assert.True(game.WaitUntil(() => CavemenSingleton.MenuFlow.InMenu && game.Shown("MainMenu"), 5f));
+			Assert.False(game.Shown("Loading"));
+			Assert.Equal(points.ToString(), game.Text("MainMenu/Label_BestScore"));
+
+			// What the save keeps: the game-mode screen of the next launch shows the score and the medium level open.
+			game = Relaunch();
+			Assert.Equal(points.ToString(), game.Text("MainMenu/TopBanner/Label_Xp"));
+			game.Tap("MainMenu/Play");
+			Assert.Equal(points.ToString(), game.Text("GameMode/Easy/Score/Label_Score"));
+			Assert.False(game.Shown("GameMode/Normal/Availibility"));
+			Assert.True(game.Shown("GameMode/Hard/Availibility"));
+		}
+
+		[Fact]
+		public void AContinueBoughtWithCoinsRestoresTheHutAndTheWavesGoOn()
+		{
+			Game game = Launch(true, new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT), new LevelBuilder.WaveSpec(2));
+			HutHitPoints(5);
+			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(150);
+			PlayEasy(game);
+
+			Assert.True(game.WaitForScreen("Continue", 30f));
+			game.Tap("Continue/Continue");
+			Assert.True(game.Shown("BuyContinuesPopup(Clone)"));
+			Assert.False(CavemenSingleton.WaveManagerInstance.WaitingForRescueTeam);
+			game.Tap("BuyContinuesPopup(Clone)/PromoItem/PriceEntry/Button_Buy");
+
+			// The continue costs 100 coins and is spent at once; the hut is back with all its hit points, the HUD is back,
+			// the next continue will need two, and the second wave's enemies come to hit the hut.
+			Assert.Equal(50, Shop.Instance.CurrentMoney);
+			Assert.Equal(0, Shop.Instance.GetGameItem("Continue").OwnedCount);
+			Assert.True(game.WaitUntil(() => game.Hut.hitPointProperties.hitPoint == 5, 5f));
+			Assert.True(CavemenSingleton.InGameFlow.InGame);
+			Assert.True(game.Levels.HUDInGame.gameObject.activeSelf);
+			Assert.Equal(2, CavemenSingleton.WaveManagerInstance.NbContinueshasNeeded);
+			Assert.True(game.WaitUntil(() => game.Hut.hitPointProperties.hitPoint < 5, 30f));
+		}
+
+		[Fact]
+		public void PauseStopsTheGamesClocksAndShowsTheMissionsUntilResumedAndItsLeaveQuitsOnceConfirmed()
+		{
+			Game game = Launch(true, new LevelBuilder.WaveSpec(3));
+			MissionsOfTheScene("Mission_Easy_Kill20", "Mission_Easy_Fire3", "Mission_Easy_Hut30");
+			PlayEasy(game);
+			Character enemy = null;
+			Assert.True(game.WaitUntil(() => (enemy = game.LandedEnemy()) != null, 10f));
+			TurnManager turns = (TurnManager)UnityEngine.Object.FindObjectOfType(typeof(TurnManager));
+			CavemenInGameFlow flow = CavemenSingleton.InGameFlow;
+			ScoreManager score = CavemenSingleton.ScoreManagerInstance;
+
+			game.Tap("HUDInGame(Clone)/Controls/Pause");
+			Assert.True(flow.Paused);
+			Assert.False(game.Levels.HUDInGame.gameObject.activeSelf);
+			Assert.Equal(new[] { "Mission_Easy_Fire3", "Mission_Easy_Hut30", "Mission_Easy_Kill20" }.Select(ValbezoLocManager.GetLocalisation).OrderBy(t => t),
+				new[] { 1, 2, 3 }.Select(i => game.Text("Pause/PauseNormal/Label_Mission" + i)).OrderBy(t => t));
+			Assert.Equal("0 / 3  x1", game.Text("Pause/PauseNormal/Label_TitleInfos"));
+			float played = flow.Timer, withPause = flow.TimerWithPause, mission = score.MissionTime;
+			int turn = turns.NBTurnElapsed;
+			Vector3 where = enemy.transform.position;
+			game.Wait(3f);
+			Assert.Equal(played, flow.Timer);
+			Assert.Equal(mission, score.MissionTime);
+			Assert.Equal(turn, turns.NBTurnElapsed);
+			Assert.Equal(where, enemy.transform.position);
+			Assert.InRange(flow.TimerWithPause - withPause, 2.9f, 3.1f);
+
+			game.Tap("Pause/Resume");
+			Assert.True(flow.InGame);
+			Assert.True(game.Levels.HUDInGame.gameObject.activeSelf);
+			game.Wait(2f);
+			Assert.InRange(flow.Timer - played, 2f, 3f);
+			Assert.InRange(score.MissionTime - mission, 2f, 3f);
+			Assert.True(turns.NBTurnElapsed >= turn + 2);
+			Assert.NotEqual(where, enemy.transform.position);
+
+			// Leave asks first: no keeps the game paused, yes quits.
+			game.Tap("HUDInGame(Clone)/Controls/Pause");
+			game.Tap("Pause/PauseNormal/Leave");
+			game.Tap("PopupConfirmExitGame(Clone)/No");
+			Assert.True(flow.Paused);
+			Assert.False(Application.QuitRequested);
+			game.Tap("Pause/PauseNormal/Leave");
+			game.Tap("PopupConfirmExitGame(Clone)/Yes");
+			Assert.True(Application.QuitRequested);
+		}
+
+		[Fact]
+		public void MenuLoadsTheChosenLevelAndTryAgainOrBackToMenuUnloadItAndDropTheUniqueCardsPlayed()
+		{
+			Game game = Launch();
+			PassiveCard once = new PassiveCard { PassiveEffect = PassiveCard.EPassiveEffect.SLOW, Strength = 1, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = true };
+			CavemenSingleton.PlayerCardManager.AddPassiveCard(once);
+			PlayEasy(game);
+			Assert.True(CavemenSingleton.MenuFlow.InGame);
+			Assert.True(game.WaitUntil(() => CavemenSingleton.InGameFlow.InGame, 3f));
+			Assert.Equal(WaveManager.EDifficulty.E_DIFFICULTY_EASY, CavemenSingleton.WaveManagerInstance.CurrentDifficulty);
+			Assert.Same(Resources.FindObjectsOfTypeAll(typeof(PauseCavemenScreen)).Cast<PauseCavemenScreen>().Single().transform.parent, game.Levels.HUDInGame.transform.parent);
+			Assert.False(game.Shown("Loading"));
+			Assert.Contains(once, CavemenSingleton.DeckManager.PlayerHandCards);
+
+			// Try again: the level is unloaded (the unique card dealt is gone from the collection) and loaded anew.
+			GameObject first = game.Level;
+			game.Tap("HUDInGame(Clone)/Controls/Pause");
+			game.Tap("Pause/TryAgain");
+			LevelLoads(game, first);
+			Assert.True(first == null);
+			Assert.Empty(CavemenSingleton.PlayerCardManager.GetPassiveCards());
+
+			// Back to the menu: the level and its HUD are gone, the save holds the collection without the card.
+			game.Tap("HUDInGame(Clone)/Controls/Pause");
+			game.Tap("Pause/BackToMenu");
+			Assert.True(game.WaitUntil(() => CavemenSingleton.MenuFlow.InMenu && game.Shown("MainMenu") && !NavigationManager.IsSwitching, 5f));
+			Assert.Null(GameObject.Find("Level(Clone)"));
+			Assert.Null(GameObject.Find("HUDInGame(Clone)"));
+			Assert.False(game.Shown("Loading"));
+			Assert.True(CavemenSingleton.InGameFlow.Disable);
+			Relaunch();
+			Assert.Empty(CavemenSingleton.PlayerCardManager.GetPassiveCards());
+		}
+
+		[Fact]
+		public void ALockedDifficultyRefusesItsButtonUntilTheScoreOfTheLevelBeforeOpensIt()
+		{
+			Game game = Launch();
+			game.Tap("MainMenu/Play");
+			Assert.True(game.Shown("GameMode/Hard/Availibility"));
+			Assert.False(game.Shown("GameMode/Hard/Score"));
+			game.Tap("GameMode/Hard/Button_Hard");
+			game.Tap("GameMode/PlayLevel");
+			Assert.True(game.WaitUntil(() => CavemenSingleton.MenuFlow.InGame, 2f));
+			Assert.Equal(WaveManager.EDifficulty.E_DIFFICULTY_EASY, CavemenSingleton.WaveManagerInstance.CurrentDifficulty);
+
+			// A normal game's high score of 1000 (what a game's end saves) opens the hard level.
+			UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "E_DIFFICULTY_NORMALHighScore", 1000);
+			EngineLoop.Quit();
+			game = Relaunch();
+			game.Tap("MainMenu/Play");
+			Assert.False(game.Shown("GameMode/Hard/Availibility"));
+			Assert.True(game.Shown("GameMode/Hard/Score"));
+			game.Tap("GameMode/Hard/Button_Hard");
+			game.Tap("GameMode/PlayLevel");
+			Assert.True(game.WaitUntil(() => CavemenSingleton.MenuFlow.InGame, 2f));
+			Assert.Equal(WaveManager.EDifficulty.E_DIFFICULTY_HARD, CavemenSingleton.WaveManagerInstance.CurrentDifficulty);
+		}
+
+		[Fact]
+		public void FirstPlayOfANewSaveLoadsTheTutorialLevel()
+		{
+			Game game = Launch(tutorialEnded: false);
+			game.Tap("MainMenu/Play");
+			LevelLoads(game, null);
+			Assert.Equal(WaveManager.EDifficulty.E_DIFFICULTY_TUTO, CavemenSingleton.WaveManagerInstance.CurrentDifficulty);
+			Assert.Equal("LevelGround_E_TUTORIAL", game.Hut.transform.parent.name);
+		}
+
+		[Fact]
+		public void ABuildWithoutTheQuitButtonHasNoLeaveInThePauseOfTheTutorial()
+		{
+			Game game = Launch(true, () => BuildConfigVariables.Instance.SetOverrideVariable("valbezo.displayQuitButton", "false"));
+			try
+			{
+				PlayEasy(game);
+				game.Tap("HUDInGame(Clone)/Controls/Pause");
+				Assert.Null(GameObject.Find("Pause").transform.Find("PauseTuto/Leave"));
+			}
+			finally
+			{
+				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.displayQuitButton", "true");
+			}
+		}
+
+		[Fact]
+		public void AnOwnedCoinDoublerGivesTheGamesCoinsAgainOnTheResults()
+		{
+			Game game = Launch(true, new LevelBuilder.WaveSpec(2));
+			HutHitPoints(5);
+			Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
+			PlayEasy(game);
+			// A heap of 30 stone coins collected in the level, as a tap on the coins' token gives them.
+			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(30);
+			CavemenSingleton.StoneCoinsTokenManager.AddStoneCoins(30);
+
+			Assert.True(game.WaitForScreen("Results", 40f));
+			Assert.Equal(60, Shop.Instance.CurrentMoney);
+			Assert.True(game.WaitUntil(() => GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled, 20f));
+			Assert.Equal("30", game.Text("Results/Label_Money"));
+			Assert.Equal("+ 30", game.Text("Results/DoublerOn/Label_MoneyDoubler"));
+			Assert.Equal("60", game.Text("Results/Label_MoneyTotal"));
+			Assert.False(game.Shown("Results/DoublerOff"));
+		}
+
+		[Fact]
+		public void EverySecondGameEndsWithAnInterstitialAlsoWhenTheContinueTimerRunsOut()
+		{
+			// Not in the first session (where the splash shows the ad).
+			Launch();
+			EngineLoop.Quit();
+			Game game = Relaunch(new LevelBuilder.WaveSpec(2));
+			HutHitPoints(5);
+			PlayEasy(game);
+			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
+			Assert.True(game.WaitForScreen("Results", 40f));
+			Assert.True(game.WaitUntil(() => GameObject.Find("Results/PlayAgain").GetComponent<Collider>().enabled, 20f));
+			Assert.Null(ValbezoChartboostAndroidManager._callbackShowInterstitial);
+
+			GameObject first = game.Level;
+			game.Tap("Results/PlayAgain");
+			LevelLoads(game, first);
+			Assert.True(game.WaitForScreen("Results", 40f));
+			Assert.True(game.WaitUntil(() => GameObject.Find("Results/PlayAgain").GetComponent<Collider>().enabled, 20f));
+			Assert.NotNull(ValbezoChartboostAndroidManager._callbackShowInterstitial);
+		}
+	}
+}
