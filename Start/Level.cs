@@ -74,7 +74,7 @@ namespace Start
 		}
 
 		/// <summary>
-		/// The HUD: a panel whose controls (hidden while a menu screen is over the game) hold the pause button, the hand's
+		/// The HUD: a panel whose controls (hidden while a menu screen is over the game) hold the pause button, the hut's gauge, the hand's
 		/// four sockets with their power and passive card views, the top card's views, the pile and its timer.
 		/// </summary>
 		public static GameObject Hud
@@ -86,6 +86,8 @@ namespace Start
 				GameObject controls = Obj("Controls", hud);
 				HUDInGameController controller = controls.Add<HUDInGameController>();
 				Button("Pause", controls, controls, "OnPause");
+				controller._hutLifeController = Make<HUDLifeController>("HutLife", controls);
+				controller._hutLifeController._hpBar = Make<UIFilledSprite>("HitPoints", controller._hutLifeController.gameObject);
 				for (int i = 0; i < 4; i++)
 				{
 					GameObject hand = Obj("Hand" + i, controls);

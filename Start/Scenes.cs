@@ -92,17 +92,21 @@ namespace Start
 			world.tag = "MainCamera";
 			world.Add<Camera>();
 			world.Add<CameraController>();
+			world.Add<InGameInputController>();
 			world.Add<TouchInputController>();
 
 			GameObject grounds = Root("Level Grounds");
 			LevelManager.MissionData[] missions = new LevelManager.MissionData[System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)).Length];
 			GameObject level = Level.Blank;
+			Transform tutorialHut = null;
 			foreach (MissionManager.EMissionDifficulty difficulty in System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)))
 			{
 				GameObject ground = Obj("LevelGround_" + difficulty, grounds, false);
 				GameObject hut = Obj("Hut", ground);
 				hut.Add<MeshRenderer>().material = new Material(new Shader());
 				hut.Add<Hut>();
+				if (difficulty == MissionManager.EMissionDifficulty.E_TUTORIAL)
+					tutorialHut = hut.transform;
 				missions[(int)difficulty] = new LevelManager.MissionData { LevelGround = ground, LevelPrefab = new List<GameObject> { level } };
 			}
 
@@ -128,12 +132,19 @@ namespace Start
 			GameObject tutorials = Obj("Tutorials", managers);
 			ConditionalTutoManager conditional = tutorials.Add<ConditionalTutoManager>();
 			SequentialTutoManager sequence = tutorials.Add<SequentialTutoManager>();
+			// The tutorial's first steps, those that a blank level can run (the camera step waits for two slides of the
+			// camera); the later ones need the tutorial level's enemies, spawn points and card assets, which aren't here.
+			sequence.Set("_tutoListPrefab", new List<AbstractTuto> {
+				Prefab("TutorialWelcome").Add<TutorialWelcome>().Set("_aimedCameraPoint", tutorialHut),
+				Prefab("TutorialGauge").Add<TutorialGauge>(),
+				Prefab("TutorialCamera").Add<TutorialCamera>() });
 			AchievementManager achievements = tutorials.Add<AchievementManager>();
 			tutorials.Add<CavemanTutorialLauncher>()
 				.Set("_tutoSequence", sequence)
 				.Set("_conditionalTutoManager", conditional)
 				.Set("_achievementManager", achievements);
 			Popups.TutorialPopups(Make<TutorielPopupManager>("TutorielPopupManager", managers), anchor.transform);
+			Make<FeedbackArrowManager>("FeedbackArrowManager", managers).Set("_arrowPool", new Pool().Set("_prefab", Popups.Blank("Arrow")));
 			Make<FXManager>("FXManager", managers);
 			Make<InterstitialManager>("InterstitialManager", managers);
 			Make<StatsManager>("StatsManager", managers);

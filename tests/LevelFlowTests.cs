@@ -24,6 +24,8 @@ namespace Valbezo.Tests
 			TestSetup.DropDeadListeners();
 			Resources.SetAsset("Waves/WavePatterns/WavePatternList", null);
 			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
+			// The tutorial's first step turns the power gestures off: a new process has them on.
+			TapGesture.TapGestureEnabled = LongPressGesture.LongPressEnabled = DoubleSlideDownGesture.DoubleSlideDownEnabled = true;
 		}
 
 		// ================================================================ the game
@@ -192,7 +194,8 @@ namespace Valbezo.Tests
 			Assert.True(game.WaitUntil(() => game.Level != null && game.Level != previous, 10f));
 			// The splines between the cells, which the editor builds into the level prefab.
 			game.Level.GetComponentInChildren<HexagonalPath>().RebuildSpline();
-			Assert.True(game.WaitUntil(() => game.Levels.HUDInGame != null && CavemenSingleton.InGameFlow.InGame, 10f));
+			// (The tutorial's level starts its first step, which holds the game in its tutorial state.)
+			Assert.True(game.WaitUntil(() => game.Levels.HUDInGame != null && (CavemenSingleton.InGameFlow.InGame || CavemenSingleton.InGameFlow.InTuto), 10f));
 		}
 
 		// ================================================================ the level's prefabs

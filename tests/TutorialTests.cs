@@ -76,6 +76,34 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void TheStartsNewSaveFirstPlayShowsTheWelcomePopupAndItsOkAdvancesToTheGauge()
+		{
+			UserSettingsSerialization.CleanSave();
+			TestSetup.NewProcess();
+			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
+			Start.Scenes.Boot();
+			Start.Program.RunFrames(1f);
+			UICamera.Tap(GameObject.Find("PopupConfirm(Clone)/No"));
+			Start.Program.RunFrames(1f);
+			UICamera.Tap(GameObject.Find("MainMenu/Play"));
+			Func<string> shownTitle = () =>
+			{
+				GameObject popup = GameObject.Find("PopupTutoText(Clone)");
+				return popup == null ? null : ((UILabelValbezo)LevelBuilder.Get(popup.GetComponent<PopupTuto>(), "_title")).KeyLoc;
+			};
+			for (int i = 0; i < 300 && shownTitle() == null; i++)
+			{
+				EngineLoop.Frame(Frame);
+			}
+			Assert.Equal("Tuto_1a-Welcome_Title", shownTitle());
+			Assert.Equal(ValbezoLocManager.GetLocalisation("Tuto_1a-Welcome_Desc"), GameObject.Find("PopupTutoText(Clone)/Desc").GetComponent<UILabel>().text);
+
+			UICamera.Tap(GameObject.Find("PopupTutoText(Clone)/Ok"));
+			Start.Program.RunFrames(0.5f);
+			Assert.Equal("Tuto_1b-Gauge_Title", shownTitle());
+		}
+
+		[Fact]
 		public void TheWholeSequenceRunsToItsEndAndTheMenuTheDailyGiftAndTheShopButtonThenSeeTheTutorialEnded()
 		{
 			Tutorial t = Tutorial.Build(
