@@ -15,16 +15,7 @@ public static class NGUITools
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		GameObject go = (GameObject)Object.Instantiate(prefab);
-		if (go != null && parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
+		return Attach(go, parent);
 	}
 
 	/// <summary>
@@ -118,7 +109,13 @@ public static class NGUITools
 	static GameObject NewChild(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
-		if (parent != null)
+		return Attach(go, parent);
+	}
+
+	/// <summary>Puts go under parent at its origin, unrotated, unscaled, on the parent's layer.</summary>
+	static GameObject Attach(GameObject go, GameObject parent)
+	{
+		if (go != null && parent != null)
 		{
 			Transform t = go.transform;
 			t.parent = parent.transform;
