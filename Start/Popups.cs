@@ -1,5 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 using static Start.Kit;
+using Effect = PowerCard.EEffectType;
+using Passive = PassiveCard.EPassiveEffect;
+using Projectile = PowerCard.EProjectileType;
+using Rarity = PowerCard.ERarity;
 
 namespace Start
 {
@@ -73,7 +78,7 @@ namespace Start
 			}
 		}
 
-		/// <summary>The daily gift: the day tiles and checks that it looks up by name (the gifts are data assets, not here).</summary>
+		/// <summary>The daily gift: the day tiles and checks that it looks up by name, and each day's heap of coins.</summary>
 		public static AbstractValbezoPopup DailyGift
 		{
 			get
@@ -87,23 +92,43 @@ namespace Start
 				Sprite("Sprite_GiftDay", gift.gameObject);
 				Label("Label_GiftCoins", gift.gameObject);
 				Label("Label_GiftCard", Obj("CardGift", gift.gameObject));
-				return gift.Set("_giftsLottery", Lottery);
+				return gift.Set("_giftsLottery", Lottery).Set("_gifts", new LootItemGen[] { Coins(10), Coins(20), Coins(30), Coins(40), Coins(50) });
 			}
 		}
 
+		/// <summary>The lottery: its Accept button draws from the table of the deck's tier and shows the card or coins won.</summary>
 		public static AbstractValbezoPopup Lottery
 		{
 			get
 			{
-				LotteryCavemenPopup lottery = Popup<LotteryCavemenPopup>("LotteryPopup", "Ok", "ExitPopup");
+				LotteryCavemenPopup lottery = Popup<LotteryCavemenPopup>("LotteryPopup", "Ok", "ExitPopup", "Accept", "OnAccept");
+				UIButton accept = lottery.transform.Find("Accept").GetComponent<UIButton>();
+				Sprite("Background", accept.gameObject);
 				GameObject receive = Panel("Receive", lottery.gameObject).gameObject;
+				GameObject coins = Prefab("Coins");
+				Label("Label_Coins", coins);
 				return lottery.Set("_title", Title(lottery))
 					.Set("_receive", receive.GetComponent<UIPanel>())
-					.Set("_button", lottery.transform.Find("Ok").GetComponent<UIButton>())
+					.Set("_button", accept)
 					.Set("_lottery", lottery.gameObject.Add<Lottery>())
-					.Set("_passiveCardPrefab", PassiveCard)
-					.Set("_powerCardPrefab", PowerCard)
-					.Set("_coinsPrefab", Blank("Coins"));
+					.Set("_passiveCardPrefab", BoostCard<HUDPassiveCardBoostPack>("PassiveCard", "_passiveType"))
+					.Set("_powerCardPrefab", BoostCard<HUDPowerCardBoostPack>("PowerCard", "_powerType"))
+					.Set("_coinsPrefab", coins)
+					.Set("_lootTables", Tiers(Table(Coins(50), 2f, Cards, 1f, SingleUseCards, 1f)));
+			}
+		}
+
+		/// <summary>The cards of a bought pack (or of the loot's table): a scrolled row of cards and the text of the one centred.</summary>
+		public static AbstractValbezoPopup BoostsPack
+		{
+			get
+			{
+				BoostsPackPopup pack = Popup<BoostsPackPopup>("BoostsPackPopup", "Ok", "OnExit");
+				UITable table = Table(pack.gameObject);
+				return pack.Set("_title", Title(pack)).Set("_gridPannel", table).Set("_centerOnChild", table.gameObject.Add<UICenterOnChild>())
+					.Set("_permanentLabel", LocLabel("Label_Permanent", pack.gameObject)).Set("_damageLabel", Label("Label_Damage", pack.gameObject))
+					.Set("_passiveCardPrefab", BoostCard<HUDPassiveCardBoostPack>("PassiveCard", "_passiveType"))
+					.Set("_powerCardPrefab", BoostCard<HUDPowerCardBoostPack>("PowerCard", "_powerType"));
 			}
 		}
 
@@ -113,7 +138,7 @@ namespace Start
 			get
 			{
 				GetMoreCoinsCavemenPopup coins = Popup<GetMoreCoinsCavemenPopup>("GetMoreCoinsPopup", "Close", "ExitPopup");
-				ShopItem(coins.gameObject);
+				ShopItem(coins.gameObject).Set("_appear", "AppearInGoldMenu");
 				return coins.Set("_labelMoney", Label("Label_Money", coins.gameObject));
 			}
 		}
@@ -158,16 +183,30 @@ namespace Start
 		/// <summary>An offer of the shop: the labels that PromoItem fills by name.</summary>
 		public static PromoItem PromoItem
 		{
-			get
+			get { return ShopTile(false, false); }
+		}
+
+		/// <summary>
+		/// A tile of a shop tab: an offer, selectable (its button and look, for a tab with tweens) and with a second price
+		/// entry in its opened part (a tab that hides the first one for all but Continue).
+		/// </summary>
+		public static PromoItem ShopTile(bool selectable, bool secondEntry)
+		{
+			GameObject item = Prefab("PromoItem");
+			foreach (string label in new string[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
+				LocLabel(label, item);
+			Label("Label_Page", item);
+			item.Add<UIDragPanelContents>();
+			PromoItem promo = item.Add<PromoItem>();
+			List<SerializedPriceEntry> entries = new List<SerializedPriceEntry> { PriceEntry(item) };
+			if (secondEntry)
+				entries.Add(PriceEntry(Obj("Tween", item)));
+			if (selectable)
 			{
-				GameObject item = Prefab("PromoItem");
-				foreach (string label in new string[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
-					LocLabel(label, item);
-				Label("Label_Page", item);
-				item.Add<UIDragPanelContents>();
-				PromoItem promo = item.Add<PromoItem>();
-				return promo.Set("entries", new System.Collections.Generic.List<SerializedPriceEntry> { PriceEntry(item) });
+				Button("Button_Item", item, item, "OnClickButton").gameObject.Add<UIButtonTween>();
+				item.Add<EnablePromoItem>().Set("_spriteButton", Sprite("Sprite_Button", item)).Set("_spriteFont", Sprite("Sprite_Font", item));
 			}
+			return promo.Set("entries", entries);
 		}
 
 		/// <summary>The price of a shop entry and its buy button, with the labels that it looks up by name.</summary>
@@ -194,6 +233,15 @@ namespace Start
 		public static GameObject PassiveCard
 		{
 			get { return Card<HUDPassiveCardView>("PassiveCard", "_passiveType"); }
+		}
+
+		/// <summary>A card as a pack or the lottery shows it: its view, rarity and whether it went into the deck.</summary>
+		static GameObject BoostCard<T>(string name, string typeSprite) where T : MonoBehaviour
+		{
+			GameObject card = Card<T>(name, typeSprite);
+			card.GetComponent<T>().Set("_rarity", LocLabel("Label_Rarity", Obj("RarityBox", card)))
+				.Set("_addDeck", Obj("AddDeck", card)).Set("_noAddDeck", Obj("NoAddDeck", card));
+			return card;
 		}
 
 		/// <summary>A card view with its sprites.</summary>
@@ -250,6 +298,102 @@ namespace Start
 			foreach (string character in new string[] { "_human", "_thrower", "_triceratops", "_tRex", "_mammouth", "_tiger", "_elite", "_super" })
 				mesh.Set(character, Blank(character.TrimStart('_')));
 			return root;
+		}
+
+		// ---- the tables: the generator and loot table assets that the popups, the shop's tabs and the collection read ----
+
+		/// <summary>A generator asset whose stats are fixed values (stat name, value, ...).</summary>
+		static T Gen<T>(params object[] statsAndValues) where T : StatItemGen, new()
+		{
+			T gen = new T();
+			for (int i = 0; i + 1 < statsAndValues.Length; i += 2)
+			{
+				object value = statsAndValues[i + 1];
+				gen.Stats[(string)statsAndValues[i]] = new StatItemGen.StatInfo((IStat)System.Activator.CreateInstance(typeof(FixedStat<>).MakeGenericType(value.GetType()), value));
+			}
+			return gen;
+		}
+
+		public static StoneCoinsTokenGen Coins(int coins)
+		{
+			return Gen<StoneCoinsTokenGen>("stoneCoin", coins);
+		}
+
+		public static PowerCardGen PowerGen(Effect effect, Projectile projectile, int strength, Rarity rarity, bool uniqueUse)
+		{
+			return Gen<PowerCardGen>("rarity", rarity, "projectileType", projectile, "effectType", effect, "strength", strength,
+				"damage", 10 * strength, "cooldownGlobal", 30f, "uniqueUse", uniqueUse);
+		}
+
+		public static PassiveCardGen PassiveGen(Passive effect, int strength, bool uniqueUse)
+		{
+			return Gen<PassiveCardGen>("strength", strength, "passiveEffect", effect, "rarity", Rarity.STANDARD_1, "uniqueUse", uniqueUse);
+		}
+
+		/// <summary>A loot table of (generator, weight) pairs: one draw, always a loot.</summary>
+		public static LootTable Table(params object[] gensAndWeights)
+		{
+			List<LootTable.LootTableEntry> entries = new List<LootTable.LootTableEntry>();
+			for (int i = 0; i + 1 < gensAndWeights.Length; i += 2)
+				entries.Add(new LootTable.LootTableEntry((LootItemGen)gensAndWeights[i], (float)gensAndWeights[i + 1]));
+			return new LootTable(entries, 0f, 1);
+		}
+
+		/// <summary>The same table for each of the eight tiers of the deck's strength.</summary>
+		public static LootTable[] Tiers(LootTable table)
+		{
+			LootTable[] tiers = new LootTable[8];
+			for (int i = 0; i < tiers.Length; i++)
+				tiers[i] = table;
+			return tiers;
+		}
+
+		/// <summary>A new player's cards: three power cards, one of each effect, and a passive card.</summary>
+		public static List<LootItemGen> StarterCards
+		{
+			get
+			{
+				return new List<LootItemGen> {
+					PowerGen(Effect.FIRE, Projectile.ROCK, 1, Rarity.STANDARD_1, false),
+					PowerGen(Effect.ICE, Projectile.CLUB, 1, Rarity.STANDARD_1, false),
+					PowerGen(Effect.PIERCING, Projectile.ROCK, 1, Rarity.STANDARD_1, false),
+					PassiveGen(Passive.FOOD_REGEN, 1, false) };
+			}
+		}
+
+		/// <summary>Power cards won in packs and the lottery.</summary>
+		public static LootTable Cards
+		{
+			get
+			{
+				return Table(PowerGen(Effect.FIRE, Projectile.CLUB, 2, Rarity.STANDARD_2, false), 1f,
+					PowerGen(Effect.ICE, Projectile.ROCK, 2, Rarity.STANDARD_2, false), 1f,
+					PowerGen(Effect.PIERCING, Projectile.CLUB, 2, Rarity.STANDARD_3, false), 1f);
+			}
+		}
+
+		public static LootTable EliteCards
+		{
+			get { return Table(PowerGen(Effect.FIRE, Projectile.ROCK, 3, Rarity.ELITE, false), 1f); }
+		}
+
+		public static LootTable PassiveCards
+		{
+			get
+			{
+				return Table(PassiveGen(Passive.BURNING_BOOST, 1, false), 1f, PassiveGen(Passive.ICE_BOOST, 1, false), 1f,
+					PassiveGen(Passive.SLOW, 1, false), 1f);
+			}
+		}
+
+		/// <summary>Cards for one game (what the daily gift's lottery and the shop's single-use card draw).</summary>
+		public static LootTable SingleUseCards
+		{
+			get
+			{
+				return Table(PowerGen(Effect.FIRE, Projectile.ROCK, 3, Rarity.STANDARD_3, true), 1f,
+					PassiveGen(Passive.FOOD_REGEN, 2, true), 1f);
+			}
 		}
 	}
 }

@@ -68,6 +68,24 @@ namespace Start
 			return initializer;
 		}
 
+		/// <summary>The missions list: each mission file of Resources/Missions with the type of its properties.</summary>
+		public static List<MissionManager.MissionAssocation> Missions
+		{
+			get
+			{
+				List<MissionManager.MissionAssocation> list = new List<MissionManager.MissionAssocation>();
+				foreach (string name in new string[] { "Mission_Easy_Kill20", "Mission_Easy_Fire3", "Mission_Easy_Hut30", "Mission_Easy_Coins50",
+					"Mission_Medium_Kill40", "Mission_Medium_Ice10", "Mission_Medium_Cards3", "Mission_Medium_Coins100In60",
+					"Mission_Hard_Kill15In20", "Mission_Hard_Mammoth3", "Mission_Hard_PiercingArea10", "Mission_Hard_Hut90" })
+				{
+					System.Type type = name.Contains("Hut") ? typeof(HutMission.HutMissionProperties) : name.Contains("Cards") ? typeof(CollectCardsMission.CollectCardsMissionProperties)
+						: name.Contains("Coins") ? typeof(CollectCoinsMission.CollectCoinsMissionProperties) : typeof(BeatMission.BeatMissionProperties);
+					list.Add(new MissionManager.MissionAssocation { XMLFileName = name, propertiesType = type.ToString() });
+				}
+				return list;
+			}
+		}
+
 		/// <summary>
 		/// The game scene: the UI (navigation, camera, screens), the camera of the world, the managers
 		/// that register in CavemenSingleton, the level grounds with their hut, the shop's receiver and
@@ -120,8 +138,9 @@ namespace Start
 				.Set("_HUDInGamePrefab", Level.Hud)
 				.Set("_powerPrefab", Level.Powers)
 				.Set("_turnManagerPrefab", Level.Turns);
-			Make<MissionManager>("MissionManager", managers);
+			Make<MissionManager>("MissionManager", managers).Set("_missions", Missions).Set("_nbMissionsPerGame", 3);
 			PlayerCardManager cards = Make<PlayerCardManager>("PlayerCardManager", managers);
+			cards._starterCardsTemplate = Popups.StarterCards;
 			cards.gameObject.Add<PlayerCardAutoSelection>().Set("_manager", cards);
 			GameObject music = Obj("MusicManager", managers);
 			music.Add<AudioSource>();

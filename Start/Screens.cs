@@ -89,7 +89,7 @@ namespace Start
 			top._LabelMoney = Label("Label_MoneyTop", banner);
 			top.labelGrade = LocLabel("Label_Grade", banner);
 			top.refAnchorForPopup = s_Anchor.GetComponent<UIAnchor>();
-			top.offerButton = Button("FreeCoins", banner, null, null);
+			top.offerButton = FreeCoins(banner);
 			top.popupDollar = Popups.Popup<PopupDollar>("PopupDollar", "Close", "OnBackActionCalled");
 		}
 
@@ -108,7 +108,7 @@ namespace Start
 				Sprite("Background", buttons[i].gameObject);
 				scores[i] = Label("Label_Score", Obj("Score", mode));
 				if (i > 0)
-					locked[i - 1] = LocLabel("Label_Unlock", Obj("Availibility", mode));
+					locked[i - 1] = LocLabel("Label_Unlock", Obj("Availibility", mode), "GameMode_Unlock");
 			}
 			screen.Add<GameModeCavemenScreen>().Set("_mainMenu", s_MainMenu).Set("_loadingPanel", Loading)
 				.Set("_buttons", buttons).Set("_labels", scores).Set("_labelsAvailable", locked);
@@ -205,7 +205,8 @@ namespace Start
 		{
 			string[] tabs = { "PackBoosts", "Tokems", "Consums", "Gold" };
 			Buttons(screen, screen, "Back", "OnBack", "PackBoosts", "OnPackBoosts", "Tokems", "OnTokems", "Consums", "OnConsums",
-				"Gold", "OnGold", "FreeCoins", "OnFreeCoins", "MoreCoins", "GetMoreCoins");
+				"Gold", "OnGold", "MoreCoins", "GetMoreCoins");
+			FreeCoins(screen);
 			UIPanel[] panels = new UIPanel[4];
 			UILabel[] names = new UILabel[4];
 			UISprite[] marks = new UISprite[4];
@@ -216,9 +217,9 @@ namespace Start
 				names[i] = LocLabel("Label_" + tabs[i], screen.transform.Find(tabs[i]).gameObject);
 				marks[i] = Sprite("Sprite_" + tabs[i], screen.transform.Find(tabs[i]).gameObject);
 			}
-			ShopList<BoostsPackScreen>(panels[0].gameObject, "AppearInPackBoosts").Set("_boostsPackPopup", Popups.Popup<BoostsPackPopup>("BoostsPackPopup", "Ok", "OnExit"));
-			ShopList<TokensScreen>(panels[1].gameObject, "AppearInTokens");
-			ShopList<ConsumablesScreen>(panels[2].gameObject, "AppearInConsums").Set("_lotteryPopup", Popups.Lottery);
+			Packs(ShopList<BoostsPackScreen>(panels[0].gameObject, "AppearInPackBoosts", Popups.ShopTile(false, true)));
+			ShopList<TokensScreen>(panels[1].gameObject, "AppearInTokens", Popups.ShopTile(true, false)).Set("_hasTween", true);
+			ShopList<ConsumablesScreen>(panels[2].gameObject, "AppearInConsums", Popups.ShopTile(false, true)).Set("_lotteryPopup", Popups.Lottery);
 			panels[3].gameObject.Add<ShopItemGoldPanel>().Set("_tablePannel", Popups.Table(panels[3].gameObject)).Set("_inappItemPrefab", DollarItem);
 			screen.Add<ShopCavemenScreen>().Set("_shopPanel", s_Shop).Set("_mainMenu", s_MainMenu).Set("_offersMenu", s_Offers)
 				.Set("_packBoostsPanel", panels[0]).Set("_tokemsPanel", panels[1]).Set("_consumsPanel", panels[2]).Set("_goldPanel", panels[3])
@@ -229,9 +230,30 @@ namespace Start
 		}
 
 		/// <summary>A shop list of class T on panel: its table, item prefab and the catalogue tag of its tab.</summary>
-		static T ShopList<T>(GameObject panel, string appearTag) where T : ShopItemCavemenScreen
+		static T ShopList<T>(GameObject panel, string appearTag, PromoItem tile) where T : ShopItemCavemenScreen
 		{
-			return panel.Add<T>().Set("_tablePannel", Popups.Table(panel)).Set("_promoItemPrefab", Popups.PromoItem).Set("_appear", appearTag);
+			return panel.Add<T>().Set("_tablePannel", Popups.Table(panel)).Set("_promoItemPrefab", tile).Set("_appear", appearTag);
+		}
+
+		/// <summary>
+		/// The packs' contents (common, rare, very rare): how many cards of each kind, from the tables of the deck's tier
+		/// (an elite maybe is elite by its percent, else a power card).
+		/// </summary>
+		static void Packs(BoostsPackScreen packs)
+		{
+			packs.Set("_boostsPackPopup", Popups.BoostsPack).Set("_lootTablesElite", Popups.Tiers(Popups.EliteCards))
+				.Set("_lootTablesPowerCard", Popups.Tiers(Popups.Cards)).Set("_lootTablesPassiveCard", Popups.Tiers(Popups.PassiveCards))
+				.Set("_nbEliteSur", new int[] { 0, 0, 1 }).Set("_nbEliteMaybe", new int[] { 0, 1, 1 }).Set("_percentEliteMaybe", new int[] { 0, 30, 50 })
+				.Set("_nbPowerCard", new int[] { 2, 3, 4 }).Set("_nbPassiveCard", new int[] { 1, 1, 2 });
+		}
+
+		/// <summary>A free coins button: its tap asks for a rewarded video.</summary>
+		static UIButton FreeCoins(GameObject parent)
+		{
+			UIButton button = Button("FreeCoins", parent, null, "OnWatchVideoClick");
+			button.GetComponent<UIButtonMessage>().target = button.gameObject;
+			button.gameObject.Add<WatchVideo>();
+			return button;
 		}
 
 		/// <summary>A real-money offer of the shop.</summary>
@@ -306,7 +328,7 @@ namespace Start
 			screen.Add<ResultsCavemenScreen>().Set("_shop", s_Shop).Set("_loadingPanel", Loading).Set("_modeMenu", s_GameMode).Set("_mainMenu", s_MainMenu)
 				.Set("_rateThisApp", Popups.Popup<RateThisAppPopup>("RateThisAppPopup", "Yes", "OnClickYes", "No", "OnClickNo"))
 				.Set("_buyCoinsDoubler", Popups.Inapp)
-				.Set("_boostsPackPopup", Popups.Popup<BoostsPackPopup>("BoostsPackPopup", "Ok", "OnExit"))
+				.Set("_boostsPackPopup", Popups.BoostsPack)
 				.Set("_levelUnlockPopup", Popups.LevelUnlock)
 				.Set("_skipButton", ButtonOf(screen, "Skip")).Set("_moreCoinsButton", ButtonOf(screen, "MoreCoins"));
 			screen.GetComponent<ResultsCavemenScreen>().ShopButton = Button("Shop", screen, screen, "OnShop");

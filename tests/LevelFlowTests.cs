@@ -127,6 +127,7 @@ namespace Valbezo.Tests
 			UserSettingsSerialization.CleanSave();
 			Game game = Boot(buildConfig, waves);
 			game.Tap("PopupConfirm(Clone)/No");
+			CavemenSingleton.PlayerCardManager.CleanCardDatabase(); // a player without the starter cards: the tests deal their own
 			if (tutorialEnded)
 			{
 				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
@@ -164,19 +165,10 @@ namespace Valbezo.Tests
 			}
 		}
 
-		/// <summary>The scene's list of mission files (its inspector table), which the mission manager reads as it wakes up.</summary>
+		/// <summary>The missions that the scene's mission manager draws first from its list.</summary>
 		static void MissionsOfTheScene(params string[] names)
 		{
-			MissionManager missions = CavemenSingleton.MissionManager;
-			List<MissionManager.MissionAssocation> list = new List<MissionManager.MissionAssocation>();
-			foreach (string name in names)
-			{
-				string type = name.Contains("Hut") ? "HutMission+HutMissionProperties" : "BeatMission+BeatMissionProperties";
-				list.Add(new MissionManager.MissionAssocation { XMLFileName = name, propertiesType = type });
-			}
-			LevelBuilder.Set(missions, "_missions", list);
-			LevelBuilder.Set(missions, "_nbMissionsPerGame", names.Length);
-			missions.LoadFromXML();
+			LevelBuilder.Set(CavemenSingleton.MissionManager, "_missionNameToLoad", new List<string>(names));
 		}
 
 		/// <summary>The main menu's Play, the game-mode screen's easy mode, then its Play: the level loads and the game starts.</summary>
@@ -426,7 +418,7 @@ namespace Valbezo.Tests
 			Assert.False(game.Shown("Loading"));
 			Assert.True(CavemenSingleton.InGameFlow.Disable);
 			Relaunch();
-			Assert.Empty(CavemenSingleton.PlayerCardManager.GetPassiveCards());
+			Assert.DoesNotContain(CavemenSingleton.PlayerCardManager.GetPassiveCards(), card => card.UniqueUse);
 		}
 
 		[Fact]
@@ -507,6 +499,7 @@ namespace Valbezo.Tests
 			Launch();
 			EngineLoop.Quit();
 			Game game = Relaunch(new LevelBuilder.WaveSpec(2));
+			CavemenSingleton.PlayerCardManager.CleanCardDatabase();
 			HutHitPoints(5);
 			PlayEasy(game);
 			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
