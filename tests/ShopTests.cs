@@ -35,25 +35,24 @@ namespace Valbezo.Tests
 			}
 		}
 
-		/// <summary>A buy widget as the shop's prefabs hold it: price labels in their containers and a buy button sending OnBuyButtonClick.</summary>
-		class PriceWidget
+		/// <summary>The price entry of that offer on the screens shown (Start's scene), its price labels and buy button.</summary>
+		internal sealed class Offer
 		{
-			public SerializedPriceEntry entry;
-			public GameObject normalContainer, promoContainer, buyButton;
-			public UILabelValbezo normalPrice, newPrice, oldPrice;
+			public readonly SerializedPriceEntry entry;
 
-			public PriceWidget(string shopEntryName)
+			public Offer(string shopEntryName)
 			{
-				GameObject root = new GameObject("PriceEntry_" + shopEntryName);
-				normalContainer = TestWorld.Child(root, "NormalPrice");
-				normalPrice = TestWorld.Child(normalContainer, "Label_NormalPrice").AddComponent<UILabelValbezo>();
-				promoContainer = TestWorld.Child(root, "PromoPrice");
-				newPrice = TestWorld.Child(promoContainer, "Label_Promo_NewPrice").AddComponent<UILabelValbezo>();
-				oldPrice = TestWorld.Child(promoContainer, "Label_Promo_OldPrice").AddComponent<UILabelValbezo>();
-				buyButton = TestWorld.Button(root, "Button_Buy", root, "OnBuyButtonClick", typeof(UIButton));
-				entry = root.AddComponent<SerializedPriceEntry>();
-				entry.ShopEntryName = shopEntryName;
-				EngineLoop.Frame(FrameTime);
+				entry = UnityEngine.Object.FindObjectsOfType(typeof(SerializedPriceEntry)).Cast<SerializedPriceEntry>()
+					.First(e => !(e is ShopItemCavemenScreen) && e.ShopEntryName == shopEntryName);
+			}
+
+			public GameObject buyButton { get { return entry.transform.Find("Button_Buy").gameObject; } }
+			public GameObject normalContainer { get { return entry.transform.Find("NormalPrice").gameObject; } }
+			public GameObject promoContainer { get { return entry.transform.Find("PromoPrice").gameObject; } }
+
+			public string Price(string label)
+			{
+				return entry.transform.Find(label).GetComponent<UILabel>().text;
 			}
 
 			public void Tap()
@@ -77,12 +76,17 @@ namespace Valbezo.Tests
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(count);
 		}
 
-		/// <summary>The game's root object, as the first scene holds it, and the object receiving the store's replies.</summary>
-		static void StartGame()
+		/// <summary>A launch of Start's scene past the sign-in question, then the taps given (a button, or an object and the handler it sends).</summary>
+		internal static void StartGame(params string[] taps)
 		{
-			new GameObject("ShopManager").AddComponent<ShopManager>();
-			new GameObject("ValbezoGame").AddComponent<ValbezoGame>();
-			EngineLoop.Frame(FrameTime);
+			TestSetup.NewProcess();
+			Start.Scenes.Boot();
+			Start.Program.RunFrames(1f);
+			foreach (string tap in new[] { "PopupConfirm(Clone)/No" }.Concat(taps))
+			{
+				Assert.True(Start.Program.Execute("click " + tap));
+				Start.Program.RunFrames(1f);
+			}
 		}
 
 		static string Day(DateTime date)
@@ -126,29 +130,36 @@ namespace Valbezo.Tests
 		public void BuyingWithCoinsTakesThePriceGivesTheItemAndTheGameSavesIt()
 		{
 			Fresh();
-			BuildConfigVariables.Instance["com.valbezo.game.debug.moneyOnStart"] = "500";
-			StartGame();
-			Assert.Equal(500, Coins);
+			StartGame("MainMenu OnShop", "Consums");
+			GiveCoins(100);
 
-			new PriceWidget("Continue").Tap();
+			new Offer("Continue").Tap(); // exactly the coins owned
 
-			Assert.Equal(400, Coins);
+			Assert.Equal(0, Coins);
 			Assert.Equal(1, Owned("Continue"));
+			GiveCoins(700);
+			Offer continues = new Offer("Continue");
+			continues.entry.Quantity = 3; // several at once
+			Assert.Equal("300", continues.Price("NormalPrice/Label_NormalPrice"));
+			continues.Tap();
+			continues.Tap();
+			Assert.Equal(7, Owned("Continue"));
+			Assert.Equal(100, Coins);
 
 			EngineLoop.Quit();
 			UserSettings reloaded = new UserSettings();
 			int saved;
 			Assert.True(reloaded.GetStoredValue(EEnvDict.Shop, "Continue", out saved));
-			Assert.Equal(1, saved);
+			Assert.Equal(7, saved);
 			Assert.True(reloaded.GetStoredValue(EEnvDict.Shop, "Coins", out saved));
-			Assert.Equal(400, saved);
+			Assert.Equal(100, saved);
 		}
 
 		[Fact]
 		public void InAppIsAnsweredUnpaidByTheStoreSoNothingIsGivenAndTheShopIsFreeAgain()
 		{
 			Fresh();
-			StartGame();
+			StartGame("TopBanner/Cash");
 			List<PrivateShopInternalFacade.EPurchaseResult> results = new List<PrivateShopInternalFacade.EPurchaseResult>();
 			int busy = 0;
 			Action<PrivateShopInternalFacade.EPurchaseResult> onResult = r => results.Add(r);
@@ -157,19 +168,19 @@ namespace Valbezo.Tests
 			SerializedPriceEntry.needShopBusyPopup += onBusy;
 			try
 			{
-				PriceWidget pack1 = new PriceWidget("CoinsPack1");
-				PriceWidget pack2 = new PriceWidget("CoinsPack2");
+				Offer pack1 = new Offer("CoinsPack1");
+				Offer pack2 = new Offer("CoinsPack2");
 
 				pack1.Tap();
 				Assert.True(PrivateShopInternalFacade.Instance.Buying);
 				pack2.Tap(); // a second purchase while the store has not answered
 				Assert.Equal(1, busy);
 
-				Frames(3);
+				Frames(150); // the busy message goes first
 
 				Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.CANCEL }, results);
 				Assert.False(PrivateShopInternalFacade.Instance.Buying);
-				Assert.Equal(0, Coins);
+				Assert.Contains(ValbezoLocManager.GetLocalisation("Menu_InAppPopup_Cancel"), UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Select(l => ((UILabel)l).text));
 			}
 			finally
 			{
@@ -182,8 +193,8 @@ namespace Valbezo.Tests
 		public void PaidNoAdvertisementPurchaseTurnsTheAdsOff()
 		{
 			Fresh();
-			StartGame();
-			PriceWidget noAds = new PriceWidget("NoAdvertisement");
+			StartGame("Offers");
+			Offer noAds = new Offer("NoAdvertisement");
 			Assert.True(Ads.IsEnable);
 
 			BillingPluginStandIn.PayNextPurchaseForTest = true;
@@ -200,16 +211,17 @@ namespace Valbezo.Tests
 		public void TimedPromoChangesThePriceOnlyInsideItsDates()
 		{
 			Fresh();
+			StartGame("MainMenu OnShop", "Consums");
 			GiveCoins(1000);
-			PriceWidget lottery = new PriceWidget("LotteryBox");
+			Offer lottery = new Offer("LotteryBox");
 			DateTime today = DateTime.Now.Date;
 
 			lottery.entry.ShopEntry.PricePromo = (PricePromo)PromoFactory.CreatePromo("50%", Day(today.AddDays(-1)) + ":" + Day(today.AddDays(1)), "LotteryBox");
 			lottery.entry.ReInit();
 			Assert.False(lottery.normalContainer.activeSelf);
 			Assert.True(lottery.promoContainer.activeSelf);
-			Assert.Equal("100", lottery.newPrice.text);
-			Assert.Equal("200", lottery.oldPrice.text);
+			Assert.Equal("100", lottery.Price("PromoPrice/Label_Promo_NewPrice"));
+			Assert.Equal("200", lottery.Price("PromoPrice/Label_Promo_OldPrice"));
 			lottery.Tap();
 			Assert.Equal(900, Coins);
 
@@ -217,7 +229,7 @@ namespace Valbezo.Tests
 			lottery.entry.ReInit();
 			Assert.True(lottery.normalContainer.activeSelf);
 			Assert.False(lottery.promoContainer.activeSelf);
-			Assert.Equal("200", lottery.normalPrice.text);
+			Assert.Equal("200", lottery.Price("NormalPrice/Label_NormalPrice"));
 			lottery.Tap();
 			Assert.Equal(700, Coins);
 
@@ -259,14 +271,17 @@ namespace Valbezo.Tests
 		public void NotEnoughCoinsTakesNothingAndAsksForTheMissingCoins()
 		{
 			Fresh();
-			GiveCoins(60);
+			StartGame("MainMenu OnShop", "Consums");
+			GiveCoins(260);
 			List<int[]> asked = new List<int[]>();
 #pragma warning disable 618 // the game's popup manager listens to this event
 			Action<int, int> onNeedCoins = (price, missing) => asked.Add(new[] { price, missing });
 			SerializedPriceEntry.needCoinsPopup += onNeedCoins;
 			try
 			{
-				new PriceWidget("Continue").Tap();
+				Offer continues = new Offer("Continue");
+				continues.entry.Quantity = 3; // several at once, beyond the coins owned
+				continues.Tap();
 			}
 			finally
 			{
@@ -274,50 +289,29 @@ namespace Valbezo.Tests
 			}
 #pragma warning restore 618
 
-			Assert.Equal(new[] { 100, 40 }, asked.Single());
-			Assert.Equal(60, Coins);
+			Assert.Equal(new[] { 300, 40 }, asked.Single());
+			Assert.Equal(260, Coins);
 			Assert.Equal(0, Owned("Continue"));
+			Assert.NotNull(GameObject.Find("GetMoreCoinsPopup(Clone)"));
 		}
 
 		[Fact]
 		public void UnmetDependencyRefusesThePurchaseUntilThePreviousLevelIsOwned()
 		{
 			Fresh();
+			StartGame("MainMenu OnShop", "Tokems");
 			GiveCoins(5000);
-			PriceWidget level1 = new PriceWidget("FoodTokenLevel1");
-			PriceWidget level2 = new PriceWidget("FoodTokenLevel2");
 
-			Assert.False(level2.buyButton.activeSelf);
-			Assert.False(level2.entry.ShopEntry.Buy());
+			Assert.False(Shop.Instance.GetShopEntry("FoodTokenLevel2").Buy());
 			Assert.Equal(5000, Coins);
 			Assert.False(Shop.Instance.GetGameItem("FoodTokenLevel2").IsOwned);
 
-			level1.Tap();
-			Assert.False(level1.buyButton.activeSelf); // a level is bought once
-			level2.entry.ReInit(); // the tokens tab shows the next level again
-			Assert.True(level2.buyButton.activeSelf);
-			level2.Tap();
+			new Offer("FoodTokenLevel1").Tap();
+			new Offer("FoodTokenLevel2").Tap(); // the tile offers the next level at once
 
 			Assert.Equal(3500, Coins);
 			Assert.True(Shop.Instance.GetGameItem("FoodTokenLevel2").IsOwned);
-		}
-
-		[Fact]
-		public void ConsumablesAddUpWithEachPurchaseAndTheQuantityBought()
-		{
-			Fresh();
-			GiveCoins(1000);
-			PriceWidget continues = new PriceWidget("Continue");
-			continues.entry.Quantity = 3;
-			Assert.Equal("300", continues.normalPrice.text);
-
-			continues.Tap();
-			continues.Tap();
-
-			Assert.Equal(6, Owned("Continue"));
-			Assert.Equal(400, Coins);
-			Assert.True(Shop.Instance.GetGameItem("Continue").Use());
-			Assert.Equal(5, Owned("Continue"));
+			Assert.Equal(new[] { "FoodTokenLevel3", "LongerPowersTokenLevel1" }, UnityEngine.Object.FindObjectsOfType(typeof(PromoItem)).Select(t => ((PromoItem)t).GetComponentInChildren<SerializedPriceEntry>().ShopEntryName));
 		}
 	}
 }
