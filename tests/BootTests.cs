@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using Valbezo;
 using Valbezo.Game;
@@ -80,42 +81,56 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void NextDayAfterTheTutorialTheMenuGivesTheDailyGift()
+		public void NextDayAfterTheTutorialTheMenuGivesTheDailyGiftAndOnTheSecondDayALotteryOfACardForOneGame()
 		{
 			FirstLaunch();
 			UICamera.Tap(GameObject.Find("PopupConfirm(Clone)/No"));
 			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
-			UserSettings.Instance.SetStoredValue(EEnvDict.Global, "LastDate", DateTime.Now.AddDays(-1).ToBinary().ToString());
-			EngineLoop.Quit();
-
-			TestSetup.NewProcess();
-			Start.Scenes.Boot();
-			EngineLoop.LevelLoaded += FillGiftTable;
-			try
-			{
-				Start.Program.RunFrames(1.0f);
-			}
-			finally
-			{
-				EngineLoop.LevelLoaded -= FillGiftTable;
-			}
+			NextDay();
 			Assert.Null(GameObject.Find("PopupConfirm(Clone)"));
-			Assert.NotNull(GameObject.Find("DailyGiftPopup(Clone)"));
 			Assert.Equal(1, DailyGiftManager.Instance.CurrentDay);
 			Assert.Equal("10", Text("TopBanner/Label_MoneyTop"));
 			Assert.EndsWith(" 10", Text("DailyGiftPopup(Clone)/Label_GiftCoins"));
+			Assert.True(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay1").GetComponent<UISprite>().enabled);
+			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)/CardGift"));
+			Tap("DailyGiftPopup(Clone)/Ok");
+			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
+			EngineLoop.Quit();
+			Launch(); // the same day: no other gift
+			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
+
+			NextDay();
+			Assert.Equal("30", Text("TopBanner/Label_MoneyTop"));
+			Assert.True(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay2").GetComponent<UISprite>().enabled);
+			Assert.False(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay1").GetComponent<UISprite>().enabled);
+			Assert.NotNull(GameObject.Find("DailyGiftPopup(Clone)/CardGift"));
+			Tap("DailyGiftPopup(Clone)/Ok");
+			Assert.Equal("Lottery_Title_OnlyCard", GameObject.Find("LotteryPopup(Clone)/Title").GetComponent<UILabelValbezo>().KeyLoc);
+			Assert.Null(GameObject.Find("LotteryPopup(Clone)/Receive"));
+			int cards = CavemenSingleton.PlayerCardManager.GetPowerCards().Count + CavemenSingleton.PlayerCardManager.GetPassiveCards().Count;
+
+			Tap("LotteryPopup(Clone)/Accept");
+			Assert.NotNull(GameObject.Find("LotteryPopup(Clone)/Receive"));
+			Assert.NotNull(GameObject.Find("LotteryPopup(Clone)/Receive/" + (CavemenSingleton.PlayerCardManager.GetPowerCards().Any(c => c.UniqueUse) ? "PowerCard(Clone)" : "PassiveCard(Clone)") + "/AddDeck"));
+			Assert.Equal(cards + 1, CavemenSingleton.PlayerCardManager.GetPowerCards().Count + CavemenSingleton.PlayerCardManager.GetPassiveCards().Count);
+			Assert.False(GameObject.Find("LotteryPopup(Clone)/Accept").GetComponent<Collider>().enabled);
+			Assert.Equal("30", Text("TopBanner/Label_MoneyTop"));
 		}
 
-		/// <summary>What the scene's gift table holds (a data asset, not shipped): a heap of stone coins each day.</summary>
-		static void FillGiftTable(string scene)
+		/// <summary>The next launch comes a day after the last visit.</summary>
+		static void NextDay()
 		{
-			LootItemGen[] gifts = new LootItemGen[5];
-			for (int day = 0; day < gifts.Length; day++)
-			{
-				gifts[day] = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
-			}
-			foreach (DailyGiftCavemenPopup popup in Resources.FindObjectsOfTypeAll(typeof(DailyGiftCavemenPopup)))
-				Start.Kit.Set(popup, "_gifts", gifts);
+			string lastDate;
+			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Global, "LastDate", out lastDate));
+			UserSettings.Instance.SetStoredValue(EEnvDict.Global, "LastDate", DateTime.FromBinary(long.Parse(lastDate)).AddDays(-1).ToBinary().ToString());
+			EngineLoop.Quit();
+			Launch();
+		}
+
+		static void Tap(string path)
+		{
+			UICamera.Tap(GameObject.Find(path));
+			Start.Program.RunFrames(0.1f);
 		}
 
 		[Fact]
