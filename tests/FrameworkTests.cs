@@ -383,10 +383,8 @@ namespace Valbezo.Tests
 		public void DebugConsoleIsRemovedUnlessTheBuildConfigTurnsItOn()
 		{
 			Fresh();
-			GameObject console = NewConsole();
-			EngineLoop.Frame(Step);
-			Assert.True(console == null);
-			EngineLoop.Frame(Step);
+			ShopTests.StartGame();
+			Assert.Null(GameObject.Find("DebugConsole"));
 			Assert.DoesNotContain("Debug", GUI.LastDrawnTexts);
 		}
 
@@ -394,9 +392,7 @@ namespace Valbezo.Tests
 		public void DebugConsoleRunsCommandsFromItsDataFile()
 		{
 			Fresh();
-			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
-			NewConsole();
-			EngineLoop.Frame(Step);
+			ShopTests.StartGame(() => BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true"));
 			Assert.Equal(new[] { "Debug" }, GUI.LastDrawnTexts);
 
 			Gui("Debug"); // open
@@ -435,25 +431,6 @@ namespace Valbezo.Tests
 		// ---------------------------------------------------------------- helpers
 
 		static readonly string[] ConsoleControls = { "Back", "Previous", "Next", "Debug" };
-
-		/// <summary>The console object as the start builds it: inactive until its data file and the command components are in place.</summary>
-		static GameObject NewConsole()
-		{
-			GameObject go = new GameObject("DebugConsole");
-			go.SetActive(false);
-			DebugConsole console = go.AddComponent<DebugConsole>();
-			console._consoleCommandsJson = (TextAsset)Resources.Load("DebugConsole/DebugConsoleCommands");
-			Assert.NotNull(console._consoleCommandsJson);
-			go.AddComponent<DebugConsoleCheats>();
-			go.AddComponent<DebugConsoleUtils>();
-			go.AddComponent<DebugConsoleShop>();
-			go.AddComponent<DebugConsoleBusiness>();
-			go.AddComponent<DebugConsoleFacebook>();
-			go.AddComponent<DebugConsoleGameCenter>();
-			go.AddComponent<DebugConsoleLeaks>();
-			go.SetActive(true);
-			return go;
-		}
 
 		/// <summary>Presses each immediate-mode button in turn, one frame each.</summary>
 		static void Gui(params string[] texts)

@@ -27,13 +27,13 @@ namespace Valbezo.Tests
 		[Fact]
 		public void LabelShowsItsKeyTextAndChangesWithTheDebugConsoleLanguageSwitch()
 		{
-			Reset(SystemLanguage.English);
-			UILabelValbezo label = new GameObject("Label").AddComponent<UILabelValbezo>();
-			label.KeyLoc = "OptionsMenu_Quality_5";
-			Assert.Equal("High", label.text);
+			Launch(SystemLanguage.English, () => BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true"));
+			UILabel label = GameObject.Find("TopBanner/Label_Grade").GetComponent<UILabel>();
+			Assert.Equal("Pebble Thrower", label.text);
 
-			new GameObject("Console").AddComponent<DebugConsoleUtils>().SwitchLang(new object[] { "fre" });
-			Assert.Equal("Haute", label.text);
+			((DebugConsoleUtils)UnityEngine.Object.FindObjectOfType(typeof(DebugConsoleUtils))).SwitchLang(new object[] { "fre" });
+			Assert.Equal(ValbezoLocManager.GetLocalisation("RankName_Level1"), label.text);
+			Assert.NotEqual("Pebble Thrower", label.text);
 			Assert.Equal(ValbezoLocManager.AvailableLanguages.French, ValbezoLocManager.GetCurrentLanguage());
 		}
 
@@ -108,15 +108,10 @@ namespace Valbezo.Tests
 		[Fact]
 		public void CreditsAreReadFromTheirFileAndScrollUp()
 		{
-			Reset(SystemLanguage.English);
-			GameObject root = TestWorld.UiRoot();
-			GameObject screen = TestWorld.Child(root, "Credits");
-			screen.AddComponent<UIPanel>();
-			UIPanel scroll = TestWorld.Child(screen, "Scroll").AddComponent<UIPanel>();
-			CreditsMenu credits = screen.AddComponent<CreditsMenu>();
-			Set(credits, "_creditsPanel", scroll);
+			Launch(SystemLanguage.English, null, "Options", "Options/Credits");
+			GameObject screen = GameObject.Find("Credits");
+			UIPanel scroll = GameObject.Find("Credits/CreditsText").GetComponent<UIPanel>();
 
-			EngineLoop.Frame(FrameTime);
 			UILabel[] lines = scroll.GetComponentsInChildren<UILabel>();
 			Assert.Equal(12, lines.Length);
 			Assert.Equal("Valbezo", lines[0].text);
@@ -135,176 +130,106 @@ namespace Valbezo.Tests
 		[Fact]
 		public void VolumesSetInTheOptionsAreSavedAndPlayAfterAReload()
 		{
-			Reset(SystemLanguage.English);
-			Menu menu = BuildMenu();
-			Frames(0.1f);
-			NavigationManager.LaunchSwitchStatic(menu.Main, menu.Options, ETransitionType.FromRight);
+			Launch(SystemLanguage.English, null, "Options");
+			Slider("MusicSlider").sliderValue = 0.3f;
+			Slider("SoundSlider").sliderValue = 0.2f;
+			MusicManager music = (MusicManager)UnityEngine.Object.FindObjectOfType(typeof(MusicManager));
+			Assert.Equal(0.3f, music.audio.volume, 3);
+			Start.Program.Execute("back");
 			Frames(1f);
-			menu.MusicSlider.sliderValue = 0.3f;
-			menu.SoundSlider.sliderValue = 0.2f;
-			Assert.Equal(0.3f, menu.Music.audio.volume, 3);
-			menu.Options.SendMessage("OnBack");
-			Frames(1f);
-			Assert.False(menu.Options.gameObject.activeSelf);
+			Assert.False(GameObject.Find("UI Root").transform.Find("Camera_HUD/Anchor/Options").gameObject.activeSelf);
+			EngineLoop.Quit();
 
 			// The game starts again from the save on disk.
-			Reset(SystemLanguage.English);
-			menu = BuildMenu();
-			ValbezoGame.CheckMusicVolume();
-			Frames(0.1f);
-			Assert.Equal(0.3f, menu.Music.audio.volume, 3);
-			Assert.Equal(0.3f, menu.MenuMusicSource.volume, 3);
-			AudioSource sound = menu.Audio.PlaySoundAtPos(new AudioClip(), Vector3.zero);
+			Launch(SystemLanguage.English, null);
+			music = (MusicManager)UnityEngine.Object.FindObjectOfType(typeof(MusicManager));
+			Assert.Equal(0.3f, music.audio.volume, 3);
+			Assert.Equal(0.3f, GameObject.Find("Camera_HUD").GetComponent<AudioSource>().volume, 3);
+			AudioSource sound = ((AudioManager)UnityEngine.Object.FindObjectOfType(typeof(AudioManager))).PlaySoundAtPos(new AudioClip(), Vector3.zero);
 			Assert.Equal(0.2f, sound.volume, 3);
 		}
 
 		[Fact]
 		public void NavigationRoundTripWithTheCallersTransitionAndTheBackKey()
 		{
-			Reset(SystemLanguage.English);
-			Menu menu = BuildMenu();
-			Frames(0.1f);
+			Launch(SystemLanguage.English, null);
+			GameObject main = GameObject.Find("MainMenu");
 
-			menu.Main.SendMessage("OnOptions");
+			UICamera.Tap(GameObject.Find("MainMenu/Options"));
 			EngineLoop.Frame(FrameTime);
 			Assert.True(NavigationManager.IsSwitching);
 			Frames(0.3f);
-			Assert.True(menu.Options.gameObject.activeSelf);
-			Assert.True(menu.Options.transform.localPosition.x > 0f, "comes in from the right");
+			GameObject options = GameObject.Find("Options");
+			Assert.True(options.transform.localPosition.x > 0f, "comes in from the right");
 			Frames(1f);
-			Assert.False(menu.Main.gameObject.activeSelf);
-			Assert.Equal(Vector3.zero, menu.Options.transform.localPosition);
+			Assert.False(main.activeSelf);
+			Assert.Equal(Vector3.zero, options.transform.localPosition);
 
 			Input.PressKey(KeyCode.Escape);
 			Frames(1f);
-			Assert.True(menu.Main.gameObject.activeSelf);
-			Assert.False(menu.Options.gameObject.activeSelf);
+			Assert.True(main.activeSelf);
+			Assert.False(options.activeSelf);
 		}
 
 		[Fact]
 		public void OptionsShowTheQualityLevelSaveTheHudSideAndWriteTheSupportMail()
 		{
-			Reset(SystemLanguage.English);
-			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", "NormalConfig");
-			Menu menu = BuildMenu();
-			NavigationManager.LaunchSwitchStatic(menu.Main, menu.Options, ETransitionType.FromRight);
-			Frames(1f);
-			Assert.Equal("Normal", menu.QualityText.text);
+			Launch(SystemLanguage.English, () => UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", "NormalConfig"), "Options");
+			GameObject options = GameObject.Find("Options");
+			Assert.Equal("Normal", Text("Options/Quality/Label_Quality"));
 
-			menu.Options.SendMessage("OnQualityPlusClick");
-			Assert.Equal("Normal+", menu.QualityText.text);
+			options.SendMessage("OnQualityPlusClick");
+			Assert.Equal("Normal+", Text("Options/Quality/Label_Quality"));
 			string saved;
 			UserSettings.Instance.GetStoredValue(EEnvDict.Options, "QualitySettings", out saved);
 			Assert.Equal("NormalPlusConfig", saved);
 
 			string side;
 			UserSettings.Instance.GetStoredValue(EEnvDict.Options, "ScreenControl", out side);
-			menu.Options.SendMessage("onClickHudControl");
+			options.SendMessage("onClickHudControl");
 			string other;
 			UserSettings.Instance.GetStoredValue(EEnvDict.Options, "ScreenControl", out other);
 			Assert.NotEqual(side, other);
-			Assert.Equal(other == "Left" ? "Cards on the left" : "Cards on the right", menu.HudText.text);
+			Assert.Equal(other == "Left" ? "Cards on the left" : "Cards on the right", Text("Options/Label_HudControl"));
 
-			menu.Options.SendMessage("OnSupportGARTAROClick");
+			options.SendMessage("OnSupportGARTAROClick");
 			Assert.StartsWith("mailto:", Application.LastOpenedURL);
 		}
 
 		[Fact]
 		public void QualityLevelComesFromTheSavedSettingElseFromTheDataFileAndIsApplied()
 		{
-			Reset(SystemLanguage.English);
-			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", string.Empty);
-			QualitySettings.SetQualityLevel(5);
-			new GameObject("ValbezoGame").AddComponent<ValbezoGame>();
+			Launch(SystemLanguage.English, () =>
+			{
+				UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", string.Empty);
+				QualitySettings.SetQualityLevel(5);
+			});
 			Assert.Equal(QualityConfig.LowConfig, QualityConfigSystem.Instance.CurrentConfig);
 			Assert.Equal(1, QualitySettings.GetQualityLevel());
 
-			Reset(SystemLanguage.English);
-			UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", "HighConfig");
-			new GameObject("ValbezoGame").AddComponent<ValbezoGame>();
+			Launch(SystemLanguage.English, () => UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", "HighConfig"));
 			Assert.Equal(4, QualitySettings.GetQualityLevel());
 		}
 
 		// ---- helpers ----
 
-		class Menu
+		// A launch of Start's scene on the device's language (the save stays, the build config and save set first), past the
+		// sign-in question, then the taps given.
+		static void Launch(SystemLanguage language, Action before, params string[] taps)
 		{
-			public UIPanel Main;
-			public UIPanel Options;
-			public UISlider MusicSlider;
-			public UISlider SoundSlider;
-			public UISlider QualitySlider;
-			public UILabelValbezo QualityText;
-			public UILabelValbezo HudText;
-			public MusicManager Music;
-			public AudioManager Audio;
-			public AudioSource MenuMusicSource;
+			Application.systemLanguage = language;
+			ResetLocalisation();
+			ShopTests.StartGame(before, taps);
 		}
 
-		// What the menu scene holds for these jobs: the UI root, the navigation with its UI camera (the menu's
-		// music source), the interstitial, music and sound managers, the main menu and the options screen.
-		static Menu BuildMenu()
+		static UISlider Slider(string name)
 		{
-			Menu menu = new Menu();
-			GameObject root = TestWorld.UiRoot();
-			GameObject nav = new GameObject("NavigationManager");
-			nav.AddComponent<NavigationManager>();
-			GameObject camera = TestWorld.Child(nav, "Camera", typeof(Camera), typeof(UICamera));
-			menu.MenuMusicSource = camera.AddComponent<AudioSource>();
-
-			new GameObject("InterstitialManager").AddComponent<InterstitialManager>();
-			GameObject music = new GameObject("MusicManager");
-			music.AddComponent<AudioSource>();
-			menu.Music = music.AddComponent<MusicManager>();
-			GameObject sounds = new GameObject("AudioManager");
-			sounds.SetActive(false);
-			menu.Audio = sounds.AddComponent<AudioManager>();
-			Pool pool = new Pool();
-			GameObject source = new GameObject("Source");
-			source.AddComponent<AudioSource>();
-			pool.Prefab = source;
-			Set(menu.Audio, "audioSourcePool", pool);
-			Set(menu.Audio, "_audioConfig", new List<AudioConfiguration>());
-			sounds.SetActive(true);
-
-			GameObject main = TestWorld.Child(root, "MainMenu");
-			main.SetActive(false);
-			menu.Main = main.AddComponent<UIPanel>();
-			MainMenuCavemenScreen mainScreen = main.AddComponent<MainMenuCavemenScreen>();
-			menu.Options = TestWorld.Child(root, "Options").AddComponent<UIPanel>();
-			menu.Options.gameObject.SetActive(false);
-			OptionsScreenEvents options = menu.Options.gameObject.AddComponent<OptionsScreenEvents>();
-			menu.MusicSlider = Slider(menu.Options, "Music", "OnSliderMusicChange");
-			menu.SoundSlider = Slider(menu.Options, "Sound", "OnSliderSoundChange");
-			menu.QualitySlider = Slider(menu.Options, "Quality", "OnSliderQualityChange");
-			menu.QualityText = TestWorld.Child(menu.Options.gameObject, "QualityText").AddComponent<UILabelValbezo>();
-			menu.HudText = TestWorld.Child(menu.Options.gameObject, "HudText").AddComponent<UILabelValbezo>();
-			Set(options, "_mainMenu", menu.Main);
-			Set(options, "_optionsMenu", menu.Options);
-			Set(options, "MusicSlide", menu.MusicSlider);
-			Set(options, "SoundSlide", menu.SoundSlider);
-			Set(options, "_QualitySlide", menu.QualitySlider);
-			Set(options, "_QualityText", menu.QualityText);
-			Set(options, "HUDOrientControlText", menu.HudText);
-			Set(options, "_sliderContainerQuality", menu.QualitySlider.gameObject);
-			Set(options, "_musicOffSprite", TestWorld.Child(menu.Options.gameObject, "MusicOff").AddComponent<UISprite>());
-			Set(options, "_soundOffSprite", TestWorld.Child(menu.Options.gameObject, "SoundOff").AddComponent<UISprite>());
-			Set(mainScreen, "_optionsMenu", menu.Options);
-			Set(mainScreen, "_money", TestWorld.Child(main, "Money").AddComponent<UILabel>());
-			Set(mainScreen, "_bestScore", TestWorld.Child(main, "BestScore").AddComponent<UILabel>());
-			Set(mainScreen, "_shopButton", TestWorld.Child(main, "Shop"));
-			Set(mainScreen, "_leaveButton", TestWorld.Child(main, "Leave"));
-			main.SetActive(true);
-			mainScreen.EnableMenu(true);
-			return menu;
+			return GameObject.Find("Options/" + name).GetComponent<UISlider>();
 		}
 
-		static UISlider Slider(UIPanel screen, string name, string function)
+		static string Text(string path)
 		{
-			UISlider slider = TestWorld.Child(screen.gameObject, name).AddComponent<UISlider>();
-			slider.eventReceiver = screen.gameObject;
-			slider.functionName = function;
-			return slider;
+			return GameObject.Find(path).GetComponent<UILabel>().text;
 		}
 
 		static void Frames(float seconds)

@@ -79,7 +79,16 @@ namespace Valbezo.Tests
 		/// <summary>A launch of Start's scene past the sign-in question, then the taps given (a button, or an object and the handler it sends).</summary>
 		internal static void StartGame(params string[] taps)
 		{
+			StartGame(null, taps);
+		}
+
+		/// <summary>The same, with the build config set before the scene is built.</summary>
+		internal static void StartGame(Action buildConfig, params string[] taps)
+		{
 			TestSetup.NewProcess();
+			Assert.NotNull(Shop.Instance); // the catalogue read again (an older shop's language refresh reads it)
+			if (buildConfig != null)
+				buildConfig();
 			Start.Scenes.Boot();
 			Start.Program.RunFrames(1f);
 			foreach (string tap in new[] { "PopupConfirm(Clone)/No" }.Concat(taps))
