@@ -58,6 +58,8 @@ namespace Valbezo.Tests
 			UserSettings.Instance.GetStoredValue(EEnvDict.Player, "SelectedLevel", out level);
 			Assert.Equal("Tutorial", level);
 			Assert.True(Stored(EEnvDict.E_PROTECTED, "CavemanAlreadyLaunched"));
+			Assert.Equal(3, CavemenSingleton.PlayerCardManager.GetPowerCards().Count); // the starter cards
+			Assert.Single(CavemenSingleton.PlayerCardManager.GetPassiveCards());
 			Assert.Equal(ValbezoLocManager.GetLocalisation("GoogleGameServices_PopupTitle"), Text("PopupConfirm(Clone)/Title"));
 			Assert.NotEqual("GoogleGameServices_PopupTitle", Text("PopupConfirm(Clone)/Title"));
 

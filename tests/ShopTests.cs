@@ -98,6 +98,11 @@ namespace Valbezo.Tests
 			}
 		}
 
+		static int Cards()
+		{
+			return CavemenSingleton.PlayerCardManager.GetPowerCards().Count + CavemenSingleton.PlayerCardManager.GetPassiveCards().Count;
+		}
+
 		static string Day(DateTime date)
 		{
 			return date.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
@@ -162,6 +167,50 @@ namespace Valbezo.Tests
 			Assert.Equal(7, saved);
 			Assert.True(reloaded.GetStoredValue(EEnvDict.Shop, "Coins", out saved));
 			Assert.Equal(100, saved);
+		}
+
+		[Fact]
+		public void APackBoughtShowsItsCardsWhichGoIntoTheCollectionAndTheSave()
+		{
+			Fresh();
+			StartGame("MainMenu OnShop", "PackBoosts");
+			GiveCoins(500);
+			int cards = Cards();
+
+			new Offer("CommonPack").Tap();
+			Frames(3);
+
+			GameObject popup = GameObject.Find("BoostsPackPopup(Clone)");
+			Assert.Equal("Menu_Gained_Card_Pack_Bought_CommonPack", popup.transform.Find("Title").GetComponent<UILabelValbezo>().KeyLoc);
+			Assert.Equal(3, popup.GetComponentsInChildren<HUDPowerCardBoostPack>().Length + popup.GetComponentsInChildren<HUDPassiveCardBoostPack>().Length);
+			Assert.Equal(cards + 3, Cards());
+			EngineLoop.Quit();
+			StartGame();
+			Assert.Equal(cards + 3, Cards());
+			Assert.Equal(0, Coins);
+		}
+
+		[Fact]
+		public void ALotteryBoxBoughtOpensTheLotteryWhoseDrawIsGivenAndShown()
+		{
+			Fresh();
+			StartGame("MainMenu OnShop", "Consums");
+			GiveCoins(200);
+			int cards = Cards();
+
+			new Offer("LotteryBox").Tap();
+			Frames(3);
+			Assert.Equal(0, Owned("LotteryBox")); // opened at once
+			Assert.True(Start.Program.Execute("click LotteryPopup(Clone)/Accept"));
+
+			Transform won = GameObject.Find("LotteryPopup(Clone)/Receive").transform.GetChild(0);
+			int coins = won.name == "Coins(Clone)" ? int.Parse(won.Find("Label_Coins").GetComponent<UILabel>().text) : 0;
+			Assert.Equal(coins, Coins);
+			Assert.Equal(coins > 0 ? cards : cards + 1, Cards());
+			EngineLoop.Quit();
+			StartGame();
+			Assert.Equal(coins, Coins);
+			Assert.Equal(coins > 0 ? cards : cards + 1, Cards());
 		}
 
 		[Fact]
