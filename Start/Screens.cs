@@ -108,7 +108,7 @@ namespace Start
 				Sprite("Background", buttons[i].gameObject);
 				scores[i] = Label("Label_Score", Obj("Score", mode));
 				if (i > 0)
-					locked[i - 1] = LocLabel("Label_Unlock", Obj("Availibility", mode), "GameMode_Unlock");
+					locked[i - 1] = Label("Label_Unlock", Obj("Availibility", mode), ValbezoLocManager.GetLocalisation("GameMode_Unlock")); // the screen fills in its @Number@
 			}
 			screen.Add<GameModeCavemenScreen>().Set("_mainMenu", s_MainMenu).Set("_loadingPanel", Loading)
 				.Set("_buttons", buttons).Set("_labels", scores).Set("_labelsAvailable", locked);

@@ -197,6 +197,18 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void ALockedModeShowsTheScoreThatUnlocksIt()
+		{
+			Launch(SystemLanguage.English, () =>
+			{
+				UserSettingsSerialization.CleanSave();
+				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			}, "MainMenu/Play");
+			Assert.Equal("Score 800 points to unlock", Text("GameMode/Normal/Availibility/Label_Unlock"));
+			Assert.Equal("Score 1000 points to unlock", Text("GameMode/Hard/Availibility/Label_Unlock"));
+		}
+
+		[Fact]
 		public void QualityLevelComesFromTheSavedSettingElseFromTheDataFileAndIsApplied()
 		{
 			Launch(SystemLanguage.English, () =>
