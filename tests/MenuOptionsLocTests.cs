@@ -323,5 +323,72 @@ namespace Valbezo.Tests
 			ResetLocalisation();
 			ClearInstances(typeof(UserSettings), typeof(QualityConfigSystem));
 		}
+
+		// ---- Start's scene: the back key and the device's language ----
+
+		[Fact]
+		public void BackKeyLeavesProfileShopHelpAndCreditsForTheScreenBefore()
+		{
+			BootStart();
+			Steps("click No", "click Profile", "wait 1");
+			BackGoesTo("Profile", "MainMenu");
+			Steps("click Profile", "wait 1", "click Stats", "wait 1");
+			BackGoesTo("Profile", "MainMenu");
+			Steps("click MainMenu OnShop", "wait 1", "click Gold", "wait 1");
+			BackGoesTo("Shop", "MainMenu");
+			Steps("click Options", "wait 1", "click Help", "wait 1");
+			BackGoesTo("Help", "Options");
+			Steps("click Credits", "wait 1");
+			BackGoesTo("Credits", "Options");
+			BackGoesTo("Options", "MainMenu");
+			Steps("back", "wait 1");
+			Assert.NotNull(GameObject.Find("Anchor/MainMenu"));
+		}
+
+		[Fact]
+		public void MenuIsInTheLanguageOfTheLocaleAndInEnglishForOneWithoutTexts()
+		{
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
+			try
+			{
+				System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("fr-FR");
+				BootStart();
+				Assert.Equal("Lanceur de cailloux", GameObject.Find("TopBanner/Label_Grade").GetComponent<UILabel>().text);
+
+				System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("ja-JP");
+				BootStart();
+				Assert.Equal("Pebble Thrower", GameObject.Find("TopBanner/Label_Grade").GetComponent<UILabel>().text);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentUICulture = culture;
+			}
+		}
+
+		// A first launch of the start program, to its main menu.
+		static void BootStart()
+		{
+			UserSettingsSerialization.CleanSave();
+			NewProcess();
+			ResetLocalisation();
+			Start.Scenes.Boot();
+			Start.Program.RunFrames(1f);
+		}
+
+		static void Steps(params string[] commands)
+		{
+			foreach (string command in commands)
+			{
+				Start.Program.Execute(command);
+			}
+		}
+
+		static void BackGoesTo(string screen, string before)
+		{
+			Assert.NotNull(GameObject.Find("Anchor/" + screen));
+			Steps("back", "wait 1");
+			Assert.Null(GameObject.Find("Anchor/" + screen));
+			Assert.NotNull(GameObject.Find("Anchor/" + before));
+		}
 	}
 }

@@ -9,10 +9,14 @@
  * switch asked for while another runs starts when that one ends.
  * Update also takes the device back key: the handler set in BackNavigationAndroidHandler gets it
  * first (an ad is on screen), otherwise the popup on screen gets OnBackActionCalled, and with no
- * popup the screen switched to last gets OnBack, as its back button sends.
+ * popup OnBack goes to the screen switched to last or, up its parents, the screen that holds it (a
+ * tab's screen), as its back button sends. Where none of them has OnBack, the key switches back to
+ * the screen that the current one was switched from (Help and Credits go back to Options), unless
+ * that one was shown over the game or a tab with no screen before it.
  */
 using UnityEngine;
 using System.Collections.Generic;
+using System.Reflection;
 
 public class NavigationManager : MonoBehaviour
 {
@@ -69,6 +73,8 @@ public class NavigationManager : MonoBehaviour
 
 	private List<SwitchRequest> _waitingSwitches = new List<SwitchRequest>();
 	private List<Collider> _disabledColliders = new List<Collider>();
+	// Each screen and the screen it was switched from (null: shown with no screen before it).
+	private Dictionary<UIPanel, UIPanel> _switchedFrom = new Dictionary<UIPanel, UIPanel>();
 
 	/// <summary>
 	/// Receives the device back key before anything else while it is set (e.g. by whoever shows
@@ -173,7 +179,71 @@ public class NavigationManager : MonoBehaviour
 		}
 		else if (_currentScreen != null)
 		{
-			_currentScreen.gameObject.SendMessage("OnBack", null, SendMessageOptions.DontRequireReceiver);
+			for (Transform t = _currentScreen.transform; t != null; t = t.parent)
+			{
+				if (HandlesBack(t.gameObject))
+				{
+					t.gameObject.SendMessage("OnBack", null, SendMessageOptions.DontRequireReceiver);
+					return;
+				}
+			}
+			UIPanel from, beforeFrom;
+			if (_switchedFrom.TryGetValue(ScreenOf(_currentScreen), out from) && from != null
+				&& !(_switchedFrom.TryGetValue(from, out beforeFrom) && beforeFrom == null))
+			{
+				LaunchSwitchStatic(_currentScreen, from, ETransitionType.FromLeft);
+			}
+		}
+	}
+
+	private static bool HandlesBack(GameObject screen)
+	{
+		foreach (MonoBehaviour script in screen.GetComponents<MonoBehaviour>())
+		{
+			if (script.GetType().GetMethod("OnBack", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// The screen that holds a panel: the top panel above it (a tab's screen), else the panel.
+	/// </summary>
+	private static UIPanel ScreenOf(UIPanel panel)
+	{
+		UIPanel screen = panel;
+		for (Transform t = panel.transform.parent; t != null; t = t.parent)
+		{
+			UIPanel above = t.GetComponent<UIPanel>();
+			if (above != null)
+			{
+				screen = above;
+			}
+		}
+		return screen;
+	}
+
+	/// <summary>
+	/// Notes where the to screen was switched from; a switch back to that screen forgets it.
+	/// </summary>
+	private void RememberSwitch(UIPanel from, UIPanel to)
+	{
+		UIPanel back;
+		from = from != null ? ScreenOf(from) : null;
+		to = ScreenOf(to);
+		if (from == to)
+		{
+			return;
+		}
+		if (from != null && _switchedFrom.TryGetValue(from, out back) && back == to)
+		{
+			_switchedFrom.Remove(from);
+		}
+		else
+		{
+			_switchedFrom[to] = from;
 		}
 	}
 
@@ -202,6 +272,10 @@ public class NavigationManager : MonoBehaviour
 	{
 		_isSwitching = true;
 		_current = request;
+		if (request.to != null)
+		{
+			RememberSwitch(request.from, request.to);
+		}
 
 		if (_current.from != null)
 		{

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Application: data folders, platform and language, level loading, quitting, and the calls out of the game (URL, page script, screenshot), which are recorded.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -25,6 +26,7 @@ namespace UnityEngine
 		Portuguese = 28,
 		Russian = 30,
 		Spanish = 34,
+		Unknown = 42,
 	}
 
 	public static class Application
@@ -90,19 +92,19 @@ namespace UnityEngine
 			get { return false; }
 		}
 
-		// The player's language: set by the host, or named by VALBEZO_LANGUAGE (e.g. "French"), else English.
+		// The player's language: set by the host, else the language of the process's culture (the locale, e.g. LANG=fr_FR.UTF-8), Unknown for one that has no member here.
 		public static SystemLanguage systemLanguage
 		{
 			get
 			{
-				if (!s_LanguageSet)
+				SystemLanguage fromCulture;
+				if (s_LanguageSet)
 				{
-					SystemLanguage fromEnvironment;
-					string name = Environment.GetEnvironmentVariable("VALBEZO_LANGUAGE");
-					s_Language = !string.IsNullOrEmpty(name) && Enum.TryParse<SystemLanguage>(name.Trim(), true, out fromEnvironment) && Enum.IsDefined(typeof(SystemLanguage), fromEnvironment) ? fromEnvironment : SystemLanguage.English;
-					s_LanguageSet = true;
+					return s_Language;
 				}
-				return s_Language;
+				CultureInfo culture = CultureInfo.CurrentUICulture;
+				string language = (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
+				return Enum.TryParse<SystemLanguage>(language, out fromCulture) ? fromCulture : SystemLanguage.Unknown;
 			}
 			set
 			{
@@ -205,6 +207,7 @@ namespace UnityEngine
 			s_PendingLevel = null;
 			s_PendingLevelOperations.Clear();
 			s_LoadedLevelName = "";
+			s_LanguageSet = false;
 		}
 	}
 }

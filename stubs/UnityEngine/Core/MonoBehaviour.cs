@@ -124,10 +124,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Calls the script's method of that name: one taking the value (when it fits) or one taking nothing. False when the script has none.
+		// Calls the script's method of that name: one taking the value (when it fits) or one taking nothing. False when the script has none (no script has a method without a name).
 		internal static bool Send(MonoBehaviour mb, string methodName, object value)
 		{
-			MethodInfo[] candidates = Receivers(mb.GetType(), methodName);
+			MethodInfo[] candidates = methodName != null ? Receivers(mb.GetType(), methodName) : new MethodInfo[0];
 			if (candidates.Length == 0)
 			{
 				return false;
