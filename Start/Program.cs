@@ -22,7 +22,7 @@ namespace Start
 			TextReader input = files.Count > 0 ? new StreamReader(files[0]) : Console.In;
 			Scenes.Boot();
 			RunFrames(1.0f);
-			Console.WriteLine("ready: click OBJECT [METHOD], back, wait SECONDS, look, gui TEXT, quit");
+			Console.WriteLine("ready: click OBJECT [METHOD], slide X1 Y1 X2 Y2, back, wait SECONDS, look, gui TEXT, quit");
 
 			string line;
 			while((line = input.ReadLine()) != null)
@@ -50,6 +50,9 @@ namespace Start
 				case "click":
 					Click(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : null);
 					RunFrames(FrameSeconds * 3);
+					break;
+				case "slide":
+					Slide(line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
 					break;
 				case "back":
 					Input.PressKey(KeyCode.Escape);
@@ -91,6 +94,25 @@ namespace Start
 				UICamera.Tap(target);
 			else
 				target.SendMessage(method, target, SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>A finger put down at (X1, Y1), moved to (X2, Y2) over a few frames and lifted (screen pixels from the bottom left).</summary>
+		static void Slide(string[] words)
+		{
+			const int moves = 10;
+			float[] p = new float[4];
+			for(int i = 0; i < 4; i++)
+				p[i] = words.Length > i + 1 ? float.Parse(words[i + 1], System.Globalization.CultureInfo.InvariantCulture) : 0.0f;
+			Vector2 from = new Vector2(p[0], p[1]), way = new Vector2(p[2], p[3]) - from, last = from;
+			for(int i = 0; i <= moves + 1; i++)
+			{
+				Vector2 at = from + way * (Math.Min(i, moves) / (float)moves);
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i > moves ? TouchPhase.Ended : TouchPhase.Moved;
+				Input.SetTouches(new Touch { position = at, deltaPosition = at - last, deltaTime = FrameSeconds, tapCount = 1, phase = phase });
+				last = at;
+				EngineLoop.Frame(FrameSeconds);
+			}
+			RunFrames(FrameSeconds * 3);
 		}
 
 		/// <summary>Prints the active screens (panels), the text of their active labels and the names of their active buttons.</summary>
