@@ -24,7 +24,6 @@ namespace Valbezo.Tests
 			TestSetup.NewPlayer();
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopversion"));
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopdownloaded.xml"));
-			BillingPluginStandIn.PayNextPurchaseForTest = false;
 		}
 
 		static void Frames(int count)
@@ -186,8 +185,9 @@ namespace Valbezo.Tests
 			PriceWidget noAds = new PriceWidget("NoAdvertisement");
 			Assert.True(Ads.IsEnable);
 
-			BillingPluginStandIn.PayNextPurchaseForTest = true;
 			noAds.Tap();
+			// the store's paid reply, as its Java side sends it to the game's receiver (the stand-in's own answer is unpaid)
+			GameObject.Find("ShopManager").SendMessage("OnPurchaseCompleted", "NoAdvertisement/" + (int)PrivateShopInternalFacade.EPurchaseResult.SUCCESS);
 			Frames(3);
 
 			Assert.True(Shop.Instance.GetGameItem("NoAdvertisementItem").IsOwned);

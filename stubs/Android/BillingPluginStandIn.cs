@@ -13,13 +13,8 @@ namespace UnityEngine
 		public const string ReceiverObject = "ShopManager";
 		public const string ReceiverMethod = "OnPurchaseCompleted";
 
-		// Purchase results, as numbered by the shop's C# side (0 is success, 1 is the buyer cancelling).
-		public const int ResultPaid = 0;
+		// The purchase result it always answers, as numbered by the shop's C# side (1 is the buyer cancelling).
 		public const int ResultUnpaid = 1;
-
-		// For tests only: when set, the next purchase request is answered paid, and the switch falls back to false.
-		// Nothing in the game or the start program sets it.
-		public static bool PayNextPurchaseForTest = false;
 
 		private static bool IsBillingClass(string className)
 		{
@@ -58,13 +53,7 @@ namespace UnityEngine
 					return true;
 				case "buyItem":
 					string itemName = args != null && args.Length > 0 && args[0] != null ? args[0].ToString() : string.Empty;
-					int answer = ResultUnpaid;
-					if (PayNextPurchaseForTest)
-					{
-						PayNextPurchaseForTest = false;
-						answer = ResultPaid;
-					}
-					QueueReply(itemName + "/" + answer);
+					QueueReply(itemName + "/" + ResultUnpaid);
 					result = true;
 					return true;
 				default:
