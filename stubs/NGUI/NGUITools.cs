@@ -23,7 +23,7 @@ public static class NGUITools
 	/// </summary>
 	public static T AddWidget<T>(GameObject go) where T : UIWidget
 	{
-		int depth = CalculateNextDepth(go);
+		int depth = DepthAbove(go);
 		GameObject child = NewChild(go, typeof(T).Name);
 		T widget = child.AddComponent<T>();
 		widget.depth = depth;
@@ -74,13 +74,13 @@ public static class NGUITools
 	}
 
 	/// <summary>
-	/// Destroys the object; a game object is first taken out of its parent, so it no longer counts among its children.
+	/// Destroys the object at the frame's end, as Object.Destroy; a game object leaves its parent at once, so that the
+	/// parent's child count drops now (a list refilled in the same frame counts only the new children).
 	/// </summary>
 	public static void Destroy(Object obj)
 	{
 		if (obj == null) return;
-		GameObject go = obj as GameObject;
-		if (go != null) go.transform.parent = null;
+		if (obj is GameObject) ((GameObject)obj).transform.parent = null;
 		Object.Destroy(obj);
 	}
 
@@ -95,7 +95,7 @@ public static class NGUITools
 		{
 			UIPanel panel = FindInParents<UIPanel>(widgets[i].gameObject);
 			if (panel != null) panel.AddWidget(widgets[i]);
-			else if (widgets[i].mPanel != null) widgets[i].mPanel.RemoveWidget(widgets[i]);
+			else if (widgets[i].m_HoldingPanel != null) widgets[i].m_HoldingPanel.RemoveWidget(widgets[i]);
 		}
 	}
 
@@ -127,13 +127,13 @@ public static class NGUITools
 		return go;
 	}
 
-	static int CalculateNextDepth(GameObject go)
+	// A depth drawn above every widget under go: one more than the deepest of them, 0 when there is none.
+	static int DepthAbove(GameObject go)
 	{
-		int depth = -1;
-		UIWidget[] widgets = go.GetComponentsInChildren<UIWidget>();
-		for (int i = 0; i < widgets.Length; ++i)
-			if (widgets[i].depth > depth) depth = widgets[i].depth;
-		return depth + 1;
+		int above = 0;
+		foreach (UIWidget widget in go.GetComponentsInChildren<UIWidget>())
+			above = System.Math.Max(above, widget.depth + 1);
+		return above;
 	}
 
 	// The component T on the object or on the nearest of its parents.
@@ -193,17 +193,15 @@ public static class NGUITools
 		return any;
 	}
 
-	// Children placed by a grid or table: in hierarchy order or sorted by name, leaving out inactive ones if asked.
-	internal static List<Transform> LayoutChildren(Transform parent, bool sorted, bool hideInactive)
+	// The children that a grid or table places: the active ones, in hierarchy order.
+	internal static List<Transform> LayoutChildren(Transform parent)
 	{
 		List<Transform> list = new List<Transform>();
 		for (int i = 0; i < parent.childCount; ++i)
 		{
 			Transform child = parent.GetChild(i);
-			if (hideInactive && !child.gameObject.activeSelf) continue;
-			list.Add(child);
+			if (child.gameObject.activeSelf) list.Add(child);
 		}
-		if (sorted) list.Sort(delegate(Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
 		return list;
 	}
 }

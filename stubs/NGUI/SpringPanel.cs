@@ -12,17 +12,17 @@ public class SpringPanel : MonoBehaviour
 	/// <summary>
 	/// Pull of the spring: each second the distance left shrinks by a factor e^strength (0 does not move).
 	/// </summary>
-	public float strength = 10f;
+	public float strength = 12f;
 	/// <summary>
 	/// Called once the panel has arrived.
 	/// </summary>
 	public OnFinished onFinished;
 
-	UIPanel mPanel;
+	UIPanel m_MovedPanel;
 
 	void Update()
 	{
-		if (mPanel == null) mPanel = GetComponent<UIPanel>();
+		if (m_MovedPanel == null) m_MovedPanel = GetComponent<UIPanel>();
 
 		Transform t = transform;
 		Vector3 before = t.localPosition;
@@ -39,13 +39,13 @@ public class SpringPanel : MonoBehaviour
 		if (arrived) after = target;
 
 		t.localPosition = after;
-		if (mPanel != null)
+		if (m_MovedPanel != null)
 		{
 			Vector3 scale = t.localScale;
-			Vector4 clip = mPanel.clipRange;
+			Vector4 clip = m_MovedPanel.clipRange;
 			float ox = (scale.x != 0f) ? (after.x - before.x) / scale.x : 0f;
 			float oy = (scale.y != 0f) ? (after.y - before.y) / scale.y : 0f;
-			mPanel.clipRange = new Vector4(clip.x - ox, clip.y - oy, clip.z, clip.w);
+			m_MovedPanel.clipRange = new Vector4(clip.x - ox, clip.y - oy, clip.z, clip.w);
 		}
 
 		if (arrived)

@@ -1,34 +1,29 @@
-// Stand-in for NGUI 2.x's UIButton: tints its target widget on hover/press/disable; isEnabled switches its collider.
+// Stand-in for NGUI 2.x's UIButton: tints the widget on its own object on hover/press/disable; isEnabled switches its collider.
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
 {
-	/// <summary>
-	/// Object whose widget is tinted; this object when not set.
-	/// </summary>
-	public GameObject tweenTarget;
+	public Color hover = new Color(0.9f, 0.9f, 0.9f, 1f);
+	public Color pressed = new Color(0.7f, 0.7f, 0.7f, 1f);
+	public Color disabledColor = new Color(0.4f, 0.4f, 0.4f, 1f);
 
-	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
-	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
-	public Color disabledColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-
-	bool mInitDone = false;
-	Color mDefaultColor = new Color(1f, 1f, 1f, 1f);
+	bool m_IdleColorTaken = false;
+	Color m_IdleColor = new Color(1f, 1f, 1f, 1f);
 
 	/// <summary>
-	/// Colour of the target widget when the button is idle (taken from the widget the first time it is needed).
+	/// Colour of the widget when the button is idle (taken from the widget the first time it is needed).
 	/// </summary>
 	public Color defaultColor
 	{
 		get
 		{
-			Init();
-			return mDefaultColor;
+			TakeIdleColor();
+			return m_IdleColor;
 		}
 		set
 		{
-			Init();
-			mDefaultColor = value;
+			TakeIdleColor();
+			m_IdleColor = value;
 		}
 	}
 
@@ -51,43 +46,41 @@ public class UIButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sets the target widget to the default colour, or to the disabled colour when shouldBeEnabled is false.
+	/// Sets the widget to the idle colour, or to the disabled colour when shouldBeEnabled is false.
 	/// There is no fade here, so immediate or not the colour is set at once.
 	/// </summary>
 	public void UpdateColor(bool shouldBeEnabled, bool immediate)
 	{
-		Init();
-		SetTargetColor(shouldBeEnabled ? mDefaultColor : disabledColor);
+		TakeIdleColor();
+		Tint(shouldBeEnabled ? m_IdleColor : disabledColor);
 	}
 
 	public virtual void OnHover(bool isOver)
 	{
 		if (!enabled || !isEnabled) return;
-		Init();
-		SetTargetColor(isOver ? hover : mDefaultColor);
+		TakeIdleColor();
+		Tint(isOver ? hover : m_IdleColor);
 	}
 
 	public virtual void OnPress(bool isPressed)
 	{
 		if (!enabled || !isEnabled) return;
-		Init();
-		if (isPressed) SetTargetColor(pressed);
-		else SetTargetColor(UICamera.hoveredObject == gameObject ? hover : mDefaultColor);
+		TakeIdleColor();
+		if (isPressed) Tint(pressed);
+		else Tint(UICamera.hoveredObject == gameObject ? hover : m_IdleColor);
 	}
 
-	void Init()
+	void TakeIdleColor()
 	{
-		if (mInitDone) return;
-		mInitDone = true;
-		if (tweenTarget == null) tweenTarget = gameObject;
-		UIWidget widget = tweenTarget.GetComponent<UIWidget>();
-		if (widget != null) mDefaultColor = widget.color;
+		if (m_IdleColorTaken) return;
+		m_IdleColorTaken = true;
+		UIWidget widget = GetComponent<UIWidget>();
+		if (widget != null) m_IdleColor = widget.color;
 	}
 
-	void SetTargetColor(Color c)
+	void Tint(Color c)
 	{
-		GameObject target = (tweenTarget != null) ? tweenTarget : gameObject;
-		UIWidget widget = target.GetComponent<UIWidget>();
+		UIWidget widget = GetComponent<UIWidget>();
 		if (widget != null) widget.color = c;
 	}
 }

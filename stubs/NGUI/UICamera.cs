@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	static List<UICamera> mList = new List<UICamera>();
+	static List<UICamera> s_UiCameras = new List<UICamera>();
 
 	/// <summary>
 	/// Object under the touch or pointer, null when none.
@@ -18,9 +18,9 @@ public class UICamera : MonoBehaviour
 	{
 		get
 		{
-			for (int i = 0; i < mList.Count; ++i)
+			for (int i = 0; i < s_UiCameras.Count; ++i)
 			{
-				if (mList[i] != null) return mList[i].GetComponent<Camera>();
+				if (s_UiCameras[i] != null) return s_UiCameras[i].GetComponent<Camera>();
 			}
 			return null;
 		}
@@ -28,12 +28,12 @@ public class UICamera : MonoBehaviour
 
 	void OnEnable()
 	{
-		if (!mList.Contains(this)) mList.Add(this);
+		if (!s_UiCameras.Contains(this)) s_UiCameras.Add(this);
 	}
 
 	void OnDisable()
 	{
-		mList.Remove(this);
+		s_UiCameras.Remove(this);
 	}
 
 	/// <summary>

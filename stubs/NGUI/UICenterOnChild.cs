@@ -4,7 +4,7 @@ using UnityEngine;
 public class UICenterOnChild : MonoBehaviour
 {
 	// Strength of the spring that moves the panel.
-	const float SpringStrength = 8f;
+	const float SpringStrength = 9f;
 
 	/// <summary>
 	/// Called when the panel has arrived on the centred child.

@@ -3,7 +3,10 @@ using UnityEngine;
 
 public class UIDraggablePanel : MonoBehaviour
 {
-	UIPanel mPanel;
+	// Pull of the spring that moves the content back when it is not placed at once.
+	const float SpringStrength = 15f;
+
+	UIPanel m_ClipPanel;
 
 	/// <summary>
 	/// The panel on this object.
@@ -12,8 +15,8 @@ public class UIDraggablePanel : MonoBehaviour
 	{
 		get
 		{
-			if (mPanel == null) mPanel = GetComponent<UIPanel>();
-			return mPanel;
+			if (m_ClipPanel == null) m_ClipPanel = GetComponent<UIPanel>();
+			return m_ClipPanel;
 		}
 	}
 
@@ -62,7 +65,7 @@ public class UIDraggablePanel : MonoBehaviour
 		}
 		else
 		{
-			SpringPanel.Begin(gameObject, target, 13f);
+			SpringPanel.Begin(gameObject, target, SpringStrength);
 		}
 		return true;
 	}

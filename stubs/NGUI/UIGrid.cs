@@ -1,30 +1,13 @@
-// Stand-in for NGUI's UIGrid: places its children in cells of a fixed size, row by row or column by column.
-using System.Collections.Generic;
+// Stand-in for NGUI's UIGrid: lines its active children up in one row, one cell width apart.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal,
-		Vertical,
-	}
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	/// <summary>
-	/// Cells in a row (Horizontal) or a column (Vertical) before the next one starts; 0 for no limit.
+	/// Size of one cell: the step from a child to the next along the row, and the row's height.
 	/// </summary>
-	public int maxPerLine = 0;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	/// <summary>
-	/// Place the children in the order of their names rather than their order in the hierarchy.
-	/// </summary>
-	public bool sorted = false;
-	/// <summary>
-	/// Leave inactive children out of the layout.
-	/// </summary>
-	public bool hideInactive = true;
+	public float cellWidth = 100f;
+	public float cellHeight = 100f;
 	/// <summary>
 	/// Set to have the grid placed again on its next frame.
 	/// </summary>
@@ -45,25 +28,16 @@ public class UIGrid : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Places the children: cell (x, y) is at (x * cellWidth, -y * cellHeight); each keeps its own z.
+	/// Places the active children in hierarchy order: the first at the grid's origin, each next one cellWidth further right,
+	/// all on the same line; each keeps its own z.
 	/// </summary>
 	public void Reposition()
 	{
-		List<Transform> children = NGUITools.LayoutChildren(transform, sorted, hideInactive);
-		int x = 0;
-		int y = 0;
-		for (int i = 0; i < children.Count; ++i)
+		float left = 0f;
+		foreach (Transform child in NGUITools.LayoutChildren(transform))
 		{
-			Transform t = children[i];
-			float z = t.localPosition.z;
-			if (arrangement == Arrangement.Horizontal) t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
-			else t.localPosition = new Vector3(cellWidth * y, -cellHeight * x, z);
-
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			child.localPosition = new Vector3(left, 0f, child.localPosition.z);
+			left += cellWidth;
 		}
 	}
 }

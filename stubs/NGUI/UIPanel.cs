@@ -7,7 +7,7 @@ public class UIPanel : MonoBehaviour
 	// Clip rectangle in the panel's local space: x, y = centre, z, w = width, height.
 	Vector4 mClipRange = new Vector4(0f, 0f, 0f, 0f);
 	float mAlpha = 1f;
-	Transform mTrans;
+	Transform m_OwnTransform;
 	List<UIWidget> mWidgets = new List<UIWidget>();
 
 	public Vector4 clipRange
@@ -26,8 +26,8 @@ public class UIPanel : MonoBehaviour
 	{
 		get
 		{
-			if (mTrans == null) mTrans = transform;
-			return mTrans;
+			if (m_OwnTransform == null) m_OwnTransform = transform;
+			return m_OwnTransform;
 		}
 	}
 
@@ -37,14 +37,14 @@ public class UIPanel : MonoBehaviour
 	public void AddWidget(UIWidget w)
 	{
 		if (w == null) return;
-		if (w.mPanel != null && w.mPanel != this) w.mPanel.RemoveWidget(w);
+		if (w.m_HoldingPanel != null && w.m_HoldingPanel != this) w.m_HoldingPanel.RemoveWidget(w);
 		if (!mWidgets.Contains(w)) mWidgets.Add(w);
-		w.mPanel = this;
+		w.m_HoldingPanel = this;
 	}
 
 	internal void RemoveWidget(UIWidget w)
 	{
 		mWidgets.Remove(w);
-		if (w.mPanel == this) w.mPanel = null;
+		if (w.m_HoldingPanel == this) w.m_HoldingPanel = null;
 	}
 }

@@ -7,7 +7,7 @@ public class UISlider : MonoBehaviour
 	/// Object told of a change with SendMessage(functionName, value).
 	/// </summary>
 	public GameObject eventReceiver;
-	public string functionName = "OnSliderChange";
+	public string functionName;
 
 	/// <summary>
 	/// Number of positions the value snaps to (0 or 1: no snapping).

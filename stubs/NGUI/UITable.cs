@@ -9,18 +9,6 @@ public class UITable : MonoBehaviour
 	/// </summary>
 	public int columns = 0;
 	/// <summary>
-	/// Space around each cell.
-	/// </summary>
-	public Vector2 padding = new Vector2(0f, 0f);
-	/// <summary>
-	/// Place the children in the order of their names rather than their order in the hierarchy.
-	/// </summary>
-	public bool sorted = false;
-	/// <summary>
-	/// Leave inactive children out of the layout.
-	/// </summary>
-	public bool hideInactive = true;
-	/// <summary>
 	/// Set to have the table placed again on its next frame.
 	/// </summary>
 	public bool repositionNow = false;
@@ -40,12 +28,12 @@ public class UITable : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Places the children from the top left, left to right then downwards. A column is as wide as its widest child,
+	/// Places the active children from the top left, left to right then downwards. A column is as wide as its widest child,
 	/// a row as tall as its tallest; sizes are the bounds of each child's widgets.
 	/// </summary>
 	public void Reposition()
 	{
-		List<Transform> children = NGUITools.LayoutChildren(transform, sorted, hideInactive);
+		List<Transform> children = NGUITools.LayoutChildren(transform);
 		int count = children.Count;
 		if (count == 0) return;
 
@@ -83,15 +71,12 @@ public class UITable : MonoBehaviour
 			int c = i % cols;
 			int r = i / cols;
 			float left = 0f;
-			for (int k = 0; k < c; ++k) left += colWidth[k] + padding.x * 2f;
+			for (int k = 0; k < c; ++k) left += colWidth[k];
 			float top = 0f;
-			for (int k = 0; k < r; ++k) top += rowHeight[k] + padding.y * 2f;
+			for (int k = 0; k < r; ++k) top += rowHeight[k];
 
 			Transform t = children[i];
-			t.localPosition = new Vector3(
-				left + padding.x - min[i].x,
-				-(top + padding.y) - max[i].y,
-				t.localPosition.z);
+			t.localPosition = new Vector3(left - min[i].x, -top - max[i].y, t.localPosition.z);
 		}
 	}
 }

@@ -9,21 +9,11 @@ public abstract class UITweener : MonoBehaviour
 		EaseIn,
 		EaseOut,
 		EaseInOut,
-		BounceIn,
-		BounceOut,
-	}
-
-	public enum Style
-	{
-		Once,
-		Loop,
-		PingPong,
 	}
 
 	public delegate void OnFinished(UITweener tween);
 
 	public Method method = Method.Linear;
-	public Style style = Style.Once;
 	/// <summary>
 	/// Seconds waited before the tween moves, counted from its first frame or from Reset.
 	/// </summary>
@@ -33,11 +23,11 @@ public abstract class UITweener : MonoBehaviour
 	/// </summary>
 	public float duration = 1f;
 	/// <summary>
-	/// Called when a Once tween reaches its end.
+	/// Called when the tween reaches its end.
 	/// </summary>
 	public OnFinished onFinished;
 	/// <summary>
-	/// Object sent SendMessage(callWhenFinished, this tween) when a Once tween reaches its end.
+	/// Object sent SendMessage(callWhenFinished, this tween) when the tween reaches its end.
 	/// </summary>
 	public GameObject eventReceiver;
 	public string callWhenFinished;
@@ -68,26 +58,7 @@ public abstract class UITweener : MonoBehaviour
 		if (duration > 0f) mFactor += (mForward ? delta : -delta) / duration;
 		else mFactor = mForward ? 1f : 0f;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f || mFactor < 0f) mFactor -= (float)System.Math.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 2f - mFactor;
-				mForward = false;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mForward = true;
-			}
-			mFactor = Clamp01(mFactor);
-		}
-
-		if (style == Style.Once && ((mForward && mFactor >= 1f) || (!mForward && mFactor <= 0f)))
+		if ((mForward && mFactor >= 1f) || (!mForward && mFactor <= 0f))
 		{
 			mFactor = mForward ? 1f : 0f;
 			Sample(mFactor, true);
@@ -150,20 +121,7 @@ public abstract class UITweener : MonoBehaviour
 			case Method.EaseIn: return (float)(1.0 - System.Math.Cos(f * halfPi));
 			case Method.EaseOut: return (float)System.Math.Sin(f * halfPi);
 			case Method.EaseInOut: return (float)(0.5 - 0.5 * System.Math.Cos(f * System.Math.PI));
-			case Method.BounceIn: return 1f - Bounce(1f - f);
-			case Method.BounceOut: return Bounce(f);
 			default: return f;
 		}
-	}
-
-	// A ball dropped from 1 that bounces three times, landing at 1 when f is 1.
-	static float Bounce(float f)
-	{
-		const float k = 7.5625f;
-		if (f < 1f / 2.75f) return k * f * f;
-		if (f < 2f / 2.75f) { f -= 1.5f / 2.75f; return k * f * f + 0.75f; }
-		if (f < 2.5f / 2.75f) { f -= 2.25f / 2.75f; return k * f * f + 0.9375f; }
-		f -= 2.625f / 2.75f;
-		return k * f * f + 0.984375f;
 	}
 }

@@ -19,10 +19,10 @@ public abstract class UIWidget : MonoBehaviour
 	Color mColor = new Color(1f, 1f, 1f, 1f);
 	Pivot mPivot = Pivot.Center;
 	int mDepth = 0;
-	Transform mTrans;
+	Transform m_OwnTransform;
 
 	// The panel this widget was added to (UIPanel.AddWidget, NGUITools.MarkParentAsChanged).
-	internal UIPanel mPanel;
+	internal UIPanel m_HoldingPanel;
 
 	public Color color
 	{
@@ -52,8 +52,8 @@ public abstract class UIWidget : MonoBehaviour
 	{
 		get
 		{
-			if (mTrans == null) mTrans = transform;
-			return mTrans;
+			if (m_OwnTransform == null) m_OwnTransform = transform;
+			return m_OwnTransform;
 		}
 	}
 

@@ -34,9 +34,9 @@ namespace UnityEngine
 	{
 		public RequireComponent(Type requiredComponent)
 		{
-			m_Type0 = requiredComponent;
+			m_Needed = requiredComponent;
 		}
 
-		public Type m_Type0;
+		internal readonly Type m_Needed;
 	}
 }

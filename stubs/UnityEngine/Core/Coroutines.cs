@@ -188,21 +188,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			if (owner.m_Coroutines == null)
-			{
-				return;
-			}
-			foreach (Coroutine c in owner.m_Coroutines.ToArray())
-			{
-				if (ReferenceEquals(c.m_Routine, routine))
-				{
-					Stop(c);
-				}
-			}
-		}
-
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			if (owner.m_Coroutines == null || owner.m_Coroutines.Count == 0)

@@ -113,20 +113,20 @@ namespace UnityEngine
 		{
 			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
 			{
-				Debug.LogError("AddComponent asking for invalid type " + (componentType == null ? "null" : componentType.FullName));
+				Debug.LogError("AddComponent on " + m_Name + ": " + (componentType == null ? "null" : componentType.FullName) + " is no component");
 				return null;
 			}
 			if (componentType == typeof(Transform))
 			{
-				Debug.LogError("Can't add component 'Transform' to " + m_Name + " because such a component is already added to the game object!");
+				Debug.LogError("AddComponent on " + m_Name + ": it has its transform already");
 				return null;
 			}
 			// The components that this one requires come first, when missing.
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
+				if (req.m_Needed != null && GetComponent(req.m_Needed) == null)
 				{
-					AddComponent(req.m_Type0);
+					AddComponent(req.m_Needed);
 				}
 			}
 			Component c = Component.Create(componentType, this);
@@ -391,7 +391,7 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+				Debug.LogError("SendMessage: nothing on " + m_Name + " takes " + methodName);
 			}
 		}
 

@@ -38,33 +38,15 @@ namespace UnityEngine
 		{
 			if (routine == null)
 			{
-				Debug.LogError("StartCoroutine: the routine is null");
+				Debug.LogError("StartCoroutine on " + name + ": no routine");
 				return null;
 			}
 			if (m_Destroyed || m_GameObject == null || !m_GameObject.m_ActiveInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("StartCoroutine on " + name + ": the object is inactive or destroyed");
 				return null;
 			}
 			return CoroutineScheduler.Start(this, routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			CoroutineScheduler.Stop(this, routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && ReferenceEquals(routine.m_Owner, this))
-			{
-				CoroutineScheduler.Stop(routine);
-			}
-		}
-
-		public void StopAllCoroutines()
-		{
-			CoroutineScheduler.StopAll(this);
 		}
 	}
 
@@ -156,7 +138,7 @@ namespace UnityEngine
 			}
 			else
 			{
-				Debug.LogError("Failed to call function " + methodName + " of class " + mb.GetType().Name + ": the value given (" + (value == null ? "null" : value.GetType().Name) + ") does not fit its parameter");
+				Debug.LogError(mb.GetType().Name + "." + methodName + " takes no " + (value == null ? "null" : value.GetType().Name));
 			}
 			return true;
 		}

@@ -110,7 +110,7 @@ namespace UnityEngine
 			}
 			if (obj is Transform)
 			{
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead. Destroying the transform component is not allowed.");
+				Debug.LogError("Destroy: the transform of " + obj.name + " goes only with its object");
 				return;
 			}
 			obj.m_DestroyPending = true;
@@ -125,7 +125,7 @@ namespace UnityEngine
 			}
 			if (obj is Transform)
 			{
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead. Destroying the transform component is not allowed.");
+				Debug.LogError("Destroy: the transform of " + obj.name + " goes only with its object");
 				return;
 			}
 			EngineWorld.DestroyNow(obj);

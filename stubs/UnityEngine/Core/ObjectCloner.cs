@@ -24,7 +24,7 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(original))
 			{
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate: no original");
 			}
 			// Copied objects by original: the tree's objects, and the plain serializable objects met on the way.
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);

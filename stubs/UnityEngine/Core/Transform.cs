@@ -38,7 +38,7 @@ namespace UnityEngine
 			}
 			if (value != null && (ReferenceEquals(value, this) || value.IsUnder(this)))
 			{
-				Debug.LogError("Setting the parent of '" + name + "' to '" + value.name + "' would make a loop in the hierarchy");
+				Debug.LogError("parent: " + value.name + " is " + name + " or lies under it");
 				return;
 			}
 			Vector3 worldPosition = position;
@@ -106,7 +106,7 @@ namespace UnityEngine
 		{
 			if (index < 0 || index >= m_Children.Count)
 			{
-				throw new UnityException("Transform child out of bounds");
+				throw new UnityException("GetChild: " + name + " has no child " + index);
 			}
 			return m_Children[index];
 		}
@@ -289,16 +289,6 @@ namespace UnityEngine
 			Vector3 p = m_Parent == null ? worldPoint : m_Parent.InverseTransformPoint(worldPoint);
 			p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
 			return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		static float Divide(float a, float b)

@@ -266,7 +266,7 @@ namespace UnityEngine
 			AnimationState played = Find(animation);
 			if (played == null)
 			{
-				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+				Debug.LogWarning("Play: " + name + " has no clip " + animation);
 				return false;
 			}
 			foreach (AnimationState state in m_States)

@@ -24,7 +24,7 @@ namespace UnityEngine
 		{
 			if (lengthSamples < 0 || channels <= 0 || frequency <= 0)
 			{
-				throw new ArgumentException("Invalid clip parameters");
+				throw new ArgumentException("AudioClip.Create " + name + ": " + lengthSamples + " samples, " + channels + " channels, " + frequency + " Hz");
 			}
 			AudioClip clip = new AudioClip();
 			clip.name = name;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Camera: keeps its projection settings and computes the engine's screen/viewport/world conversions and rays for real from its transform (perspective or orthographic) and the Screen stand-in's size; renders nothing.
+// Stand-in for the Unity engine's Camera: keeps its projection settings and computes the engine's screen/viewport/world conversions and rays for real from its transform (a perspective view) and the Screen stand-in's size; renders nothing.
 using System;
 using System.Collections.Generic;
 
@@ -9,12 +9,10 @@ namespace UnityEngine
 		private float m_FieldOfView = 60f;
 		private float m_NearClipPlane = 0.3f;
 		private float m_FarClipPlane = 1000f;
-		private bool m_Orthographic;
-		private float m_OrthographicSize = 5f;
 		private float m_Aspect = -1f;
 		private float m_Depth;
+		// The viewport rectangle, in 0..1 of the target.
 		private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-		private int m_CullingMask = -1;
 
 		// The enabled cameras of active objects, lowest depth first.
 		public static Camera[] allCameras
@@ -86,18 +84,6 @@ namespace UnityEngine
 			set { m_FarClipPlane = value; }
 		}
 
-		public bool orthographic
-		{
-			get { return m_Orthographic; }
-			set { m_Orthographic = value; }
-		}
-
-		public float orthographicSize
-		{
-			get { return m_OrthographicSize; }
-			set { m_OrthographicSize = value; }
-		}
-
 		// Width over height of the camera's pixel area, unless set.
 		public float aspect
 		{
@@ -119,20 +105,7 @@ namespace UnityEngine
 			set { m_Depth = value; }
 		}
 
-		public int cullingMask
-		{
-			get { return m_CullingMask; }
-			set { m_CullingMask = value; }
-		}
-
 		public RenderTexture targetTexture { get; set; }
-
-		// The viewport rectangle, in 0..1 of the target.
-		public Rect rect
-		{
-			get { return m_Rect; }
-			set { m_Rect = value; }
-		}
 
 		// The viewport rectangle in pixels of the target (the render texture, else the screen).
 		public Rect pixelRect
@@ -181,19 +154,10 @@ namespace UnityEngine
 			return ViewportToScreen(WorldToViewportPoint(position));
 		}
 
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewport(position));
-		}
-
 		// A ray from the near plane through the viewport point (its z is not used).
 		public Ray ViewportPointToRay(Vector3 position)
 		{
 			Vector3 start = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
-			if (m_Orthographic)
-			{
-				return new Ray(start, transform.rotation * Vector3.forward);
-			}
 			Vector3 direction = start - transform.position;
 			if (direction.sqrMagnitude == 0f)
 			{
@@ -211,10 +175,6 @@ namespace UnityEngine
 		// Half the height of the view at the given distance in front of the camera.
 		private float HalfHeightAt(float distance)
 		{
-			if (m_Orthographic)
-			{
-				return m_OrthographicSize;
-			}
 			return (float)Math.Tan(m_FieldOfView * 0.5f * Math.PI / 180.0) * distance;
 		}
 

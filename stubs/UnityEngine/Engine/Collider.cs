@@ -22,7 +22,7 @@ namespace UnityEngine
 		}
 
 		// Casts the ray against this collider alone; a ray that starts inside the shape does not hit it.
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		internal bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
 			float distance;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input, Touch, TouchPhase and KeyCode: the touches, mouse and keys that the host feeds in (SetMouse, SetTouches, PressKey) are what the game reads, one frame at a time as the engine reports them (a press or release is seen for the one frame after it happens).
+// Stand-in for the Unity engine's Input, Touch, TouchPhase and KeyCode: the touches, mouse and keys that the host feeds in (SetMouse, SetTouches, PressKey) are what the game reads, one frame at a time as the engine reports them (a press is seen for the one frame after it happens).
 using System;
 using System.Collections.Generic;
 
@@ -19,7 +19,6 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -82,7 +81,6 @@ namespace UnityEngine
 		private static Vector3 s_MousePosition;
 		private static readonly bool[] s_MouseHeld = new bool[MouseButtons];
 		private static readonly bool[] s_MouseDown = new bool[MouseButtons];
-		private static readonly bool[] s_MouseUp = new bool[MouseButtons];
 		private static Touch[] s_Touches = new Touch[0];
 		private static HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
@@ -91,7 +89,6 @@ namespace UnityEngine
 		private static Vector3 s_PendingMousePosition;
 		private static readonly bool[] s_PendingMouseHeld = new bool[MouseButtons];
 		private static readonly bool[] s_PendingMouseDown = new bool[MouseButtons];
-		private static readonly bool[] s_PendingMouseUp = new bool[MouseButtons];
 		private static Touch[] s_PendingTouches;
 		private static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
 
@@ -115,11 +112,6 @@ namespace UnityEngine
 			return button >= 0 && button < MouseButtons && s_MouseDown[button];
 		}
 
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button >= 0 && button < MouseButtons && s_MouseUp[button];
-		}
-
 		public static int touchCount
 		{
 			get { return s_Touches.Length; }
@@ -129,14 +121,9 @@ namespace UnityEngine
 		{
 			if (index < 0 || index >= s_Touches.Length)
 			{
-				throw new ArgumentException("Index out of bounds.");
+				throw new ArgumentException("no touch " + index);
 			}
 			return s_Touches[index];
-		}
-
-		public static Touch[] touches
-		{
-			get { return (Touch[])s_Touches.Clone(); }
 		}
 
 		public static bool GetKey(KeyCode key)
@@ -159,7 +146,7 @@ namespace UnityEngine
 				case "Vertical":
 					return Axis(KeyCode.UpArrow, KeyCode.W, KeyCode.DownArrow, KeyCode.S);
 				default:
-					throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+					throw new ArgumentException("no axis " + axisName);
 			}
 		}
 
@@ -185,10 +172,6 @@ namespace UnityEngine
 			{
 				s_PendingMouseDown[0] = true;
 			}
-			else if (!buttonDown && s_PendingMouseHeld[0])
-			{
-				s_PendingMouseUp[0] = true;
-			}
 			s_PendingMouseHeld[0] = buttonDown;
 		}
 
@@ -211,10 +194,8 @@ namespace UnityEngine
 			for (int i = 0; i < MouseButtons; i++)
 			{
 				s_MouseDown[i] = s_PendingMouseDown[i];
-				s_MouseUp[i] = s_PendingMouseUp[i];
 				s_MouseHeld[i] = s_PendingMouseHeld[i];
 				s_PendingMouseDown[i] = false;
-				s_PendingMouseUp[i] = false;
 			}
 
 			s_KeysDown = s_PendingKeys;

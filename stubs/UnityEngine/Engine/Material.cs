@@ -198,12 +198,6 @@ namespace UnityEngine
 			m_Floats[propertyName] = value;
 		}
 
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return m_Floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
-
 		public void SetTexture(string propertyName, Texture texture)
 		{
 			m_Textures[propertyName] = texture;
@@ -218,12 +212,6 @@ namespace UnityEngine
 		public void SetTextureOffset(string propertyName, Vector2 offset)
 		{
 			m_TextureOffsets[propertyName] = offset;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 value;
-			return m_TextureOffsets.TryGetValue(propertyName, out value) ? value : new Vector2(0f, 0f);
 		}
 	}
 }

@@ -118,7 +118,7 @@ namespace UnityEngine
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Count)
 			{
-				Debug.LogError("Failed setting triangles. Submesh index is out of bounds.");
+				Debug.LogError("SetIndices: no submesh " + submesh);
 				return;
 			}
 			m_SubMeshes[submesh].indices = Copy(indices);
@@ -129,7 +129,7 @@ namespace UnityEngine
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Count)
 			{
-				Debug.LogError("Failed getting indices. Submesh index is out of bounds.");
+				Debug.LogError("GetIndices: no submesh " + submesh);
 				return new int[0];
 			}
 			return (int[])m_SubMeshes[submesh].indices.Clone();
@@ -139,7 +139,7 @@ namespace UnityEngine
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Count)
 			{
-				Debug.LogError("Failed getting topology. Submesh index is out of bounds.");
+				Debug.LogError("GetTopology: no submesh " + submesh);
 				return MeshTopology.Triangles;
 			}
 			return m_SubMeshes[submesh].topology;

@@ -39,10 +39,7 @@ namespace UnityEngine
 		public float startSize { get; set; } = 1f;
 
 		// Seconds one cycle of the system lasts.
-		public float duration
-		{
-			get { return 5f; }
-		}
+		private const float CycleSeconds = 5f;
 
 		public bool isPlaying
 		{
@@ -141,7 +138,7 @@ namespace UnityEngine
 				return;
 			}
 			m_Time += elapsed * m_PlaybackSpeed;
-			if (!m_Loop && m_Time >= duration)
+			if (!m_Loop && m_Time >= CycleSeconds)
 			{
 				m_Playing = false;
 				m_Time = 0f;

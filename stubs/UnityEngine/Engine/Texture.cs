@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			if (width < 0 || height < 0)
 			{
-				throw new ArgumentException("Texture size can't be negative");
+				throw new ArgumentException("Texture2D: " + width + " x " + height);
 			}
 			m_Width = width;
 			m_Height = height;
@@ -58,18 +58,6 @@ namespace UnityEngine
 				return;
 			}
 			m_Pixels[y * m_Width + x] = color;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			CheckReadable();
-			if (m_Width == 0 || m_Height == 0)
-			{
-				return default(Color);
-			}
-			x = Math.Min(Math.Max(x, 0), m_Width - 1);
-			y = Math.Min(Math.Max(y, 0), m_Height - 1);
-			return m_Pixels[y * m_Width + x];
 		}
 
 		// Copies a block of the screen into the texture at (destX, destY). Nothing is ever drawn here, so the screen is black.
@@ -155,7 +143,7 @@ namespace UnityEngine
 		{
 			if (!m_Readable)
 			{
-				throw new InvalidOperationException("Texture '" + name + "' is not readable.");
+				throw new InvalidOperationException(name + ": pixels released by Apply");
 			}
 		}
 

@@ -43,17 +43,17 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		// As in Unity, two colours are equal when they are closer than 1e-5 as 4D vectors.
+		// Two colours are equal when, as 4D vectors, they lie within Mathf.SameDistance of each other.
 		public static bool operator ==(Color lhs, Color rhs)
 		{
 			float dr = lhs.r - rhs.r, dg = lhs.g - rhs.g, db = lhs.b - rhs.b, da = lhs.a - rhs.a;
-			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+			return dr * dr + dg * dg + db * db + da * da < Mathf.SameDistance * Mathf.SameDistance;
 		}
 		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
 		public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
 		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
-		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
+		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 
 		public override string ToString()
 		{

@@ -7,8 +7,11 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float Deg2Rad = PI * 2f / 360f;
-		public const float Rad2Deg = 1f / Deg2Rad;
+		public const float Deg2Rad = (float)(Math.PI / 180.0);
+		public const float Rad2Deg = (float)(180.0 / Math.PI);
+
+		// Vectors and colours closer than this are equal (their == operators).
+		internal const float SameDistance = 1e-5f;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
@@ -86,41 +89,36 @@ namespace UnityEngine
 			return from + (to - from) * Clamp01(t);
 		}
 
-		// Hermite ease between from and to; t is clamped to [0, 1].
+		// From from to to along an S-curve that starts and ends flat; t is clamped to [0, 1].
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
+			return from + (to - from) * (t * t * (3f - 2f * t));
 		}
 
+		// A damped spring pulls current towards target over about smoothTime seconds; currentVelocity carries the motion
+		// from one frame to the next (so a value keeps gliding for a while once the target stops moving away). One
+		// backward-Euler step over the frame's time keeps it steady for any frame length; it stops at target rather
+		// than passing it.
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		// Critically damped spring towards target that reaches it in about smoothTime seconds, never overshooting;
-		// the change is limited to maxSpeed * smoothTime.
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float k = omega * deltaTime;
-			float exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-			float change = current - target;
-			float originalTo = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (originalTo - current > 0f == output > originalTo)
+			if (smoothTime <= 0f)
 			{
-				output = originalTo;
-				currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : 0f;
+				currentVelocity = 0f;
+				return target;
 			}
-			return output;
+			float dt = Time.deltaTime;
+			float stiffness = 4f / (smoothTime * smoothTime);
+			float damping = 4f / smoothTime;
+			float gap = current - target;
+			currentVelocity = (currentVelocity - stiffness * gap * dt) / (1f + damping * dt + stiffness * dt * dt);
+			float next = current + currentVelocity * dt;
+			if ((gap < 0f && next > target) || (gap > 0f && next < target))
+			{
+				currentVelocity = 0f;
+				next = target;
+			}
+			return next;
 		}
 	}
 }

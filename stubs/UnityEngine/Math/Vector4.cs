@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static bool operator ==(Vector4 lhs, Vector4 rhs)
 		{
 			Vector4 d = lhs - rhs;
-			return d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w < 9.99999944E-11f;
+			return d.x * d.x + d.y * d.y + d.z * d.z + d.w * d.w < Mathf.SameDistance * Mathf.SameDistance;
 		}
 		public static bool operator !=(Vector4 lhs, Vector4 rhs) { return !(lhs == rhs); }
 
@@ -57,7 +57,7 @@ namespace UnityEngine
 
 		public bool Equals(Vector4 other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 		public override bool Equals(object other) { return other is Vector4 && Equals((Vector4)other); }
-		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 
 		public override string ToString()
 		{
