@@ -1,7 +1,6 @@
-// Host API of the engine stand-in (not part of the Unity engine): runs frames in the engine's order, resets the world, quits, and lists the root objects.
+// Host API of the engine stand-in (not part of the Unity engine): runs frames in the engine's order, resets the world and quits.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace UnityEngine
 {
@@ -17,23 +16,6 @@ namespace UnityEngine
 
 		// After a level load has destroyed the old level's objects: the host builds the named level's objects here.
 		public static event Action<string> LevelLoaded;
-
-		// The root objects of the scene (those without a parent), in creation order.
-		public static IList<GameObject> Roots
-		{
-			get
-			{
-				List<GameObject> roots = new List<GameObject>();
-				foreach (GameObject go in EngineWorld.s_Roots)
-				{
-					if (!go.m_Destroyed)
-					{
-						roots.Add(go);
-					}
-				}
-				return new ReadOnlyCollection<GameObject>(roots);
-			}
-		}
 
 		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
 		public static void Frame(float seconds)
@@ -186,19 +168,6 @@ namespace UnityEngine
 				}
 			}
 			PlayerPrefs.Save();
-		}
-
-		// Sends OnApplicationPause(paused) to every script on an active object, as the engine does when the app goes to or comes back from the background.
-		public static void Pause(bool paused)
-		{
-			object[] args = new object[] { paused };
-			foreach (MonoBehaviour mb in EngineWorld.s_Behaviours.ToArray())
-			{
-				if (!mb.m_Destroyed && mb.m_GameObject != null && mb.m_GameObject.m_ActiveInHierarchy)
-				{
-					EngineWorld.Call(mb.Messages.OnApplicationPause, mb, args);
-				}
-			}
 		}
 	}
 }

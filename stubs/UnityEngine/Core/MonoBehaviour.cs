@@ -63,7 +63,6 @@ namespace UnityEngine
 		internal MethodInfo OnDisable;
 		internal MethodInfo OnDestroy;
 		internal MethodInfo OnApplicationQuit;
-		internal MethodInfo OnApplicationPause;
 
 		static readonly Dictionary<Type, MessageTable> s_Tables = new Dictionary<Type, MessageTable>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_Receivers = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
@@ -86,7 +85,6 @@ namespace UnityEngine
 				table.OnDisable = Find(type, "OnDisable", Type.EmptyTypes);
 				table.OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes);
 				table.OnApplicationQuit = Find(type, "OnApplicationQuit", Type.EmptyTypes);
-				table.OnApplicationPause = Find(type, "OnApplicationPause", new Type[] { typeof(bool) });
 				s_Tables[type] = table;
 			}
 			return table;
