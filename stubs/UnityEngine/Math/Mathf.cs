@@ -10,7 +10,7 @@ namespace UnityEngine
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
 		public const float Rad2Deg = (float)(180.0 / Math.PI);
 
-		// Vectors and colours closer than this are equal (their == operators).
+		// Vectors and colours closer than this are equal (their == operators); a shorter vector normalises to zero.
 		internal const float SameDistance = 1e-5f;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }

@@ -36,7 +36,7 @@ namespace UnityEngine
 		public void Normalize()
 		{
 			float m = magnitude;
-			if (m > 1E-05f)
+			if (m > Mathf.SameDistance)
 			{
 				x /= m;
 				y /= m;

@@ -47,7 +47,7 @@ namespace UnityEngine
 			get
 			{
 				float m = magnitude;
-				if (m > 1E-05f)
+				if (m > Mathf.SameDistance)
 				{
 					return this / m;
 				}

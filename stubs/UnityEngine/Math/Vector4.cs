@@ -28,7 +28,7 @@ namespace UnityEngine
 			get
 			{
 				float m = magnitude;
-				if (m > 1E-05f)
+				if (m > Mathf.SameDistance)
 				{
 					return this / m;
 				}
