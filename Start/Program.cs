@@ -103,13 +103,12 @@ namespace Start
 			float[] p = new float[4];
 			for(int i = 0; i < 4; i++)
 				p[i] = words.Length > i + 1 ? float.Parse(words[i + 1], System.Globalization.CultureInfo.InvariantCulture) : 0.0f;
-			Vector2 from = new Vector2(p[0], p[1]), way = new Vector2(p[2], p[3]) - from, last = from;
+			Vector2 from = new Vector2(p[0], p[1]), way = new Vector2(p[2], p[3]) - from;
 			for(int i = 0; i <= moves + 1; i++)
 			{
 				Vector2 at = from + way * (Math.Min(i, moves) / (float)moves);
 				TouchPhase phase = i == 0 ? TouchPhase.Began : i > moves ? TouchPhase.Ended : TouchPhase.Moved;
-				Input.SetTouches(new Touch { position = at, deltaPosition = at - last, deltaTime = FrameSeconds, tapCount = 1, phase = phase });
-				last = at;
+				Input.SetTouches(new Touch { position = at, phase = phase });
 				EngineLoop.Frame(FrameSeconds);
 			}
 			RunFrames(FrameSeconds * 3);

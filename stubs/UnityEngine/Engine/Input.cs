@@ -17,8 +17,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -218,8 +216,6 @@ namespace UnityEngine
 					}
 					Touch next = touch;
 					next.phase = TouchPhase.Stationary;
-					next.deltaPosition = new Vector2(0f, 0f);
-					next.deltaTime = Time.deltaTime;
 					still.Add(next);
 				}
 				s_Touches = still.ToArray();
