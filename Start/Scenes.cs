@@ -167,7 +167,9 @@ namespace Start
 			utils.PopupParent = anchor.GetComponent<AnchorCenter>();
 			utils.PopupMoney = Popups.GetMoreCoins;
 
-			Wake(ui, managers, world, grounds, shop, debug, GameInitializer());
+			// The game's own setup (ValbezoGame, the game services) wakes after the UI whose navigation it takes and before the
+			// managers, whose Awake reads it.
+			Wake(ui, GameInitializer(), managers, world, grounds, shop, debug);
 		}
 	}
 }
