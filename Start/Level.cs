@@ -58,7 +58,10 @@ namespace Start
 				powers.Add<LongerPowerTokenManager>();
 				Passives(powers.Add<PassiveCardManager>());
 				PowerTables(powers.Add<PowerManager>());
-				powers.Add<ProjectilesRain>().Set("_explosionDetectionPool", PoolOf(Prefab("Explosion"), typeof(SphereCollider), typeof(TriggersAreaDetection)));
+				// The explosions of a power's projectiles: trigger spheres that find what they hit.
+				GameObject explosion = Prefab("Explosion");
+				explosion.Add<SphereCollider>().isTrigger = true;
+				powers.Add<ProjectilesRain>().Set("_explosionDetectionPool", PoolOf(explosion, typeof(TriggersAreaDetection)));
 				InGameLootManager loot = powers.Add<InGameLootManager>();
 				foreach (KeyValuePair<string, Type> pool in LootPools)
 					loot.Set(pool.Key, PoolOf(Lootable(pool.Key), typeof(BoxCollider), pool.Value));

@@ -35,7 +35,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
+		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate and physics steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
 		public static void Frame(float seconds)
 		{
 			if (seconds < 0f)
@@ -57,6 +57,7 @@ namespace UnityEngine
 				s_FixedTimeLeft -= step;
 				Time.deltaTime = step;
 				RunMessage(EngineWorld.s_FixedUpdates, m => m.FixedUpdate);
+				Physics.Step();
 			}
 			Time.deltaTime = seconds;
 
@@ -172,6 +173,7 @@ namespace UnityEngine
 			EngineWorld.Clear();
 			Application.Clear();
 			Time.Clear();
+			Physics.Clear();
 			s_FixedTimeLeft = 0;
 		}
 

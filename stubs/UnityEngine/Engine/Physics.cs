@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Physics: ray casts against the enabled colliders of active objects (box and sphere shapes placed by their transforms), filtered by layer mask; nothing is simulated.
+// Stand-in for the Unity engine's Physics: ray casts against the enabled colliders of active objects (box and sphere shapes placed by their transforms), filtered by layer mask; the triggers' contacts at each physics step (OnTriggerEnter, OnTriggerExit); no body is simulated.
 using System;
 using System.Collections.Generic;
 
@@ -66,6 +66,77 @@ namespace UnityEngine
 				}
 			}
 			return hits;
+		}
+
+		// The trigger and collider pairs in contact at the last physics step.
+		private static HashSet<KeyValuePair<Collider, Collider>> s_Contacts = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		// The physics step, after FixedUpdate: an enabled trigger of an active object that comes to overlap an enabled collider
+		// sends both objects OnTriggerEnter (the other collider), and OnTriggerExit when they move apart.
+		internal static void Step()
+		{
+			List<Collider> colliders = new List<Collider>();
+			foreach (Object found in Object.FindObjectsOfType(typeof(Collider)))
+			{
+				if (((Collider)found).enabled)
+				{
+					colliders.Add((Collider)found);
+				}
+			}
+			HashSet<KeyValuePair<Collider, Collider>> contacts = new HashSet<KeyValuePair<Collider, Collider>>();
+			foreach (Collider trigger in colliders)
+			{
+				if (!trigger.isTrigger)
+				{
+					continue;
+				}
+				foreach (Collider other in colliders)
+				{
+					if (other.gameObject != trigger.gameObject && Overlap(trigger, other.bounds))
+					{
+						contacts.Add(new KeyValuePair<Collider, Collider>(trigger, other));
+					}
+				}
+			}
+			HashSet<KeyValuePair<Collider, Collider>> last = s_Contacts;
+			s_Contacts = contacts;
+			foreach (KeyValuePair<Collider, Collider> pair in contacts)
+			{
+				if (!last.Contains(pair))
+				{
+					Send(pair, "OnTriggerEnter");
+				}
+			}
+			foreach (KeyValuePair<Collider, Collider> pair in last)
+			{
+				if (!contacts.Contains(pair) && colliders.Contains(pair.Key) && colliders.Contains(pair.Value))
+				{
+					Send(pair, "OnTriggerExit");
+				}
+			}
+		}
+
+		internal static void Clear()
+		{
+			s_Contacts.Clear();
+		}
+
+		private static bool Overlap(Collider trigger, Bounds box)
+		{
+			Bounds shape = trigger.bounds;
+			Vector3 c = shape.center;
+			Vector3 closest = new Vector3(Mathf.Clamp(c.x, box.min.x, box.max.x), Mathf.Clamp(c.y, box.min.y, box.max.y), Mathf.Clamp(c.z, box.min.z, box.max.z));
+			if (trigger is SphereCollider)
+			{
+				return (closest - c).magnitude <= shape.extents.x;
+			}
+			return shape.Contains(closest);
+		}
+
+		private static void Send(KeyValuePair<Collider, Collider> pair, string message)
+		{
+			pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+			pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
