@@ -90,6 +90,9 @@ namespace Start
 
 			GameObject world = Root("Main Camera");
 			world.tag = "MainCamera";
+			// High over the ground, looking down at it (the camera keeps its height and angle as it moves to the hut).
+			world.transform.position = new Vector3(0f, 30f, -20f);
+			world.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
 			world.Add<Camera>();
 			world.Add<CameraController>();
 			world.Add<InGameInputController>();

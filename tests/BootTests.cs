@@ -152,6 +152,8 @@ namespace Valbezo.Tests
 			UserSettingsSerialization.CleanSave();
 			TestSetup.NewProcess();
 			BuildConfigVariables.Instance.SetOverrideVariable("valbezo.authoring.asset.bundle.not.used", "false");
+			// While the loader waits, the game's menu flow looks for the menu screen that the next scene holds.
+			TestSetup.ExceptionExpected = true;
 			try
 			{
 				Start.Scenes.Boot();

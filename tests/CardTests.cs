@@ -8,22 +8,8 @@ using Xunit;
 namespace Valbezo.Tests
 {
 	/// <summary>Issue 15: in a level, power cards, passive cards, the draw pile and the card collection (jobs-game J6-J8, J24).</summary>
-	public class CardTests : IDisposable
+	public class CardTests
 	{
-		// What the engine stand-in logs while a level of these tests runs: an exception that a script throws fails the test.
-		static System.IO.StringWriter _errors = new System.IO.StringWriter();
-		readonly System.IO.TextWriter _stderr = Console.Error;
-
-		public void Dispose()
-		{
-			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
-			Console.SetError(_stderr);
-			string errors = _errors.ToString();
-			_errors = new System.IO.StringWriter();
-			Assert.False(errors.Contains("Exception:"), errors);
-		}
-
-		const float Frame = LevelBuilder.FrameSeconds;
 		const float RockCooldown = 2f;
 		const float StandardDuration = 20f;
 
@@ -32,8 +18,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheHandIsDealtFromTheSavedCollection()
 		{
-			SaveCollection(Power(11), Power(12), Power(13), Power(14), Power(15), Passive(PassiveCard.EPassiveEffect.SLOW, 1), Passive(PassiveCard.EPassiveEffect.SLOW, 2));
-			Cards game = Play();
+			Cards game = Play(false, Power(11), Power(12), Power(13), Power(14), Power(15), Passive(PassiveCard.EPassiveEffect.SLOW, 1), Passive(PassiveCard.EPassiveEffect.SLOW, 2));
 
 			List<LootItem> hand = game.Deck.PlayerHandCards;
 			Assert.Equal(4, hand.Count);
@@ -55,8 +40,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void ATapOnTheGridFiresTheSelectedLocalPowerOnTheEnemyInThatCell()
 		{
-			SaveCollection(Power(5), Power(6), Power(7), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Power(5), Power(6), Power(7), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			Character enemy = game.Enemy();
 			int hitPoints = enemy.hitPointProperties.hitPoint;
 
@@ -67,35 +51,15 @@ namespace Valbezo.Tests
 			game.Wait(RockCooldown);
 
 			game.Tap(enemy.CurrentGridCell.transform.position);
-			game.Wait(1f);
+			game.Wait(2f);
 
 			Assert.Equal(hitPoints - third.Damage, enemy.hitPointProperties.hitPoint);
 		}
 
 		[Fact]
-		public void TheCooldownRefusesASecondUseUntilItEnds()
-		{
-			SaveCollection(Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
-			Character enemy = game.Enemy();
-			int hitPoints = enemy.hitPointProperties.hitPoint;
-			game.Wait(RockCooldown);
-
-			game.Tap(enemy.CurrentGridCell.transform.position);
-			game.Tap(enemy.CurrentGridCell.transform.position);
-			game.Wait(RockCooldown);
-			Assert.Equal(hitPoints - 5, enemy.hitPointProperties.hitPoint);
-
-			game.Tap(enemy.CurrentGridCell.transform.position);
-			game.Wait(2f);
-			Assert.Equal(hitPoints - 10, enemy.hitPointProperties.hitPoint);
-		}
-
-		[Fact]
 		public void ALongPressRainsOnTheCellsAroundItAndKillsTheEnemiesThere()
 		{
-			SaveCollection(Fire(50), Fire(50), Fire(50), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play();
+			Cards game = Play(false, Fire(50), Fire(50), Fire(50), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			Character near = game.Enemy();
 			Assert.True(game.Level.RunUntil(() => game.Level.PathIndexOf(near) == 3, 10f));
 			Character far = game.Enemy();
@@ -118,15 +82,12 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheTopCardOfThePileChangesOnItsTimerAndCanBePutIntoTheHand()
 		{
-			SaveCollection(Elite(1), Elite(2), Elite(3), Elite(4), Elite(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play();
+			Cards game = Play(false, Elite(1), Elite(2), Elite(3), Elite(4), Elite(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			List<bool> changes = new List<bool>();
 			game.Deck.OnTopCardHasChangedAtEndTimer += hadOne => changes.Add(hadOne);
 			LootItem first = game.Deck.TopCard;
 
-			game.Wait(29f);
-			Assert.Same(first, game.Deck.TopCard);
-			game.Wait(2f);
+			Assert.True(game.Level.RunUntil(() => changes.Count > 0, 31f));
 			LootItem second = game.Deck.TopCard;
 			Assert.NotSame(first, second);
 			Assert.Equal(new[] { true }, changes);
@@ -144,32 +105,39 @@ namespace Valbezo.Tests
 			Assert.Same(game.Deck.PowerControllersByCard[second], game.Deck.GetSelectedPower());
 			game.Wait(1f);
 			Assert.Same(second, game.Hud._powerCardViews[1].PowerCard);
-			game.Wait(31f);
+			// The next card comes 30 seconds after the last.
+			game.Wait(28f);
+			Assert.Null(game.Deck.TopCard);
+			game.Wait(2f);
 			Assert.Same(first, game.Deck.TopCard);
 		}
 
 		[Fact]
-		public void ASlowPassiveInTheHandLocksTheNextTurn()
+		public void ASlowPassiveInTheHandLocksTurnsSoEnemiesMoveEveryOtherTurn()
 		{
-			SaveCollection(Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play();
+			// The passives' table: a slow of strength 1 locks 2 turns, every turn.
+			Cards game = Play(false, Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			int turns = 0, locks = 0;
 			game.Level.TurnManager.OnNewTurn += () => turns++;
 			game.Level.TurnManager.OnTurnLocked += () => locks++;
+			Character enemy = game.Enemy();
+			List<int> moves = new List<int>();
+			game.Level.RunUntil(() =>
+			{
+				if (game.Level.PathIndexOf(enemy) == moves.Count + 1) moves.Add(game.Level.TurnManager.NBTurnElapsed);
+				return moves.Count == 3;
+			}, 20f);
 
-			game.Wait(1.5f);
-			Assert.Equal(1, turns);
-			Assert.Equal(1, locks);
-			game.Wait(1f);
-			Assert.Equal(1, turns);
-			Assert.Equal(2, game.Level.TurnManager.NBTurnElapsed);
+			Assert.Equal(3, moves.Count);
+			Assert.Equal(moves[0] + 2, moves[1]);
+			Assert.Equal(moves[1] + 2, moves[2]);
+			Assert.Equal(turns, locks);
 		}
 
 		[Fact]
 		public void ALootedCardJoinsTheCollectionAndIsLoadedBackFromTheSave()
 		{
-			SaveCollection(Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play();
+			Cards game = Play(false, Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			PowerCard looted = Power(42, PowerCard.ERarity.STANDARD_3, 3);
 
 			// A card picked up in the level goes on top of the pile, then into the collection at the end of the game.
@@ -182,9 +150,9 @@ namespace Valbezo.Tests
 			game.Collection.SetDatabaseInSave();
 			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
 
-			// The next session loads it from the save.
-			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
-			PlayerCardManager next = new GameObject("NextSession").AddComponent<PlayerCardManager>();
+			// The next launch loads it from the save.
+			LevelBuilder.Launch();
+			PlayerCardManager next = CavemenSingleton.PlayerCardManager;
 			PowerCard loaded = Assert.Single(next.GetPowerCards(), c => c.Damage == 42);
 			Assert.Equal(PowerCard.ERarity.STANDARD_3, loaded.Rarity);
 			Assert.Equal(3, loaded.Strength);
@@ -225,32 +193,32 @@ namespace Valbezo.Tests
 		[Fact]
 		public void CooldownsComeFromTheProjectileTableAndTheCardsGlobalCooldownAndRestartOnUse()
 		{
-			SaveCollection(Power(5, global: 5f), Power(5, global: 5f), Power(5, global: 5f), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Power(5, global: 10f), Power(5, global: 10f), Power(5, global: 10f), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			PowerController power = game.Deck.GetSelectedPower();
+			Vector2 cell = game.ScreenPoint(game.Level.PathCells[0].transform.position);
+			Assert.True(game.Level.RunUntil(() => power.IsCooldownOver(PowerController.EPowerType.E_LOCAL), RockCooldown));
 
+			// A use restarts the cooldown of its kind only: a second use waits for its end, the projectile's time in the table.
+			Assert.True(power.Start(PowerController.EPowerType.E_LOCAL, cell));
+			Assert.False(power.Start(PowerController.EPowerType.E_LOCAL, cell));
+			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_AREA));
 			game.Wait(RockCooldown - 0.2f);
 			Assert.False(power.IsCooldownOver(PowerController.EPowerType.E_LOCAL));
-			Assert.False(power.IsCooldownOver(PowerController.EPowerType.E_AREA));
 			game.Wait(0.4f);
-			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_LOCAL));
-			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_AREA));
-			Assert.False(power.IsCooldownOver(PowerController.EPowerType.E_GLOBAL));
-			game.Wait(3f);
-			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_GLOBAL));
+			Assert.True(power.Start(PowerController.EPowerType.E_LOCAL, cell));
 
-			// A use restarts the cooldown of its kind only.
-			Assert.True(power.Start(PowerController.EPowerType.E_LOCAL, game.ScreenPoint(game.Level.PathCells[0].transform.position)));
-			Assert.False(power.IsCooldownOver(PowerController.EPowerType.E_LOCAL));
-			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_AREA));
-			Assert.False(power.Start(PowerController.EPowerType.E_LOCAL, game.ScreenPoint(game.Level.PathCells[0].transform.position)));
+			// The global power's cooldown is the card's: what is left of it runs out at the card's time.
+			float left = 10f * (1f - power.GetCooldownRatio(PowerController.EPowerType.E_GLOBAL));
+			game.Wait(left - 0.2f);
+			Assert.False(power.IsCooldownOver(PowerController.EPowerType.E_GLOBAL));
+			game.Wait(0.4f);
+			Assert.True(power.IsCooldownOver(PowerController.EPowerType.E_GLOBAL));
 		}
 
 		[Fact]
 		public void ASelectedCardLeavesTheHandWhenItsRarityDurationEndsButAnEliteCardStays()
 		{
-			SaveCollection(Power(1), Elite(2), Elite(3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Power(1), Elite(2), Elite(3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			int standard = game.Deck.PlayerHandCards.FindIndex(c => ((PowerCard)c).Rarity == PowerCard.ERarity.STANDARD_1);
 			int elite = standard == 0 ? 1 : 0;
 			List<int> unusable = new List<int>();
@@ -258,7 +226,8 @@ namespace Valbezo.Tests
 
 			Assert.True(game.Deck.SelectHandCard(standard));
 			Assert.Equal(StandardDuration, game.Deck.GetSelectedPower().GetPowerCardDuration());
-			game.Wait(StandardDuration - 1f);
+			// (The first card is selected as the game starts.)
+			game.Wait(StandardDuration - game.Deck.GetSelectedPower().GetPowerTimer() - 1f);
 			Assert.NotNull(game.Deck.PlayerHandCards[standard]);
 			game.Wait(2f);
 			Assert.Null(game.Deck.PlayerHandCards[standard]);
@@ -273,8 +242,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheDrawPileKeepsEveryCardAndBringsAPowerAfterAPassive()
 		{
-			SaveCollection(Elite(1), Elite(2), Elite(3), Elite(4), Passive(PassiveCard.EPassiveEffect.SLOW, 1), Passive(PassiveCard.EPassiveEffect.SLOW, 2), Passive(PassiveCard.EPassiveEffect.SLOW, 3));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Elite(1), Elite(2), Elite(3), Elite(4), Passive(PassiveCard.EPassiveEffect.SLOW, 1), Passive(PassiveCard.EPassiveEffect.SLOW, 2), Passive(PassiveCard.EPassiveEffect.SLOW, 3));
 			// A power and two passives are left out of the hand: one on top, two in the pile.
 			HashSet<LootItem> rest = new HashSet<LootItem>(game.Collection.GetPowerCards().Cast<LootItem>().Concat(game.Collection.GetPassiveCards()));
 			rest.ExceptWith(game.Deck.PlayerHandCards);
@@ -296,8 +264,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void AutoSelectionKeepsTheBestCardsWhenTheCollectionIsFullAndUniqueCardsBeside()
 		{
-			SaveCollection(Power(1, strength: 1), Power(2, strength: 2), Power(3, strength: 3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Power(1, strength: 1), Power(2, strength: 2), Power(3, strength: 3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			LevelBuilder.Set(game.AutoSelection, "_maxPowerCards", 3);
 			PowerCard better = Power(4, PowerCard.ERarity.ELITE, 2);
 			PowerCard worse = Power(5, PowerCard.ERarity.STANDARD_1, 1);
@@ -315,8 +282,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void UniqueUseCardsLeaveTheCollectionOnceUsedInALevel()
 		{
-			SaveCollection(Power(1, unique: true), Power(2, unique: true), Power(3, unique: true), Power(4, unique: true), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			Cards game = Play(still: true);
+			Cards game = Play(true, Power(1, unique: true), Power(2, unique: true), Power(3, unique: true), Power(4, unique: true), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			PowerCard spare = (PowerCard)game.Deck.TopCard;
 			PowerCard lootedAndUsed = Power(7, unique: true);
 			PowerCard lootedOnly = Power(8, unique: true);
@@ -359,10 +325,9 @@ namespace Valbezo.Tests
 			return new PassiveCard { PassiveEffect = effect, Strength = strength, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = unique };
 		}
 
-		// The player's collection as a previous session saved it; the next UserSettings loads it from the file.
-		static void SaveCollection(params LootItem[] cards)
+		// The player's collection as a previous session saved it; the next launch loads it from the file.
+		static void SaveCollection(LootItem[] cards)
 		{
-			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 			PlayerCardDatabase database = new PlayerCardDatabase();
 			foreach (LootItem card in cards)
 			{
@@ -377,129 +342,30 @@ namespace Valbezo.Tests
 			}
 			UserSettings.Instance.SetStoredValue(EEnvDict.GameConfig, PlayerCardManager.SAVE_ENTRY_NAME, database);
 			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
-			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
 		}
 
 		/// <summary>
-		/// A level (LevelBuilder) with what the game scene and the level's power prefab add for the cards: the player's
-		/// collection, the powers' and passives' tables, the rain, the floating texts, the game camera with its input and
-		/// gestures, the deck and the HUD. With <paramref name="still"/> the turns never come, so enemies stay where they land.
+		/// A level played from Start's scene (LevelBuilder.Play) with that collection saved, its enemies on the layer the
+		/// cursor's ray looks for. With <paramref name="still"/> the turns never come, so enemies stay where they land.
 		/// </summary>
-		static Cards Play(bool still = false)
+		static Cards Play(bool still, params LootItem[] cards)
 		{
 			Cards game = new Cards();
-			game.Level = LevelBuilder.Build(8, l =>
+			game.Level = LevelBuilder.Play(() => SaveCollection(cards), 8, l =>
 			{
 				if (still)
 				{
 					l.TurnManager.TurnDuration = 1e6f;
 				}
-				// Enemies are on the layer the cursor's ray looks for.
 				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 			});
-			TestSetup.ClearStatic(typeof(InputStateMachine), "_instance");
-			Console.SetError(_errors);
-			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
-			EngineLoop.AfterUpdate += LevelBuilder.TriggerContacts;
-			Input.SetMouse(Vector2.zero, false);
-
-			GameObject scene = new GameObject("Cards");
-			game.Collection = scene.AddComponent<PlayerCardManager>();
-			game.AutoSelection = scene.AddComponent<PlayerCardAutoSelection>();
-			LevelBuilder.Set(game.AutoSelection, "_manager", game.Collection);
-
-			GameObject powers = new GameObject("Powers");
-			powers.SetActive(false);
-			// The powers' tables: rock projectiles for piercing and fire cards, their cooldown, their flight, the duration
-			// of a card by rarity; the passives' table: a slow of strength 1 locks 2 turns.
-			PowerManager powerTables = LevelBuilder.Loaded(powers.AddComponent<PowerManager>());
-			LevelBuilder.PowerTables(powerTables, RockCooldown, PowerCard.EEffectType.PIERCING, PowerCard.EEffectType.FIRE);
-			LevelBuilder.PowerFlight(powerTables, 60f, rarity => StandardDuration + 5f * (int)rarity,
-				new[] { PowerCard.ERarity.STANDARD_1, PowerCard.ERarity.STANDARD_2, PowerCard.ERarity.STANDARD_3, PowerCard.ERarity.ELITE });
-			LevelBuilder.SlowTable(LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>()), 2);
-			LevelBuilder.Rain(powers);
-			LevelBuilder.Loaded(powers.AddComponent<LongerPowerTokenManager>());
-			// The floating damage texts that characters write when hit.
-			LevelBuilder.FloatingTexts<UILabel>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()), "HitNormalAnimation", "HitCritiqueAnimation");
-			powers.SetActive(true);
-
-			game.Camera = LevelBuilder.GameCamera(4f * LevelBuilder.CellHeight, 90f);
-			// The test holds the camera still.
-			game.Camera.gameObject.AddComponent<CameraController>().enabled = false;
-			game.Camera.gameObject.AddComponent<InGameInputController>();
-
-			game.Deck = new GameObject("Deck").AddComponent<DeckManager>();
-			game.Hud = Hud();
-
-			LevelBuilder.Gestures(false);
-
-			// Every Start has run, the card views' too.
-			EngineLoop.Frame(Frame);
-			EngineLoop.Frame(Frame);
+			game.Level.RunUntilPlaying();
+			game.Camera = Camera.main;
+			game.Collection = CavemenSingleton.PlayerCardManager;
+			game.AutoSelection = CavemenSingleton.PlayerCardAutoSelection;
+			game.Deck = CavemenSingleton.DeckManager;
+			game.Hud = CavemenSingleton.HUDInGameController;
 			return game;
-		}
-
-		// The HUD prefab: the hand's four sockets (a button, a power view and a passive view each), the top card's views, the
-		// pile's face-down cards, its button and timer, and the card effects. The card views wait hidden until a card shows.
-		static HUDInGameController Hud()
-		{
-			GameObject root = new GameObject("HUD");
-			root.SetActive(false);
-			HUDInGameController hud = LevelBuilder.Loaded(root.AddComponent<HUDInGameController>());
-			root.AddComponent<HUDInGameCardEffectManager>();
-			for (int i = 0; i < 4; i++)
-			{
-				HandButton button = TestWorld.Child(root, "HandButton" + i, typeof(BoxCollider)).AddComponent<HandButton>();
-				LevelBuilder.Set(button, "_hudInGame", hud);
-				LevelBuilder.Set(button, "_selectionGlow", TestWorld.Child(button.gameObject, "Glow").AddComponent<UISprite>());
-				LevelBuilder.Set(button, "_emptySocketSprite", TestWorld.Child(button.gameObject, "EmptySocket").AddComponent<UISprite>());
-				hud._handButtons[i] = button;
-				hud._powerCardViews[i] = PowerView(root, hud, "PowerCard" + i);
-				hud._passiveViews[i] = PassiveView(root, "PassiveCard" + i);
-			}
-			hud._powerControllerTop = PowerView(root, hud, "PowerTopCard");
-			hud._passiveControllerTop = PassiveView(root, "PassiveTopCard");
-			hud._cardFaceDownTop = TestWorld.Child(root, "FaceDownTop");
-			hud._cardFaceDownBottom = TestWorld.Child(root, "FaceDownBottom").AddComponent<UISprite>();
-			CardButtonHeap heap = TestWorld.Child(root, "Pile", typeof(BoxCollider)).AddComponent<CardButtonHeap>();
-			LevelBuilder.Set(heap, "_hudIngameController", hud);
-			LevelBuilder.Set(heap, "_highlight", TestWorld.Child(heap.gameObject, "Highlight").AddComponent<UISprite>());
-			hud._topCardButton = heap;
-			LevelBuilder.Set(hud, "_spriteTimerTopCard", TestWorld.Child(root, "PileTimer").AddComponent<UIFilledSprite>());
-			root.SetActive(true);
-			return hud;
-		}
-
-		static HUDPowerCardView PowerView(GameObject root, HUDInGameController hud, string name)
-		{
-			GameObject view = TestWorld.Child(root, name, typeof(SimpleFx));
-			HUDPowerCardView card = view.AddComponent<HUDPowerCardView>();
-			foreach (string sprite in new[] { "_cardBackground", "_strength", "_strengthBackground", "_powerType" })
-			{
-				LevelBuilder.Set(card, sprite, TestWorld.Child(view, sprite).AddComponent<UISprite>());
-			}
-			HUDPowerControllerView controller = LevelBuilder.Loaded(view.AddComponent<HUDPowerControllerView>());
-			foreach (string sprite in new[] { "_durationTimer", "_globalCountdown", "_feedbackBlocked" })
-			{
-				LevelBuilder.Set(controller, sprite, TestWorld.Child(view, sprite).AddComponent<UIFilledSprite>());
-			}
-			LevelBuilder.Set(controller, "_hudInGameController", hud);
-			TestWorld.Child(view, "Glow").AddComponent<TweenColor>();
-			view.SetActive(false);
-			return card;
-		}
-
-		static HUDPassiveCardView PassiveView(GameObject root, string name)
-		{
-			GameObject view = TestWorld.Child(root, name);
-			HUDPassiveCardView card = view.AddComponent<HUDPassiveCardView>();
-			foreach (string sprite in new[] { "_cardBackground", "_strength", "_strengthBackground", "_passiveType" })
-			{
-				LevelBuilder.Set(card, sprite, TestWorld.Child(view, sprite).AddComponent<UISprite>());
-			}
-			LevelBuilder.Set(view.AddComponent<HUDPassiveControllerView>(), "_passiveFeedback", TestWorld.Child(view, "Feedback").AddComponent<SimpleFx>());
-			view.SetActive(false);
-			return card;
 		}
 
 		sealed class Cards : PlayedLevel

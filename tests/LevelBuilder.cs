@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using Valbezo.Game;
 using Xunit;
 
 namespace Valbezo.Tests
@@ -116,6 +117,110 @@ namespace Valbezo.Tests
 			CavemenSingleton.InGameFlow.StartingEnd();
 			EngineLoop.Frame(0f);
 			return l;
+		}
+
+		/// <summary>A launch of the start as a new process makes it: Start's scene booted, a second of frames.</summary>
+		public static void Launch()
+		{
+			TestSetup.NewProcess();
+			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
+			global::Start.Scenes.Boot();
+			global::Start.Program.RunFrames(1f);
+		}
+
+		/// <summary>A tap on the active object of that path, then frames for the screens to switch.</summary>
+		public static void Tap(string path)
+		{
+			GameObject target = GameObject.Find(path);
+			Assert.True(target != null, "no active " + path);
+			UICamera.Tap(target);
+			global::Start.Program.RunFrames(0.7f);
+		}
+
+		/// <summary>
+		/// This level played from Start's scene as a player reaches it: a first launch (the sign-in question declined, the
+		/// tutorial ended); with <paramref name="save"/>, what an earlier session saved and the next launch; the menu's Play,
+		/// the easy mode and its Play. The level that the scene's LevelManager loads is built here (grid, spawn point and path,
+		/// enemy, waves) and the hut stands past the path's end. <paramref name="configure"/> runs before it loads, on the level
+		/// prefab and the scene's hut and tables (turns, difficulty, enemies' settings); then the fields hold the live level,
+		/// loaded, whose game starts in the next frames (the first wave, the hand dealt, then the HUD).
+		/// </summary>
+		public static LevelBuilder Play(Action save, int cellsLong, Action<LevelBuilder> configure, params WaveSpec[] waves)
+		{
+			UserSettingsSerialization.CleanSave();
+			Launch();
+			Tap("PopupConfirm(Clone)/No");
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			if (save != null)
+			{
+				EngineLoop.Quit();
+				TestSetup.NewProcess();
+				save();
+				Launch();
+			}
+			Input.SetMouse(Vector2.zero, false);
+			LevelBuilder l = Prefab(cellsLong, waves);
+			LevelManager levels = CavemenSingleton.LevelManager;
+			LevelManager.MissionData[] missions = (LevelManager.MissionData[])Get(levels, "_missionData");
+			foreach (LevelManager.MissionData data in missions)
+			{
+				data.LevelPrefab = new List<GameObject> { l.Root };
+			}
+			GameObject powers = (GameObject)Get(levels, "_powerPrefab");
+			l.TurnManager = ((GameObject)Get(levels, "_turnManagerPrefab")).GetComponent<TurnManager>();
+			l.Difficulty = powers.GetComponent<DifficultyManager>();
+			l.EnemySettings = powers.GetComponent<EnemiesGlobalSettings>();
+			l.Missions = CavemenSingleton.MissionManager;
+			l.Hut = missions[(int)MissionManager.EMissionDifficulty.E_EASY].LevelGround.GetComponentsInChildren<Hut>(true)[0];
+			l.Hut.transform.position = new Vector3(1.5f, 0f, -8f);
+			if (configure != null)
+			{
+				configure(l);
+			}
+
+			Tap("MainMenu/Play");
+			Tap("GameMode/Easy/Button_Easy");
+			// Its Play: frames until the level is there.
+			UICamera.Tap(GameObject.Find("GameMode/PlayLevel"));
+			Assert.True(l.RunUntil(() => levels.GetLevelPrefab() != null, 10f));
+			l.Root = levels.GetLevelPrefab();
+			l.Grid = l.Root.GetComponentInChildren<HexagonalGrid>();
+			l.SpawnPoint = l.Root.GetComponentInChildren<SpawnPoint>();
+			l.Path = l.SpawnPoint.GetComponent<HexagonalPath>();
+			l.DestinationZone = l.SpawnPoint.GetComponent<DestinationZone>();
+			// The splines between the cells, which the editor builds into the level prefab.
+			l.Path.RebuildSpline();
+			Assert.Same(l.Hut, CavemenSingleton.Hut);
+			l.WaveManager = CavemenSingleton.WaveManagerInstance;
+			l.TurnManager = CavemenSingleton.TurnManager;
+			l.Difficulty = CavemenSingleton.DifficultyManager;
+			l.EnemySettings = CavemenSingleton.EnemiesGlobalSettings;
+			return l;
+		}
+
+		/// <summary>The level's prefab (outside the scene): its grid, spawn point and path, the enemy in its wave manager's pool, the waves.</summary>
+		public static LevelBuilder Prefab(int cellsLong, params WaveSpec[] waves)
+		{
+			LevelBuilder l = new LevelBuilder();
+			l.Root = TestWorld.Prefab("Level");
+			Add<MeshRenderer>(l.Root).material = new Material(new Shader());
+			l.BuildGrid(cellsLong);
+			l.BuildSpawnPoint(cellsLong);
+			l.EnemyPrefab = BuildEnemyPrefab();
+			l.WaveManager = Add<WaveManager>(Child(l.Root, "WaveManager", Vector3.zero));
+			Pool pool = new Pool();
+			pool.Prefab = l.EnemyPrefab;
+			pool.PoolSize = 4;
+			((List<Pool>)Get(Loaded(l.WaveManager.GetComponent<CharacterPoolManager>()), "_characterPools")).Add(pool);
+			l.SetWaves(waves);
+			return l;
+		}
+
+		/// <summary>Frames until the game is on: the waves have started, the hand is dealt, the HUD shows and every Start has run.</summary>
+		public void RunUntilPlaying()
+		{
+			Assert.True(RunUntil(() => CavemenSingleton.HUDInGameController != null && CavemenSingleton.InGameFlow.InGame, 10f));
+			RunFrames(2 * FrameSeconds);
 		}
 
 		/// <summary>Runs frames of 1/30 s for that long.</summary>

@@ -82,6 +82,8 @@ namespace Valbezo.Tests
 		{
 			new GameObject("ShopManager").AddComponent<ShopManager>();
 			new GameObject("ValbezoGame").AddComponent<ValbezoGame>();
+			// No menu screen here: the menu flow's first update looks for it.
+			TestSetup.ExceptionExpected = true;
 			EngineLoop.Frame(FrameTime);
 		}
 

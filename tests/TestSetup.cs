@@ -8,6 +8,7 @@ using Xunit;
 
 // The engine stand-in is one process-wide world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Valbezo.Tests.NoUnexpectedException]
 
 namespace Valbezo.Tests
 {
@@ -19,11 +20,40 @@ namespace Valbezo.Tests
 	{
 		public static readonly string DataFolder;
 
+		/// <summary>What the engine's logger writes to the error stream during the test running (and writes on).</summary>
+		public static readonly ErrorLog Errors = new ErrorLog(Console.Error);
+
+		/// <summary>Set by a test that logs an exception on purpose.</summary>
+		public static bool ExceptionExpected;
+
 		static TestSetup()
 		{
 			DataFolder = Path.Combine(Path.GetTempPath(), "valbezo-tests-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
 			Environment.SetEnvironmentVariable("VALBEZO_DATA", DataFolder);
+			Console.SetError(Errors);
+		}
+
+		public sealed class ErrorLog : StringWriter
+		{
+			readonly TextWriter _error;
+
+			public ErrorLog(TextWriter error)
+			{
+				_error = error;
+			}
+
+			public override void Write(char value)
+			{
+				base.Write(value);
+				_error.Write(value);
+			}
+
+			public override void Write(string value)
+			{
+				base.Write(value);
+				_error.Write(value);
+			}
 		}
 
 		/// <summary>Takes the handlers of destroyed scripts (e.g. StatsManager's) out of the game's static events.</summary>
@@ -160,6 +190,26 @@ namespace Valbezo.Tests
 		{
 			// touching the static constructor sets the variable first
 			Directory.Exists(DataFolder);
+		}
+	}
+
+	/// <summary>A test fails when a script threw during it (the engine logs the exception) unless it expects that (TestSetup.ExceptionExpected).</summary>
+	[AttributeUsage(AttributeTargets.Assembly)]
+	public sealed class NoUnexpectedExceptionAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+	{
+		public override void Before(MethodInfo test)
+		{
+			TestSetup.Errors.GetStringBuilder().Clear();
+			TestSetup.ExceptionExpected = false;
+		}
+
+		public override void After(MethodInfo test)
+		{
+			string errors = TestSetup.Errors.ToString();
+			if (!TestSetup.ExceptionExpected && errors.Contains("Exception: "))
+			{
+				throw new Xunit.Sdk.XunitException("An exception was logged:\n" + errors);
+			}
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void WavesWalkTheGridCellByCellToTheHutUntilItDiesAndTheLevelEnds()
 		{
-			LevelBuilder level = LevelBuilder.Build(4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
+			LevelBuilder level = LevelBuilder.Play(null, 4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
 				new LevelBuilder.WaveSpec(2, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
 				new LevelBuilder.WaveSpec(1));
 			List<string> log = new List<string>();
@@ -91,7 +91,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheGridFindsTheCellUnderAPointAndGivesEachCellItsSixNeighbours()
 		{
-			HexagonalGrid grid = LevelBuilder.Build(4).Grid;
+			HexagonalGrid grid = LevelBuilder.Play(null, 4, null).Grid;
 
 			// The hexagons tile the grid's area: a point lies in the cell whose centre is nearest.
 			for (float x = 0.05f; x < 3f; x += 0.137f)
@@ -115,7 +115,8 @@ namespace Valbezo.Tests
 		[Fact]
 		public void AnEnemyWaitsWhileTheNextCellIsTakenAndNoneSpawnsOnATakenFirstCell()
 		{
-			LevelBuilder level = LevelBuilder.Build(4);
+			LevelBuilder level = LevelBuilder.Play(null, 4, null);
+			level.RunUntilPlaying();
 			Character slow = level.SpawnEnemy();
 			slow.TurnToWaitBetweenMove = 3; // a slow kind: four turns a cell
 			level.RunFrames(1f);
@@ -143,40 +144,9 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void TheSlowPassiveLocksTurnsSoEnemiesMoveEveryOtherTurn()
-		{
-			LevelBuilder level = LevelBuilder.Build(5, l =>
-			{
-				LevelBuilder.SlowTable(LevelBuilder.Loaded(l.Root.AddComponent<PassiveCardManager>()), 2);
-			});
-			PassiveCard card = new PassiveCard();
-			card.Strength = 1;
-			card.PassiveEffect = PassiveCard.EPassiveEffect.SLOW;
-			PassiveSlowController controller = new PassiveSlowController();
-			controller.Item = card;
-			controller.Init();
-			controller.Activate(null);
-			int locks = 0;
-			level.TurnManager.OnTurnLocked += () => locks++;
-
-			Character enemy = level.SpawnEnemy();
-			List<int> turns = new List<int>();
-			level.RunUntil(() =>
-			{
-				if (level.PathIndexOf(enemy) == turns.Count + 1) turns.Add(level.TurnManager.NBTurnElapsed);
-				return turns.Count == 3;
-			}, 20f);
-
-			Assert.Equal(3, turns.Count);
-			Assert.Equal(turns[0] + 2, turns[1]);
-			Assert.Equal(turns[1] + 2, turns[2]);
-			Assert.True(locks >= 3);
-		}
-
-		[Fact]
 		public void DifficultyRaisesTheHitPointsAndDamageOfLaterWaves()
 		{
-			LevelBuilder level = LevelBuilder.Build(3, l =>
+			LevelBuilder level = LevelBuilder.Play(null, 3, l =>
 			{
 				LevelBuilder.Set(l.Difficulty, "WaveIndexesIncreaseDifficulty", new List<int> { 2 });
 				l.EnemySettings.HPPercentagePerDifficulty = new List<float> { 50f };
@@ -216,18 +186,13 @@ namespace Valbezo.Tests
 		public void TheHutPlaysTheAttackSoundOfTheKindThatReachesItThenItsImpactSound()
 		{
 			AudioClip human = null, female = null, impact = null;
-			Pool sources = null;
-			LevelBuilder level = LevelBuilder.Build(2, l =>
+			LevelBuilder level = LevelBuilder.Play(null, 2, l =>
 			{
-				AudioManager audio = LevelBuilder.Loaded(l.Root.AddComponent<AudioManager>());
-				sources = (Pool)LevelBuilder.Get(audio, "audioSourcePool");
-				sources.Prefab = new GameObject("Source");
-				sources.Prefab.SetActive(false);
-				sources.Prefab.AddComponent<AudioSource>();
 				human = HutSound(l.Hut, "_humanMeleeAttack");
 				female = HutSound(l.Hut, "_femaleMeleeAttack");
 				impact = HutSound(l.Hut, "_soundImpact");
 			}, new LevelBuilder.WaveSpec(1));
+			Pool sources = (Pool)LevelBuilder.Get(CavemenSingleton.AudioManagerInstance, "audioSourcePool");
 
 			Assert.True(level.RunUntil(() => level.Hut.hitPointProperties.hitPoint < level.Hut.hitPointProperties.maxHitPoint, 15f));
 			Assert.True(Playing(sources, human));

@@ -127,7 +127,8 @@ namespace UnityEngine
 		// Calls the script's method of that name: one taking the value (when it fits) or one taking nothing. False when the script has none.
 		internal static bool Send(MonoBehaviour mb, string methodName, object value)
 		{
-			MethodInfo[] candidates = Receivers(mb.GetType(), methodName);
+			// A null name, as an empty one, names no method.
+			MethodInfo[] candidates = Receivers(mb.GetType(), methodName ?? string.Empty);
 			if (candidates.Length == 0)
 			{
 				return false;
