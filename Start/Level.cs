@@ -194,9 +194,10 @@ namespace Start
 			get
 			{
 				GameObject hud = Prefab("HUDInGame");
-				hud.Add<UIPanel>();
+				UIPanel panel = hud.Add<UIPanel>();
 				GameObject controls = Obj("Controls", hud);
 				HUDInGameController controller = controls.Add<HUDInGameController>();
+				controller.HUDInGamePanel = panel;
 				controls.Add<HUDInGameCardEffectManager>();
 				Button("Pause", controls, controls, "OnPause");
 				controller._hutLifeController = Make<HUDLifeController>("HutLife", controls);

@@ -325,25 +325,6 @@ namespace Valbezo.Tests
 			return new PassiveCard { PassiveEffect = effect, Strength = strength, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = unique };
 		}
 
-		// The player's collection as a previous session saved it; the next launch loads it from the file.
-		static void SaveCollection(LootItem[] cards)
-		{
-			PlayerCardDatabase database = new PlayerCardDatabase();
-			foreach (LootItem card in cards)
-			{
-				if (card is PowerCard)
-				{
-					database._playerPowerCards.Add(Guid.NewGuid().ToString(), (PowerCard)card);
-				}
-				else
-				{
-					database._playerPassiveCards.Add(Guid.NewGuid().ToString(), (PassiveCard)card);
-				}
-			}
-			UserSettings.Instance.SetStoredValue(EEnvDict.GameConfig, PlayerCardManager.SAVE_ENTRY_NAME, database);
-			Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
-		}
-
 		/// <summary>
 		/// A level played from Start's scene (LevelBuilder.Play) with that collection saved, its enemies on the layer the
 		/// cursor's ray looks for. With <paramref name="still"/> the turns never come, so enemies stay where they land.
@@ -351,7 +332,7 @@ namespace Valbezo.Tests
 		static Cards Play(bool still, params LootItem[] cards)
 		{
 			Cards game = new Cards();
-			game.Level = LevelBuilder.Play(() => SaveCollection(cards), 8, l =>
+			game.Level = LevelBuilder.Play(cards, 8, l =>
 			{
 				if (still)
 				{

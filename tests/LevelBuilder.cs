@@ -139,23 +139,33 @@ namespace Valbezo.Tests
 
 		/// <summary>
 		/// This level played from Start's scene as a player reaches it: a first launch (the sign-in question declined, the
-		/// tutorial ended); with <paramref name="save"/>, what an earlier session saved and the next launch; the menu's Play,
+		/// tutorial ended); with a <paramref name="collection"/>, the cards that an earlier session saved and the next launch
+		/// (without, a new player's starter cards); the menu's Play,
 		/// the easy mode and its Play. The level that the scene's LevelManager loads is built here (grid, spawn point and path,
 		/// enemy, waves) and the hut stands past the path's end. <paramref name="configure"/> runs before it loads, on the level
 		/// prefab and the scene's hut and tables (turns, difficulty, enemies' settings); then the fields hold the live level,
 		/// loaded, whose game starts in the next frames (the first wave, the hand dealt, then the HUD).
 		/// </summary>
-		public static LevelBuilder Play(Action save, int cellsLong, Action<LevelBuilder> configure, params WaveSpec[] waves)
+		public static LevelBuilder Play(LootItem[] collection, int cellsLong, Action<LevelBuilder> configure, params WaveSpec[] waves)
 		{
 			UserSettingsSerialization.CleanSave();
 			Launch();
 			Tap("PopupConfirm(Clone)/No");
 			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
-			if (save != null)
+			if (collection != null)
 			{
 				EngineLoop.Quit();
 				TestSetup.NewProcess();
-				save();
+				PlayerCardDatabase database = new PlayerCardDatabase();
+				foreach (LootItem card in collection)
+				{
+					if (card is PowerCard)
+						database._playerPowerCards.Add(Guid.NewGuid().ToString(), (PowerCard)card);
+					else
+						database._playerPassiveCards.Add(Guid.NewGuid().ToString(), (PassiveCard)card);
+				}
+				UserSettings.Instance.SetStoredValue(EEnvDict.GameConfig, PlayerCardManager.SAVE_ENTRY_NAME, database);
+				Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
 				Launch();
 			}
 			Input.SetMouse(Vector2.zero, false);

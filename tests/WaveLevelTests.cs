@@ -11,6 +11,12 @@ namespace Valbezo.Tests
 	/// <summary>Issue 14: in a level, waves spawn and walk the hexagonal grid to the hut (jobs-game J5).</summary>
 	public class WaveLevelTests
 	{
+		/// <summary>The level played with no card in the collection (LevelBuilder.Play).</summary>
+		static LevelBuilder Play(int cellsLong, Action<LevelBuilder> configure, params LevelBuilder.WaveSpec[] waves)
+		{
+			return LevelBuilder.Play(new LootItem[0], cellsLong, configure, waves);
+		}
+
 		static Character OnlyEnemy(LevelBuilder level)
 		{
 			GameObject go = level.WaveManager.ActiveEnnemies.FirstOrDefault();
@@ -39,7 +45,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void WavesWalkTheGridCellByCellToTheHutUntilItDiesAndTheLevelEnds()
 		{
-			LevelBuilder level = LevelBuilder.Play(null, 4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
+			LevelBuilder level = Play(4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
 				new LevelBuilder.WaveSpec(2, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
 				new LevelBuilder.WaveSpec(1));
 			List<string> log = new List<string>();
@@ -91,7 +97,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheGridFindsTheCellUnderAPointAndGivesEachCellItsSixNeighbours()
 		{
-			HexagonalGrid grid = LevelBuilder.Play(null, 4, null).Grid;
+			HexagonalGrid grid = Play(4, null).Grid;
 
 			// The hexagons tile the grid's area: a point lies in the cell whose centre is nearest.
 			for (float x = 0.05f; x < 3f; x += 0.137f)
@@ -115,7 +121,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void AnEnemyWaitsWhileTheNextCellIsTakenAndNoneSpawnsOnATakenFirstCell()
 		{
-			LevelBuilder level = LevelBuilder.Play(null, 4, null);
+			LevelBuilder level = Play(4, null);
 			level.RunUntilPlaying();
 			Character slow = level.SpawnEnemy();
 			slow.TurnToWaitBetweenMove = 3; // a slow kind: four turns a cell
@@ -146,7 +152,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void DifficultyRaisesTheHitPointsAndDamageOfLaterWaves()
 		{
-			LevelBuilder level = LevelBuilder.Play(null, 3, l =>
+			LevelBuilder level = Play(3, l =>
 			{
 				LevelBuilder.Set(l.Difficulty, "WaveIndexesIncreaseDifficulty", new List<int> { 2 });
 				l.EnemySettings.HPPercentagePerDifficulty = new List<float> { 50f };
@@ -186,7 +192,7 @@ namespace Valbezo.Tests
 		public void TheHutPlaysTheAttackSoundOfTheKindThatReachesItThenItsImpactSound()
 		{
 			AudioClip human = null, female = null, impact = null;
-			LevelBuilder level = LevelBuilder.Play(null, 2, l =>
+			LevelBuilder level = Play(2, l =>
 			{
 				human = HutSound(l.Hut, "_humanMeleeAttack");
 				female = HutSound(l.Hut, "_femaleMeleeAttack");
