@@ -312,6 +312,12 @@ namespace Valbezo.Tests
 			Assert.True(game.WaitUntil(() => CavemenSingleton.MenuFlow.InMenu && game.Shown("MainMenu"), 5f));
 			Assert.False(game.Shown("Loading"));
 			Assert.Equal(points.ToString(), game.Text("MainMenu/Label_BestScore"));
+			// The profile's statistics count the game played.
+			game.Tap("MainMenu/Profile");
+			game.Tap("Profile/Stats");
+			Assert.Equal("1", GameObject.Find("Profile").GetComponentsInChildren<StatistiqueItem>()
+				.Single(i => i.transform.Find("Label_Name").GetComponent<UILabelValbezo>().KeyLoc == "StatsMenu_GamesPlayed").transform.Find("Label_Stat").GetComponent<UILabel>().text);
+			game.Tap("Profile/Back");
 
 			// What the save keeps: the game-mode screen of the next launch shows the score and the medium level open.
 			game = Relaunch();
