@@ -30,10 +30,11 @@ namespace Valbezo.Tests
 
 		// ================================================================ the game
 
-		/// <summary>The started game: frames, taps and what the screens show.</summary>
-		sealed class Game
+		/// <summary>The started game: frames, taps and what the screens show; the parts of the level prefab handed to it.</summary>
+		internal sealed class Game
 		{
 			public LevelManager Levels;
+			public LevelBuilder Parts;
 
 			public void Wait(float seconds)
 			{
@@ -73,6 +74,12 @@ namespace Valbezo.Tests
 			public GameObject Level
 			{
 				get { return Levels.GetLevelPrefab(); }
+			}
+
+			/// <summary>The loaded level's parts, under LevelBuilder's names.</summary>
+			public LevelBuilder Live
+			{
+				get { return new LevelBuilder { Root = Level, SpawnPoint = Level.GetComponentInChildren<SpawnPoint>(), Path = Level.GetComponentInChildren<HexagonalPath>(), Hut = Hut }; }
 			}
 
 			public Hut Hut
@@ -124,8 +131,13 @@ namespace Valbezo.Tests
 		/// <summary>The same, with <c>buildConfig</c> run on the new process before the start boots.</summary>
 		static Game Launch(bool tutorialEnded, Action buildConfig, params LevelBuilder.WaveSpec[] waves)
 		{
+			return Launch(tutorialEnded, buildConfig, new LevelData { Waves = waves });
+		}
+
+		internal static Game Launch(bool tutorialEnded, Action buildConfig, LevelData level)
+		{
 			UserSettingsSerialization.CleanSave();
-			Game game = Boot(buildConfig, waves);
+			Game game = Boot(buildConfig, level);
 			game.Tap("PopupConfirm(Clone)/No");
 			CavemenSingleton.PlayerCardManager.CleanCardDatabase(); // a player without the starter cards: the tests deal their own
 			if (tutorialEnded)
@@ -138,26 +150,45 @@ namespace Valbezo.Tests
 		/// <summary>The next launch: a new process on the same save.</summary>
 		static Game Relaunch(params LevelBuilder.WaveSpec[] waves)
 		{
-			return Boot(null, waves);
+			return Boot(null, new LevelData { Waves = waves });
 		}
 
-		static Game Boot(Action buildConfig, LevelBuilder.WaveSpec[] waves)
+		/// <summary>The level data handed to the scene: its length, its waves, what <c>Configure</c> sets on its parts; <c>Scene</c> runs once the scene is built, before it starts.</summary>
+		internal sealed class LevelData
+		{
+			public int Cells = 4;
+			public LevelBuilder.WaveSpec[] Waves;
+			public Action<LevelBuilder> Configure;
+			public Action<Game> Scene;
+		}
+
+		internal static Game Boot(Action buildConfig, LevelData level)
 		{
 			NewProcess();
 			if (buildConfig != null)
 			{
 				buildConfig();
 			}
-			Start.Scenes.Boot();
-			Start.Program.RunFrames(1f);
 			Game game = new Game();
-			game.Levels = CavemenSingleton.LevelManager;
-			LevelTables(game.Levels, waves);
+			Action<string> loaded = null;
+			loaded = scene =>
+			{
+				EngineLoop.LevelLoaded -= loaded;
+				game.Levels = CavemenSingleton.LevelManager;
+				game.Parts = LevelTables(game.Levels, level);
+				if (level.Scene != null)
+				{
+					level.Scene(game);
+				}
+			};
+			Start.Scenes.Boot();
+			EngineLoop.LevelLoaded += loaded;
+			Start.Program.RunFrames(1f);
 			return game;
 		}
 
 		/// <summary>The huts of the levels' grounds (in the scene) with that many hit points (an enemy's hit takes 5).</summary>
-		static void HutHitPoints(int hitPoints)
+		internal static void HutHitPoints(int hitPoints)
 		{
 			foreach (Hut hut in Resources.FindObjectsOfTypeAll(typeof(Hut)))
 			{
@@ -166,13 +197,13 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>The missions that the scene's mission manager draws first from its list.</summary>
-		static void MissionsOfTheScene(params string[] names)
+		internal static void MissionsOfTheScene(params string[] names)
 		{
 			LevelBuilder.Set(CavemenSingleton.MissionManager, "_missionNameToLoad", new List<string>(names));
 		}
 
 		/// <summary>The main menu's Play, the game-mode screen's easy mode, then its Play: the level loads and the game starts.</summary>
-		static void PlayEasy(Game game)
+		internal static void PlayEasy(Game game)
 		{
 			game.Tap("MainMenu/Play");
 			game.Tap("GameMode/Easy/Button_Easy");
@@ -181,7 +212,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>Frames until a new level (not <c>previous</c>) is loaded and its HUD is shown.</summary>
-		static void LevelLoads(Game game, GameObject previous)
+		internal static void LevelLoads(Game game, GameObject previous)
 		{
 			Assert.True(game.WaitUntil(() => game.Level != null && game.Level != previous, 10f));
 			// The splines between the cells, which the editor builds into the level prefab.
@@ -194,16 +225,37 @@ namespace Valbezo.Tests
 
 		/// <summary>
 		/// The level that the scene's LevelManager loads for each difficulty (its inspector table), in place of the start's
-		/// blank one; the passives' table that the level's managers hold: a slow of strength 1 locks 2 turns.
+		/// blank one, with what goes with its layout: where the hut stands, the camera's borders.
 		/// </summary>
-		static void LevelTables(LevelManager levels, LevelBuilder.WaveSpec[] waves)
+		static LevelBuilder LevelTables(LevelManager levels, LevelData level)
 		{
-			GameObject level = LevelPrefab(4, waves);
+			LevelBuilder parts = LevelPrefab(level.Cells, level.Waves);
+			if (level.Configure != null)
+			{
+				level.Configure(parts);
+			}
 			foreach (LevelManager.MissionData data in (LevelManager.MissionData[])LevelBuilder.Get(levels, "_missionData"))
 			{
-				data.LevelPrefab = new List<GameObject> { level };
+				data.LevelPrefab = new List<GameObject> { parts.Root };
+				// Where the hut stands: past the end of the path.
+				data.LevelGround.transform.Find("Hut").position = new Vector3(1.5f, 0f, -8f);
 			}
-			LevelBuilder.SlowTable((PassiveCardManager)Resources.FindObjectsOfTypeAll(typeof(PassiveCardManager))[0], 2);
+			// The camera's borders over the level, in each mode.
+			GameModeCavemenScreen modes = (GameModeCavemenScreen)Resources.FindObjectsOfTypeAll(typeof(GameModeCavemenScreen))[0];
+			foreach (KeyValuePair<string, float> limit in new Dictionary<string, float> { { "leftLimit", 10f }, { "rightLimit", -15f }, { "topLimit", -30f }, { "botLimit", 40f } })
+			{
+				LevelBuilder.Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
+			}
+			// TODO(Start): what the scene lacks: the world camera's place, looking down on the ground; the tokens' tables
+			// (coins multiplied by 1, then 2 a level up; a freeze of 3 seconds), looted from level 0.
+			Camera.main.transform.position = new Vector3(1.5f, 30f, 0f);
+			Camera.main.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
+			GameObject powers = (GameObject)LevelBuilder.Get(levels, "_powerPrefab");
+			LevelBuilder.Set(powers.GetComponent<StoneCoinsTokenManager>(), "_tokenSettings", new List<float> { 1f, 2f });
+			LevelBuilder.Set(powers.GetComponent<LongerPowerTokenManager>(), "_tokenSettings", new List<float> { 3f });
+			LevelBuilder.Set(powers.GetComponent<StoneCoinsTokenManager>(), "_lootTokenFromLevel0", true);
+			LevelBuilder.Set(powers.GetComponent<LongerPowerTokenManager>(), "_lootTokenFromLevel0", true);
+			return parts;
 		}
 
 		static GameObject s_Prefabs;
@@ -227,7 +279,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>The level: a path material, LevelBuilder's grid, spawn point, enemy pool and waves.</summary>
-		static GameObject LevelPrefab(int cells, LevelBuilder.WaveSpec[] waves)
+		static LevelBuilder LevelPrefab(int cells, LevelBuilder.WaveSpec[] waves)
 		{
 			LevelBuilder parts = new LevelBuilder();
 			parts.Root = Prefab("Level");
@@ -243,9 +295,7 @@ namespace Valbezo.Tests
 			pool.PoolSize = 4;
 			((List<Pool>)LevelBuilder.Get(poolManager, "_characterPools")).Add(pool);
 			Part(parts, "SetWaves", (object)waves);
-			Add<DifficultyManager>(parts.Root);
-			Add<EnemiesGlobalSettings>(parts.Root);
-			return parts.Root;
+			return parts;
 		}
 
 		static object Part(LevelBuilder parts, string method, params object[] args)
@@ -476,26 +526,6 @@ namespace Valbezo.Tests
 			{
 				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.displayQuitButton", "true");
 			}
-		}
-
-		[Fact]
-		public void AnOwnedCoinDoublerGivesTheGamesCoinsAgainOnTheResults()
-		{
-			Game game = Launch(true, new LevelBuilder.WaveSpec(2));
-			HutHitPoints(5);
-			Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
-			PlayEasy(game);
-			// A heap of 30 stone coins collected in the level, as a tap on the coins' token gives them.
-			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(30);
-			CavemenSingleton.StoneCoinsTokenManager.AddStoneCoins(30);
-
-			Assert.True(game.WaitForScreen("Results", 40f));
-			Assert.Equal(60, Shop.Instance.CurrentMoney);
-			Assert.True(game.WaitUntil(() => GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled, 20f));
-			Assert.Equal("30", game.Text("Results/Label_Money"));
-			Assert.Equal("+ 30", game.Text("Results/DoublerOn/Label_MoneyDoubler"));
-			Assert.Equal("60", game.Text("Results/Label_MoneyTotal"));
-			Assert.False(game.Shown("Results/DoublerOff"));
 		}
 
 		[Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -16,23 +15,26 @@ namespace Valbezo.Tests
 		public void EnemiesKilledByFireCompleteTheFireMissionAndAreCountedInTheStats()
 		{
 			Game game = Play(false);
-			BeatMission fire = (BeatMission)Find(game.Level.Missions, "Mission_Easy_Fire3");
-			Assert.Equal(3, game.Level.Missions.CurrentMissions.Count);
+			BeatMission fire = (BeatMission)Find(game.Missions, "Mission_Easy_Fire3");
+			Assert.Equal(3, game.Missions.CurrentMissions.Count);
 
 			for (int i = 0; i < 3; i++)
 			{
 				Character enemy = game.Enemy();
-				Assert.True(game.FireAt(enemy.transform.position));
+				// It falls onto the path, then a tap on it fires the card.
+				game.Wait(1f);
+				game.Tap(enemy.transform.position);
 				Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
 				Assert.Equal(i + 1, fire.BeatCount);
+				game.Wait(2f);
 			}
 
 			Assert.True(fire.Succeeded);
-			Assert.Equal(1, game.Level.Missions.NbMissionsSucceeded);
+			Assert.Equal(1, game.Missions.NbMissionsSucceeded);
 			Assert.Equal(1, Stored(EEnvDict.E_SETTINGS_GAME, "MissionsSucceeded"));
 			Assert.Equal(3, Stored(EEnvDict.E_DICT_STATS, "E_HUMAN_killed"));
 			Assert.Equal(3, Stored(EEnvDict.E_DICT_STATS, "Ennemies_killed"));
-			Assert.Equal(3, game.Score.NbKilledThisMission);
+			Assert.Equal(3, CavemenSingleton.ScoreManagerInstance.NbKilledThisMission);
 			Assert.Equal(3, Stored(EEnvDict.PUBLIC, "totalE_HUMAN_STANDARD_MALEKilled"));
 			string kinds;
 			UserSettings.Instance.GetStoredValue(EEnvDict.SAVE, "Achievement_EachEnemyTypeKilled", out kinds);
@@ -40,36 +42,37 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void ADropCollectedByATapAddsItsCoins()
+		public void ADropTappedGivesItsCoinsDoubledByAnOwnedDoublerAndTheResultsGiveTheGamesCoinsAgain()
 		{
-			Valbezo.GameItem doubler = Valbezo.Shop.Instance.GetGameItem("CoinMultiplierItem1");
-			doubler.SetOwnedCount(1);
-			try
-			{
-				Game game = Play(true);
-				int money = Valbezo.Shop.Instance.GetCurrentMoney(0);
-				int achievementCoins = game.Achievements.TotalCoinCollected;
-				Character enemy = game.Enemy();
-				Assert.True(game.FireAt(enemy.transform.position));
-				Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
-				game.Level.RunFrames(1f);
+			Game game = Play(true, new LevelBuilder.WaveSpec(2));
+			int money = Shop.Instance.GetCurrentMoney(0);
+			AchievementManager achievements = (AchievementManager)UnityEngine.Object.FindObjectOfType(typeof(AchievementManager));
+			int achievementCoins = achievements.TotalCoinCollected;
+			// The first enemy is killed with the card; a tap takes the coins that it drops.
+			Character enemy = null;
+			Assert.True(game.Run.WaitUntil(() => (enemy = game.Run.LandedEnemy()) != null, 10f));
+			game.Wait(1f);
+			game.Tap(enemy.transform.position);
+			Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
+			game.Wait(1f);
+			LootableStoneCoinsTokenController drop = (LootableStoneCoinsTokenController)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(LootableStoneCoinsTokenController)));
+			game.Tap(drop.transform.position);
 
-				LootableStoneCoinsTokenController drop = (LootableStoneCoinsTokenController)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(LootableStoneCoinsTokenController)));
-				InGameCursor.Instance.ComputeInGameTarget(game.ScreenPoint(drop.transform.position));
-				Assert.Same(drop, InGameCursor.Instance.ClosestLootable);
-				InGameCursor.Instance.ClosestLootable.OnItemClicked();
+			// 10 stone coins from the stat database, doubled by the token level that the owned doubler gives.
+			Assert.Equal(money + 20, Shop.Instance.GetCurrentMoney(0));
+			Assert.Equal(20, CavemenSingleton.StoneCoinsTokenManager.LevelStoneCoins);
+			Assert.Equal(20, ((CollectCoinsMission)Find(game.Missions, "Mission_Easy_Coins50")).CollectCount);
+			Assert.Equal(achievementCoins + 20, achievements.TotalCoinCollected);
+			Assert.False(drop.gameObject.activeSelf);
 
-				// 10 stone coins from the stat database, doubled by the token level that the owned doubler gives.
-				Assert.Equal(money + 20, Valbezo.Shop.Instance.GetCurrentMoney(0));
-				Assert.Equal(20, game.Coins.LevelStoneCoins);
-				Assert.Equal(20, ((CollectCoinsMission)Find(game.Level.Missions, "Mission_Easy_Coins50")).CollectCount);
-				Assert.Equal(achievementCoins + 20, game.Achievements.TotalCoinCollected);
-				Assert.False(drop.gameObject.activeSelf);
-			}
-			finally
-			{
-				doubler.SetOwnedCount(0);
-			}
+			// The other enemy ends the game at the hut: the results give the game's coins again.
+			Assert.True(game.Run.WaitForScreen("Results", 40f));
+			Assert.Equal(money + 40, Shop.Instance.GetCurrentMoney(0));
+			Assert.True(game.Run.WaitUntil(() => GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled, 20f));
+			Assert.Equal("20", game.Run.Text("Results/Label_Money"));
+			Assert.Equal("+ 20", game.Run.Text("Results/DoublerOn/Label_MoneyDoubler"));
+			Assert.Equal("40", game.Run.Text("Results/Label_MoneyTotal"));
+			Assert.False(game.Run.Shown("Results/DoublerOff"));
 		}
 
 		// ---- the stat database and the missions, read from their files ----
@@ -98,15 +101,9 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void EachDifficultyDrawsThreeDistinctMissionsFromTheShippedFiles()
+		public void EachDifficultyDrawsThreeDistinctMissionsFromTheScenesList()
 		{
-			Reset();
-			List<string> names = new List<string>();
-			foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Missions")))
-			{
-				names.Add(Path.GetFileNameWithoutExtension(file));
-			}
-			MissionManager manager = Missions("Easy", 3, names.ToArray());
+			MissionManager manager = Missions("Easy", 3);
 
 			foreach (string level in new[] { "Easy", "Medium", "Hard" })
 			{
@@ -127,7 +124,6 @@ namespace Valbezo.Tests
 		[Fact]
 		public void BeatMissionCountsOnlyTheKillsThatMatchWhatItTracks()
 		{
-			Reset();
 			MissionManager manager = Missions("Hard", 2, "Mission_Hard_Mammoth3", "Mission_Hard_PiercingArea10");
 			BeatMission mammoths = (BeatMission)Find(manager, "Mission_Hard_Mammoth3");
 			BeatMission piercingRain = (BeatMission)Find(manager, "Mission_Hard_PiercingArea10");
@@ -150,7 +146,6 @@ namespace Valbezo.Tests
 		[Fact]
 		public void KillMissionWithADurationLosesItsKillsWhenTheTimeRunsOut()
 		{
-			Reset();
 			MissionManager manager = Missions("Hard", 1, "Mission_Hard_Kill15In20");
 			BeatMission mission = (BeatMission)manager.CurrentMissions[0];
 			InGame();
@@ -169,7 +164,6 @@ namespace Valbezo.Tests
 		[Fact]
 		public void CollectCoinsMissionAddsTheCoinsOfEachTokenWithinItsDuration()
 		{
-			Reset();
 			MissionManager manager = Missions("Medium", 1, "Mission_Medium_Coins100In60");
 			CollectCoinsMission mission = (CollectCoinsMission)manager.CurrentMissions[0];
 			InGame();
@@ -188,76 +182,37 @@ namespace Valbezo.Tests
 
 		// ---- helpers ----
 
-		static readonly string[] EasyMissions = { "Mission_Easy_Kill20", "Mission_Easy_Fire3", "Mission_Easy_Hut30", "Mission_Easy_Coins50" };
-
 		/// <summary>
-		/// A level (LevelBuilder) at the easy difficulty, with what the scene and the level's prefabs add for the loot and
-		/// the missions: the mission list (three a game, the fire and coins missions among them), a fire power card's
-		/// controller and the powers' tables, the floating texts, the loot manager's pools, the stone coins token manager
-		/// (multipliers 1 and 2 for token levels 0 and 1), the score, the achievements, the kill statistics and the game camera.
-		/// With <paramref name="coinsLoot"/>, an enemy drops 10 stone coins. The turns never come: enemies stay where they land.
+		/// The easy level played from the start, with a fire card in the collection; the level's data: its enemies (on the
+		/// layer that the cursor's ray looks for) drop 10 stone coins with <paramref name="coinsLoot"/>; the scene's
+		/// mission list (three a game, the fire and coins missions drawn first).
 		/// </summary>
-		static Game Play(bool coinsLoot)
+		static Game Play(bool coinsLoot, params LevelBuilder.WaveSpec[] waves)
 		{
-			Reset();
-			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", "Easy");
-			foreach (string key in new[] { "E_HUMAN_killed", "Ennemies_killed" })
-			{
-				UserSettings.Instance.SetStoredValue(EEnvDict.E_DICT_STATS, key, 0);
-			}
-			UserSettings.Instance.SetStoredValue(EEnvDict.E_SETTINGS_GAME, "MissionsSucceeded", 0);
-			UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "totalE_HUMAN_STANDARD_MALEKilled", 0);
-			UserSettings.Instance.SetStoredValue(EEnvDict.SAVE, "Achievement_EachEnemyTypeKilled", "000000");
-
 			Game game = new Game();
-			game.Level = LevelBuilder.Build(4, l =>
+			game.Run = LevelFlowTests.Launch(true, null, new LevelFlowTests.LevelData
 			{
-				l.TurnManager.TurnDuration = 1e6f;
-				// Enemies are on the layer the cursor's ray looks for.
-				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
-				game.Score = LevelBuilder.Loaded(l.Missions.gameObject.AddComponent<ScoreManager>());
-				LevelBuilder.Set(l.Missions, "_missions", MissionList(EasyMissions));
-				LevelBuilder.Set(l.Missions, "_nbMissionsPerGame", 3);
-				LevelBuilder.Set(l.Missions, "_missionNameToLoad", new List<string> { "Mission_Easy_Fire3", "Mission_Easy_Coins50" });
-				if (coinsLoot)
+				Waves = waves,
+				Configure = l =>
 				{
-					LootItemGen coins = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
-					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, coins));
-				}
+					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
+					if (coinsLoot)
+					{
+						LootItemGen coins = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
+						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, coins));
+					}
+				},
 			});
-			TestSetup.ClearStatic(typeof(InGameCursor), "_instance");
-
-			GameObject powers = new GameObject("Powers");
-			powers.SetActive(false);
-			// The powers' tables: a rock projectile for fire cards, with no cooldown.
-			LevelBuilder.PowerTables(LevelBuilder.Loaded(powers.AddComponent<PowerManager>()), 0f, PowerCard.EEffectType.FIRE);
-			// The floating texts that hits, collected coins and mission progress write.
-			LevelBuilder.FloatingTexts<UILabel>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()),
-				"HitNormalAnimation", "HitCritiqueAnimation", "LootMoneyFeedback", "MissionProgressFeedback");
-			GameObject coinsToken = LevelBuilder.Lootable<LootableStoneCoinsTokenController>("StoneCoins");
-			LevelBuilder.LootPools(LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>()), new Dictionary<string, GameObject>
+			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Fire3", "Mission_Easy_Coins50");
+			if (coinsLoot)
 			{
-				{ "_stoneCoinsTokenPoolSmall", coinsToken }, { "_stoneCoinsTokenPoolMedium", coinsToken }, { "_stoneCoinsTokenPoolBig", coinsToken },
-			});
-			game.Coins = LevelBuilder.Loaded(powers.AddComponent<StoneCoinsTokenManager>());
-			LevelBuilder.Set(game.Coins, "_tokenSettings", new List<float> { 1f, 2f });
-			LevelBuilder.Set(game.Coins, "_lootTokenFromLevel0", true);
-			powers.SetActive(true);
-
-			game.Camera = LevelBuilder.GameCamera(2f * LevelBuilder.CellHeight, 90f);
-			game.Camera.gameObject.AddComponent<CameraController>().enabled = false;
-			InGameCursor.Instance.Init(game.Camera);
-
-			game.Achievements = new GameObject("Achievements").AddComponent<AchievementManager>();
-			// As StatsManager.Start does.
-			new StatsEnnemiesKilled();
-			// As LevelManager.LoadSelectedLevel does.
-			game.Level.Missions.LoadMissions();
-
-			game.Fire = new PowerController();
-			game.Fire.Item = new PowerCard { EffectType = PowerCard.EEffectType.FIRE, ProjectileType = PowerCard.EProjectileType.ROCK, Strength = 1, Damage = 1000 };
-			game.Fire.Init();
-			EngineLoop.Frame(LevelBuilder.FrameSeconds);
+				LevelFlowTests.HutHitPoints(5);
+				Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
+			}
+			CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = PowerCard.EEffectType.FIRE, ProjectileType = PowerCard.EProjectileType.ROCK, Strength = 1, Damage = 1000 });
+			LevelFlowTests.PlayEasy(game.Run);
+			game.Level = game.Run.Live;
+			game.Camera = Camera.main;
 			return game;
 		}
 
@@ -270,16 +225,10 @@ namespace Valbezo.Tests
 
 		sealed class Game : PlayedLevel
 		{
-			public PowerController Fire;
-			public StoneCoinsTokenManager Coins;
-			public AchievementManager Achievements;
-			public ScoreManager Score;
-
-			/// <summary>A tap with the fire card selected: the cursor finds what is under the finger, and the power goes there.</summary>
-			public bool FireAt(Vector3 world)
+			public LevelFlowTests.Game Run;
+			public MissionManager Missions
 			{
-				InGameCursor.Instance.ComputeInGameTarget(ScreenPoint(world));
-				return Fire.Start(PowerController.EPowerType.E_LOCAL, ScreenPoint(world));
+				get { return CavemenSingleton.MissionManager; }
 			}
 		}
 
@@ -289,33 +238,16 @@ namespace Valbezo.Tests
 			TestSetup.ClearInstances(typeof(CavemenSingleton), typeof(EventManagerCaveman), typeof(StatDatabase));
 		}
 
-		// The scene's MissionManager with its list of mission files, then the missions of a game drawn.
+		// A launch of the start at that difficulty; the scene's MissionManager draws that many missions a game, those named first.
 		static MissionManager Missions(string selectedLevel, int perGame, params string[] names)
 		{
+			LevelFlowTests.Launch(true, null, new LevelFlowTests.LevelData());
 			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", selectedLevel);
-			GameObject go = new GameObject("MissionManager");
-			go.SetActive(false);
-			MissionManager manager = go.AddComponent<MissionManager>();
-			LevelBuilder.Set(manager, "_missions", MissionList(names));
+			LevelFlowTests.MissionsOfTheScene(names);
+			MissionManager manager = CavemenSingleton.MissionManager;
 			LevelBuilder.Set(manager, "_nbMissionsPerGame", perGame);
-			go.SetActive(true);
 			manager.LoadMissions();
 			return manager;
-		}
-
-		// The mission list that the scene's MissionManager holds: a file name and its properties' type for each.
-		static List<MissionManager.MissionAssocation> MissionList(string[] names)
-		{
-			List<MissionManager.MissionAssocation> list = new List<MissionManager.MissionAssocation>();
-			foreach (string name in names)
-			{
-				string type = name.Contains("Hut") ? "HutMission+HutMissionProperties"
-					: name.Contains("Cards") ? "CollectCardsMission+CollectCardsMissionProperties"
-					: name.Contains("Coins") ? "CollectCoinsMission+CollectCoinsMissionProperties"
-					: "BeatMission+BeatMissionProperties";
-				list.Add(new MissionManager.MissionAssocation { XMLFileName = name, propertiesType = type });
-			}
-			return list;
 		}
 
 		static IMission Find(MissionManager manager, string name)

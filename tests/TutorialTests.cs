@@ -27,89 +27,16 @@ namespace Valbezo.Tests
 			LootableItemController<LongerPowerToken>.LootCanDisappear = true;
 			LootablePowerCardController.OverrideLootMethod = false;
 			LootablePowerCardController.OverridedLootMethod = null;
-			EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
 			TestSetup.DropDeadListeners();
 		}
 
 		// ---- one test a job ----
 
 		[Fact]
-		public void TheFirstStepsOfTheTutorialAdvanceOnThePlayersActions()
+		public void TheWholeSequenceRunsToItsEndThenTheTipsAndTheMenuSeeTheTutorialEnded()
 		{
-			Tutorial t = Tutorial.Build(
-				Tutorial.Step<TutorialWelcome>((s, l) => LevelBuilder.Set(s, "_aimedCameraPoint", l.Level.Hut.transform)),
-				Tutorial.Step<TutorialGauge>(),
-				Tutorial.Step<TutorialCamera>(),
-				Tutorial.Step<TutorialFirstCardGift>((s, l) => LevelBuilder.Set(s, "_firstCardGift", Tutorial.Gift(9))));
-			// A new save's first level is the tutorial: LevelManager starts it once the level is loaded.
-			Assert.Equal(MissionManager.EMissionDifficulty.E_TUTORIAL, CavemenSingleton.LevelManager.GetSelectedDifficulty());
-			CavemenSingleton.CavemanTutorialLauncher.StartCavemanTutorial();
-
-			// The camera goes to the hut, then the welcome shows; the game waits for the player.
-			t.Wait(2f);
-			Assert.Equal("Tuto_1a-Welcome_Title", t.ShownKey);
-			Assert.Equal(ValbezoLocManager.GetLocalisation("Tuto_1a-Welcome_Desc"), t.ShownDesc.text);
-			Assert.True(CavemenSingleton.InGameFlow.InTuto);
-
-			t.Ok();
-			Assert.Equal("Tuto_1b-Gauge_Title", t.ShownKey);
-			t.Ok();
-			Assert.Equal("Tuto_2-Camera_Title", t.ShownKey);
-			t.Ok();
-			Assert.Null(t.Shown);
-			Assert.True(CavemenSingleton.InGameFlow.InGame);
-
-			// Two slides of the camera end the camera step; the first card is given.
-			t.Slide();
-			Assert.Null(t.Shown);
-			t.Slide();
-			Assert.Equal("Tuto_3-FirstGift_Title", t.ShownKey);
-			PowerCard gift = (PowerCard)t.Deck.PlayerHandCards[0];
-			Assert.Equal(9, gift.Damage);
-			Assert.Same(t.Deck.PowerControllersByCard[gift], t.Deck.GetSelectedPower());
-			Assert.False(PowerController.Consummable);
-
-			t.Ok();
-			Assert.Null(t.Shown);
-			Assert.False(t.Sequence.SequenceRunning);
-			AssertTutorialEnded(true);
-		}
-
-		[Fact]
-		public void TheStartsNewSaveFirstPlayShowsTheWelcomePopupAndItsOkAdvancesToTheGauge()
-		{
-			UserSettingsSerialization.CleanSave();
-			TestSetup.NewProcess();
-			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
-			Start.Scenes.Boot();
-			Start.Program.RunFrames(1f);
-			UICamera.Tap(GameObject.Find("PopupConfirm(Clone)/No"));
-			Start.Program.RunFrames(1f);
-			UICamera.Tap(GameObject.Find("MainMenu/Play"));
-			Func<string> shownTitle = () =>
-			{
-				GameObject popup = GameObject.Find("PopupTutoText(Clone)");
-				return popup == null ? null : ((UILabelValbezo)LevelBuilder.Get(popup.GetComponent<PopupTuto>(), "_title")).KeyLoc;
-			};
-			for (int i = 0; i < 300 && shownTitle() == null; i++)
-			{
-				EngineLoop.Frame(Frame);
-			}
-			Assert.Equal("Tuto_1a-Welcome_Title", shownTitle());
-			Assert.Equal(ValbezoLocManager.GetLocalisation("Tuto_1a-Welcome_Desc"), GameObject.Find("PopupTutoText(Clone)/Desc").GetComponent<UILabel>().text);
-
-			UICamera.Tap(GameObject.Find("PopupTutoText(Clone)/Ok"));
-			Start.Program.RunFrames(0.5f);
-			Assert.Equal("Tuto_1b-Gauge_Title", shownTitle());
-		}
-
-		[Fact]
-		public void TheWholeSequenceRunsToItsEndAndTheMenuTheDailyGiftAndTheShopButtonThenSeeTheTutorialEnded()
-		{
-			Tutorial t = Tutorial.Build(
-				Tutorial.Step<TutorialWelcome>((s, l) => LevelBuilder.Set(s, "_aimedCameraPoint", l.Level.Hut.transform)),
-				Tutorial.Step<TutorialGauge>(),
-				Tutorial.Step<TutorialCamera>(),
+			// After the start's first steps (welcome, gauge, camera), the tutorial level's; a tip for after the tutorial.
+			Tutorial t = Tutorial.Build(null, new List<Func<ConditionnalTuto>> { Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge") },
 				Tutorial.Step<TutorialFirstCardGift>((s, l) => LevelBuilder.Set(s, "_firstCardGift", Tutorial.Gift(100))),
 				Tutorial.Step<TutorialBasicAttack>((s, l) => { LevelBuilder.Set(s, "_characterPrefab", l.EnemyPrefab()); LevelBuilder.Set(s, "_spawnPoint", l.Level.PathCells[3].transform); }),
 				Tutorial.Step<TutorialFirstFight>(),
@@ -150,15 +77,29 @@ namespace Valbezo.Tests
 				Tutorial.Step<TutorielRareEnemies>(),
 				Tutorial.Step<TutorialRareCard>(),
 				Tutorial.Step<TutorialShop2>());
-			CavemenSingleton.CavemanTutorialLauncher.StartCavemanTutorial();
-			t.Wait(2f);
+			// A new save's menu has no shop; its Play loads the tutorial's level, which starts the tutorial.
+			Assert.False(t.Game.Shown("MainMenu/Shop"));
+			t.Play();
+			Assert.Equal(MissionManager.EMissionDifficulty.E_TUTORIAL, CavemenSingleton.LevelManager.GetSelectedDifficulty());
+
+			// The camera goes to the hut, then the welcome shows; the game waits for the player.
+			Assert.True(t.Level.RunUntil(() => t.Shown != null, 10f));
+			Assert.Equal(ValbezoLocManager.GetLocalisation("Tuto_1a-Welcome_Desc"), t.ShownDesc.text);
+			Assert.True(CavemenSingleton.InGameFlow.InTuto);
 			t.Ok("1a-Welcome");
 			t.Ok("1b-Gauge");
 			t.Ok("2-Camera");
+			Assert.Null(t.Shown);
+			Assert.True(CavemenSingleton.InGameFlow.InGame);
+			// Two slides of the camera end the camera step; the first card is given, selected, and not used up meanwhile.
 			t.Slide();
+			Assert.Null(t.Shown);
 			t.Slide();
+			PowerCard gift = (PowerCard)t.Deck.PlayerHandCards[0];
+			Assert.Equal(100, gift.Damage);
+			Assert.Same(t.Deck.PowerControllersByCard[gift], t.Deck.GetSelectedPower());
+			Assert.False(PowerController.Consummable);
 			t.Ok("3-FirstGift");
-
 			// A tap on the enemy that the step brings kills it.
 			t.Wait(2f);
 			t.Ok("4-BasicAttack");
@@ -218,7 +159,8 @@ namespace Valbezo.Tests
 			t.Wait(1f);
 			UICamera.Tap(t.Hud._topCardButton.gameObject);
 			UICamera.Tap(t.Hud._handButtons[2].gameObject);
-			t.Wait(1f);
+			// (once the card's cooldown is over)
+			t.Wait(2f);
 			t.Tap(t.OnlyEnemy().transform.position);
 			t.Wait(3f);
 			t.Ok("19c-CardTypeResult");
@@ -233,39 +175,49 @@ namespace Valbezo.Tests
 			t.Wait(3f);
 			t.Tap(t.Drop().transform.position);
 			t.Ok("20b-RareCard");
-			Assert.False(t.Menu.ShopButton.activeSelf);
 			t.Ok("23b-Shop2");
-
 			Assert.Null(t.Shown);
 			Assert.False(t.Sequence.SequenceRunning);
 			AssertTutorialEnded(true);
-			// The main menu shows the shop button, and its Play leads to the choice of a mode (not the tutorial again);
-			// the daily gift is given from now on.
-			t.Menu.Screen.EnableMenu(true);
-			Assert.True(t.Menu.ShopButton.activeSelf);
-			t.Menu.Screen.StartLoadingInGame();
-			t.Wait(1f);
-			Assert.True(t.Menu.GameModes.gameObject.activeInHierarchy);
+
+			// The tips start in the same level: the hut's first hit brings its tip.
+			t.Level.SpawnEnemy();
+			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
+			t.Ok("1b-Gauge");
+
+			// Back in the menu: the shop button shows, Play leads to the choice of a mode.
+			t.Game.Tap("HUDInGame(Clone)/Controls/Pause");
+			t.Game.Tap("Pause/BackToMenu");
+			Assert.True(t.Game.WaitForScreen("MainMenu", 5f));
+			Assert.True(t.Game.Shown("MainMenu/Shop"));
+			t.Game.Tap("MainMenu/Play");
+			Assert.True(t.Game.Shown("GameMode"));
 			Assert.Equal("Easy", Stored("LevelToSelect"));
-			Assert.True(DailyGiftManager.Instance.TodayGiftAvailable);
 		}
 
 		[Fact]
-		public void AfterTheTutorialATipShowsTheFirstTimeItsConditionOccursAndIsSavedAsSeen()
+		public void AfterTheTutorialEachTipShowsTheFirstTimeItsConditionOccursOneAfterTheOtherAndIsSavedAsSeen()
 		{
-			// A level after the tutorial: the hut's tip (the popup that it names is one of the file's).
-			Tutorial t = Tutorial.Build(() => UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true),
-				new List<Func<ConditionnalTuto>> { Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge") }, Tutorial.Step<TutorialGauge>());
+			// A level after the tutorial, whose tips name popups of the file; one was seen in an earlier game.
+			Tutorial t = Tutorial.Build(() => UserSettings.Instance.SetStoredValue(EEnvDict.eProgress, "SeenBefore", true),
+				new List<Func<ConditionnalTuto>>
+				{
+					Tutorial.Tip<TutoHutHit>("SeenBefore", "2-Camera"),
+					Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge"),
+					Tutorial.Tip<TutoHutHit>("HutSecond", "13-AreaAttack"),
+				});
+			t.Play();
 			// The tutorial's steps are not made again.
 			Assert.Null(t.Sequence.GetTuto<TutorialGauge>());
 
-			// The first enemy that hits the hut brings the tip; the game waits until it is closed.
+			// The first enemy that hits the hut brings the tips not seen, one after the other; the game waits until they are closed.
 			t.Level.SpawnEnemy();
 			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
-			Assert.Equal("Tuto_1b-Gauge_Title", t.ShownKey);
 			Assert.True(CavemenSingleton.InGameFlow.InTuto);
 			Assert.True(t.Level.Hut.hitPointProperties.hitPoint < t.Level.Hut.hitPointProperties.maxHitPoint);
-			t.Ok();
+			t.Ok("1b-Gauge");
+			t.Ok("13-AreaAttack");
+			Assert.Null(t.Shown);
 			Assert.True(CavemenSingleton.InGameFlow.InGame);
 			bool seen;
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.eProgress, "TutoHutHitSeen", out seen) && seen);
@@ -281,7 +233,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheMenuPopupsShowTheirPagesOneByOneWithNextAndBackAndAreThenDone()
 		{
-			Tutorial t = Tutorial.Build();
+			Tutorial t = Tutorial.AfterTheTutorial();
 			PagedPopups popups = PagedPopups.Build(t, "TutoStart", 3);
 			t.Wait(0.1f);
 
@@ -324,7 +276,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void EveryPopupThatTheStepsShowIsDefinedWithItsTextsInEveryLanguageAndThoseOfTheGiftsShowTheCards()
 		{
-			Tutorial t = Tutorial.Build();
+			Tutorial t = Tutorial.AfterTheTutorial();
 			foreach (string name in PopupNames)
 			{
 				List<LootItem> cards = new List<LootItem> { new PowerCard { Strength = 1 }, new PassiveCard { Strength = 1 } };
@@ -359,7 +311,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void APopupHidesWhileTheGameIsPausedUnlessItBlocksAndAnUnknownNameShowsNothing()
 		{
-			Tutorial t = Tutorial.Build();
+			Tutorial t = Tutorial.AfterTheTutorial();
 			t.Popups.ShowPopupTuto("13-AreaAttack", null);
 			CavemenSingleton.InGameFlow.Pause();
 			Assert.Null(t.Shown);
@@ -378,43 +330,6 @@ namespace Valbezo.Tests
 			Assert.Null(t.Shown);
 		}
 
-		[Fact]
-		public void TwoTipsThatComeAtOnceShowOneAfterTheOtherAndATipAlreadySeenNeverComes()
-		{
-			Tutorial t = Tutorial.Build(() =>
-				{
-					UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
-					UserSettings.Instance.SetStoredValue(EEnvDict.eProgress, "SeenBefore", true);
-				},
-				new List<Func<ConditionnalTuto>>
-				{
-					Tutorial.Tip<TutoHutHit>("SeenBefore", "2-Camera"),
-					Tutorial.Tip<TutoHutHit>("HutFirst", "1b-Gauge"),
-					Tutorial.Tip<TutoHutHit>("HutSecond", "13-AreaAttack"),
-				});
-			t.Level.SpawnEnemy();
-			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
-			Assert.Equal("Tuto_1b-Gauge_Title", t.ShownKey);
-			t.Ok();
-			Assert.Equal("Tuto_13-AreaAttack_Title", t.ShownKey);
-			t.Ok();
-			Assert.Null(t.Shown);
-		}
-
-		[Fact]
-		public void TheTipsStartAsSoonAsTheTutorialEndsInTheSameLevel()
-		{
-			Tutorial t = Tutorial.Build(null, new List<Func<ConditionnalTuto>> { Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge") },
-				Tutorial.Step<TutorialShop2>());
-			CavemenSingleton.CavemanTutorialLauncher.StartCavemanTutorial();
-			t.Level.SpawnEnemy();
-			t.Ok("23b-Shop2");
-			AssertTutorialEnded(true);
-
-			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
-			Assert.Equal("Tuto_1b-Gauge_Title", t.ShownKey);
-		}
-
 		// ---- helpers ----
 
 		/// <summary>
@@ -427,7 +342,7 @@ namespace Valbezo.Tests
 			{
 				GameObject holder = new GameObject("TutoPopups");
 				holder.SetActive(false);
-				holder.transform.parent = t.Ui.transform;
+				holder.transform.parent = GameObject.Find("UI Root").transform;
 				new GameObject("Anchor").AddComponent<AnchorCenter>().transform.parent = holder.transform;
 				TutoPopupsController controller = holder.AddComponent<TutoPopupsController>();
 				LevelBuilder.Set(controller, "_name", name);
@@ -472,30 +387,18 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// The tutorial's level on a new save: a level (LevelBuilder, whose waves' enemies drop a card) with what the game
-		/// scene and the level add for the tutorial: the UI root with its two cameras and the main menu, the tutorial popups,
-		/// the arrows, the level manager, the game camera with its input and gestures, the player's cards, the powers and
-		/// the loot, the HUD, and the tutorial launcher with its sequence of steps (prefabs, in order) and its tips.
+		/// The tutorial from the start: a launch whose scene gets the level's data, the level (LevelBuilder, whose enemies drop a
+		/// card), the tutorial level's steps (prefabs, in order) after the start's own first steps, and the tips' prefabs.
 		/// </summary>
 		sealed class Tutorial : PlayedLevel
 		{
+			public LevelFlowTests.Game Game;
 			public TutorielPopupManager Popups;
 			public SequentialTutoManager Sequence;
-			public ConditionalTutoManager Tips;
 			public DeckManager Deck;
 			public HUDInGameController Hud;
-			public GameObject Ui;
-			public MainMenu Menu;
 
-			/// <summary>The main menu of the game scene: its shop button and the mode choice that its Play opens.</summary>
-			public sealed class MainMenu
-			{
-				public MainMenuCavemenScreen Screen;
-				public GameObject ShopButton;
-				public UIPanel GameModes;
-			}
-
-			/// <summary>A step's prefab: its type, its inspector values set once the level is there.</summary>
+			/// <summary>A step's prefab: its type, its inspector values set once the level's prefab is there.</summary>
 			public sealed class StepPrefab
 			{
 				public Type Type;
@@ -537,47 +440,76 @@ namespace Valbezo.Tests
 				return gen;
 			}
 
-			public static Tutorial Build(params StepPrefab[] steps)
+			/// <summary>A level played after the tutorial, which ended in an earlier game.</summary>
+			public static Tutorial AfterTheTutorial()
 			{
-				return Build(null, null, steps);
-			}
-
-			/// <summary><paramref name="save"/> sets what the save holds before the level starts; <paramref name="tips"/> are the tips' prefabs.</summary>
-			public static Tutorial Build(Action save, List<Func<ConditionnalTuto>> tips, params StepPrefab[] steps)
-			{
-				NewSave();
-				if (save != null)
-				{
-					save();
-				}
-				Tutorial t = new Tutorial();
-				t.Level = LevelBuilder.Build(8, l =>
-				{
-					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
-					// The waves' enemies drop a card.
-					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
-				});
-				TestSetup.ClearStatic(typeof(InputStateMachine), "_instance");
-				Input.SetMouse(Vector2.zero, false);
-
-				t.BuildUi();
-				t.BuildScene();
-				t.BuildCameraAndCards();
-				t.BuildHud();
-				t.BuildTutorials(tips ?? new List<Func<ConditionnalTuto>>(), steps);
-				EngineLoop.Frame(Frame);
+				Tutorial t = Build(() => { }, null);
+				t.Play();
 				return t;
 			}
 
-			/// <summary>As the game's first launch does: an empty save, then the first save's values.</summary>
-			static void NewSave()
+			/// <summary>
+			/// A first launch on a new save, at the main menu; with <paramref name="earlierGame"/>, the next launch after a game
+			/// that ended the tutorial and saved what that sets too.
+			/// </summary>
+			public static Tutorial Build(Action earlierGame, List<Func<ConditionnalTuto>> tips, params StepPrefab[] steps)
 			{
-				TestSetup.ClearStatic(typeof(UserSettings), "_instance");
-				UserSettingsSerialization.CleanSave();
-				TestSetup.ClearInstances(typeof(UserSettings), typeof(DailyGiftManager));
-				SaveInitializer.InitFirstSave();
-				// No popup of an earlier game is shown or waiting.
-				TestSetup.ClearPopupQueue();
+				Tutorial t = new Tutorial();
+				LevelFlowTests.LevelData level = new LevelFlowTests.LevelData
+				{
+					Cells = 8,
+					Configure = l =>
+					{
+						l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
+						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
+					},
+					Scene = game => t.HandIn(game.Parts, tips, steps),
+				};
+				t.Game = LevelFlowTests.Launch(false, null, level);
+				if (earlierGame != null)
+				{
+					UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+					earlierGame();
+					EngineLoop.Quit();
+					t.Game = LevelFlowTests.Boot(null, level);
+				}
+				t.Popups = CavemenSingleton.TutorielPopupManager;
+				return t;
+			}
+
+			/// <summary>The tutorial level's steps after the scene's, and the tips, which point at the level's prefab.</summary>
+			void HandIn(LevelBuilder parts, List<Func<ConditionnalTuto>> tips, StepPrefab[] steps)
+			{
+				Level = parts;
+				List<AbstractTuto> sequence = (List<AbstractTuto>)LevelBuilder.Get(CavemenSingleton.CavemanTutorialLauncher.TutoSequence, "_tutoListPrefab");
+				foreach (StepPrefab step in steps)
+				{
+					AbstractTuto tuto = (AbstractTuto)LevelBuilder.Loaded(TestWorld.Prefab(step.Type.Name).AddComponent(step.Type));
+					step.Configure(tuto, this);
+					sequence.Add(tuto);
+				}
+				LevelBuilder.Set(CavemenSingleton.ConditionalTutoManager, "_tutoListPrefab", (tips ?? new List<Func<ConditionnalTuto>>()).Select(tip => tip()).ToList());
+			}
+
+			/// <summary>The main menu's Play (then the easy mode once the tutorial has ended): the level loads.</summary>
+			public void Play()
+			{
+				bool ended;
+				UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out ended);
+				if (ended)
+				{
+					LevelFlowTests.PlayEasy(Game);
+				}
+				else
+				{
+					Game.Tap("MainMenu/Play");
+					LevelFlowTests.LevelLoads(Game, null);
+				}
+				Level = Game.Live;
+				Camera = Camera.main;
+				Hud = Game.Levels.HUDInGame.GetComponentInChildren<HUDInGameController>();
+				Deck = CavemenSingleton.DeckManager;
+				Sequence = CavemenSingleton.CavemanTutorialLauncher.TutoSequence;
 			}
 
 			/// <summary>A tip's prefab (made with the level): the save entry that records it was seen, the popup it shows.</summary>
@@ -590,243 +522,6 @@ namespace Valbezo.Tests
 					LevelBuilder.Set(tip, "_popupName", popup);
 					return tip;
 				};
-			}
-
-			void BuildUi()
-			{
-				Ui = TestWorld.UiRoot();
-				GameObject camera = TestWorld.Child(Ui, "Camera_HUD", typeof(Camera), typeof(UICamera));
-				GameObject anchor = TestWorld.Child(camera, "Anchor", typeof(AnchorCenter));
-				Ui.AddComponent<NavigationManager>();
-
-				GameObject menu = TestWorld.Child(anchor, "MainMenu");
-				menu.SetActive(false);
-				menu.AddComponent<UIPanel>();
-				Menu = new MainMenu { Screen = menu.AddComponent<MainMenuCavemenScreen>(), ShopButton = TestWorld.Child(menu, "Shop") };
-				Menu.GameModes = TestWorld.Child(anchor, "GameMode").AddComponent<UIPanel>();
-				Menu.GameModes.gameObject.SetActive(false);
-				LevelBuilder.Set(Menu.Screen, "_shopButton", Menu.ShopButton);
-				LevelBuilder.Set(Menu.Screen, "_gameModeMenu", Menu.GameModes);
-				LevelBuilder.Set(Menu.Screen, "_loadingPanel", TestWorld.Child(anchor, "Loading").AddComponent<UIPanel>());
-				LevelBuilder.Set(Menu.Screen, "_money", TestWorld.Child(menu, "Money").AddComponent<UILabel>());
-				LevelBuilder.Set(Menu.Screen, "_bestScore", TestWorld.Child(menu, "BestScore").AddComponent<UILabel>());
-				LevelBuilder.Set(Menu.Screen, "_leaveButton", TestWorld.Child(menu, "Leave"));
-				menu.SetActive(true);
-
-				Popups = LevelBuilder.Loaded(new GameObject("TutorielPopupManager").AddComponent<TutorielPopupManager>());
-				LevelBuilder.Set(Popups, "_popupTransformParent", anchor.transform);
-				LevelBuilder.Set(Popups, "_popupText", PopupPrefab<PopupTutoText>("PopupTutoText"));
-				LevelBuilder.Set(Popups, "_popupLongText", PopupPrefab<PopupTutoText>("PopupTutoLongText"));
-				LevelBuilder.Set(Popups, "_popupSprite", SpritePopupPrefab("PopupTutoSprite"));
-				LevelBuilder.Set(Popups, "_popupLongTextSprite", SpritePopupPrefab("PopupTutoLongTextSprite"));
-				GameObject mesh = PopupPrefab<PopupTutoMesh>("PopupTutoMesh");
-				PopupTutoMesh meshPopup = mesh.GetComponent<PopupTutoMesh>();
-				LevelBuilder.Set(meshPopup, "_meshTransform", TestWorld.Child(mesh, "Mesh").transform);
-				foreach (string character in new[] { "_human", "_thrower", "_triceratops", "_tRex", "_mammouth", "_tiger", "_elite", "_super" })
-				{
-					LevelBuilder.Set(meshPopup, character, TestWorld.Prefab(character));
-				}
-				LevelBuilder.Set(Popups, "_popupMesh", mesh);
-
-				FeedbackArrowManager arrows = LevelBuilder.Loaded(new GameObject("FeedbackArrowManager").AddComponent<FeedbackArrowManager>());
-				Pool arrowPool = (Pool)LevelBuilder.Get(arrows, "_arrowPool");
-				arrowPool.Prefab = TestWorld.Prefab("Arrow");
-				arrowPool.PoolSize = 4;
-			}
-
-			void BuildScene()
-			{
-				// The level manager, whose tutorial ground is this level.
-				GameObject managers = new GameObject("Managers");
-				managers.SetActive(false);
-				LevelManager.MissionData[] missions = new LevelManager.MissionData[Enum.GetValues(typeof(MissionManager.EMissionDifficulty)).Length];
-				for (int i = 0; i < missions.Length; i++)
-				{
-					missions[i] = new LevelManager.MissionData { LevelGround = Level.Root, LevelPrefab = new List<GameObject>() };
-				}
-				LevelManager levels = LevelBuilder.Loaded(managers.AddComponent<LevelManager>());
-				LevelBuilder.Set(levels, "_missionData", missions);
-				// As LevelManager.LoadSelectedLevel does: this level is the one loaded.
-				LevelBuilder.Set(levels, "_levelSelected", Level.Root);
-				PlayerCardManager cards = LevelBuilder.Loaded(managers.AddComponent<PlayerCardManager>());
-				LevelBuilder.Set(LevelBuilder.Loaded(managers.AddComponent<PlayerCardAutoSelection>()), "_manager", cards);
-				managers.SetActive(true);
-			}
-
-			void BuildCameraAndCards()
-			{
-				GameObject powers = new GameObject("Powers");
-				powers.SetActive(false);
-				// The powers' tables: rock projectiles (fire ones with their flames), their cooldown and flight, the duration of
-				// a card by rarity; the passives': a slow of strength 1 locks a turn.
-				PowerManager powerTables = LevelBuilder.Loaded(powers.AddComponent<PowerManager>());
-				LevelBuilder.PowerTables(powerTables, 1f, PowerCard.EEffectType.FIRE);
-				LevelBuilder.PowerFlight(powerTables, 60f, rarity => 20f, (PowerCard.ERarity[])Enum.GetValues(typeof(PowerCard.ERarity)));
-				LevelBuilder.SlowTable(LevelBuilder.Loaded(powers.AddComponent<PassiveCardManager>()), 1);
-				LevelBuilder.Rain(powers);
-				LongerPowerTokenManager tokens = LevelBuilder.Loaded(powers.AddComponent<LongerPowerTokenManager>());
-				LevelBuilder.Set(tokens, "_tokenSettings", new List<float> { 3f });
-				LevelBuilder.Set(tokens, "_lootTokenFromLevel0", true);
-				LevelBuilder.LootPools(LevelBuilder.Loaded(powers.AddComponent<InGameLootManager>()), new Dictionary<string, GameObject>
-				{
-					{ "_powerCardPool", LevelBuilder.Lootable<LootablePowerCardController>("LootableCard") },
-					{ "_longerPowerTokenPool", LevelBuilder.Lootable<LootableLongerPowerTokenController>("LootableToken") },
-				});
-				// The floating damage texts that characters write when hit.
-				LevelBuilder.FloatingTexts<UILabelValbezo>(LevelBuilder.Loaded(powers.AddComponent<AnimatedTextManager>()), "HitNormalAnimation", "HitCritiqueAnimation", "FreezePowerFeedback");
-				powers.SetActive(true);
-
-				Camera = LevelBuilder.GameCamera(4f * LevelBuilder.CellHeight, 60f, false);
-				GameObject camera = Camera.gameObject;
-				LevelBuilder.Loaded(camera.AddComponent<CameraController>());
-				camera.AddComponent<InGameInputController>();
-				LevelBuilder.Loaded(camera.AddComponent<TouchInputController>());
-				camera.SetActive(true);
-
-				Deck = LevelBuilder.Loaded(new GameObject("Deck").AddComponent<DeckManager>());
-
-				EngineLoop.AfterUpdate -= LevelBuilder.TriggerContacts;
-				EngineLoop.AfterUpdate += LevelBuilder.TriggerContacts;
-				LevelBuilder.Gestures(true);
-			}
-
-			/// <summary>The in-game HUD: the hut's gauge, the hand (four sockets of a power and a passive view), the draw pile.</summary>
-			void BuildHud()
-			{
-				GameObject hud = TestWorld.Child(Ui, "HUDInGame");
-				hud.SetActive(false);
-				Hud = LevelBuilder.Loaded(hud.AddComponent<HUDInGameController>());
-				Hud.HUDInGamePanel = hud.AddComponent<UIPanel>();
-				LevelBuilder.Loaded(hud.AddComponent<HUDInGameCardEffectManager>());
-				Hud._hutLifeController = TestWorld.Child(hud, "HutLife").AddComponent<HUDLifeController>();
-				Hud._hutLifeController._hpBar = TestWorld.Child(Hud._hutLifeController.gameObject, "HitPoints").AddComponent<UIFilledSprite>();
-				for (int i = 0; i < 4; i++)
-				{
-					GameObject socket = TestWorld.Child(hud, "Hand" + i);
-					socket.AddComponent<BoxCollider>();
-					HandButton button = socket.AddComponent<HandButton>();
-					LevelBuilder.Set(button, "_hudInGame", Hud);
-					LevelBuilder.Set(button, "_selectionGlow", TestWorld.Child(socket, "Glow").AddComponent<UISprite>());
-					Hud._handButtons[i] = button;
-					Hud._powerCardViews[i] = PowerView(socket, "Power");
-					Hud._passiveViews[i] = PassiveView(socket, "Passive");
-				}
-				GameObject pile = TestWorld.Child(hud, "DrawPile");
-				Hud._powerControllerTop = PowerView(pile, "PowerTopCard");
-				Hud._passiveControllerTop = PassiveView(pile, "PassiveTopCard");
-				Hud._cardFaceDownTop = TestWorld.Child(pile, "FaceDownTop");
-				Hud._cardFaceDownBottom = TestWorld.Child(pile, "FaceDownBottom").AddComponent<UISprite>();
-				Hud._cardNumber = TestWorld.Child(pile, "CardNumber").AddComponent<UILabel>();
-				LevelBuilder.Set(Hud, "_spriteTimerTopCard", TestWorld.Child(pile, "Timer").AddComponent<UIFilledSprite>());
-				pile.AddComponent<BoxCollider>();
-				Hud._topCardButton = pile.AddComponent<CardButtonHeap>();
-				LevelBuilder.Set(Hud._topCardButton, "_hudIngameController", Hud);
-				LevelBuilder.Set(Hud._topCardButton, "_highlight", TestWorld.Child(pile, "Highlight").AddComponent<UISprite>());
-				// The card views start before the HUD hides those that hold no card.
-				Hud.enabled = false;
-				hud.SetActive(true);
-				EngineLoop.Frame(0f);
-				Hud.enabled = true;
-			}
-
-			HUDPowerCardView PowerView(GameObject parent, string name)
-			{
-				GameObject card = TestWorld.Child(parent, name);
-				card.SetActive(false);
-				HUDPowerCardView view = card.AddComponent<HUDPowerCardView>();
-				foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_powerType", "_bgUniqueUse" })
-				{
-					LevelBuilder.Set(view, sprite, TestWorld.Child(card, sprite).AddComponent<UISprite>());
-				}
-				LevelBuilder.Loaded(card.AddComponent<SimpleFx>());
-				HUDPowerControllerView controller = LevelBuilder.Loaded(card.AddComponent<HUDPowerControllerView>());
-				LevelBuilder.Set(controller, "_hudInGameController", Hud);
-				foreach (string sprite in new[] { "_durationTimer", "_globalCountdown", "_feedbackBlocked" })
-				{
-					LevelBuilder.Set(controller, sprite, TestWorld.Child(card, sprite).AddComponent<UIFilledSprite>());
-				}
-				TestWorld.Child(card, "Glow").AddComponent<TweenColor>();
-				card.SetActive(true);
-				return view;
-			}
-
-			HUDPassiveCardView PassiveView(GameObject parent, string name)
-			{
-				GameObject card = TestWorld.Child(parent, name);
-				card.SetActive(false);
-				HUDPassiveCardView view = card.AddComponent<HUDPassiveCardView>();
-				foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_passiveType", "_bgUniqueUse" })
-				{
-					LevelBuilder.Set(view, sprite, TestWorld.Child(card, sprite).AddComponent<UISprite>());
-				}
-				LevelBuilder.Set(LevelBuilder.Loaded(card.AddComponent<HUDPassiveControllerView>()), "_passiveFeedback", LevelBuilder.Loaded(TestWorld.Child(card, "Feedback").AddComponent<SimpleFx>()));
-				card.SetActive(true);
-				return view;
-			}
-
-			void BuildTutorials(List<Func<ConditionnalTuto>> tips, StepPrefab[] steps)
-			{
-				GameObject tutorials = new GameObject("Tutorials");
-				tutorials.SetActive(false);
-				Tips = tutorials.AddComponent<ConditionalTutoManager>();
-				LevelBuilder.Set(Tips, "_tutoListPrefab", tips.Select(tip => tip()).ToList());
-				Sequence = tutorials.AddComponent<SequentialTutoManager>();
-				List<AbstractTuto> prefabs = new List<AbstractTuto>();
-				foreach (StepPrefab step in steps)
-				{
-					GameObject prefab = TestWorld.Prefab(step.Type.Name);
-					AbstractTuto tuto = (AbstractTuto)LevelBuilder.Loaded(prefab.AddComponent(step.Type));
-					step.Configure(tuto, this);
-					prefabs.Add(tuto);
-				}
-				LevelBuilder.Set(Sequence, "_tutoListPrefab", prefabs);
-				CavemanTutorialLauncher launcher = tutorials.AddComponent<CavemanTutorialLauncher>();
-				LevelBuilder.Set(launcher, "_tutoSequence", Sequence);
-				LevelBuilder.Set(launcher, "_conditionalTutoManager", Tips);
-				tutorials.SetActive(true);
-			}
-
-			// A tutorial popup as its prefab holds it: title, text, background and the OK button.
-			static GameObject PopupPrefab<T>(string name) where T : PopupTuto
-			{
-				GameObject root = TestWorld.Prefab(name);
-				root.AddComponent<UIPanel>();
-				T popup = root.AddComponent<T>();
-				LevelBuilder.Set(popup, "_title", TestWorld.Child(root, "Title").AddComponent<UILabelValbezo>());
-				LevelBuilder.Set(popup, "_desc", TestWorld.Child(root, "Desc").AddComponent<UILabelValbezo>());
-				LevelBuilder.Set(popup, "_background", TestWorld.Child(root, "Background").AddComponent<UISprite>());
-				GameObject ok = TestWorld.Button(root, "Ok", root, "OnClickOK", typeof(BoxCollider));
-				LevelBuilder.Set(popup, "_button", ok.AddComponent<UIButton>());
-				return root;
-			}
-
-			// The popup that shows cards: a card holds a power and a passive view, each with its sprites.
-			static GameObject SpritePopupPrefab(string name)
-			{
-				GameObject root = PopupPrefab<PopupTutoSprite>(name);
-				GameObject card = TestWorld.Prefab("TutoCard");
-				foreach (string view in new[] { "PowerCard", "PassiveCard" })
-				{
-					GameObject face = TestWorld.Child(card, view);
-					foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_type", "_bgUniqueUse" })
-					{
-						TestWorld.Child(face, sprite).AddComponent<UISprite>();
-					}
-				}
-				HUDPowerCardView power = card.transform.Find("PowerCard").gameObject.AddComponent<HUDPowerCardView>();
-				HUDPassiveCardView passive = card.transform.Find("PassiveCard").gameObject.AddComponent<HUDPassiveCardView>();
-				foreach (string sprite in new[] { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_bgUniqueUse" })
-				{
-					LevelBuilder.Set(power, sprite, power.transform.Find(sprite).GetComponent<UISprite>());
-					LevelBuilder.Set(passive, sprite, passive.transform.Find(sprite).GetComponent<UISprite>());
-				}
-				LevelBuilder.Set(power, "_powerType", power.transform.Find("_type").GetComponent<UISprite>());
-				LevelBuilder.Set(passive, "_passiveType", passive.transform.Find("_type").GetComponent<UISprite>());
-				PopupTutoSprite popup = root.GetComponent<PopupTutoSprite>();
-				LevelBuilder.Set(popup, "_cardGO", card);
-				LevelBuilder.Set(popup, "_cardTransform", TestWorld.Child(root, "Cards").transform);
-				LevelBuilder.Set(popup, "_cardAloneTransform", TestWorld.Child(root, "CardAlone").transform);
-				return root;
 			}
 
 			// ---- what the player sees and does ----
