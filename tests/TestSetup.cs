@@ -56,8 +56,8 @@ namespace Valbezo.Tests
 			}
 		}
 
-		/// <summary>Takes the handlers of destroyed scripts (e.g. StatsManager's) out of the game's static events.</summary>
-		public static void DropDeadListeners()
+		/// <summary>Takes the handlers of destroyed scripts (e.g. StatsManager's), and of the singletons of those types, out of the game's static events.</summary>
+		public static void DropDeadListeners(System.Collections.Generic.ICollection<Type> gone = null)
 		{
 			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
 			{
@@ -70,7 +70,7 @@ namespace Valbezo.Tests
 						continue;
 					foreach (Delegate handler in handlers.GetInvocationList())
 					{
-						if (handler.Target is UnityEngine.Object target && target == null)
+						if ((handler.Target is UnityEngine.Object target && target == null) || (gone != null && handler.Target != null && gone.Contains(handler.Target.GetType())))
 							handlers = Delegate.Remove(handlers, handler);
 					}
 					field.SetValue(null, handlers);
@@ -85,13 +85,17 @@ namespace Valbezo.Tests
 		public static void NewProcess()
 		{
 			EngineLoop.Reset();
-			DropDeadListeners();
+			System.Collections.Generic.List<Type> gone = new System.Collections.Generic.List<Type>();
 			foreach (Type type in typeof(ValbezoGame).Assembly.GetTypes())
 			{
 				FieldInfo instance = type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);
 				if (instance != null && !type.ContainsGenericParameters && !typeof(UnityEngine.Object).IsAssignableFrom(instance.FieldType))
+				{
 					instance.SetValue(null, null);
+					gone.Add(type);
+				}
 			}
+			DropDeadListeners(gone);
 			ClearPopupQueue();
 		}
 

@@ -11,10 +11,10 @@ namespace Valbezo.Tests
 	/// <summary>Issue 14: in a level, waves spawn and walk the hexagonal grid to the hut (jobs-game J5).</summary>
 	public class WaveLevelTests
 	{
-		/// <summary>The level played with no card in the collection (LevelBuilder.Play).</summary>
+		/// <summary>The level played (LevelBuilder.Play) with one power card in the collection, never fired: no passive acts on the waves.</summary>
 		static LevelBuilder Play(int cellsLong, Action<LevelBuilder> configure, params LevelBuilder.WaveSpec[] waves)
 		{
-			return LevelBuilder.Play(new LootItem[0], cellsLong, configure, waves);
+			return LevelBuilder.Play(new LootItem[] { new PowerCard { Damage = 1, Strength = 1 } }, cellsLong, configure, waves);
 		}
 
 		static Character OnlyEnemy(LevelBuilder level)
