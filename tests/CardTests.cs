@@ -164,30 +164,22 @@ namespace Valbezo.Tests
 		[Fact]
 		public void ANewPlayerGetsTheStarterCardsOnce()
 		{
-			EngineLoop.Reset();
-			TestSetup.ClearStatic(typeof(CavemenSingleton), "_instance");
-			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
-			Dictionary<string, object> saved;
-			UserSettings.Instance.GetEnvironnementDict(EEnvDict.GameConfig, out saved);
-			saved.Remove(PlayerCardManager.SAVE_ENTRY_NAME);
+			UserSettingsSerialization.CleanSave();
+			LevelBuilder.Launch();
+			List<string> starter = Collection();
+			// Start's starter cards: three powers, one passive.
+			Assert.Equal(4, starter.Count);
 
-			Assert.Equal(new[] { 7, 8 }, Starter().GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
-
-			// The next session loads them from the save and gets no more.
-			TestSetup.ClearStatic(typeof(UserSettings), "_instance");
-			Assert.Equal(new[] { 7, 8 }, Starter().GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
+			// The next launch loads them from the save and gets no more.
+			EngineLoop.Quit();
+			LevelBuilder.Launch();
+			Assert.Equal(starter, Collection());
 		}
 
-		// The scene's collection, with its starter card assets.
-		static PlayerCardManager Starter()
+		static List<string> Collection()
 		{
-			GameObject scene = new GameObject("Cards");
-			scene.SetActive(false);
-			PlayerCardManager collection = scene.AddComponent<PlayerCardManager>();
-			collection._starterCardsTemplate.Add(TestWorld.CardGen(7));
-			collection._starterCardsTemplate.Add(TestWorld.CardGen(8));
-			scene.SetActive(true);
-			return collection;
+			PlayerCardManager cards = CavemenSingleton.PlayerCardManager;
+			return cards.GetPowerCards().Select(c => c.EffectType + " " + c.ProjectileType).Concat(cards.GetPassiveCards().Select(c => c.PassiveEffect.ToString())).OrderBy(c => c).ToList();
 		}
 
 		[Fact]
