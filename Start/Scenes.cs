@@ -108,6 +108,9 @@ namespace Start
 
 			GameObject world = Root("Main Camera");
 			world.tag = "MainCamera";
+			// High over the ground, looking down at it (the camera keeps its height and angle as it moves to the hut).
+			world.transform.position = new Vector3(0f, 30f, -20f);
+			world.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
 			world.Add<Camera>();
 			world.Add<CameraController>();
 			world.Add<InGameInputController>();
@@ -186,7 +189,9 @@ namespace Start
 			utils.PopupParent = anchor.GetComponent<AnchorCenter>();
 			utils.PopupMoney = Popups.GetMoreCoins;
 
-			Wake(ui, managers, world, grounds, shop, debug, GameInitializer());
+			// The game's own setup (ValbezoGame, the game services) wakes after the UI whose navigation it takes and before the
+			// managers, whose Awake reads it.
+			Wake(ui, GameInitializer(), managers, world, grounds, shop, debug);
 		}
 	}
 }

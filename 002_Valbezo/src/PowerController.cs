@@ -617,11 +617,12 @@ public class PowerController : LootItemController
         Boost(properties);
         properties.PowerZoneType = type;
 
+        bool wasAlive = hitComponent.IsAlive;
         hitComponent.Hit(properties);
 
         // tracking
         Character charac = hitComponent as Character;
-        if (!hitComponent.IsAlive && charac != null)
+        if (wasAlive && !hitComponent.IsAlive && charac != null)
         {
             TrackPowerData(charac, type);
         }

@@ -17,7 +17,7 @@ namespace UnityEngine
 		// After a level load has destroyed the old level's objects: the host builds the named level's objects here.
 		public static event Action<string> LevelLoaded;
 
-		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
+		// Advances Time by `seconds` and runs one frame: Start for new scripts, FixedUpdate and physics steps, Update, coroutines, LateUpdate, OnGUI, then the end of the frame (WaitForEndOfFrame coroutines, Destroy, level load).
 		public static void Frame(float seconds)
 		{
 			if (seconds < 0f)
@@ -39,6 +39,7 @@ namespace UnityEngine
 				s_FixedTimeLeft -= step;
 				Time.deltaTime = step;
 				RunMessage(EngineWorld.s_FixedUpdates, m => m.FixedUpdate);
+				Physics.Step();
 			}
 			Time.deltaTime = seconds;
 
@@ -154,6 +155,7 @@ namespace UnityEngine
 			EngineWorld.Clear();
 			Application.Clear();
 			Time.Clear();
+			Physics.Clear();
 			s_FixedTimeLeft = 0;
 		}
 
