@@ -567,9 +567,10 @@ namespace Valbezo.Tests
 				}
 			}
 
-			/// <summary>The popup of that name is on screen: a tap on its OK button.</summary>
+			/// <summary>The popup of that name is on screen (within 5 seconds): a tap on its OK button.</summary>
 			public void Ok(string name)
 			{
+				Level.RunUntil(() => Shown != null, 5f);
 				Assert.Equal("Tuto_" + name + "_Title", ShownKey);
 				Ok();
 			}
