@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -229,7 +228,7 @@ namespace Valbezo.Tests
 		/// </summary>
 		static LevelBuilder LevelTables(LevelManager levels, LevelData level)
 		{
-			LevelBuilder parts = LevelPrefab(level.Cells, level.Waves);
+			LevelBuilder parts = LevelBuilder.Prefab(level.Cells, level.Waves ?? new LevelBuilder.WaveSpec[0]);
 			if (level.Configure != null)
 			{
 				level.Configure(parts);
@@ -246,10 +245,7 @@ namespace Valbezo.Tests
 			{
 				LevelBuilder.Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
 			}
-			// TODO(Start): what the scene lacks: the world camera's place, looking down on the ground; the tokens' tables
-			// (coins multiplied by 1, then 2 a level up; a freeze of 3 seconds), looted from level 0.
-			Camera.main.transform.position = new Vector3(1.5f, 30f, 0f);
-			Camera.main.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
+			// TODO(Start): what the scene lacks: the tokens' tables (coins multiplied by 1, then 2 a level up; a freeze of 3 seconds), looted from level 0.
 			GameObject powers = (GameObject)LevelBuilder.Get(levels, "_powerPrefab");
 			LevelBuilder.Set(powers.GetComponent<StoneCoinsTokenManager>(), "_tokenSettings", new List<float> { 1f, 2f });
 			LevelBuilder.Set(powers.GetComponent<LongerPowerTokenManager>(), "_tokenSettings", new List<float> { 3f });
@@ -258,56 +254,10 @@ namespace Valbezo.Tests
 			return parts;
 		}
 
-		static GameObject s_Prefabs;
-
-		/// <summary>A prefab: an object under an inactive holder outside the scene (a copy wakes up).</summary>
-		static GameObject Prefab(string name, GameObject parent = null)
-		{
-			if (s_Prefabs == null)
-			{
-				s_Prefabs = new GameObject("(test prefabs)");
-				s_Prefabs.SetActive(false);
-			}
-			GameObject go = new GameObject(name);
-			go.transform.parent = (parent ?? s_Prefabs).transform;
-			return go;
-		}
-
-		static T Add<T>(GameObject go) where T : Component
-		{
-			return LevelBuilder.Loaded(go.AddComponent<T>());
-		}
-
-		/// <summary>The level: a path material, LevelBuilder's grid, spawn point, enemy pool and waves.</summary>
-		static LevelBuilder LevelPrefab(int cells, LevelBuilder.WaveSpec[] waves)
-		{
-			LevelBuilder parts = new LevelBuilder();
-			parts.Root = Prefab("Level");
-			Add<MeshRenderer>(parts.Root).material = new Material(new Shader());
-			Part(parts, "BuildGrid", cells);
-			Part(parts, "BuildSpawnPoint", cells);
-			parts.EnemyPrefab = (GameObject)Part(null, "BuildEnemyPrefab");
-			GameObject wm = Prefab("WaveManager", parts.Root);
-			parts.WaveManager = Add<WaveManager>(wm);
-			CharacterPoolManager poolManager = LevelBuilder.Loaded(wm.GetComponent<CharacterPoolManager>());
-			Pool pool = new Pool();
-			pool.Prefab = parts.EnemyPrefab;
-			pool.PoolSize = 4;
-			((List<Pool>)LevelBuilder.Get(poolManager, "_characterPools")).Add(pool);
-			Part(parts, "SetWaves", (object)waves);
-			return parts;
-		}
-
-		static object Part(LevelBuilder parts, string method, params object[] args)
-		{
-			return typeof(LevelBuilder).GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).Invoke(parts, args);
-		}
-
 		/// <summary>A launch as a new process makes it (TestSetup), with no level started before (the wave manager's count).</summary>
 		static void NewProcess()
 		{
 			TestSetup.NewProcess();
-			s_Prefabs = null;
 			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
 		}
 
