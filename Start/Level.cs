@@ -54,8 +54,10 @@ namespace Start
 				GameObject powers = Prefab("Powers");
 				powers.Add<DeckManager>();
 				powers.Add<ScoreManager>();
-				powers.Add<StoneCoinsTokenManager>();
-				powers.Add<LongerPowerTokenManager>();
+				// The tokens' tables, looted from level 0: coins multiplied by 1, then 2 a level up; a freeze of 3 seconds; food healing 1, then 2.
+				powers.Add<StoneCoinsTokenManager>().Set("_tokenSettings", new List<float> { 1f, 2f }).Set("_lootTokenFromLevel0", true);
+				powers.Add<LongerPowerTokenManager>().Set("_tokenSettings", new List<float> { 3f }).Set("_lootTokenFromLevel0", true);
+				powers.Add<FoodTokenManager>().Set("_tokenSettings", new List<int> { 1, 2 }).Set("_lootTokenFromLevel0", true);
 				Passives(powers.Add<PassiveCardManager>());
 				PowerTables(powers.Add<PowerManager>());
 				// The explosions of a power's projectiles: trigger spheres that find what they hit.

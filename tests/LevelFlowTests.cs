@@ -245,12 +245,6 @@ namespace Valbezo.Tests
 			{
 				LevelBuilder.Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
 			}
-			// TODO(Start): what the scene lacks: the tokens' tables (coins multiplied by 1, then 2 a level up; a freeze of 3 seconds), looted from level 0.
-			GameObject powers = (GameObject)LevelBuilder.Get(levels, "_powerPrefab");
-			LevelBuilder.Set(powers.GetComponent<StoneCoinsTokenManager>(), "_tokenSettings", new List<float> { 1f, 2f });
-			LevelBuilder.Set(powers.GetComponent<LongerPowerTokenManager>(), "_tokenSettings", new List<float> { 3f });
-			LevelBuilder.Set(powers.GetComponent<StoneCoinsTokenManager>(), "_lootTokenFromLevel0", true);
-			LevelBuilder.Set(powers.GetComponent<LongerPowerTokenManager>(), "_lootTokenFromLevel0", true);
 			return parts;
 		}
 
