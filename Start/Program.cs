@@ -81,10 +81,19 @@ namespace Start
 				EngineLoop.Frame(FrameSeconds);
 		}
 
-		/// <summary>A button tap: the object named (a name or a path) gets what the kit's camera sends, or the method that its UIButtonMessage names.</summary>
+		/// <summary>A button tap: the object named (a name, a path, or NAME#N: the Nth active object of that name) gets what the kit's camera sends, or the method that its UIButtonMessage names.</summary>
 		static void Click(string objectName, string method)
 		{
-			GameObject target = GameObject.Find(objectName);
+			int hash = objectName.LastIndexOf('#'), nth;
+			GameObject target = null;
+			if(hash > 0 && int.TryParse(objectName.Substring(hash + 1), out nth))
+			{
+				foreach(GameObject found in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+					if(found.name == objectName.Substring(0, hash) && --nth == 0)
+						target = found;
+			}
+			else
+				target = GameObject.Find(objectName);
 			if(target == null)
 			{
 				Console.WriteLine("no active object named " + objectName);
