@@ -61,7 +61,7 @@ namespace Valbezo.Tests
 		{
 			Cards game = Play(false, Fire(50), Fire(50), Fire(50), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			Character near = game.Enemy();
-			Assert.True(game.Level.RunUntil(() => game.Level.PathIndexOf(near) == 3, 10f));
+			Assert.True(LevelBuilder.RunUntil(() => game.Level.PathIndexOf(near) == 3, 10f));
 			Character far = game.Enemy();
 			// Two enemies three cells apart, which stay there.
 			game.Level.TurnManager.LockTurns(1000);
@@ -87,7 +87,7 @@ namespace Valbezo.Tests
 			game.Deck.OnTopCardHasChangedAtEndTimer += hadOne => changes.Add(hadOne);
 			LootItem first = game.Deck.TopCard;
 
-			Assert.True(game.Level.RunUntil(() => changes.Count > 0, 31f));
+			Assert.True(LevelBuilder.RunUntil(() => changes.Count > 0, 31f));
 			LootItem second = game.Deck.TopCard;
 			Assert.NotSame(first, second);
 			Assert.Equal(new[] { true }, changes);
@@ -122,7 +122,7 @@ namespace Valbezo.Tests
 			game.Level.TurnManager.OnTurnLocked += () => locks++;
 			Character enemy = game.Enemy();
 			List<int> moves = new List<int>();
-			game.Level.RunUntil(() =>
+			LevelBuilder.RunUntil(() =>
 			{
 				if (game.Level.PathIndexOf(enemy) == moves.Count + 1) moves.Add(game.Level.TurnManager.NBTurnElapsed);
 				return moves.Count == 3;
@@ -188,7 +188,7 @@ namespace Valbezo.Tests
 			Cards game = Play(true, Power(5, global: 10f), Power(5, global: 10f), Power(5, global: 10f), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
 			PowerController power = game.Deck.GetSelectedPower();
 			Vector2 cell = game.ScreenPoint(game.Level.PathCells[0].transform.position);
-			Assert.True(game.Level.RunUntil(() => power.IsCooldownOver(PowerController.EPowerType.E_LOCAL), RockCooldown));
+			Assert.True(LevelBuilder.RunUntil(() => power.IsCooldownOver(PowerController.EPowerType.E_LOCAL), RockCooldown));
 
 			// A use restarts the cooldown of its kind only: a second use waits for its end, the projectile's time in the table.
 			Assert.True(power.Start(PowerController.EPowerType.E_LOCAL, cell));

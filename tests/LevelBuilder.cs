@@ -131,7 +131,7 @@ namespace Valbezo.Tests
 			Tap("GameMode/Easy/Button_Easy");
 			// Its Play: frames until the level is there.
 			UICamera.Tap(GameObject.Find("GameMode/PlayLevel"));
-			Assert.True(l.RunUntil(() => levels.GetLevelPrefab() != null, 10f));
+			Assert.True(LevelBuilder.RunUntil(() => levels.GetLevelPrefab() != null, 10f));
 			l.Root = levels.GetLevelPrefab();
 			l.Grid = l.Root.GetComponentInChildren<HexagonalGrid>();
 			l.SpawnPoint = l.Root.GetComponentInChildren<SpawnPoint>();
@@ -145,7 +145,7 @@ namespace Valbezo.Tests
 			l.Difficulty = CavemenSingleton.DifficultyManager;
 			l.EnemySettings = CavemenSingleton.EnemiesGlobalSettings;
 			// The level's scripts have started.
-			l.RunFrames(2 * FrameSeconds);
+			LevelBuilder.RunFrames(2 * FrameSeconds);
 			return l;
 		}
 
@@ -175,7 +175,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>Runs frames of 1/30 s for that long.</summary>
-		public void RunFrames(float seconds)
+		public static void RunFrames(float seconds)
 		{
 			for (float t = 0f; t < seconds - 0.0001f; t += FrameSeconds)
 			{
@@ -184,7 +184,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or the time is out (false).</summary>
-		public bool RunUntil(Func<bool> condition, float maxSeconds)
+		public static bool RunUntil(Func<bool> condition, float maxSeconds)
 		{
 			for (float t = 0f; t < maxSeconds; t += FrameSeconds)
 			{
@@ -446,7 +446,7 @@ namespace Valbezo.Tests
 
 		public void Wait(float seconds)
 		{
-			Level.RunFrames(seconds);
+			LevelBuilder.RunFrames(seconds);
 		}
 
 		public Vector2 ScreenPoint(Vector3 world)
@@ -478,7 +478,7 @@ namespace Valbezo.Tests
 		{
 			Character enemy = Level.SpawnEnemy();
 			Assert.NotNull(enemy);
-			Assert.True(Level.RunUntil(() => enemy.CurrentGridCell != null, 3f));
+			Assert.True(LevelBuilder.RunUntil(() => enemy.CurrentGridCell != null, 3f));
 			return enemy;
 		}
 	}

@@ -15,8 +15,6 @@ namespace Valbezo.Tests
 	/// </summary>
 	public class LevelFlowTests : IDisposable
 	{
-		const float Frame = 1f / 30f;
-
 		public void Dispose()
 		{
 			EngineLoop.Reset();
@@ -37,32 +35,18 @@ namespace Valbezo.Tests
 
 			public void Wait(float seconds)
 			{
-				for (float t = 0f; t < seconds - 0.0001f; t += Frame)
-				{
-					EngineLoop.Frame(Frame);
-				}
+				LevelBuilder.RunFrames(seconds);
 			}
 
 			public bool WaitUntil(Func<bool> condition, float maxSeconds)
 			{
-				for (float t = 0f; t < maxSeconds; t += Frame)
-				{
-					if (condition())
-					{
-						return true;
-					}
-					EngineLoop.Frame(Frame);
-				}
-				return condition();
+				return LevelBuilder.RunUntil(condition, maxSeconds);
 			}
 
 			/// <summary>A tap on the active object of that path, then frames for the screens to switch.</summary>
 			public void Tap(string path)
 			{
-				GameObject target = GameObject.Find(path);
-				Assert.True(target != null, "no active " + path);
-				UICamera.Tap(target);
-				Wait(0.7f);
+				LevelBuilder.Tap(path);
 			}
 
 			public string Text(string path)

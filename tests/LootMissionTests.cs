@@ -24,7 +24,7 @@ namespace Valbezo.Tests
 				// It falls onto the path, then a tap on it fires the card.
 				game.Wait(1f);
 				game.Tap(enemy.transform.position);
-				Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
+				Assert.True(LevelBuilder.RunUntil(() => !enemy.IsAlive, 5f));
 				Assert.Equal(i + 1, fire.BeatCount);
 				game.Wait(2f);
 			}
@@ -53,7 +53,7 @@ namespace Valbezo.Tests
 			Assert.True(game.Run.WaitUntil(() => (enemy = game.Run.LandedEnemy()) != null, 10f));
 			game.Wait(1f);
 			game.Tap(enemy.transform.position);
-			Assert.True(game.Level.RunUntil(() => !enemy.IsAlive, 5f));
+			Assert.True(LevelBuilder.RunUntil(() => !enemy.IsAlive, 5f));
 			game.Wait(1f);
 			LootableStoneCoinsTokenController drop = (LootableStoneCoinsTokenController)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(LootableStoneCoinsTokenController)));
 			game.Tap(drop.transform.position);

@@ -83,7 +83,7 @@ namespace Valbezo.Tests
 			Assert.Equal(MissionManager.EMissionDifficulty.E_TUTORIAL, CavemenSingleton.LevelManager.GetSelectedDifficulty());
 
 			// The camera goes to the hut, then the welcome shows; the game waits for the player.
-			Assert.True(t.Level.RunUntil(() => t.Shown != null, 10f));
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 10f));
 			Assert.Equal(ValbezoLocManager.GetLocalisation("Tuto_1a-Welcome_Desc"), t.ShownDesc.text);
 			Assert.True(CavemenSingleton.InGameFlow.InTuto);
 			t.Ok("1a-Welcome");
@@ -182,7 +182,7 @@ namespace Valbezo.Tests
 
 			// The tips start in the same level: the hut's first hit brings its tip.
 			t.Level.SpawnEnemy();
-			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 30f));
 			t.Ok("1b-Gauge");
 
 			// Back in the menu: the shop button shows, Play leads to the choice of a mode.
@@ -212,7 +212,7 @@ namespace Valbezo.Tests
 
 			// The first enemy that hits the hut brings the tips not seen, one after the other; the game waits until they are closed.
 			t.Level.SpawnEnemy();
-			Assert.True(t.Level.RunUntil(() => t.Shown != null, 30f));
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 30f));
 			Assert.True(CavemenSingleton.InGameFlow.InTuto);
 			Assert.True(t.Level.Hut.hitPointProperties.hitPoint < t.Level.Hut.hitPointProperties.maxHitPoint);
 			t.Ok("1b-Gauge");
@@ -225,7 +225,7 @@ namespace Valbezo.Tests
 			// The next hit brings nothing.
 			int hitPoints = t.Level.Hut.hitPointProperties.hitPoint;
 			t.Level.SpawnEnemy();
-			Assert.True(t.Level.RunUntil(() => t.Level.Hut.hitPointProperties.hitPoint < hitPoints, 30f));
+			Assert.True(LevelBuilder.RunUntil(() => t.Level.Hut.hitPointProperties.hitPoint < hitPoints, 30f));
 			t.Wait(1f);
 			Assert.Null(t.Shown);
 		}
@@ -570,7 +570,7 @@ namespace Valbezo.Tests
 			/// <summary>The popup of that name is on screen (within 5 seconds): a tap on its OK button.</summary>
 			public void Ok(string name)
 			{
-				Level.RunUntil(() => Shown != null, 5f);
+				LevelBuilder.RunUntil(() => Shown != null, 5f);
 				Assert.Equal("Tuto_" + name + "_Title", ShownKey);
 				Ok();
 			}

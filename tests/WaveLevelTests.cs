@@ -60,14 +60,14 @@ namespace Valbezo.Tests
 			{
 				// The scene gets ready, the first wave starts and its first enemy lands on the path's first cell.
 				Character first = null;
-				Assert.True(level.RunUntil(() => (first = OnlyEnemy(level)) != null
+				Assert.True(LevelBuilder.RunUntil(() => (first = OnlyEnemy(level)) != null
 					&& first.controller.GetCurrentControllerType() == typeof(CharacterControllerWaitNextTurn), 5f));
 				Assert.Equal(0, level.PathIndexOf(first));
 
 				// It enters one cell a turn: each cell of the path on the turn after the previous one.
 				List<int> cells = new List<int> { 0 };
 				List<int> turns = new List<int> { level.TurnManager.NBTurnElapsed };
-				level.RunUntil(() =>
+				LevelBuilder.RunUntil(() =>
 				{
 					int index = level.PathIndexOf(first);
 					if (index > cells[cells.Count - 1])
@@ -82,7 +82,7 @@ namespace Valbezo.Tests
 
 				// Each enemy that reaches the hut takes its damage (5) off the hut's 15 hit points; the second wave
 				// starts as the last enemy of the first arrives; the third hit kills the hut and the level ends in defeat.
-				Assert.True(level.RunUntil(() => victory != null, 60f));
+				Assert.True(LevelBuilder.RunUntil(() => victory != null, 60f));
 				Assert.Equal(new[] { "wave", "spawn", "spawn", "hut 10", "wave", "hut 5", "spawn", "hut 0" }, log);
 				Assert.False(victory.Value);
 				Assert.True(CavemenSingleton.InGameFlow.InContinueMode);
@@ -125,19 +125,19 @@ namespace Valbezo.Tests
 			level.RunUntilPlaying();
 			Character slow = level.SpawnEnemy();
 			slow.TurnToWaitBetweenMove = 3; // a slow kind: four turns a cell
-			level.RunFrames(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.Equal(0, level.PathIndexOf(slow));
 			Assert.Null(level.SpawnEnemy());
 
-			Assert.True(level.RunUntil(() => level.PathIndexOf(slow) == 1, 10f));
+			Assert.True(LevelBuilder.RunUntil(() => level.PathIndexOf(slow) == 1, 10f));
 			Character fast = level.SpawnEnemy();
 			Assert.NotNull(fast);
-			Assert.True(level.RunUntil(() => fast.controller.GetCurrentControllerType() == typeof(CharacterControllerWaitNextTurn), 2f));
+			Assert.True(LevelBuilder.RunUntil(() => fast.controller.GetCurrentControllerType() == typeof(CharacterControllerWaitNextTurn), 2f));
 			int landed = level.TurnManager.NBTurnElapsed;
 
 			int slowLeft = -1;
 			int fastMoved = -1;
-			level.RunUntil(() =>
+			LevelBuilder.RunUntil(() =>
 			{
 				Assert.NotEqual(level.PathIndexOf(slow), level.PathIndexOf(fast));
 				if (slowLeft < 0 && level.PathIndexOf(slow) == 2) slowLeft = level.TurnManager.NBTurnElapsed;
@@ -168,7 +168,7 @@ namespace Valbezo.Tests
 			level.Hut.HitPointHasChanged += h => hut.Add(h.hitPointProperties.hitPoint);
 			try
 			{
-				Assert.True(level.RunUntil(() => hut.Count == 2, 30f));
+				Assert.True(LevelBuilder.RunUntil(() => hut.Count == 2, 30f));
 			}
 			finally
 			{
@@ -200,11 +200,11 @@ namespace Valbezo.Tests
 			}, new LevelBuilder.WaveSpec(1));
 			Pool sources = (Pool)LevelBuilder.Get(CavemenSingleton.AudioManagerInstance, "audioSourcePool");
 
-			Assert.True(level.RunUntil(() => level.Hut.hitPointProperties.hitPoint < level.Hut.hitPointProperties.maxHitPoint, 15f));
+			Assert.True(LevelBuilder.RunUntil(() => level.Hut.hitPointProperties.hitPoint < level.Hut.hitPointProperties.maxHitPoint, 15f));
 			Assert.True(Playing(sources, human));
 			Assert.False(Playing(sources, female));
 			Assert.False(Playing(sources, impact));
-			level.RunFrames(0.3f);
+			LevelBuilder.RunFrames(0.3f);
 			Assert.True(Playing(sources, impact));
 		}
 	}
