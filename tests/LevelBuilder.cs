@@ -63,7 +63,6 @@ namespace Valbezo.Tests
 		public static void Launch()
 		{
 			TestSetup.NewProcess();
-			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
 			global::Start.Scenes.Boot();
 			global::Start.Program.RunFrames(1f);
 		}

@@ -147,7 +147,7 @@ namespace Valbezo.Tests
 
 		internal static Game Boot(Action buildConfig, LevelData level)
 		{
-			NewProcess();
+			TestSetup.NewProcess();
 			if (buildConfig != null)
 			{
 				buildConfig();
@@ -230,13 +230,6 @@ namespace Valbezo.Tests
 				LevelBuilder.Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
 			}
 			return parts;
-		}
-
-		/// <summary>A launch as a new process makes it (TestSetup), with no level started before (the wave manager's count).</summary>
-		static void NewProcess()
-		{
-			TestSetup.NewProcess();
-			TestSetup.ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
 		}
 
 		// ================================================================ the tests

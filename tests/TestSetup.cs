@@ -79,7 +79,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// A launch as a new process makes it: the world and the game's plain singletons are gone (the save stays in
+		/// A launch as a new process makes it: the world, the game's plain singletons and the wave manager's count of waiting spawners are gone (the save stays in
 		/// PlayerPrefs), and no popup is shown or waiting.
 		/// </summary>
 		public static void NewProcess()
@@ -97,6 +97,7 @@ namespace Valbezo.Tests
 			}
 			DropDeadListeners(gone);
 			ClearPopupQueue();
+			ClearStatic(typeof(WaveManager), "_nbShootZoneAndSpawnPointAwakenButNotStarted");
 		}
 
 		/// <summary>The popup queue lives in statics of its own: after this none is shown or waiting.</summary>
