@@ -229,6 +229,31 @@ namespace Start
 			}
 		}
 
+		/// <summary>
+		/// The tutorial popups of several pages, which a level after the tutorial's holds: the manager (it shows TutoStart, its
+		/// first, once the level is there, the others when their moment comes) and a controller for each name, whose two blank
+		/// pages have a Next button (its label shows Next or OK) and a Back button, shown under the anchor that it looks up.
+		/// </summary>
+		public static GameObject WithPagedPopups(GameObject level)
+		{
+			GameObject holder = Obj("TutoPopups", level);
+			Obj("Anchor", holder).Add<AnchorCenter>();
+			foreach (string name in new string[] { "TutoStart", "TutoDuration", "TutoGlobalAttack", "TutoLoot", "TutoConsumable", "TutoAreaAttack" })
+			{
+				GameObject[] pages = new GameObject[2];
+				for (int i = 0; i < pages.Length; i++)
+				{
+					TutoPopup page = Popups.Popup<TutoPopup>(name + i, "Next", "OnClickNext", "Back", "OnClickBack");
+					page._buttonOkLabel = LocLabel("Label", page.transform.Find("Next").gameObject);
+					page._buttonBack = page.transform.Find("Back").GetComponent<UIButton>();
+					pages[i] = page.gameObject;
+				}
+				holder.Add<TutoPopupsController>().Set("_name", name)._tutoPopups = pages;
+			}
+			holder.Add<TutoPopupsManager>();
+			return level;
+		}
+
 		static readonly string[] CardSprites = { "_cardBackground", "_cardEliteBackground", "_strength", "_strengthBackground", "_bgUniqueUse" };
 
 		/// <summary>A card view with its sprites (the type's sprite under that field), hidden until a card is dealt to it.</summary>

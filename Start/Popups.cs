@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using static Start.Kit;
@@ -298,6 +299,42 @@ namespace Start
 			foreach (string character in new string[] { "_human", "_thrower", "_triceratops", "_tRex", "_mammouth", "_tiger", "_elite", "_super" })
 				mesh.Set(character, Blank(character.TrimStart('_')));
 			return root;
+		}
+
+		/// <summary>
+		/// The in-game tips that ConditionalTutoManager makes once the tutorial has ended: each with the save entry that records
+		/// it was seen and the popup that it shows; the tip of rare cards looks out for elite ones, that of new enemies for tigers.
+		/// </summary>
+		public static List<ConditionnalTuto> Tips
+		{
+			get
+			{
+				return new List<ConditionnalTuto> {
+					Tip<TutoHutHit>("1b-Gauge"),
+					Tip<TutoCardRarity>("20b-RareCard").Set("_rarity", Rarity.ELITE),
+					Tip<TutoCardUniqueUse>("CardUniqueUse"),
+					Tip<TutoFoodToken>("FoodToken"),
+					Tip<TutoMultiplier>("Multiplier"),
+					Tip<TutoPassiveCard>("19e-LootPassive"),
+					Tip<TutoShop3>("ShopTokens"),
+					Tip<TutoShopPause>("10-PauseShop"),
+					Tip<TutoSpecialTerrain>("SpecialTerrain"),
+					Tip<TutoUnitPresentation>("19-TigersIntro").Set("_familyConcerned", TutoUnitPresentation.UnitFamily.Tiger) };
+			}
+		}
+
+		static T Tip<T>(string popup) where T : ConditionnalTuto
+		{
+			return Prefab(typeof(T).Name).Add<T>().Set("_saveEntry", typeof(T).Name + "Seen").Set("_popupName", popup);
+		}
+
+		/// <summary>A sound effect whose sound isn't there: it plays a silent clip of a second, named as the effect.</summary>
+		public static SimpleFx Sound(string name, GameObject parent)
+		{
+			System.Type type = typeof(SimpleFx).GetNestedType("RandomSound", System.Reflection.BindingFlags.NonPublic);
+			IList sounds = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(type));
+			sounds.Add(System.Activator.CreateInstance(type, true).Set("_randomSoundToPlay", new List<AudioClip> { AudioClip.Create(name, 44100, 1, 44100, false, false) }));
+			return Make<SimpleFx>(name, parent).Set("_soundsAtStart", sounds);
 		}
 
 		// ---- the tables: the generator and loot table assets that the popups, the shop's tabs and the collection read ----

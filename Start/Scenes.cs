@@ -118,17 +118,23 @@ namespace Start
 
 			GameObject grounds = Root("Level Grounds");
 			LevelManager.MissionData[] missions = new LevelManager.MissionData[System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)).Length];
-			GameObject level = Level.Blank;
+			// The tutorial's level, and the others', which hold the paged tutorial popups (the tutorial has its own).
+			GameObject tutorialLevel = Level.Blank, level = Level.WithPagedPopups(Level.Blank);
 			Transform tutorialHut = null;
 			foreach (MissionManager.EMissionDifficulty difficulty in System.Enum.GetValues(typeof(MissionManager.EMissionDifficulty)))
 			{
 				GameObject ground = Obj("LevelGround_" + difficulty, grounds, false);
 				GameObject hut = Obj("Hut", ground);
 				hut.Add<MeshRenderer>().material = new Material(new Shader());
-				hut.Add<Hut>();
+				Hut hutScript = hut.Add<Hut>();
+				// The sounds that it plays: its impact, the attack of each kind of enemy that reaches it.
+				foreach (string sound in new string[] { "_soundImpact", "_humanMeleeAttack", "_femaleMeleeAttack", "_tigerMeleeAttack",
+					"_triceratopsMeleeAttack", "_mammothMeleeAttack", "_tRexMeleeAttack" })
+					hutScript.Set(sound, Popups.Sound(sound, hut));
 				if (difficulty == MissionManager.EMissionDifficulty.E_TUTORIAL)
 					tutorialHut = hut.transform;
-				missions[(int)difficulty] = new LevelManager.MissionData { LevelGround = ground, LevelPrefab = new List<GameObject> { level } };
+				missions[(int)difficulty] = new LevelManager.MissionData { LevelGround = ground,
+					LevelPrefab = new List<GameObject> { difficulty == MissionManager.EMissionDifficulty.E_TUTORIAL ? tutorialLevel : level } };
 			}
 
 			GameObject managers = Root("Managers");
@@ -152,7 +158,7 @@ namespace Start
 			audioSource.Add<AudioSource>();
 			Make<AudioManager>("AudioManager", managers).Set("audioSourcePool", new Pool().Set("_prefab", audioSource));
 			GameObject tutorials = Obj("Tutorials", managers);
-			ConditionalTutoManager conditional = tutorials.Add<ConditionalTutoManager>();
+			ConditionalTutoManager conditional = tutorials.Add<ConditionalTutoManager>().Set("_tutoListPrefab", Popups.Tips);
 			SequentialTutoManager sequence = tutorials.Add<SequentialTutoManager>();
 			// The tutorial's first steps, those that a blank level can run (the camera step waits for two slides of the
 			// camera); the later ones need the tutorial level's enemies, spawn points and card assets, which aren't here.

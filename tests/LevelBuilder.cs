@@ -90,7 +90,7 @@ namespace Valbezo.Tests
 			UserSettingsSerialization.CleanSave();
 			Launch();
 			Tap("PopupConfirm(Clone)/No");
-			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			TutorialEnded();
 			if (collection != null)
 			{
 				EngineLoop.Quit();
@@ -146,6 +146,16 @@ namespace Valbezo.Tests
 			// The level's scripts have started.
 			LevelBuilder.RunFrames(2 * FrameSeconds);
 			return l;
+		}
+
+		/// <summary>What a session saves once the tutorial has ended and the tips of the scene's tutorial manager have shown.</summary>
+		public static void TutorialEnded()
+		{
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			foreach (ConditionnalTuto tip in (List<ConditionnalTuto>)Get(CavemenSingleton.ConditionalTutoManager, "_tutoListPrefab"))
+			{
+				UserSettings.Instance.SetStoredValue(EEnvDict.eProgress, (string)Get(tip, "_saveEntry"), true);
+			}
 		}
 
 		/// <summary>The level's prefab (outside the scene): its grid, spawn point and path, the enemy in its wave manager's pool, the waves.</summary>

@@ -125,7 +125,7 @@ namespace Valbezo.Tests
 			CavemenSingleton.PlayerCardManager.CleanCardDatabase(); // a player without the starter cards: the tests deal their own
 			if (tutorialEnded)
 			{
-				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+				LevelBuilder.TutorialEnded();
 			}
 			return game;
 		}
