@@ -35,8 +35,8 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheWholeSequenceRunsToItsEndThenTheTipsAndTheMenuSeeTheTutorialEnded()
 		{
-			// After the start's first steps (welcome, gauge, camera), the tutorial level's; a tip for after the tutorial.
-			Tutorial t = Tutorial.Build(null, new List<Func<ConditionnalTuto>> { Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge") },
+			// After the start's first steps (welcome, gauge, camera), the tutorial level's.
+			Tutorial t = Tutorial.Build(null,
 				Tutorial.Step<TutorialFirstCardGift>((s, l) => LevelBuilder.Set(s, "_firstCardGift", Tutorial.Gift(100))),
 				Tutorial.Step<TutorialBasicAttack>((s, l) => { LevelBuilder.Set(s, "_characterPrefab", l.EnemyPrefab()); LevelBuilder.Set(s, "_spawnPoint", l.Level.PathCells[3].transform); }),
 				Tutorial.Step<TutorialFirstFight>(),
@@ -135,7 +135,7 @@ namespace Valbezo.Tests
 			t.Wait(2f);
 			t.Ok("14-AreaAttackUse");
 			t.LongPress(t.Level.PathCells[3].transform.position, 2.5f);
-			t.Wait(5f);
+			Assert.True(LevelBuilder.RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(LootableLongerPowerTokenController)).Length > 0, 10f));
 			LootableLongerPowerTokenController token = (LootableLongerPowerTokenController)UnityEngine.Object.FindObjectsOfType(typeof(LootableLongerPowerTokenController)).Single();
 			t.Ok("15-FreezeToken");
 			t.Tap(token.transform.position);
@@ -196,30 +196,25 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void AfterTheTutorialEachTipShowsTheFirstTimeItsConditionOccursOneAfterTheOtherAndIsSavedAsSeen()
+		public void AfterTheTutorialTheScenesTipsShowTheFirstTimeTheirConditionOccursAndAreSavedAsSeen()
 		{
-			// A level after the tutorial, whose tips name popups of the file; one was seen in an earlier game.
-			Tutorial t = Tutorial.Build(() => UserSettings.Instance.SetStoredValue(EEnvDict.eProgress, "SeenBefore", true),
-				new List<Func<ConditionnalTuto>>
-				{
-					Tutorial.Tip<TutoHutHit>("SeenBefore", "2-Camera"),
-					Tutorial.Tip<TutoHutHit>("TutoHutHitSeen", "1b-Gauge"),
-					Tutorial.Tip<TutoHutHit>("HutSecond", "13-AreaAttack"),
-				});
-			t.Play();
-			// The tutorial's steps are not made again.
+			// A level after the tutorial, which ended in an earlier game.
+			Tutorial t = Tutorial.AfterTheTutorial();
+			// The tutorial's steps are not made again; the multiplier's tip shows as the level is there, and the game waits.
 			Assert.Null(t.Sequence.GetTuto<TutorialGauge>());
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 5f));
+			Assert.True(CavemenSingleton.InGameFlow.InTuto);
+			t.Ok("Multiplier");
+			Assert.True(CavemenSingleton.InGameFlow.InGame);
 
-			// The first enemy that hits the hut brings the tips not seen, one after the other; the game waits until they are closed.
+			// The first enemy that hits the hut brings the hut's tip.
 			t.Level.SpawnEnemy();
 			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 30f));
-			Assert.True(CavemenSingleton.InGameFlow.InTuto);
 			Assert.True(t.Level.Hut.hitPointProperties.hitPoint < t.Level.Hut.hitPointProperties.maxHitPoint);
 			t.Ok("1b-Gauge");
-			t.Ok("13-AreaAttack");
 			Assert.Null(t.Shown);
-			Assert.True(CavemenSingleton.InGameFlow.InGame);
 			bool seen;
+			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.eProgress, "TutoMultiplierSeen", out seen) && seen);
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.eProgress, "TutoHutHitSeen", out seen) && seen);
 
 			// The next hit brings nothing.
@@ -231,32 +226,45 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void TheMenuPopupsShowTheirPagesOneByOneWithNextAndBackAndAreThenDone()
+		public void TheFirstGameAfterTheTutorialShowsTheStartPopupsPageByPageWithNextAndBackAndTheNextGameNone()
 		{
-			Tutorial t = Tutorial.AfterTheTutorial();
-			PagedPopups popups = PagedPopups.Build(t, "TutoStart", 3);
-			t.Wait(0.1f);
+			// Start's own level of the easy mode (the tests' levels hold no paged popups).
+			LevelBuilder.Launch();
+			LevelBuilder.Tap("PopupConfirm(Clone)/No");
+			LevelBuilder.TutorialEnded();
+			PlayStartsEasyLevel();
 
-			// The first page: Next only; the game waits meanwhile.
-			Assert.Equal("Page0(Clone)", popups.Shown.name);
-			Assert.Equal("Button_Next", popups.Shown._buttonOkLabel.KeyLoc);
-			Assert.False(popups.Shown._buttonBack.enabled);
+			// The first page: Next only.
+			Assert.True(LevelBuilder.RunUntil(() => Page != null, 10f));
+			Assert.Equal("TutoStart0(Clone)", Page.name);
+			Assert.Equal("Button_Next", Page._buttonOkLabel.KeyLoc);
+			Assert.False(Page._buttonBack.enabled);
+			Assert.True(LevelBuilder.RunUntil(() => CavemenSingleton.InGameFlow.InGame, 10f));
+			TapPage("Next");
+			// The last page: OK and Back; the game waits meanwhile.
+			Assert.Equal("TutoStart1(Clone)", Page.name);
+			Assert.Equal("Button_OK", Page._buttonOkLabel.KeyLoc);
+			Assert.True(Page._buttonBack.enabled);
 			Assert.True(CavemenSingleton.InGameFlow.InTuto);
-			popups.Tap("Next");
-			Assert.Equal("Page1(Clone)", popups.Shown.name);
-			Assert.True(popups.Shown._buttonBack.enabled);
-			popups.Tap("Back");
-			Assert.Equal("Page0(Clone)", popups.Shown.name);
-			popups.Tap("Next");
-			popups.Tap("Next");
-			// The last page closes them, and they are recorded as done.
-			Assert.Equal("Page2(Clone)", popups.Shown.name);
-			Assert.Equal("Button_OK", popups.Shown._buttonOkLabel.KeyLoc);
-			popups.Tap("Next");
+			TapPage("Back");
+			Assert.Equal("TutoStart0(Clone)", Page.name);
+			TapPage("Next");
+			TapPage("Next");
+			// OK closes them, and they are recorded as done.
 			Assert.Null(AbstractValbezoPopup.PopupOnScreen);
 			Assert.True(CavemenSingleton.InGameFlow.InGame);
 			bool done;
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Transient, "TutoStart", out done) && done);
+
+			// The next game shows none.
+			Assert.True(LevelBuilder.RunUntil(() => CavemenSingleton.HUDInGameController != null, 10f));
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+			LevelBuilder.Tap("Pause/BackToMenu");
+			LevelBuilder.RunFrames(3f);
+			PlayStartsEasyLevel();
+			Assert.True(LevelBuilder.RunUntil(() => CavemenSingleton.HUDInGameController != null && CavemenSingleton.InGameFlow.InGame, 10f));
+			LevelBuilder.RunFrames(1f);
+			Assert.Null(AbstractValbezoPopup.PopupOnScreen);
 		}
 
 		// ---- the rules the jobs rest on ----
@@ -332,44 +340,24 @@ namespace Valbezo.Tests
 
 		// ---- helpers ----
 
-		/// <summary>
-		/// The HUD's tutorial popups of several pages: a TutoPopupsManager with one controller of that name, whose pages
-		/// (popup prefabs) have a Next button that shows the label of their first argument and a Back button.
-		/// </summary>
-		sealed class PagedPopups
+		/// <summary>The main menu's Play, the easy mode and its Play.</summary>
+		static void PlayStartsEasyLevel()
 		{
-			public static PagedPopups Build(Tutorial t, string name, int pages)
-			{
-				GameObject holder = new GameObject("TutoPopups");
-				holder.SetActive(false);
-				holder.transform.parent = GameObject.Find("UI Root").transform;
-				new GameObject("Anchor").AddComponent<AnchorCenter>().transform.parent = holder.transform;
-				TutoPopupsController controller = holder.AddComponent<TutoPopupsController>();
-				LevelBuilder.Set(controller, "_name", name);
-				controller._tutoPopups = new GameObject[pages];
-				for (int i = 0; i < pages; i++)
-				{
-					GameObject page = TestWorld.Prefab("Page" + i);
-					TutoPopup popup = page.AddComponent<TutoPopup>();
-					popup._buttonOkLabel = TestWorld.Button(page, "Next", page, "OnClickNext", typeof(BoxCollider)).AddComponent<UILabelValbezo>();
-					popup._buttonBack = TestWorld.Button(page, "Back", page, "OnClickBack", typeof(BoxCollider)).AddComponent<UIButton>();
-					controller._tutoPopups[i] = page;
-				}
-				holder.AddComponent<TutoPopupsManager>();
-				holder.SetActive(true);
-				return new PagedPopups();
-			}
+			LevelBuilder.Tap("MainMenu/Play");
+			LevelBuilder.Tap("GameMode/Easy/Button_Easy");
+			LevelBuilder.Tap("GameMode/PlayLevel");
+		}
 
-			public TutoPopup Shown
-			{
-				get { return (TutoPopup)AbstractValbezoPopup.PopupOnScreen; }
-			}
+		/// <summary>The page of a paged popup on screen, or null.</summary>
+		static TutoPopup Page
+		{
+			get { return AbstractValbezoPopup.PopupOnScreen as TutoPopup; }
+		}
 
-			public void Tap(string button)
-			{
-				UICamera.Tap(Shown.transform.Find(button).gameObject);
-				EngineLoop.Frame(Frame);
-			}
+		static void TapPage(string button)
+		{
+			UICamera.Tap(Page.transform.Find(button).gameObject);
+			EngineLoop.Frame(Frame);
 		}
 
 		static string Stored(string key)
@@ -388,7 +376,7 @@ namespace Valbezo.Tests
 
 		/// <summary>
 		/// The tutorial from the start: a launch whose scene gets the level's data, the level (LevelBuilder, whose enemies drop a
-		/// card), the tutorial level's steps (prefabs, in order) after the start's own first steps, and the tips' prefabs.
+		/// card), the tutorial level's steps (prefabs, in order) after the start's own first steps.
 		/// </summary>
 		sealed class Tutorial : PlayedLevel
 		{
@@ -443,7 +431,7 @@ namespace Valbezo.Tests
 			/// <summary>A level played after the tutorial, which ended in an earlier game.</summary>
 			public static Tutorial AfterTheTutorial()
 			{
-				Tutorial t = Build(() => { }, null);
+				Tutorial t = Build(() => { });
 				t.Play();
 				return t;
 			}
@@ -452,7 +440,7 @@ namespace Valbezo.Tests
 			/// A first launch on a new save, at the main menu; with <paramref name="earlierGame"/>, the next launch after a game
 			/// that ended the tutorial and saved what that sets too.
 			/// </summary>
-			public static Tutorial Build(Action earlierGame, List<Func<ConditionnalTuto>> tips, params StepPrefab[] steps)
+			public static Tutorial Build(Action earlierGame, params StepPrefab[] steps)
 			{
 				Tutorial t = new Tutorial();
 				LevelFlowTests.LevelData level = new LevelFlowTests.LevelData
@@ -463,7 +451,7 @@ namespace Valbezo.Tests
 						l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
 					},
-					Scene = game => t.HandIn(game.Parts, tips, steps),
+					Scene = game => t.HandIn(game.Parts, steps),
 				};
 				t.Game = LevelFlowTests.Launch(false, null, level);
 				if (earlierGame != null)
@@ -477,8 +465,8 @@ namespace Valbezo.Tests
 				return t;
 			}
 
-			/// <summary>The tutorial level's steps after the scene's, and the tips, which point at the level's prefab.</summary>
-			void HandIn(LevelBuilder parts, List<Func<ConditionnalTuto>> tips, StepPrefab[] steps)
+			/// <summary>The tutorial level's steps after the scene's, which point at the level's prefab.</summary>
+			void HandIn(LevelBuilder parts, StepPrefab[] steps)
 			{
 				Level = parts;
 				List<AbstractTuto> sequence = (List<AbstractTuto>)LevelBuilder.Get(CavemenSingleton.CavemanTutorialLauncher.TutoSequence, "_tutoListPrefab");
@@ -488,7 +476,6 @@ namespace Valbezo.Tests
 					step.Configure(tuto, this);
 					sequence.Add(tuto);
 				}
-				LevelBuilder.Set(CavemenSingleton.ConditionalTutoManager, "_tutoListPrefab", (tips ?? new List<Func<ConditionnalTuto>>()).Select(tip => tip()).ToList());
 			}
 
 			/// <summary>The main menu's Play (then the easy mode once the tutorial has ended): the level loads.</summary>
@@ -510,18 +497,6 @@ namespace Valbezo.Tests
 				Hud = Game.Levels.HUDInGame.GetComponentInChildren<HUDInGameController>();
 				Deck = CavemenSingleton.DeckManager;
 				Sequence = CavemenSingleton.CavemanTutorialLauncher.TutoSequence;
-			}
-
-			/// <summary>A tip's prefab (made with the level): the save entry that records it was seen, the popup it shows.</summary>
-			public static Func<ConditionnalTuto> Tip<T>(string saveEntry, string popup) where T : ConditionnalTuto
-			{
-				return () =>
-				{
-					T tip = LevelBuilder.Loaded(TestWorld.Prefab(typeof(T).Name).AddComponent<T>());
-					LevelBuilder.Set(tip, "_saveEntry", saveEntry);
-					LevelBuilder.Set(tip, "_popupName", popup);
-					return tip;
-				};
 			}
 
 			// ---- what the player sees and does ----

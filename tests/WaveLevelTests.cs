@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,23 +21,10 @@ namespace Valbezo.Tests
 			return go == null ? null : go.GetComponent<Character>();
 		}
 
-		// A sound effect of the hut (a SimpleFx that plays one clip), set in the hut's field of that name.
-		static AudioClip HutSound(Hut hut, string field)
+		/// <summary>A source of the pool plays the sound of that name (the scene's hut names its sounds as their fields).</summary>
+		static bool Playing(Pool sources, string sound)
 		{
-			GameObject go = new GameObject(field);
-			go.transform.parent = hut.transform;
-			SimpleFx fx = LevelBuilder.Loaded(go.AddComponent<SimpleFx>());
-			AudioClip clip = AudioClip.Create(field, 44100, 1, 44100, false, false);
-			object sound = LevelBuilder.Loaded(Activator.CreateInstance(typeof(SimpleFx).GetNestedType("RandomSound", BindingFlags.NonPublic), true));
-			LevelBuilder.Set(sound, "_randomSoundToPlay", new List<AudioClip> { clip });
-			((IList)LevelBuilder.Get(fx, "_soundsAtStart")).Add(sound);
-			LevelBuilder.Set(hut, field, fx);
-			return clip;
-		}
-
-		static bool Playing(Pool sources, AudioClip clip)
-		{
-			return sources.ActiveInstances.Any(go => go.GetComponent<AudioSource>().clip == clip && go.GetComponent<AudioSource>().isPlaying);
+			return sources.ActiveInstances.Any(go => go.GetComponent<AudioSource>().isPlaying && go.GetComponent<AudioSource>().clip.name == sound);
 		}
 
 		[Fact]
@@ -191,21 +176,15 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheHutPlaysTheAttackSoundOfTheKindThatReachesItThenItsImpactSound()
 		{
-			AudioClip human = null, female = null, impact = null;
-			LevelBuilder level = Play(2, l =>
-			{
-				human = HutSound(l.Hut, "_humanMeleeAttack");
-				female = HutSound(l.Hut, "_femaleMeleeAttack");
-				impact = HutSound(l.Hut, "_soundImpact");
-			}, new LevelBuilder.WaveSpec(1));
+			LevelBuilder level = Play(2, null, new LevelBuilder.WaveSpec(1));
 			Pool sources = (Pool)LevelBuilder.Get(CavemenSingleton.AudioManagerInstance, "audioSourcePool");
 
 			Assert.True(LevelBuilder.RunUntil(() => level.Hut.hitPointProperties.hitPoint < level.Hut.hitPointProperties.maxHitPoint, 15f));
-			Assert.True(Playing(sources, human));
-			Assert.False(Playing(sources, female));
-			Assert.False(Playing(sources, impact));
+			Assert.True(Playing(sources, "_humanMeleeAttack"));
+			Assert.False(Playing(sources, "_femaleMeleeAttack"));
+			Assert.False(Playing(sources, "_soundImpact"));
 			LevelBuilder.RunFrames(0.3f);
-			Assert.True(Playing(sources, impact));
+			Assert.True(Playing(sources, "_soundImpact"));
 		}
 	}
 }
