@@ -197,8 +197,10 @@ namespace Valbezo.Tests
 		public void CameraShakeFromALoopingEffectMovesTheCameraUntilStoppedThenSettles()
 		{
 			Fresh();
-			CameraController camera = InGameCamera();
-			EngineLoop.Frame(Step);
+			// The scene's camera over a level, the game running.
+			LevelBuilder.Play(null, 2, null).RunUntilPlaying();
+			CameraController camera = Camera.main.GetComponent<CameraController>();
+			Run(2f); // the camera's move to the hut
 			Vector3 rest = camera.transform.position;
 
 			SimpleFx fx = NewFx("Quake", "CameraShakeInfo", "_cameraShakeAtStart", "_inheritLooping", true);
@@ -290,15 +292,7 @@ namespace Valbezo.Tests
 			AudioClip roar = AudioClip.Create("Roar", 44100, 1, 44100, false, false); // one second
 			Assert.Null(AudioManagerHelper.PlaySoundAtPos(roar, Vector3.zero, false)); // nobody registered
 
-			GameObject sourcePrefab = new GameObject("AudioSourcePrefab");
-			sourcePrefab.AddComponent<AudioSource>();
-			GameObject audio = new GameObject("AudioManager");
-			audio.SetActive(false);
-			AudioManager manager = audio.AddComponent<AudioManager>();
-			Set(manager, "audioSourcePool", new Pool { Prefab = sourcePrefab, PoolSize = 2 });
-			Set(manager, "_audioConfig", new List<AudioConfiguration>());
-			audio.SetActive(true);
-			EngineLoop.Frame(Step);
+			LevelBuilder.Launch(); // the scene's AudioManager
 
 			SimpleFx fx = NewFx("RoarFx", "RandomSound", "_soundsAtStart", "_randomSoundToPlay", new List<AudioClip> { roar });
 			fx.transform.position = new Vector3(3f, 0f, 0f);
@@ -460,30 +454,6 @@ namespace Valbezo.Tests
 			Set(loader, "_retryDelay", 1f);
 			go.SetActive(true);
 			return loader;
-		}
-
-		/// <summary>The in-game camera over a level ground holding the hut, with the game running.</summary>
-		static CameraController InGameCamera()
-		{
-			GameObject ground = new GameObject("LevelGround");
-			ground.SetActive(false);
-			GameObject hut = new GameObject("Hut");
-			hut.transform.parent = ground.transform;
-			Set(hut.AddComponent<Hut>(), "_onomatopoeiaList", new List<GameObject>());
-			LevelManager levels = new GameObject("LevelManager").AddComponent<LevelManager>();
-			Array missions = (Array)Get(levels, "_missionData");
-			for (int i = 0; i < missions.Length; i++)
-			{
-				missions.SetValue(new LevelManager.MissionData { LevelGround = ground }, i);
-			}
-
-			GameObject go = new GameObject("Camera");
-			go.transform.position = new Vector3(0f, 10f, -10f);
-			go.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
-			CameraController camera = go.AddComponent<CameraController>();
-			CavemenSingleton.InGameFlow.Start();
-			CavemenSingleton.InGameFlow.StartingEnd();
-			return camera;
 		}
 
 		/// <summary>An effect whose one element is a particle system on a child object.</summary>

@@ -228,7 +228,8 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheFirstGameAfterTheTutorialShowsTheStartPopupsPageByPageWithNextAndBackAndTheNextGameNone()
 		{
-			// Start's own level of the easy mode (the tests' levels hold no paged popups).
+			// Start's own level of the easy mode (the tests' levels hold no paged popups), on a new save.
+			UserSettingsSerialization.CleanSave();
 			LevelBuilder.Launch();
 			LevelBuilder.Tap("PopupConfirm(Clone)/No");
 			LevelBuilder.TutorialEnded();
