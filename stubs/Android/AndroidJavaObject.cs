@@ -13,8 +13,6 @@ namespace UnityEngine
 			m_ClassName = className;
 		}
 
-		internal string ClassName { get { return m_ClassName; } }
-
 		public void Call(string methodName, params object[] args)
 		{
 			object result;

@@ -84,16 +84,6 @@ namespace UnityEngine
 			return m_GameObject != null ? m_GameObject.GetComponent<T>() : default(T);
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return m_GameObject != null ? m_GameObject.GetComponent(type) : null;
-		}
-
-		public Component GetComponent(string type)
-		{
-			return m_GameObject != null ? m_GameObject.GetComponent(type) : null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_GameObject != null ? m_GameObject.GetComponents<T>() : new T[0];
@@ -114,29 +104,14 @@ namespace UnityEngine
 			return m_GameObject != null ? m_GameObject.GetComponentsInChildren<T>(includeInactive) : new T[0];
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return m_GameObject != null ? m_GameObject.GetComponentsInChildren(type, includeInactive) : new Component[0];
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return m_GameObject != null ? m_GameObject.GetComponentInParent<T>() : default(T);
 		}
 
-		public void SendMessage(string methodName)
-		{
-			m_GameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
 		public void SendMessage(string methodName, object value)
 		{
 			m_GameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_GameObject.SendMessage(methodName, value, options);
 		}
 
 		// ---- the engine components' shortcuts ----

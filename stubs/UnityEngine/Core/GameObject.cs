@@ -347,16 +347,6 @@ namespace UnityEngine
 			get { return GetComponent<Collider>(); }
 		}
 
-		public Renderer renderer
-		{
-			get { return GetComponent<Renderer>(); }
-		}
-
-		public ParticleSystem particleSystem
-		{
-			get { return GetComponent<ParticleSystem>(); }
-		}
-
 		// ---- messages ----
 
 		public void SendMessage(string methodName)
@@ -367,11 +357,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		// Calls the method of that name (any visibility) on every script of this object, if the object is active.

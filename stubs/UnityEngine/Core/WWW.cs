@@ -124,11 +124,6 @@ namespace UnityEngine
 			get { return m_Done; }
 		}
 
-		public float progress
-		{
-			get { return m_Done ? 1f : 0f; }
-		}
-
 		// Null unless the download failed.
 		public string error
 		{
@@ -153,11 +148,6 @@ namespace UnityEngine
 				}
 				return m_Text;
 			}
-		}
-
-		public byte[] bytes
-		{
-			get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; }
 		}
 
 		// Stops the download if it still runs.

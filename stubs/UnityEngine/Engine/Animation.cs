@@ -7,44 +7,16 @@ namespace UnityEngine
 {
 	public enum WrapMode
 	{
-		Default = 0,
-		Once = 1,
-		Clamp = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
+		Once,
+		Loop
 	}
 
+	// No curves are sampled here, so a clip has no length.
 	public sealed class AnimationClip : Object
 	{
-		private float m_Length;
-		private WrapMode m_WrapMode = WrapMode.Default;
-
-		public AnimationClip()
-		{
-			name = string.Empty;
-		}
-
-		// Seconds: the last key time of its curves.
 		public float length
 		{
-			get { return m_Length; }
-		}
-
-		public WrapMode wrapMode
-		{
-			get { return m_WrapMode; }
-			set { m_WrapMode = value; }
-		}
-
-		// Animates a property with the curve; only the clip's length follows from it here.
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-		{
-			if (curve == null || curve.length == 0)
-			{
-				return;
-			}
-			m_Length = Math.Max(m_Length, curve[curve.length - 1].time);
+			get { return 0f; }
 		}
 	}
 
@@ -57,14 +29,14 @@ namespace UnityEngine
 		private float m_Time;
 		private float m_Speed = 1f;
 		private float m_Weight;
-		private WrapMode m_WrapMode;
+		internal WrapMode m_WrapMode;
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
 			m_Owner = owner;
 			m_Clip = clip;
 			m_Name = name;
-			m_WrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
+			m_WrapMode = owner.m_WrapMode;
 		}
 
 		// A stopped state of `owner` with the settings of `source`.
@@ -80,11 +52,6 @@ namespace UnityEngine
 		public string name
 		{
 			get { return m_Name; }
-		}
-
-		public AnimationClip clip
-		{
-			get { return m_Clip; }
 		}
 
 		public float length
@@ -136,12 +103,6 @@ namespace UnityEngine
 			set { m_Weight = value; }
 		}
 
-		public WrapMode wrapMode
-		{
-			get { return m_WrapMode; }
-			set { m_WrapMode = value; }
-		}
-
 		internal bool IsEnabledNow
 		{
 			get { return m_Enabled; }
@@ -169,7 +130,7 @@ namespace UnityEngine
 			m_Time = 0f;
 		}
 
-		// Plays on by `elapsed` seconds; Once/Default stop (and rewind) at the clip's end, the others play on.
+		// Plays on by `elapsed` seconds; Once stops (and rewinds) at the clip's end, Loop plays on.
 		internal void Step(float elapsed)
 		{
 			if (!m_Enabled)
@@ -177,8 +138,7 @@ namespace UnityEngine
 				return;
 			}
 			m_Time += elapsed * m_Speed;
-			WrapMode mode = m_WrapMode != WrapMode.Default ? m_WrapMode : WrapMode.Once;
-			if (mode == WrapMode.Once && elapsed > 0f && m_Speed != 0f)
+			if (m_WrapMode == WrapMode.Once && elapsed > 0f && m_Speed != 0f)
 			{
 				if ((m_Speed > 0f && m_Time >= length) || (m_Speed < 0f && m_Time <= 0f))
 				{
@@ -192,7 +152,7 @@ namespace UnityEngine
 	{
 		private List<AnimationState> m_States = new List<AnimationState>();
 		private AnimationClip m_Clip;
-		private WrapMode m_WrapMode = WrapMode.Default;
+		internal WrapMode m_WrapMode;
 		private float m_LastTime;
 
 		// The default clip, played by Play().
@@ -205,14 +165,13 @@ namespace UnityEngine
 		// Setting it sets every state's wrap mode too.
 		public WrapMode wrapMode
 		{
-			get { return m_WrapMode; }
 			set
 			{
 				Advance();
 				m_WrapMode = value;
 				foreach (AnimationState state in m_States)
 				{
-					state.wrapMode = value;
+					state.m_WrapMode = value;
 				}
 			}
 		}
@@ -323,12 +282,7 @@ namespace UnityEngine
 			Advance();
 			List<AnimationState> states = new List<AnimationState>(m_States);
 			states.RemoveAll(s => s.name == newName);
-			AnimationState state = new AnimationState(this, clip, newName);
-			if (m_WrapMode != WrapMode.Default)
-			{
-				state.wrapMode = m_WrapMode;
-			}
-			states.Add(state);
+			states.Add(new AnimationState(this, clip, newName));
 			m_States = states;
 		}
 

@@ -6,15 +6,15 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		private float m_FieldOfView = 60f;
-		private float m_NearClipPlane = 0.3f;
+		// The view's opening (degrees) and near plane.
+		private const float FieldOfView = 60f;
+		private const float NearClipPlane = 0.3f;
 		private float m_FarClipPlane = 1000f;
 		private float m_Aspect = -1f;
-		private float m_Depth;
 		// The viewport rectangle, in 0..1 of the target.
 		private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 
-		// The enabled cameras of active objects, lowest depth first.
+		// The enabled cameras of active objects.
 		public static Camera[] allCameras
 		{
 			get
@@ -28,24 +28,7 @@ namespace UnityEngine
 						cameras.Add(camera);
 					}
 				}
-				// A stable sort, so cameras of equal depth keep their order.
-				Camera[] sorted = cameras.ToArray();
-				int[] order = new int[sorted.Length];
-				for (int i = 0; i < order.Length; i++)
-				{
-					order[i] = i;
-				}
-				Array.Sort(order, (a, b) =>
-				{
-					int byDepth = sorted[a].m_Depth.CompareTo(sorted[b].m_Depth);
-					return byDepth != 0 ? byDepth : a.CompareTo(b);
-				});
-				Camera[] result = new Camera[sorted.Length];
-				for (int i = 0; i < order.Length; i++)
-				{
-					result[i] = sorted[order[i]];
-				}
-				return result;
+				return cameras.ToArray();
 			}
 		}
 
@@ -64,18 +47,6 @@ namespace UnityEngine
 				}
 				return cameras.Length > 0 ? cameras[0] : null;
 			}
-		}
-
-		public float fieldOfView
-		{
-			get { return m_FieldOfView; }
-			set { m_FieldOfView = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
 		}
 
 		public float farClipPlane
@@ -97,12 +68,6 @@ namespace UnityEngine
 				return h > 0f ? pixelWidth / h : 1f;
 			}
 			set { m_Aspect = value; }
-		}
-
-		public float depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
 		}
 
 		public RenderTexture targetTexture { get; set; }
@@ -157,7 +122,7 @@ namespace UnityEngine
 		// A ray from the near plane through the viewport point (its z is not used).
 		public Ray ViewportPointToRay(Vector3 position)
 		{
-			Vector3 start = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
+			Vector3 start = ViewportToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
 			Vector3 direction = start - transform.position;
 			if (direction.sqrMagnitude == 0f)
 			{
@@ -175,7 +140,7 @@ namespace UnityEngine
 		// Half the height of the view at the given distance in front of the camera.
 		private float HalfHeightAt(float distance)
 		{
-			return (float)Math.Tan(m_FieldOfView * 0.5f * Math.PI / 180.0) * distance;
+			return (float)Math.Tan(FieldOfView * 0.5f * Math.PI / 180.0) * distance;
 		}
 
 		private Vector3 ViewportToScreen(Vector3 viewport)

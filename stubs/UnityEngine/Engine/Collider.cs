@@ -148,14 +148,7 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		private Vector3 m_Center = Vector3.zero;
 		private float m_Radius = 0.5f;
-
-		public Vector3 center
-		{
-			get { return m_Center; }
-			set { m_Center = value; }
-		}
 
 		public float radius
 		{
@@ -168,7 +161,7 @@ namespace UnityEngine
 			get
 			{
 				float r = WorldRadius();
-				return new Bounds(WorldCenter(), new Vector3(2f * r, 2f * r, 2f * r));
+				return new Bounds(transform.position, new Vector3(2f * r, 2f * r, 2f * r));
 			}
 		}
 
@@ -176,7 +169,7 @@ namespace UnityEngine
 		{
 			distance = 0f;
 			normal = Vector3.zero;
-			Vector3 c = WorldCenter();
+			Vector3 c = transform.position;
 			float r = WorldRadius();
 			Vector3 oc = ray.origin - c;
 			float b = Vector3.Dot(oc, ray.direction);
@@ -198,11 +191,6 @@ namespace UnityEngine
 			distance = t;
 			normal = (ray.GetPoint(t) - c).normalized;
 			return true;
-		}
-
-		private Vector3 WorldCenter()
-		{
-			return transform.localToWorldMatrix.MultiplyPoint3x4(m_Center);
 		}
 
 		// The radius grows with the largest scale of the object, as the engine does.

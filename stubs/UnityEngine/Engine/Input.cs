@@ -22,53 +22,15 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Alpha0 = 48,
-		Alpha1 = 49,
-		Alpha2 = 50,
-		Alpha3 = 51,
-		Alpha4 = 52,
-		Alpha5 = 53,
-		Alpha6 = 54,
-		Alpha7 = 55,
-		Alpha8 = 56,
-		Alpha9 = 57,
-		A = 97,
-		B = 98,
-		C = 99,
-		D = 100,
-		E = 101,
-		F = 102,
-		G = 103,
-		H = 104,
-		I = 105,
-		J = 106,
-		K = 107,
-		L = 108,
-		M = 109,
-		N = 110,
-		O = 111,
-		P = 112,
-		Q = 113,
-		R = 114,
-		S = 115,
-		T = 116,
-		U = 117,
-		V = 118,
-		W = 119,
-		X = 120,
-		Y = 121,
-		Z = 122,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Menu = 319
+		Escape,
+		A,
+		D,
+		S,
+		W,
+		UpArrow,
+		DownArrow,
+		RightArrow,
+		LeftArrow
 	}
 
 	public static class Input
@@ -78,7 +40,6 @@ namespace UnityEngine
 		// What the game sees during the current frame.
 		private static Vector3 s_MousePosition;
 		private static readonly bool[] s_MouseHeld = new bool[MouseButtons];
-		private static readonly bool[] s_MouseDown = new bool[MouseButtons];
 		private static Touch[] s_Touches = new Touch[0];
 		private static HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
@@ -86,7 +47,6 @@ namespace UnityEngine
 		// What the host has fed in since, for the next frame.
 		private static Vector3 s_PendingMousePosition;
 		private static readonly bool[] s_PendingMouseHeld = new bool[MouseButtons];
-		private static readonly bool[] s_PendingMouseDown = new bool[MouseButtons];
 		private static Touch[] s_PendingTouches;
 		private static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
 
@@ -103,11 +63,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button)
 		{
 			return button >= 0 && button < MouseButtons && s_MouseHeld[button];
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button >= 0 && button < MouseButtons && s_MouseDown[button];
 		}
 
 		public static int touchCount
@@ -166,10 +121,6 @@ namespace UnityEngine
 		public static void SetMouse(Vector2 position, bool buttonDown)
 		{
 			s_PendingMousePosition = new Vector3(position.x, position.y, 0f);
-			if (buttonDown && !s_PendingMouseHeld[0])
-			{
-				s_PendingMouseDown[0] = true;
-			}
 			s_PendingMouseHeld[0] = buttonDown;
 		}
 
@@ -191,9 +142,7 @@ namespace UnityEngine
 			s_MousePosition = s_PendingMousePosition;
 			for (int i = 0; i < MouseButtons; i++)
 			{
-				s_MouseDown[i] = s_PendingMouseDown[i];
 				s_MouseHeld[i] = s_PendingMouseHeld[i];
-				s_PendingMouseDown[i] = false;
 			}
 
 			s_KeysDown = s_PendingKeys;

@@ -153,12 +153,6 @@ namespace UnityEngine
 			name = string.Empty;
 		}
 
-		public Shader shader
-		{
-			get { return m_Shader; }
-			set { m_Shader = value; }
-		}
-
 		public Color color
 		{
 			get { return GetColor("_Color"); }

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// A caller marks a topology not yet known as -1, so no value is -1.
 	public enum MeshTopology
 	{
-		Triangles = 0,
-		Quads = 2,
-		Lines = 3,
-		LineStrip = 4,
-		Points = 5
+		Triangles
 	}
 
 	public sealed class Mesh : Object

@@ -22,15 +22,6 @@ namespace UnityEngine
 			get { return false; }
 		}
 
-		public Material sharedMaterial
-		{
-			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set
-			{
-				SetFirst(value, false);
-			}
-		}
-
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])m_Materials.Clone(); }
@@ -55,7 +46,17 @@ namespace UnityEngine
 			}
 			set
 			{
-				SetFirst(value, true);
+				Material[] materials = (Material[])m_Materials.Clone();
+				bool[] owned = (bool[])m_Owned.Clone();
+				if (materials.Length == 0)
+				{
+					materials = new Material[1];
+					owned = new bool[1];
+				}
+				materials[0] = value;
+				owned[0] = true;
+				m_Materials = materials;
+				m_Owned = owned;
 			}
 		}
 
@@ -98,21 +99,6 @@ namespace UnityEngine
 				materials[index] = copy;
 			}
 			owned[index] = true;
-			m_Materials = materials;
-			m_Owned = owned;
-		}
-
-		private void SetFirst(Material value, bool own)
-		{
-			Material[] materials = (Material[])m_Materials.Clone();
-			bool[] owned = (bool[])m_Owned.Clone();
-			if (materials.Length == 0)
-			{
-				materials = new Material[1];
-				owned = new bool[1];
-			}
-			materials[0] = value;
-			owned[0] = own;
 			m_Materials = materials;
 			m_Owned = owned;
 		}

@@ -5,18 +5,13 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		LandscapeLeft,
+		AutoRotation
 	}
 
 	public sealed class SleepTimeout
 	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
+		public const int NeverSleep = 1;
 	}
 
 	public static class Screen
@@ -55,6 +50,7 @@ namespace UnityEngine
 
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		// 0 until set: the system's setting.
+		public static int sleepTimeout { get; set; }
 	}
 }

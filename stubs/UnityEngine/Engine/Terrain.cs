@@ -3,11 +3,6 @@ namespace UnityEngine
 {
 	public sealed class TerrainData : Object
 	{
-		public TerrainData()
-		{
-			name = string.Empty;
-		}
-
 		// Width (x), height (y) and length (z) of the terrain in world units.
 		public Vector3 size { get; set; }
 	}

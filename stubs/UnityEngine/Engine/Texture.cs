@@ -203,11 +203,5 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		// `depth` is the depth buffer's bit count; nothing is rendered into it here.
-		public RenderTexture(int width, int height, int depth)
-		{
-			m_Width = width;
-			m_Height = height;
-		}
 	}
 }

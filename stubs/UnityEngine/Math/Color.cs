@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Color: an RGBA colour of floats in [0, 1] with the named colours.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -54,10 +53,5 @@ namespace UnityEngine
 		public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
 		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Rect: an axis-aligned 2D rectangle given by position and size.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -33,11 +32,6 @@ namespace UnityEngine
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 		}
 	}
 }
