@@ -5,24 +5,24 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		private readonly string m_ClassName;
+		private readonly string _className;
 
 		// Stands for an instance of the named Java class; nothing is created on this side.
 		public AndroidJavaObject(string className, params object[] args)
 		{
-			m_ClassName = className;
+			_className = className;
 		}
 
 		public void Call(string methodName, params object[] args)
 		{
 			object result;
-			BillingPluginStandIn.TryCall(m_ClassName, methodName, args, out result);
+			BillingPluginStandIn.TryCall(_className, methodName, args, out result);
 		}
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
 			object result;
-			if (BillingPluginStandIn.TryCall(m_ClassName, methodName, args, out result) && result is ReturnType)
+			if (BillingPluginStandIn.TryCall(_className, methodName, args, out result) && result is ReturnType)
 			{
 				return (ReturnType)result;
 			}
@@ -32,14 +32,14 @@ namespace UnityEngine
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
 			object result;
-			if (BillingPluginStandIn.TryCallStatic(m_ClassName, methodName, args, out result) && result is ReturnType)
+			if (BillingPluginStandIn.TryCallStatic(_className, methodName, args, out result) && result is ReturnType)
 			{
 				return (ReturnType)result;
 			}
 			// A plugin class gives its plugin object, whose calls return their empty values.
 			if (methodName == "instance" && typeof(ReturnType) == typeof(AndroidJavaObject))
 			{
-				return (ReturnType)(object)new AndroidJavaObject(m_ClassName);
+				return (ReturnType)(object)new AndroidJavaObject(_className);
 			}
 			return default(ReturnType);
 		}

@@ -95,7 +95,7 @@ public static class NGUITools
 		{
 			UIPanel panel = FindInParents<UIPanel>(widgets[i].gameObject);
 			if (panel != null) panel.AddWidget(widgets[i]);
-			else if (widgets[i].m_HoldingPanel != null) widgets[i].m_HoldingPanel.RemoveWidget(widgets[i]);
+			else if (widgets[i]._holdingPanel != null) widgets[i]._holdingPanel.RemoveWidget(widgets[i]);
 		}
 	}
 

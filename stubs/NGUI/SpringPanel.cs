@@ -18,11 +18,11 @@ public class SpringPanel : MonoBehaviour
 	/// </summary>
 	public OnFinished onFinished;
 
-	UIPanel m_MovedPanel;
+	UIPanel _movedPanel;
 
 	void Update()
 	{
-		if (m_MovedPanel == null) m_MovedPanel = GetComponent<UIPanel>();
+		if (_movedPanel == null) _movedPanel = GetComponent<UIPanel>();
 
 		Transform t = transform;
 		Vector3 before = t.localPosition;
@@ -39,13 +39,13 @@ public class SpringPanel : MonoBehaviour
 		if (arrived) after = target;
 
 		t.localPosition = after;
-		if (m_MovedPanel != null)
+		if (_movedPanel != null)
 		{
 			Vector3 scale = t.localScale;
-			Vector4 clip = m_MovedPanel.clipRange;
+			Vector4 clip = _movedPanel.clipRange;
 			float ox = (scale.x != 0f) ? (after.x - before.x) / scale.x : 0f;
 			float oy = (scale.y != 0f) ? (after.y - before.y) / scale.y : 0f;
-			m_MovedPanel.clipRange = new Vector4(clip.x - ox, clip.y - oy, clip.z, clip.w);
+			_movedPanel.clipRange = new Vector4(clip.x - ox, clip.y - oy, clip.z, clip.w);
 		}
 
 		if (arrived)

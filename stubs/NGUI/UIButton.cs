@@ -7,8 +7,8 @@ public class UIButton : MonoBehaviour
 	public Color pressed = new Color(0.7f, 0.7f, 0.7f, 1f);
 	public Color disabledColor = new Color(0.4f, 0.4f, 0.4f, 1f);
 
-	bool m_IdleColorTaken = false;
-	Color m_IdleColor = new Color(1f, 1f, 1f, 1f);
+	bool _idleColorTaken = false;
+	Color _idleColor = new Color(1f, 1f, 1f, 1f);
 
 	/// <summary>
 	/// Colour of the widget when the button is idle (taken from the widget the first time it is needed).
@@ -18,12 +18,12 @@ public class UIButton : MonoBehaviour
 		get
 		{
 			TakeIdleColor();
-			return m_IdleColor;
+			return _idleColor;
 		}
 		set
 		{
 			TakeIdleColor();
-			m_IdleColor = value;
+			_idleColor = value;
 		}
 	}
 
@@ -52,14 +52,14 @@ public class UIButton : MonoBehaviour
 	public void UpdateColor(bool shouldBeEnabled, bool immediate)
 	{
 		TakeIdleColor();
-		Tint(shouldBeEnabled ? m_IdleColor : disabledColor);
+		Tint(shouldBeEnabled ? _idleColor : disabledColor);
 	}
 
 	public virtual void OnHover(bool isOver)
 	{
 		if (!enabled || !isEnabled) return;
 		TakeIdleColor();
-		Tint(isOver ? hover : m_IdleColor);
+		Tint(isOver ? hover : _idleColor);
 	}
 
 	public virtual void OnPress(bool isPressed)
@@ -67,15 +67,15 @@ public class UIButton : MonoBehaviour
 		if (!enabled || !isEnabled) return;
 		TakeIdleColor();
 		if (isPressed) Tint(pressed);
-		else Tint(UICamera.hoveredObject == gameObject ? hover : m_IdleColor);
+		else Tint(UICamera.hoveredObject == gameObject ? hover : _idleColor);
 	}
 
 	void TakeIdleColor()
 	{
-		if (m_IdleColorTaken) return;
-		m_IdleColorTaken = true;
+		if (_idleColorTaken) return;
+		_idleColorTaken = true;
 		UIWidget widget = GetComponent<UIWidget>();
-		if (widget != null) m_IdleColor = widget.color;
+		if (widget != null) _idleColor = widget.color;
 	}
 
 	void Tint(Color c)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	static List<UICamera> s_UiCameras = new List<UICamera>();
+	static List<UICamera> _uiCameras = new List<UICamera>();
 
 	/// <summary>
 	/// Object under the touch or pointer, null when none.
@@ -18,9 +18,9 @@ public class UICamera : MonoBehaviour
 	{
 		get
 		{
-			for (int i = 0; i < s_UiCameras.Count; ++i)
+			for (int i = 0; i < _uiCameras.Count; ++i)
 			{
-				if (s_UiCameras[i] != null) return s_UiCameras[i].GetComponent<Camera>();
+				if (_uiCameras[i] != null) return _uiCameras[i].GetComponent<Camera>();
 			}
 			return null;
 		}
@@ -28,12 +28,12 @@ public class UICamera : MonoBehaviour
 
 	void OnEnable()
 	{
-		if (!s_UiCameras.Contains(this)) s_UiCameras.Add(this);
+		if (!_uiCameras.Contains(this)) _uiCameras.Add(this);
 	}
 
 	void OnDisable()
 	{
-		s_UiCameras.Remove(this);
+		_uiCameras.Remove(this);
 	}
 
 	/// <summary>

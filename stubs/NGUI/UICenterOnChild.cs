@@ -11,14 +11,14 @@ public class UICenterOnChild : MonoBehaviour
 	/// </summary>
 	public SpringPanel.OnFinished onFinished;
 
-	GameObject mCenteredObject;
+	GameObject _centeredObject;
 
 	/// <summary>
 	/// The child centred last.
 	/// </summary>
 	public GameObject centeredObject
 	{
-		get { return mCenteredObject; }
+		get { return _centeredObject; }
 	}
 
 	void OnEnable()
@@ -54,7 +54,7 @@ public class UICenterOnChild : MonoBehaviour
 		}
 		if (closest == null) return;
 
-		mCenteredObject = closest.gameObject;
+		_centeredObject = closest.gameObject;
 		Vector3 scale = panelTrans.localScale;
 		Vector3 pos = panelTrans.localPosition;
 		Vector3 target = new Vector3(

@@ -6,7 +6,7 @@ public class UIDraggablePanel : MonoBehaviour
 	// Pull of the spring that moves the content back when it is not placed at once.
 	const float SpringStrength = 15f;
 
-	UIPanel m_ClipPanel;
+	UIPanel _clipPanel;
 
 	/// <summary>
 	/// The panel on this object.
@@ -15,8 +15,8 @@ public class UIDraggablePanel : MonoBehaviour
 	{
 		get
 		{
-			if (m_ClipPanel == null) m_ClipPanel = GetComponent<UIPanel>();
-			return m_ClipPanel;
+			if (_clipPanel == null) _clipPanel = GetComponent<UIPanel>();
+			return _clipPanel;
 		}
 	}
 

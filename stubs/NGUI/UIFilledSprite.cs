@@ -3,11 +3,11 @@ using UnityEngine;
 
 public class UIFilledSprite : UISprite
 {
-	float mFillAmount = 1f;
+	float _fillAmount = 1f;
 
 	public float fillAmount
 	{
-		get { return mFillAmount; }
-		set { mFillAmount = (value < 0f) ? 0f : (value > 1f ? 1f : value); }
+		get { return _fillAmount; }
+		set { _fillAmount = (value < 0f) ? 0f : (value > 1f ? 1f : value); }
 	}
 }

@@ -3,25 +3,25 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-	UIFont mFont;
-	string mText = "";
-	int mLineWidth = 0;
+	UIFont _font;
+	string _text = "";
+	int _lineWidth = 0;
 
 	public UIFont font
 	{
-		get { return mFont; }
-		set { mFont = value; }
+		get { return _font; }
+		set { _font = value; }
 	}
 
 	public string text
 	{
-		get { return mText; }
-		set { mText = (value != null) ? value : ""; }
+		get { return _text; }
+		set { _text = (value != null) ? value : ""; }
 	}
 
 	public int lineWidth
 	{
-		get { return mLineWidth; }
-		set { mLineWidth = value; }
+		get { return _lineWidth; }
+		set { _lineWidth = value; }
 	}
 }

@@ -5,29 +5,29 @@ using UnityEngine;
 public class UIPanel : MonoBehaviour
 {
 	// Clip rectangle in the panel's local space: x, y = centre, z, w = width, height.
-	Vector4 mClipRange = new Vector4(0f, 0f, 0f, 0f);
-	float mAlpha = 1f;
-	Transform m_OwnTransform;
-	List<UIWidget> mWidgets = new List<UIWidget>();
+	Vector4 _clipRange = new Vector4(0f, 0f, 0f, 0f);
+	float _alpha = 1f;
+	Transform _ownTransform;
+	List<UIWidget> _widgets = new List<UIWidget>();
 
 	public Vector4 clipRange
 	{
-		get { return mClipRange; }
-		set { mClipRange = value; }
+		get { return _clipRange; }
+		set { _clipRange = value; }
 	}
 
 	public float alpha
 	{
-		get { return mAlpha; }
-		set { mAlpha = (value < 0f) ? 0f : (value > 1f ? 1f : value); }
+		get { return _alpha; }
+		set { _alpha = (value < 0f) ? 0f : (value > 1f ? 1f : value); }
 	}
 
 	public Transform cachedTransform
 	{
 		get
 		{
-			if (m_OwnTransform == null) m_OwnTransform = transform;
-			return m_OwnTransform;
+			if (_ownTransform == null) _ownTransform = transform;
+			return _ownTransform;
 		}
 	}
 
@@ -37,14 +37,14 @@ public class UIPanel : MonoBehaviour
 	public void AddWidget(UIWidget w)
 	{
 		if (w == null) return;
-		if (w.m_HoldingPanel != null && w.m_HoldingPanel != this) w.m_HoldingPanel.RemoveWidget(w);
-		if (!mWidgets.Contains(w)) mWidgets.Add(w);
-		w.m_HoldingPanel = this;
+		if (w._holdingPanel != null && w._holdingPanel != this) w._holdingPanel.RemoveWidget(w);
+		if (!_widgets.Contains(w)) _widgets.Add(w);
+		w._holdingPanel = this;
 	}
 
 	internal void RemoveWidget(UIWidget w)
 	{
-		mWidgets.Remove(w);
-		if (w.m_HoldingPanel == this) w.m_HoldingPanel = null;
+		_widgets.Remove(w);
+		if (w._holdingPanel == this) w._holdingPanel = null;
 	}
 }

@@ -14,18 +14,18 @@ public class UISlider : MonoBehaviour
 	/// </summary>
 	public int numberOfSteps = 0;
 
-	float mRawValue = 1f;
+	float _rawValue = 1f;
 
 	/// <summary>
 	/// The value, clamped to 0..1 and snapped to numberOfSteps; setting it to a new value notifies the event receiver.
 	/// </summary>
 	public float sliderValue
 	{
-		get { return Snap(mRawValue); }
+		get { return Snap(_rawValue); }
 		set
 		{
 			float before = sliderValue;
-			mRawValue = (value < 0f) ? 0f : (value > 1f ? 1f : value);
+			_rawValue = (value < 0f) ? 0f : (value > 1f ? 1f : value);
 			float after = sliderValue;
 			if (after != before && eventReceiver != null && !string.IsNullOrEmpty(functionName))
 				eventReceiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);

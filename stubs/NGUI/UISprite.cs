@@ -3,18 +3,18 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-	UIAtlas mAtlas;
-	string mSpriteName = "";
+	UIAtlas _atlas;
+	string _spriteName = "";
 
 	public UIAtlas atlas
 	{
-		get { return mAtlas; }
-		set { mAtlas = value; }
+		get { return _atlas; }
+		set { _atlas = value; }
 	}
 
 	public string spriteName
 	{
-		get { return mSpriteName; }
-		set { mSpriteName = value; }
+		get { return _spriteName; }
+		set { _spriteName = value; }
 	}
 }

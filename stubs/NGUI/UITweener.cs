@@ -32,47 +32,47 @@ public abstract class UITweener : MonoBehaviour
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
-	float mFactor = 0f;
-	bool mForward = true;
-	bool mStarted = false;
-	float mDelayLeft = 0f;
-	int mPlays = 0;
+	float _factor = 0f;
+	bool _forward = true;
+	bool _started = false;
+	float _delayLeft = 0f;
+	int _plays = 0;
 
 	void Update()
 	{
 		float delta = Time.deltaTime;
 
-		if (!mStarted)
+		if (!_started)
 		{
-			mStarted = true;
-			mDelayLeft = delay;
+			_started = true;
+			_delayLeft = delay;
 		}
-		if (mDelayLeft > 0f)
+		if (_delayLeft > 0f)
 		{
-			mDelayLeft -= delta;
-			if (mDelayLeft > 0f) return;
-			delta = -mDelayLeft;
-			mDelayLeft = 0f;
+			_delayLeft -= delta;
+			if (_delayLeft > 0f) return;
+			delta = -_delayLeft;
+			_delayLeft = 0f;
 		}
 
-		if (duration > 0f) mFactor += (mForward ? delta : -delta) / duration;
-		else mFactor = mForward ? 1f : 0f;
+		if (duration > 0f) _factor += (_forward ? delta : -delta) / duration;
+		else _factor = _forward ? 1f : 0f;
 
-		if ((mForward && mFactor >= 1f) || (!mForward && mFactor <= 0f))
+		if ((_forward && _factor >= 1f) || (!_forward && _factor <= 0f))
 		{
-			mFactor = mForward ? 1f : 0f;
-			Sample(mFactor, true);
+			_factor = _forward ? 1f : 0f;
+			Sample(_factor, true);
 
 			// A receiver may play or reset the tween again; then it stays enabled.
-			int plays = mPlays;
+			int plays = _plays;
 			if (onFinished != null) onFinished(this);
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-			if (plays == mPlays) enabled = false;
+			if (plays == _plays) enabled = false;
 		}
 		else
 		{
-			Sample(mFactor, false);
+			Sample(_factor, false);
 		}
 	}
 
@@ -81,8 +81,8 @@ public abstract class UITweener : MonoBehaviour
 	/// </summary>
 	public void Play(bool forward)
 	{
-		mForward = forward;
-		++mPlays;
+		_forward = forward;
+		++_plays;
 		enabled = true;
 	}
 
@@ -92,10 +92,10 @@ public abstract class UITweener : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
-		mStarted = false;
-		mFactor = mForward ? 0f : 1f;
-		++mPlays;
-		Sample(mFactor, false);
+		_started = false;
+		_factor = _forward ? 0f : 1f;
+		++_plays;
+		Sample(_factor, false);
 	}
 
 	void Sample(float factor, bool isFinished)

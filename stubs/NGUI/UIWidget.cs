@@ -16,44 +16,44 @@ public abstract class UIWidget : MonoBehaviour
 		BottomRight,
 	}
 
-	Color mColor = new Color(1f, 1f, 1f, 1f);
-	Pivot mPivot = Pivot.Center;
-	int mDepth = 0;
-	Transform m_OwnTransform;
+	Color _color = new Color(1f, 1f, 1f, 1f);
+	Pivot _pivot = Pivot.Center;
+	int _depth = 0;
+	Transform _ownTransform;
 
 	// The panel this widget was added to (UIPanel.AddWidget, NGUITools.MarkParentAsChanged).
-	internal UIPanel m_HoldingPanel;
+	internal UIPanel _holdingPanel;
 
 	public Color color
 	{
-		get { return mColor; }
-		set { mColor = value; }
+		get { return _color; }
+		set { _color = value; }
 	}
 
 	public float alpha
 	{
-		get { return mColor.a; }
-		set { Color c = mColor; c.a = value; mColor = c; }
+		get { return _color.a; }
+		set { Color c = _color; c.a = value; _color = c; }
 	}
 
 	public int depth
 	{
-		get { return mDepth; }
-		set { mDepth = value; }
+		get { return _depth; }
+		set { _depth = value; }
 	}
 
 	public Pivot pivot
 	{
-		get { return mPivot; }
-		set { mPivot = value; }
+		get { return _pivot; }
+		set { _pivot = value; }
 	}
 
 	public Transform cachedTransform
 	{
 		get
 		{
-			if (m_OwnTransform == null) m_OwnTransform = transform;
-			return m_OwnTransform;
+			if (_ownTransform == null) _ownTransform = transform;
+			return _ownTransform;
 		}
 	}
 
@@ -74,7 +74,7 @@ public abstract class UIWidget : MonoBehaviour
 	{
 		float x = 0f;
 		float y = 0f;
-		switch (mPivot)
+		switch (_pivot)
 		{
 			case Pivot.TopLeft: x = 0f; y = -1f; break;
 			case Pivot.Top: x = -0.5f; y = -1f; break;

@@ -37,22 +37,22 @@ namespace MiniJSON
 
 		private class Parser
 		{
-			private readonly string m_Text;
-			private int m_Pos;
+			private readonly string _text;
+			private int _pos;
 
 			public Parser(string text)
 			{
-				m_Text = text;
-				m_Pos = 0;
+				_text = text;
+				_pos = 0;
 			}
 
-			public bool AtEnd { get { return m_Pos >= m_Text.Length; } }
+			public bool AtEnd { get { return _pos >= _text.Length; } }
 
 			public void SkipWhite()
 			{
-				while (m_Pos < m_Text.Length && char.IsWhiteSpace(m_Text[m_Pos]))
+				while (_pos < _text.Length && char.IsWhiteSpace(_text[_pos]))
 				{
-					m_Pos++;
+					_pos++;
 				}
 			}
 
@@ -64,7 +64,7 @@ namespace MiniJSON
 				{
 					return false;
 				}
-				char c = m_Text[m_Pos];
+				char c = _text[_pos];
 				switch (c)
 				{
 					case '{':
@@ -96,11 +96,11 @@ namespace MiniJSON
 
 			private bool TryWord(string word)
 			{
-				if (string.CompareOrdinal(m_Text, m_Pos, word, 0, word.Length) != 0)
+				if (string.CompareOrdinal(_text, _pos, word, 0, word.Length) != 0)
 				{
 					return false;
 				}
-				m_Pos += word.Length;
+				_pos += word.Length;
 				return true;
 			}
 
@@ -108,17 +108,17 @@ namespace MiniJSON
 			{
 				Dictionary<string, object> dict = new Dictionary<string, object>();
 				value = dict;
-				m_Pos++;
+				_pos++;
 				SkipWhite();
-				if (!AtEnd && m_Text[m_Pos] == '}')
+				if (!AtEnd && _text[_pos] == '}')
 				{
-					m_Pos++;
+					_pos++;
 					return true;
 				}
 				while (true)
 				{
 					SkipWhite();
-					if (AtEnd || m_Text[m_Pos] != '"')
+					if (AtEnd || _text[_pos] != '"')
 					{
 						return false;
 					}
@@ -128,11 +128,11 @@ namespace MiniJSON
 						return false;
 					}
 					SkipWhite();
-					if (AtEnd || m_Text[m_Pos] != ':')
+					if (AtEnd || _text[_pos] != ':')
 					{
 						return false;
 					}
-					m_Pos++;
+					_pos++;
 					object item;
 					if (!TryParseValue(out item))
 					{
@@ -144,7 +144,7 @@ namespace MiniJSON
 					{
 						return false;
 					}
-					char c = m_Text[m_Pos++];
+					char c = _text[_pos++];
 					if (c == '}')
 					{
 						return true;
@@ -160,11 +160,11 @@ namespace MiniJSON
 			{
 				List<object> list = new List<object>();
 				value = list;
-				m_Pos++;
+				_pos++;
 				SkipWhite();
-				if (!AtEnd && m_Text[m_Pos] == ']')
+				if (!AtEnd && _text[_pos] == ']')
 				{
-					m_Pos++;
+					_pos++;
 					return true;
 				}
 				while (true)
@@ -180,7 +180,7 @@ namespace MiniJSON
 					{
 						return false;
 					}
-					char c = m_Text[m_Pos++];
+					char c = _text[_pos++];
 					if (c == ']')
 					{
 						return true;
@@ -196,10 +196,10 @@ namespace MiniJSON
 			{
 				value = null;
 				StringBuilder sb = new StringBuilder();
-				m_Pos++;
-				while (m_Pos < m_Text.Length)
+				_pos++;
+				while (_pos < _text.Length)
 				{
-					char c = m_Text[m_Pos++];
+					char c = _text[_pos++];
 					if (c == '"')
 					{
 						value = sb.ToString();
@@ -214,7 +214,7 @@ namespace MiniJSON
 					{
 						return false;
 					}
-					char e = m_Text[m_Pos++];
+					char e = _text[_pos++];
 					switch (e)
 					{
 						case '"': sb.Append('"'); break;
@@ -227,12 +227,12 @@ namespace MiniJSON
 						case 't': sb.Append('\t'); break;
 						case 'u':
 							int code;
-							if (m_Pos + 4 > m_Text.Length || !int.TryParse(m_Text.Substring(m_Pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
+							if (_pos + 4 > _text.Length || !int.TryParse(_text.Substring(_pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
 							{
 								return false;
 							}
 							sb.Append((char)code);
-							m_Pos += 4;
+							_pos += 4;
 							break;
 						default:
 							return false;
@@ -244,11 +244,11 @@ namespace MiniJSON
 			private bool TryParseNumber(out object value)
 			{
 				value = null;
-				int start = m_Pos;
+				int start = _pos;
 				bool isFloat = false;
-				while (m_Pos < m_Text.Length)
+				while (_pos < _text.Length)
 				{
-					char c = m_Text[m_Pos];
+					char c = _text[_pos];
 					if (c == '.' || c == 'e' || c == 'E')
 					{
 						isFloat = true;
@@ -257,9 +257,9 @@ namespace MiniJSON
 					{
 						break;
 					}
-					m_Pos++;
+					_pos++;
 				}
-				string number = m_Text.Substring(start, m_Pos - start);
+				string number = _text.Substring(start, _pos - start);
 				if (!isFloat)
 				{
 					long l;

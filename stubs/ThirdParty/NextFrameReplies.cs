@@ -12,7 +12,7 @@ namespace UnityEngine
 			public int postedInFrame;
 		}
 
-		private static readonly List<Pending> s_Pending = new List<Pending>();
+		private static readonly List<Pending> _pending = new List<Pending>();
 
 		// A reply posted during a frame, or between frames, runs in the next frame, after its update.
 		public static void Post(Action reply)
@@ -20,7 +20,7 @@ namespace UnityEngine
 			Pending p = new Pending();
 			p.reply = reply;
 			p.postedInFrame = Time.frameCount;
-			s_Pending.Add(p);
+			_pending.Add(p);
 			// Hooked once, however many replies wait.
 			EngineLoop.AfterUpdate -= OnAfterUpdate;
 			EngineLoop.AfterUpdate += OnAfterUpdate;
@@ -29,7 +29,7 @@ namespace UnityEngine
 		private static void OnAfterUpdate()
 		{
 			List<Pending> ready = new List<Pending>();
-			foreach (Pending p in s_Pending)
+			foreach (Pending p in _pending)
 			{
 				if (Time.frameCount > p.postedInFrame)
 				{
@@ -38,9 +38,9 @@ namespace UnityEngine
 			}
 			foreach (Pending p in ready)
 			{
-				s_Pending.Remove(p);
+				_pending.Remove(p);
 			}
-			if (s_Pending.Count == 0)
+			if (_pending.Count == 0)
 			{
 				EngineLoop.AfterUpdate -= OnAfterUpdate;
 			}

@@ -14,13 +14,13 @@ public abstract class BaseSpline
 		Repeat
 	}
 
-	private SplineWrapMode m_WrapMode = SplineWrapMode.Once;
+	private SplineWrapMode _wrapMode = SplineWrapMode.Once;
 
 	// How an offset beyond either end is brought back onto the spline.
 	public SplineWrapMode WrapMode
 	{
-		get { return m_WrapMode; }
-		set { m_WrapMode = value; }
+		get { return _wrapMode; }
+		set { _wrapMode = value; }
 	}
 
 	// Length of the curve, in the units of its points.
@@ -49,7 +49,7 @@ public abstract class BaseSpline
 		{
 			return 0f;
 		}
-		switch (m_WrapMode)
+		switch (_wrapMode)
 		{
 			case SplineWrapMode.Loop:
 			case SplineWrapMode.Repeat:
@@ -73,48 +73,48 @@ public abstract class BaseSpline
 
 	public class SplineIterator
 	{
-		private readonly BaseSpline m_Spline;
-		private readonly bool m_Reverse;
-		private float m_Offset;
-		private Transform m_Transform;
+		private readonly BaseSpline _spline;
+		private readonly bool _reverse;
+		private float _offset;
+		private Transform _transform;
 
 		internal SplineIterator(BaseSpline spline, bool reverse)
 		{
-			m_Spline = spline;
-			m_Reverse = reverse;
-			m_Offset = 0f;
+			_spline = spline;
+			_reverse = reverse;
+			_offset = 0f;
 		}
 
 		// Back to the iterator's first point (the start, or the end for a reverse iterator).
 		public void Reset()
 		{
-			m_Offset = 0f;
+			_offset = 0f;
 		}
 
 		// Distance walked from the iterator's first point; the spline's wrap mode applies beyond its length.
 		public void SetOffset(float distance)
 		{
-			m_Offset = distance;
+			_offset = distance;
 		}
 
 		// Positions and tangents are then given in that transform's space (its local-to-world matrix applied).
 		public void SetTransform(Transform transform)
 		{
-			m_Transform = transform;
+			_transform = transform;
 		}
 
 		private float SplineDistance()
 		{
-			float d = m_Spline.WrapDistance(m_Offset);
-			return m_Reverse ? m_Spline.Length - d : d;
+			float d = _spline.WrapDistance(_offset);
+			return _reverse ? _spline.Length - d : d;
 		}
 
 		public Vector3 GetPosition()
 		{
-			Vector3 p = m_Spline.PositionAtDistance(SplineDistance());
-			if (m_Transform != null)
+			Vector3 p = _spline.PositionAtDistance(SplineDistance());
+			if (_transform != null)
 			{
-				p = m_Transform.localToWorldMatrix.MultiplyPoint3x4(p);
+				p = _transform.localToWorldMatrix.MultiplyPoint3x4(p);
 			}
 			return p;
 		}
@@ -122,14 +122,14 @@ public abstract class BaseSpline
 		// Unit direction of travel of this iterator.
 		public Vector3 GetTangent()
 		{
-			Vector3 t = m_Spline.TangentAtDistance(SplineDistance());
-			if (m_Reverse)
+			Vector3 t = _spline.TangentAtDistance(SplineDistance());
+			if (_reverse)
 			{
 				t = -t;
 			}
-			if (m_Transform != null)
+			if (_transform != null)
 			{
-				t = m_Transform.localToWorldMatrix.MultiplyVector(t).normalized;
+				t = _transform.localToWorldMatrix.MultiplyVector(t).normalized;
 			}
 			return t;
 		}
@@ -141,11 +141,11 @@ public class UniSpline : BaseSpline
 {
 	private const int SamplesPerSegment = 32;
 
-	private List<Vector3> m_Points = new List<Vector3>();
-	private bool m_Built = false;
+	private List<Vector3> _points = new List<Vector3>();
+	private bool _built = false;
 	// Arc-length table: curve parameter (segment index + local t) and distance from the start at each sample.
-	private float[] m_SampleParams = new float[0];
-	private float[] m_SampleDistances = new float[0];
+	private float[] _sampleParams = new float[0];
+	private float[] _sampleDistances = new float[0];
 
 	// Set while the owner draws the spline's gizmos; nothing here depends on it.
 	public bool DrawingGizmo { get; set; }
@@ -156,24 +156,24 @@ public class UniSpline : BaseSpline
 
 	public void AppendPoint(Vector3 point)
 	{
-		m_Points.Add(point);
-		m_Built = false;
+		_points.Add(point);
+		_built = false;
 	}
 
 	// Measures the curve through the points so that it can be walked by distance.
 	public void Build()
 	{
-		int segments = m_Points.Count - 1;
+		int segments = _points.Count - 1;
 		if (segments < 1)
 		{
-			m_SampleParams = new float[] { 0f };
-			m_SampleDistances = new float[] { 0f };
-			m_Built = true;
+			_sampleParams = new float[] { 0f };
+			_sampleDistances = new float[] { 0f };
+			_built = true;
 			return;
 		}
 		int count = segments * SamplesPerSegment + 1;
-		m_SampleParams = new float[count];
-		m_SampleDistances = new float[count];
+		_sampleParams = new float[count];
+		_sampleDistances = new float[count];
 		Vector3 previous = Evaluate(0f);
 		float total = 0f;
 		for (int i = 1; i < count; i++)
@@ -181,16 +181,16 @@ public class UniSpline : BaseSpline
 			float u = (float)i / SamplesPerSegment;
 			Vector3 p = Evaluate(u);
 			total += (p - previous).magnitude;
-			m_SampleParams[i] = u;
-			m_SampleDistances[i] = total;
+			_sampleParams[i] = u;
+			_sampleDistances[i] = total;
 			previous = p;
 		}
-		m_Built = true;
+		_built = true;
 	}
 
 	private void EnsureBuilt()
 	{
-		if (!m_Built)
+		if (!_built)
 		{
 			Build();
 		}
@@ -201,13 +201,13 @@ public class UniSpline : BaseSpline
 		get
 		{
 			EnsureBuilt();
-			return m_SampleDistances[m_SampleDistances.Length - 1];
+			return _sampleDistances[_sampleDistances.Length - 1];
 		}
 	}
 
 	internal override Vector3 PositionAtDistance(float distance)
 	{
-		if (m_Points.Count == 0)
+		if (_points.Count == 0)
 		{
 			return Vector3.zero;
 		}
@@ -216,7 +216,7 @@ public class UniSpline : BaseSpline
 
 	internal override Vector3 TangentAtDistance(float distance)
 	{
-		if (m_Points.Count < 2)
+		if (_points.Count < 2)
 		{
 			return Vector3.zero;
 		}
@@ -226,20 +226,20 @@ public class UniSpline : BaseSpline
 	private float ParamAtDistance(float distance)
 	{
 		EnsureBuilt();
-		int last = m_SampleDistances.Length - 1;
+		int last = _sampleDistances.Length - 1;
 		if (last == 0 || distance <= 0f)
 		{
 			return 0f;
 		}
-		if (distance >= m_SampleDistances[last])
+		if (distance >= _sampleDistances[last])
 		{
-			return m_SampleParams[last];
+			return _sampleParams[last];
 		}
 		int lo = 0, hi = last;
 		while (hi - lo > 1)
 		{
 			int mid = (lo + hi) / 2;
-			if (m_SampleDistances[mid] <= distance)
+			if (_sampleDistances[mid] <= distance)
 			{
 				lo = mid;
 			}
@@ -248,23 +248,23 @@ public class UniSpline : BaseSpline
 				hi = mid;
 			}
 		}
-		float span = m_SampleDistances[hi] - m_SampleDistances[lo];
-		float f = span > 0f ? (distance - m_SampleDistances[lo]) / span : 0f;
-		return m_SampleParams[lo] + (m_SampleParams[hi] - m_SampleParams[lo]) * f;
+		float span = _sampleDistances[hi] - _sampleDistances[lo];
+		float f = span > 0f ? (distance - _sampleDistances[lo]) / span : 0f;
+		return _sampleParams[lo] + (_sampleParams[hi] - _sampleParams[lo]) * f;
 	}
 
 	// The four control points of segment i (from point i to point i + 1); past the ends, the end segment is mirrored.
 	private void ControlPoints(int i, out Vector3 p0, out Vector3 p1, out Vector3 p2, out Vector3 p3)
 	{
-		p1 = m_Points[i];
-		p2 = m_Points[i + 1];
-		p0 = i > 0 ? m_Points[i - 1] : 2f * p1 - p2;
-		p3 = i + 2 < m_Points.Count ? m_Points[i + 2] : 2f * p2 - p1;
+		p1 = _points[i];
+		p2 = _points[i + 1];
+		p0 = i > 0 ? _points[i - 1] : 2f * p1 - p2;
+		p3 = i + 2 < _points.Count ? _points[i + 2] : 2f * p2 - p1;
 	}
 
 	private void Segment(float u, out int i, out float t)
 	{
-		int segments = m_Points.Count - 1;
+		int segments = _points.Count - 1;
 		i = Math.Min((int)Math.Floor(u), segments - 1);
 		if (i < 0)
 		{
@@ -276,9 +276,9 @@ public class UniSpline : BaseSpline
 	// Uniform Catmull-Rom: passes through every point.
 	private Vector3 Evaluate(float u)
 	{
-		if (m_Points.Count == 1)
+		if (_points.Count == 1)
 		{
-			return m_Points[0];
+			return _points[0];
 		}
 		int i;
 		float t;
@@ -304,10 +304,10 @@ public class UniSpline : BaseSpline
 // The component that carries a path's spline.
 public class UniSplineComponent : MonoBehaviour
 {
-	private UniSpline m_Spline = new UniSpline();
+	private UniSpline _spline = new UniSpline();
 
 	public UniSpline Spline
 	{
-		get { return m_Spline; }
+		get { return _spline; }
 	}
 }

@@ -31,13 +31,13 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static string s_CreatedDataPath;
-		static bool s_LanguageSet;
-		static SystemLanguage s_Language;
-		static string s_LoadedLevelName = "";
+		static string _createdDataPath;
+		static bool _languageSet;
+		static SystemLanguage _language;
+		static string _loadedLevelName = "";
 		// A level asked for during the frame, loaded at its end.
-		internal static string s_PendingLevel;
-		internal static readonly List<AsyncOperation> s_PendingLevelOperations = new List<AsyncOperation>();
+		internal static string _pendingLevel;
+		internal static readonly List<AsyncOperation> _pendingLevelOperations = new List<AsyncOperation>();
 
 		// The folder for the game's saved files: VALBEZO_DATA when set, else a folder in the user's local application data. Created when missing.
 		public static string persistentDataPath
@@ -55,10 +55,10 @@ namespace UnityEngine
 					path = Path.Combine(local, "Valbezo");
 				}
 				path = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-				if (path != s_CreatedDataPath)
+				if (path != _createdDataPath)
 				{
 					Directory.CreateDirectory(path);
-					s_CreatedDataPath = path;
+					_createdDataPath = path;
 				}
 				return path;
 			}
@@ -98,9 +98,9 @@ namespace UnityEngine
 			get
 			{
 				SystemLanguage fromCulture;
-				if (s_LanguageSet)
+				if (_languageSet)
 				{
-					return s_Language;
+					return _language;
 				}
 				CultureInfo culture = CultureInfo.CurrentUICulture;
 				string language = (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
@@ -108,8 +108,8 @@ namespace UnityEngine
 			}
 			set
 			{
-				s_Language = value;
-				s_LanguageSet = true;
+				_language = value;
+				_languageSet = true;
 			}
 		}
 
@@ -118,35 +118,35 @@ namespace UnityEngine
 		// The level is loaded at the end of the frame: every root object not kept by DontDestroyOnLoad is destroyed and the level's name recorded (the host builds its objects, see EngineLoop.LevelLoaded).
 		public static void LoadLevel(string name)
 		{
-			s_PendingLevel = name;
+			_pendingLevel = name;
 		}
 
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
-			s_PendingLevel = name;
-			s_PendingLevelOperations.Add(op);
+			_pendingLevel = name;
+			_pendingLevelOperations.Add(op);
 			return op;
 		}
 
 		public static string loadedLevelName
 		{
-			get { return s_LoadedLevelName; }
+			get { return _loadedLevelName; }
 		}
 
 		internal static void LoadPendingLevel()
 		{
-			if (s_PendingLevel == null)
+			if (_pendingLevel == null)
 			{
 				return;
 			}
-			string level = s_PendingLevel;
-			s_PendingLevel = null;
-			AsyncOperation[] operations = s_PendingLevelOperations.ToArray();
-			s_PendingLevelOperations.Clear();
+			string level = _pendingLevel;
+			_pendingLevel = null;
+			AsyncOperation[] operations = _pendingLevelOperations.ToArray();
+			_pendingLevelOperations.Clear();
 			EngineWorld.ProcessPendingDestroys();
 			EngineWorld.DestroyRoots(true);
-			s_LoadedLevelName = level;
+			_loadedLevelName = level;
 			EngineLoop.RaiseLevelLoaded(level);
 			foreach (AsyncOperation op in operations)
 			{
@@ -204,10 +204,10 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			QuitRequested = false;
-			s_PendingLevel = null;
-			s_PendingLevelOperations.Clear();
-			s_LoadedLevelName = "";
-			s_LanguageSet = false;
+			_pendingLevel = null;
+			_pendingLevelOperations.Clear();
+			_loadedLevelName = "";
+			_languageSet = false;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class AsyncOperation : YieldInstruction
 	{
-		bool m_Done;
+		bool _done;
 
 		internal AsyncOperation()
 		{
@@ -13,17 +13,17 @@ namespace UnityEngine
 
 		public bool isDone
 		{
-			get { return m_Done; }
+			get { return _done; }
 		}
 
 		public float progress
 		{
-			get { return m_Done ? 1f : 0f; }
+			get { return _done ? 1f : 0f; }
 		}
 
 		internal void Complete()
 		{
-			m_Done = true;
+			_done = true;
 		}
 	}
 }

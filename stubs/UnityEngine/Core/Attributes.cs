@@ -34,9 +34,9 @@ namespace UnityEngine
 	{
 		public RequireComponent(Type requiredComponent)
 		{
-			m_Needed = requiredComponent;
+			_needed = requiredComponent;
 		}
 
-		internal readonly Type m_Needed;
+		internal readonly Type _needed;
 	}
 }

@@ -5,31 +5,31 @@ namespace UnityEngine
 {
 	public class Behaviour : Component
 	{
-		internal bool m_Enabled = true;
+		internal bool _enabled = true;
 
 		public bool enabled
 		{
-			get { return m_Enabled; }
+			get { return _enabled; }
 			set
 			{
-				if (m_Enabled == value)
+				if (_enabled == value)
 				{
 					return;
 				}
-				m_Enabled = value;
+				_enabled = value;
 				MonoBehaviour mb = this as MonoBehaviour;
-				if (mb == null || m_Destroyed || m_GameObject == null || m_GameObject.m_Building)
+				if (mb == null || _destroyed || _gameObject == null || _gameObject._building)
 				{
 					return;
 				}
 				if (value)
 				{
-					if (m_GameObject.m_ActiveInHierarchy && !mb.m_Live)
+					if (_gameObject._activeInHierarchy && !mb._live)
 					{
 						EngineWorld.Activate(mb);
 					}
 				}
-				else if (mb.m_Live)
+				else if (mb._live)
 				{
 					EngineWorld.Disable(mb);
 				}

@@ -8,26 +8,26 @@ namespace UnityEngine
 	{
 		// The GameObject that the component being created goes to, so that it knows its object from its constructor on.
 		[ThreadStatic]
-		static GameObject s_Constructing;
+		static GameObject _constructing;
 		[ThreadStatic]
-		static Type s_ConstructingType;
+		static Type _constructingType;
 
-		internal GameObject m_GameObject;
+		internal GameObject _gameObject;
 
 		public Component()
 		{
-			if (s_ConstructingType == GetType())
+			if (_constructingType == GetType())
 			{
-				m_GameObject = s_Constructing;
+				_gameObject = _constructing;
 			}
 		}
 
 		internal static Component Create(Type type, GameObject owner)
 		{
-			GameObject previous = s_Constructing;
-			Type previousType = s_ConstructingType;
-			s_Constructing = owner;
-			s_ConstructingType = type;
+			GameObject previous = _constructing;
+			Type previousType = _constructingType;
+			_constructing = owner;
+			_constructingType = type;
 			Component c;
 			try
 			{
@@ -39,59 +39,59 @@ namespace UnityEngine
 			}
 			finally
 			{
-				s_Constructing = previous;
-				s_ConstructingType = previousType;
+				_constructing = previous;
+				_constructingType = previousType;
 			}
-			c.m_GameObject = owner;
+			c._gameObject = owner;
 			return c;
 		}
 
 		internal override string GetName()
 		{
-			return m_GameObject != null ? m_GameObject.m_Name : m_Name;
+			return _gameObject != null ? _gameObject._name : _name;
 		}
 
 		internal override void SetName(string value)
 		{
-			if (m_GameObject != null)
+			if (_gameObject != null)
 			{
-				m_GameObject.m_Name = value;
+				_gameObject._name = value;
 			}
 			else
 			{
-				m_Name = value;
+				_name = value;
 			}
 		}
 
 		public GameObject gameObject
 		{
-			get { return m_GameObject; }
+			get { return _gameObject; }
 		}
 
 		public Transform transform
 		{
-			get { return m_GameObject != null ? m_GameObject.m_Transform : null; }
+			get { return _gameObject != null ? _gameObject._transform : null; }
 		}
 
 		public string tag
 		{
-			get { return m_GameObject != null ? m_GameObject.tag : null; }
-			set { if (m_GameObject != null) m_GameObject.tag = value; }
+			get { return _gameObject != null ? _gameObject.tag : null; }
+			set { if (_gameObject != null) _gameObject.tag = value; }
 		}
 
 		public T GetComponent<T>()
 		{
-			return m_GameObject != null ? m_GameObject.GetComponent<T>() : default(T);
+			return _gameObject != null ? _gameObject.GetComponent<T>() : default(T);
 		}
 
 		public T[] GetComponents<T>()
 		{
-			return m_GameObject != null ? m_GameObject.GetComponents<T>() : new T[0];
+			return _gameObject != null ? _gameObject.GetComponents<T>() : new T[0];
 		}
 
 		public T GetComponentInChildren<T>()
 		{
-			return m_GameObject != null ? m_GameObject.GetComponentInChildren<T>() : default(T);
+			return _gameObject != null ? _gameObject.GetComponentInChildren<T>() : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -101,17 +101,17 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
-			return m_GameObject != null ? m_GameObject.GetComponentsInChildren<T>(includeInactive) : new T[0];
+			return _gameObject != null ? _gameObject.GetComponentsInChildren<T>(includeInactive) : new T[0];
 		}
 
 		public T GetComponentInParent<T>()
 		{
-			return m_GameObject != null ? m_GameObject.GetComponentInParent<T>() : default(T);
+			return _gameObject != null ? _gameObject.GetComponentInParent<T>() : default(T);
 		}
 
 		public void SendMessage(string methodName, object value)
 		{
-			m_GameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+			_gameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		// ---- the engine components' shortcuts ----

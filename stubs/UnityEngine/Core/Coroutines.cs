@@ -11,11 +11,11 @@ namespace UnityEngine
 
 	public sealed class WaitForSeconds : YieldInstruction
 	{
-		internal readonly float m_Seconds;
+		internal readonly float _seconds;
 
 		public WaitForSeconds(float seconds)
 		{
-			m_Seconds = seconds;
+			_seconds = seconds;
 		}
 	}
 
@@ -35,38 +35,38 @@ namespace UnityEngine
 			OtherCoroutine,
 		}
 
-		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
-		internal bool m_Done;
-		internal Wait m_Wait;
-		internal int m_YieldFrame;
-		internal float m_ResumeTime;
-		internal WWW m_Download;
-		internal AsyncOperation m_Operation;
-		internal Coroutine m_Awaited;
+		internal readonly MonoBehaviour _owner;
+		internal readonly IEnumerator _routine;
+		internal bool _done;
+		internal Wait _wait;
+		internal int _yieldFrame;
+		internal float _resumeTime;
+		internal WWW _download;
+		internal AsyncOperation _operation;
+		internal Coroutine _awaited;
 		// Coroutines waiting for this one to end.
-		internal List<Coroutine> m_Waiters;
+		internal List<Coroutine> _waiters;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			m_Owner = owner;
-			m_Routine = routine;
+			_owner = owner;
+			_routine = routine;
 		}
 	}
 
 	internal static class CoroutineScheduler
 	{
-		static readonly List<Coroutine> s_Running = new List<Coroutine>();
+		static readonly List<Coroutine> _running = new List<Coroutine>();
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(owner, routine);
-			if (owner.m_Coroutines == null)
+			if (owner._coroutines == null)
 			{
-				owner.m_Coroutines = new List<Coroutine>();
+				owner._coroutines = new List<Coroutine>();
 			}
-			owner.m_Coroutines.Add(c);
-			s_Running.Add(c);
+			owner._coroutines.Add(c);
+			_running.Add(c);
 			Step(c);
 			return c;
 		}
@@ -74,12 +74,12 @@ namespace UnityEngine
 		// Runs the routine to its next yield and notes what it waits for.
 		static void Step(Coroutine c)
 		{
-			if (c.m_Done)
+			if (c._done)
 			{
 				return;
 			}
-			MonoBehaviour owner = c.m_Owner;
-			if (owner.m_Destroyed || owner.m_GameObject == null || !owner.m_GameObject.m_ActiveInHierarchy)
+			MonoBehaviour owner = c._owner;
+			if (owner._destroyed || owner._gameObject == null || !owner._gameObject._activeInHierarchy)
 			{
 				End(c, false);
 				return;
@@ -87,14 +87,14 @@ namespace UnityEngine
 			bool more;
 			try
 			{
-				more = c.m_Routine.MoveNext();
+				more = c._routine.MoveNext();
 			}
 			catch (Exception e)
 			{
 				Debug.LogException(e);
 				more = false;
 			}
-			if (c.m_Done)
+			if (c._done)
 			{
 				// stopped from inside the routine
 				return;
@@ -104,29 +104,29 @@ namespace UnityEngine
 				End(c, true);
 				return;
 			}
-			object current = c.m_Routine.Current;
-			c.m_YieldFrame = Time.frameCount;
-			c.m_Download = null;
-			c.m_Operation = null;
-			c.m_Awaited = null;
+			object current = c._routine.Current;
+			c._yieldFrame = Time.frameCount;
+			c._download = null;
+			c._operation = null;
+			c._awaited = null;
 			if (current is WaitForSeconds)
 			{
-				c.m_Wait = Coroutine.Wait.Seconds;
-				c.m_ResumeTime = Time.time + ((WaitForSeconds)current).m_Seconds;
+				c._wait = Coroutine.Wait.Seconds;
+				c._resumeTime = Time.time + ((WaitForSeconds)current)._seconds;
 			}
 			else if (current is WaitForEndOfFrame)
 			{
-				c.m_Wait = Coroutine.Wait.EndOfFrame;
+				c._wait = Coroutine.Wait.EndOfFrame;
 			}
 			else if (current is WWW)
 			{
-				c.m_Wait = Coroutine.Wait.Download;
-				c.m_Download = (WWW)current;
+				c._wait = Coroutine.Wait.Download;
+				c._download = (WWW)current;
 			}
 			else if (current is AsyncOperation)
 			{
-				c.m_Wait = Coroutine.Wait.LoadOperation;
-				c.m_Operation = (AsyncOperation)current;
+				c._wait = Coroutine.Wait.LoadOperation;
+				c._operation = (AsyncOperation)current;
 			}
 			else if (current is Coroutine || current is IEnumerator)
 			{
@@ -136,43 +136,43 @@ namespace UnityEngine
 					// a nested routine runs as a coroutine of the same script
 					awaited = Start(owner, (IEnumerator)current);
 				}
-				if (awaited.m_Done)
+				if (awaited._done)
 				{
-					c.m_Wait = Coroutine.Wait.NextFrame;
+					c._wait = Coroutine.Wait.NextFrame;
 				}
 				else
 				{
-					c.m_Wait = Coroutine.Wait.OtherCoroutine;
-					c.m_Awaited = awaited;
-					if (awaited.m_Waiters == null)
+					c._wait = Coroutine.Wait.OtherCoroutine;
+					c._awaited = awaited;
+					if (awaited._waiters == null)
 					{
-						awaited.m_Waiters = new List<Coroutine>();
+						awaited._waiters = new List<Coroutine>();
 					}
-					awaited.m_Waiters.Add(c);
+					awaited._waiters.Add(c);
 				}
 			}
 			else
 			{
 				// null or anything else: the next frame
-				c.m_Wait = Coroutine.Wait.NextFrame;
+				c._wait = Coroutine.Wait.NextFrame;
 			}
 		}
 
 		static void End(Coroutine c, bool finished)
 		{
-			c.m_Done = true;
-			if (c.m_Owner.m_Coroutines != null)
+			c._done = true;
+			if (c._owner._coroutines != null)
 			{
-				c.m_Owner.m_Coroutines.Remove(c);
+				c._owner._coroutines.Remove(c);
 			}
-			if (finished && c.m_Waiters != null)
+			if (finished && c._waiters != null)
 			{
 				// A coroutine waiting for this one goes on at once.
-				Coroutine[] waiters = c.m_Waiters.ToArray();
-				c.m_Waiters = null;
+				Coroutine[] waiters = c._waiters.ToArray();
+				c._waiters = null;
 				foreach (Coroutine w in waiters)
 				{
-					if (!w.m_Done && ReferenceEquals(w.m_Awaited, c))
+					if (!w._done && ReferenceEquals(w._awaited, c))
 					{
 						Step(w);
 					}
@@ -182,7 +182,7 @@ namespace UnityEngine
 
 		internal static void Stop(Coroutine c)
 		{
-			if (!c.m_Done)
+			if (!c._done)
 			{
 				End(c, false);
 			}
@@ -190,11 +190,11 @@ namespace UnityEngine
 
 		internal static void StopAll(MonoBehaviour owner)
 		{
-			if (owner.m_Coroutines == null || owner.m_Coroutines.Count == 0)
+			if (owner._coroutines == null || owner._coroutines.Count == 0)
 			{
 				return;
 			}
-			foreach (Coroutine c in owner.m_Coroutines.ToArray())
+			foreach (Coroutine c in owner._coroutines.ToArray())
 			{
 				Stop(c);
 			}
@@ -203,28 +203,28 @@ namespace UnityEngine
 		// After Update: the coroutines waiting for the next frame, for time, for a download or a level load.
 		internal static void RunAfterUpdate()
 		{
-			int count = s_Running.Count;
-			for (int i = 0; i < count && i < s_Running.Count; i++)
+			int count = _running.Count;
+			for (int i = 0; i < count && i < _running.Count; i++)
 			{
-				Coroutine c = s_Running[i];
-				if (c.m_Done || c.m_YieldFrame >= Time.frameCount)
+				Coroutine c = _running[i];
+				if (c._done || c._yieldFrame >= Time.frameCount)
 				{
 					continue;
 				}
 				bool due;
-				switch (c.m_Wait)
+				switch (c._wait)
 				{
 					case Coroutine.Wait.NextFrame:
 						due = true;
 						break;
 					case Coroutine.Wait.Seconds:
-						due = Time.time >= c.m_ResumeTime;
+						due = Time.time >= c._resumeTime;
 						break;
 					case Coroutine.Wait.Download:
-						due = c.m_Download.isDone;
+						due = c._download.isDone;
 						break;
 					case Coroutine.Wait.LoadOperation:
-						due = c.m_Operation.isDone;
+						due = c._operation.isDone;
 						break;
 					default:
 						due = false;
@@ -235,39 +235,39 @@ namespace UnityEngine
 					Step(c);
 				}
 			}
-			s_Running.RemoveAll(c => c.m_Done);
+			_running.RemoveAll(c => c._done);
 		}
 
 		// At the end of the frame: the coroutines waiting for it (those that yielded before this point).
 		internal static void RunEndOfFrame()
 		{
 			List<Coroutine> due = new List<Coroutine>();
-			foreach (Coroutine c in s_Running)
+			foreach (Coroutine c in _running)
 			{
-				if (!c.m_Done && c.m_Wait == Coroutine.Wait.EndOfFrame)
+				if (!c._done && c._wait == Coroutine.Wait.EndOfFrame)
 				{
 					due.Add(c);
 				}
 			}
 			foreach (Coroutine c in due)
 			{
-				if (!c.m_Done && c.m_Wait == Coroutine.Wait.EndOfFrame)
+				if (!c._done && c._wait == Coroutine.Wait.EndOfFrame)
 				{
 					// a yield made from here waits for the next frame's end
-					c.m_Wait = Coroutine.Wait.NextFrame;
+					c._wait = Coroutine.Wait.NextFrame;
 					Step(c);
 				}
 			}
-			s_Running.RemoveAll(c => c.m_Done);
+			_running.RemoveAll(c => c._done);
 		}
 
 		internal static void Clear()
 		{
-			foreach (Coroutine c in s_Running)
+			foreach (Coroutine c in _running)
 			{
-				c.m_Done = true;
+				c._done = true;
 			}
-			s_Running.Clear();
+			_running.Clear();
 		}
 	}
 }

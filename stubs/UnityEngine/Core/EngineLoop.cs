@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		static double s_FixedTimeLeft;
+		static double _fixedTimeLeft;
 
 		// At the start of each frame, before the scripts run (input and GUI stand-ins take their new state here).
 		public static event Action BeforeUpdate;
@@ -32,22 +32,22 @@ namespace UnityEngine
 			Raise(BeforeUpdate);
 			RunStarts();
 
-			s_FixedTimeLeft += seconds;
+			_fixedTimeLeft += seconds;
 			float step = Time.fixedDeltaTime;
-			while (s_FixedTimeLeft >= step)
+			while (_fixedTimeLeft >= step)
 			{
-				s_FixedTimeLeft -= step;
+				_fixedTimeLeft -= step;
 				Time.deltaTime = step;
-				RunMessage(EngineWorld.s_FixedUpdates, m => m.FixedUpdate);
+				RunMessage(EngineWorld._fixedUpdates, m => m.FixedUpdate);
 				Physics.Step();
 			}
 			Time.deltaTime = seconds;
 
-			RunMessage(EngineWorld.s_Updates, m => m.Update);
+			RunMessage(EngineWorld._updates, m => m.Update);
 			CoroutineScheduler.RunAfterUpdate();
 			Raise(AfterUpdate);
-			RunMessage(EngineWorld.s_LateUpdates, m => m.LateUpdate);
-			RunMessage(EngineWorld.s_OnGUIs, m => m.OnGUI);
+			RunMessage(EngineWorld._lateUpdates, m => m.LateUpdate);
+			RunMessage(EngineWorld._onGUIs, m => m.OnGUI);
 
 			CoroutineScheduler.RunEndOfFrame();
 			EngineWorld.ProcessPendingDestroys();
@@ -58,18 +58,18 @@ namespace UnityEngine
 		// Start runs once, before a script's first Update, for the enabled scripts on active objects.
 		static void RunStarts()
 		{
-			if (EngineWorld.s_StartQueue.Count > 0)
+			if (EngineWorld._startQueue.Count > 0)
 			{
-				MonoBehaviour[] queue = EngineWorld.s_StartQueue.ToArray();
-				EngineWorld.s_StartQueue.Clear();
+				MonoBehaviour[] queue = EngineWorld._startQueue.ToArray();
+				EngineWorld._startQueue.Clear();
 				foreach (MonoBehaviour mb in queue)
 				{
-					mb.m_StartQueued = false;
-					if (mb.m_Destroyed || mb.m_Started || !mb.m_Live)
+					mb._startQueued = false;
+					if (mb._destroyed || mb._startCalled || !mb._live)
 					{
 						continue;
 					}
-					mb.m_Started = true;
+					mb._startCalled = true;
 					System.Reflection.MethodInfo start = mb.Messages.Start;
 					if (start != null && typeof(System.Collections.IEnumerator).IsAssignableFrom(start.ReturnType))
 					{
@@ -102,7 +102,7 @@ namespace UnityEngine
 			for (int i = 0; i < count && i < list.Count; i++)
 			{
 				MonoBehaviour mb = list[i];
-				if (mb.m_Destroyed || !mb.m_Live || !mb.m_Started)
+				if (mb._destroyed || !mb._live || !mb._startCalled)
 				{
 					continue;
 				}
@@ -156,15 +156,15 @@ namespace UnityEngine
 			Application.Clear();
 			Time.Clear();
 			Physics.Clear();
-			s_FixedTimeLeft = 0;
+			_fixedTimeLeft = 0;
 		}
 
 		// Sends OnApplicationQuit to every script on an active object, then saves PlayerPrefs.
 		public static void Quit()
 		{
-			foreach (MonoBehaviour mb in EngineWorld.s_Behaviours.ToArray())
+			foreach (MonoBehaviour mb in EngineWorld._behaviours.ToArray())
 			{
-				if (!mb.m_Destroyed && mb.m_GameObject != null && mb.m_GameObject.m_ActiveInHierarchy)
+				if (!mb._destroyed && mb._gameObject != null && mb._gameObject._activeInHierarchy)
 				{
 					EngineWorld.Call(mb.Messages.OnApplicationQuit, mb, null);
 				}

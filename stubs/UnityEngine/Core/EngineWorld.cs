@@ -8,27 +8,27 @@ namespace UnityEngine
 	internal static class EngineWorld
 	{
 		// Every live GameObject in creation order; destroyed ones are dropped at the end of the frame.
-		internal static readonly List<GameObject> s_GameObjects = new List<GameObject>();
+		internal static readonly List<GameObject> _gameObjects = new List<GameObject>();
 		// GameObjects without a parent.
-		internal static readonly List<GameObject> s_Roots = new List<GameObject>();
+		internal static readonly List<GameObject> _roots = new List<GameObject>();
 		// Every MonoBehaviour attached to a GameObject, and those that have each per-frame message.
-		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-		internal static readonly List<MonoBehaviour> s_Updates = new List<MonoBehaviour>();
-		internal static readonly List<MonoBehaviour> s_LateUpdates = new List<MonoBehaviour>();
-		internal static readonly List<MonoBehaviour> s_FixedUpdates = new List<MonoBehaviour>();
-		internal static readonly List<MonoBehaviour> s_OnGUIs = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _updates = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _lateUpdates = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _fixedUpdates = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _onGUIs = new List<MonoBehaviour>();
 		// Enabled behaviours whose Start has not run yet.
-		internal static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> _startQueue = new List<MonoBehaviour>();
 		// Objects given to Destroy, destroyed at the end of the frame.
-		internal static readonly List<Object> s_PendingDestroy = new List<Object>();
+		internal static readonly List<Object> _pendingDestroy = new List<Object>();
 		// Loaded objects that are not part of the scene (materials, text assets, scriptable objects...).
-		static readonly List<WeakReference<Object>> s_Assets = new List<WeakReference<Object>>();
-		static int s_AssetsAtLastPrune;
+		static readonly List<WeakReference<Object>> _assets = new List<WeakReference<Object>>();
+		static int _assetsAtLastPrune;
 
 		internal static void RegisterAsset(Object asset)
 		{
-			s_Assets.Add(new WeakReference<Object>(asset));
-			if (s_Assets.Count > 2 * s_AssetsAtLastPrune + 256)
+			_assets.Add(new WeakReference<Object>(asset));
+			if (_assets.Count > 2 * _assetsAtLastPrune + 256)
 			{
 				PruneAssets();
 			}
@@ -36,37 +36,37 @@ namespace UnityEngine
 
 		internal static void UnregisterAsset(Object asset)
 		{
-			s_Assets.RemoveAll(w => { Object o; return !w.TryGetTarget(out o) || ReferenceEquals(o, asset); });
+			_assets.RemoveAll(w => { Object o; return !w.TryGetTarget(out o) || ReferenceEquals(o, asset); });
 		}
 
 		internal static void PruneAssets()
 		{
-			s_Assets.RemoveAll(w => { Object o; return !w.TryGetTarget(out o) || o.m_Destroyed; });
-			s_AssetsAtLastPrune = s_Assets.Count;
+			_assets.RemoveAll(w => { Object o; return !w.TryGetTarget(out o) || o._destroyed; });
+			_assetsAtLastPrune = _assets.Count;
 		}
 
 		internal static void RegisterGameObject(GameObject go)
 		{
-			s_GameObjects.Add(go);
+			_gameObjects.Add(go);
 		}
 
 		internal static void RegisterBehaviour(MonoBehaviour mb)
 		{
 			MessageTable m = mb.Messages;
-			s_Behaviours.Add(mb);
-			if (m.Update != null) s_Updates.Add(mb);
-			if (m.LateUpdate != null) s_LateUpdates.Add(mb);
-			if (m.FixedUpdate != null) s_FixedUpdates.Add(mb);
-			if (m.OnGUI != null) s_OnGUIs.Add(mb);
+			_behaviours.Add(mb);
+			if (m.Update != null) _updates.Add(mb);
+			if (m.LateUpdate != null) _lateUpdates.Add(mb);
+			if (m.FixedUpdate != null) _fixedUpdates.Add(mb);
+			if (m.OnGUI != null) _onGUIs.Add(mb);
 		}
 
 		internal static void RemoveRoot(GameObject go)
 		{
-			for (int i = 0; i < s_Roots.Count; i++)
+			for (int i = 0; i < _roots.Count; i++)
 			{
-				if (ReferenceEquals(s_Roots[i], go))
+				if (ReferenceEquals(_roots[i], go))
 				{
-					s_Roots.RemoveAt(i);
+					_roots.RemoveAt(i);
 					return;
 				}
 			}
@@ -75,13 +75,13 @@ namespace UnityEngine
 		// Drops destroyed objects from the lists (outside the frame's loops).
 		internal static void Compact()
 		{
-			s_GameObjects.RemoveAll(g => g.m_Destroyed);
-			s_Behaviours.RemoveAll(b => b.m_Destroyed);
-			s_Updates.RemoveAll(b => b.m_Destroyed);
-			s_LateUpdates.RemoveAll(b => b.m_Destroyed);
-			s_FixedUpdates.RemoveAll(b => b.m_Destroyed);
-			s_OnGUIs.RemoveAll(b => b.m_Destroyed);
-			s_StartQueue.RemoveAll(b => b.m_Destroyed);
+			_gameObjects.RemoveAll(g => g._destroyed);
+			_behaviours.RemoveAll(b => b._destroyed);
+			_updates.RemoveAll(b => b._destroyed);
+			_lateUpdates.RemoveAll(b => b._destroyed);
+			_fixedUpdates.RemoveAll(b => b._destroyed);
+			_onGUIs.RemoveAll(b => b._destroyed);
+			_startQueue.RemoveAll(b => b._destroyed);
 		}
 
 		// ---- messages ----
@@ -105,36 +105,36 @@ namespace UnityEngine
 
 		internal static void Awake(MonoBehaviour mb)
 		{
-			mb.m_Awoken = true;
+			mb._awoken = true;
 			Call(mb.Messages.Awake, mb, null);
 		}
 
 		internal static void Enable(MonoBehaviour mb)
 		{
-			mb.m_Live = true;
-			if (!mb.m_Started && !mb.m_StartQueued)
+			mb._live = true;
+			if (!mb._startCalled && !mb._startQueued)
 			{
-				mb.m_StartQueued = true;
-				s_StartQueue.Add(mb);
+				mb._startQueued = true;
+				_startQueue.Add(mb);
 			}
 			Call(mb.Messages.OnEnable, mb, null);
 		}
 
 		internal static void Disable(MonoBehaviour mb)
 		{
-			mb.m_Live = false;
+			mb._live = false;
 			Call(mb.Messages.OnDisable, mb, null);
 		}
 
 		// Runs Awake (first time) and OnEnable for a behaviour that is now on an active object.
 		internal static void Activate(MonoBehaviour mb)
 		{
-			GameObject go = mb.m_GameObject;
-			if (!mb.m_Awoken)
+			GameObject go = mb._gameObject;
+			if (!mb._awoken)
 			{
 				Awake(mb);
 			}
-			if (!mb.m_Destroyed && !mb.m_Live && mb.m_Enabled && go.m_ActiveInHierarchy && !go.m_Destroyed)
+			if (!mb._destroyed && !mb._live && mb._enabled && go._activeInHierarchy && !go._destroyed)
 			{
 				Enable(mb);
 			}
@@ -148,10 +148,10 @@ namespace UnityEngine
 			UpdateActive(go, activated);
 			foreach (GameObject g in activated)
 			{
-				foreach (Component c in g.m_Components.ToArray())
+				foreach (Component c in g._components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed && g.m_ActiveInHierarchy && ReferenceEquals(mb.m_GameObject, g))
+					if (mb != null && !mb._destroyed && g._activeInHierarchy && ReferenceEquals(mb._gameObject, g))
 					{
 						Activate(mb);
 					}
@@ -161,30 +161,30 @@ namespace UnityEngine
 
 		static void UpdateActive(GameObject go, List<GameObject> activated)
 		{
-			if (go.m_Destroyed || go.m_Building)
+			if (go._destroyed || go._building)
 			{
 				return;
 			}
-			Transform parent = go.m_Transform.m_Parent;
-			bool parentActive = parent == null || parent.m_GameObject.m_ActiveInHierarchy;
-			bool active = go.m_ActiveSelf && parentActive;
-			if (active == go.m_ActiveInHierarchy)
+			Transform parent = go._transform._parent;
+			bool parentActive = parent == null || parent._gameObject._activeInHierarchy;
+			bool active = go._activeSelf && parentActive;
+			if (active == go._activeInHierarchy)
 			{
 				return;
 			}
-			go.m_ActiveInHierarchy = active;
+			go._activeInHierarchy = active;
 			if (active)
 			{
 				activated.Add(go);
 			}
 			else
 			{
-				foreach (Component c in go.m_Components.ToArray())
+				foreach (Component c in go._components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed)
+					if (mb != null && !mb._destroyed)
 					{
-						if (mb.m_Live)
+						if (mb._live)
 						{
 							Disable(mb);
 						}
@@ -193,9 +193,9 @@ namespace UnityEngine
 					}
 				}
 			}
-			foreach (Transform child in go.m_Transform.m_Children.ToArray())
+			foreach (Transform child in go._transform._children.ToArray())
 			{
-				UpdateActive(child.m_GameObject, activated);
+				UpdateActive(child._gameObject, activated);
 			}
 		}
 
@@ -203,7 +203,7 @@ namespace UnityEngine
 
 		internal static void DestroyNow(Object obj)
 		{
-			if (obj.m_Destroyed)
+			if (obj._destroyed)
 			{
 				return;
 			}
@@ -219,16 +219,16 @@ namespace UnityEngine
 				DestroyComponent(c);
 				return;
 			}
-			obj.m_Destroyed = true;
+			obj._destroyed = true;
 			UnregisterAsset(obj);
 		}
 
 		static void CollectTree(GameObject go, List<GameObject> into)
 		{
 			into.Add(go);
-			foreach (Transform child in go.m_Transform.m_Children)
+			foreach (Transform child in go._transform._children)
 			{
-				CollectTree(child.m_GameObject, into);
+				CollectTree(child._gameObject, into);
 			}
 		}
 
@@ -239,13 +239,13 @@ namespace UnityEngine
 			// OnDisable first, for every enabled behaviour of the tree, then OnDestroy.
 			foreach (GameObject go in tree)
 			{
-				go.m_Destroying = true;
-				foreach (Component c in go.m_Components.ToArray())
+				go._destroying = true;
+				foreach (Component c in go._components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed)
+					if (mb != null && !mb._destroyed)
 					{
-						if (mb.m_Live)
+						if (mb._live)
 						{
 							Disable(mb);
 						}
@@ -255,14 +255,14 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in tree)
 			{
-				go.m_ActiveInHierarchy = false;
+				go._activeInHierarchy = false;
 			}
 			foreach (GameObject go in tree)
 			{
-				foreach (Component c in go.m_Components.ToArray())
+				foreach (Component c in go._components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed && mb.m_Awoken)
+					if (mb != null && !mb._destroyed && mb._awoken)
 					{
 						Call(mb.Messages.OnDestroy, mb, null);
 					}
@@ -270,18 +270,18 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in tree)
 			{
-				foreach (Component c in go.m_Components)
+				foreach (Component c in go._components)
 				{
-					c.m_Destroyed = true;
+					c._destroyed = true;
 				}
-				go.m_Destroyed = true;
+				go._destroyed = true;
 			}
 			// Off its parent (or off the roots).
-			Transform t = root.m_Transform;
-			if (t.m_Parent != null)
+			Transform t = root._transform;
+			if (t._parent != null)
 			{
-				t.m_Parent.RemoveChild(t);
-				t.m_Parent = null;
+				t._parent.RemoveChild(t);
+				t._parent = null;
 			}
 			else
 			{
@@ -294,21 +294,21 @@ namespace UnityEngine
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
-				if (mb.m_Live)
+				if (mb._live)
 				{
 					Disable(mb);
 				}
 				CoroutineScheduler.StopAll(mb);
-				if (mb.m_Awoken && !mb.m_Destroyed)
+				if (mb._awoken && !mb._destroyed)
 				{
 					Call(mb.Messages.OnDestroy, mb, null);
 				}
 			}
-			c.m_Destroyed = true;
-			GameObject go = c.m_GameObject;
+			c._destroyed = true;
+			GameObject go = c._gameObject;
 			if (go != null)
 			{
-				List<Component> list = go.m_Components;
+				List<Component> list = go._components;
 				for (int i = 0; i < list.Count; i++)
 				{
 					if (ReferenceEquals(list[i], c))
@@ -323,15 +323,15 @@ namespace UnityEngine
 		// Destroys what Destroy asked for during the frame.
 		internal static void ProcessPendingDestroys()
 		{
-			if (s_PendingDestroy.Count == 0)
+			if (_pendingDestroy.Count == 0)
 			{
 				return;
 			}
-			Object[] pending = s_PendingDestroy.ToArray();
-			s_PendingDestroy.Clear();
+			Object[] pending = _pendingDestroy.ToArray();
+			_pendingDestroy.Clear();
 			foreach (Object o in pending)
 			{
-				o.m_DestroyPending = false;
+				o._destroyPending = false;
 				DestroyNow(o);
 			}
 		}
@@ -339,9 +339,9 @@ namespace UnityEngine
 		// Destroys every root object, or those not kept by DontDestroyOnLoad.
 		internal static void DestroyRoots(bool keepDontDestroyOnLoad)
 		{
-			foreach (GameObject go in s_Roots.ToArray())
+			foreach (GameObject go in _roots.ToArray())
 			{
-				if (keepDontDestroyOnLoad && go.m_DontDestroyOnLoad)
+				if (keepDontDestroyOnLoad && go._dontDestroyOnLoad)
 				{
 					continue;
 				}
@@ -359,9 +359,9 @@ namespace UnityEngine
 			{
 				bool wantGameObjects = type.IsAssignableFrom(typeof(GameObject));
 				bool wantComponents = type.IsInterface || typeof(Component).IsAssignableFrom(type) || type.IsAssignableFrom(typeof(Component));
-				foreach (GameObject go in s_GameObjects)
+				foreach (GameObject go in _gameObjects)
 				{
-					if (go.m_Destroyed || (!includeAll && !go.m_ActiveInHierarchy))
+					if (go._destroyed || (!includeAll && !go._activeInHierarchy))
 					{
 						continue;
 					}
@@ -372,9 +372,9 @@ namespace UnityEngine
 					}
 					if (wantComponents)
 					{
-						foreach (Component c in go.m_Components)
+						foreach (Component c in go._components)
 						{
-							if (!c.m_Destroyed && type.IsInstanceOfType(c))
+							if (!c._destroyed && type.IsInstanceOfType(c))
 							{
 								found.Add(c);
 								if (firstOnly) break;
@@ -385,10 +385,10 @@ namespace UnityEngine
 				}
 				if (includeAll)
 				{
-					foreach (WeakReference<Object> w in s_Assets)
+					foreach (WeakReference<Object> w in _assets)
 					{
 						Object o;
-						if (w.TryGetTarget(out o) && !o.m_Destroyed && type.IsInstanceOfType(o))
+						if (w.TryGetTarget(out o) && !o._destroyed && type.IsInstanceOfType(o))
 						{
 							found.Add(o);
 						}
@@ -409,24 +409,24 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			s_PendingDestroy.Clear();
+			_pendingDestroy.Clear();
 			DestroyRoots(false);
-			foreach (GameObject go in s_GameObjects.ToArray())
+			foreach (GameObject go in _gameObjects.ToArray())
 			{
-				if (!go.m_Destroyed)
+				if (!go._destroyed)
 				{
 					DestroyNow(go);
 				}
 			}
-			s_PendingDestroy.Clear();
-			s_GameObjects.Clear();
-			s_Roots.Clear();
-			s_Behaviours.Clear();
-			s_Updates.Clear();
-			s_LateUpdates.Clear();
-			s_FixedUpdates.Clear();
-			s_OnGUIs.Clear();
-			s_StartQueue.Clear();
+			_pendingDestroy.Clear();
+			_gameObjects.Clear();
+			_roots.Clear();
+			_behaviours.Clear();
+			_updates.Clear();
+			_lateUpdates.Clear();
+			_fixedUpdates.Clear();
+			_onGUIs.Clear();
+			_startQueue.Clear();
 			CoroutineScheduler.Clear();
 		}
 	}

@@ -13,18 +13,18 @@ namespace UnityEngine
 
 	public sealed class GameObject : Object
 	{
-		internal readonly List<Component> m_Components = new List<Component>();
-		internal Transform m_Transform;
-		internal bool m_ActiveSelf = true;
-		internal bool m_ActiveInHierarchy;
-		internal bool m_DontDestroyOnLoad;
+		internal readonly List<Component> _components = new List<Component>();
+		internal Transform _transform;
+		internal bool _activeSelf = true;
+		internal bool _activeInHierarchy;
+		internal bool _dontDestroyOnLoad;
 		// Being copied by Instantiate: no message until the whole copy is built.
-		internal bool m_Building;
+		internal bool _building;
 		// Being destroyed: nothing comes back to life.
-		internal bool m_Destroying;
-		string m_Tag = "Untagged";
-		int m_Layer;
-		bool m_IsStatic;
+		internal bool _destroying;
+		string _tag = "Untagged";
+		int _layer;
+		bool _isStatic;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -36,21 +36,21 @@ namespace UnityEngine
 
 		internal GameObject(string name, bool building)
 		{
-			m_Name = name;
-			m_Building = building;
-			m_Transform = (Transform)Component.Create(typeof(Transform), this);
-			m_Components.Add(m_Transform);
+			_name = name;
+			_building = building;
+			_transform = (Transform)Component.Create(typeof(Transform), this);
+			_components.Add(_transform);
 			EngineWorld.RegisterGameObject(this);
 			if (!building)
 			{
-				EngineWorld.s_Roots.Add(this);
-				m_ActiveInHierarchy = true;
+				EngineWorld._roots.Add(this);
+				_activeInHierarchy = true;
 			}
 		}
 
 		public Transform transform
 		{
-			get { return m_Transform; }
+			get { return _transform; }
 		}
 
 		public GameObject gameObject
@@ -60,45 +60,45 @@ namespace UnityEngine
 
 		public string tag
 		{
-			get { return m_Tag; }
-			set { m_Tag = value; }
+			get { return _tag; }
+			set { _tag = value; }
 		}
 
 		public int layer
 		{
-			get { return m_Layer; }
-			set { m_Layer = value; }
+			get { return _layer; }
+			set { _layer = value; }
 		}
 
 		public bool isStatic
 		{
-			get { return m_IsStatic; }
-			set { m_IsStatic = value; }
+			get { return _isStatic; }
+			set { _isStatic = value; }
 		}
 
 		// ---- active state ----
 
 		public bool activeSelf
 		{
-			get { return m_ActiveSelf; }
+			get { return _activeSelf; }
 		}
 
 		public bool activeInHierarchy
 		{
-			get { return m_ActiveInHierarchy; }
+			get { return _activeInHierarchy; }
 		}
 
 		public void SetActive(bool value)
 		{
-			if (m_ActiveSelf == value || m_Destroyed)
+			if (_activeSelf == value || _destroyed)
 			{
 				return;
 			}
-			if (value && m_Destroying)
+			if (value && _destroying)
 			{
 				return;
 			}
-			m_ActiveSelf = value;
+			_activeSelf = value;
 			EngineWorld.UpdateActive(this);
 		}
 
@@ -113,29 +113,29 @@ namespace UnityEngine
 		{
 			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
 			{
-				Debug.LogError("AddComponent on " + m_Name + ": " + (componentType == null ? "null" : componentType.FullName) + " is no component");
+				Debug.LogError("AddComponent on " + _name + ": " + (componentType == null ? "null" : componentType.FullName) + " is no component");
 				return null;
 			}
 			if (componentType == typeof(Transform))
 			{
-				Debug.LogError("AddComponent on " + m_Name + ": it has its transform already");
+				Debug.LogError("AddComponent on " + _name + ": it has its transform already");
 				return null;
 			}
 			// The components that this one requires come first, when missing.
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (req.m_Needed != null && GetComponent(req.m_Needed) == null)
+				if (req._needed != null && GetComponent(req._needed) == null)
 				{
-					AddComponent(req.m_Needed);
+					AddComponent(req._needed);
 				}
 			}
 			Component c = Component.Create(componentType, this);
-			m_Components.Add(c);
+			_components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
 				EngineWorld.RegisterBehaviour(mb);
-				if (m_ActiveInHierarchy && !m_Building)
+				if (_activeInHierarchy && !_building)
 				{
 					EngineWorld.Activate(mb);
 				}
@@ -155,12 +155,12 @@ namespace UnityEngine
 			return AddComponent(t);
 		}
 
-		static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
+		static readonly Dictionary<string, Type> _typesByName = new Dictionary<string, Type>();
 
 		internal static Type TypeByName(string className)
 		{
 			Type found;
-			if (s_TypesByName.TryGetValue(className, out found))
+			if (_typesByName.TryGetValue(className, out found))
 			{
 				return found;
 			}
@@ -178,15 +178,15 @@ namespace UnityEngine
 					}
 				}
 			}
-			s_TypesByName[className] = found;
+			_typesByName[className] = found;
 			return found;
 		}
 
 		public T GetComponent<T>()
 		{
-			foreach (Component c in m_Components)
+			foreach (Component c in _components)
 			{
-				if (c is T && !c.m_Destroyed)
+				if (c is T && !c._destroyed)
 				{
 					return (T)(object)c;
 				}
@@ -196,9 +196,9 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
-			foreach (Component c in m_Components)
+			foreach (Component c in _components)
 			{
-				if (type.IsInstanceOfType(c) && !c.m_Destroyed)
+				if (type.IsInstanceOfType(c) && !c._destroyed)
 				{
 					return c;
 				}
@@ -209,9 +209,9 @@ namespace UnityEngine
 		// By class name (the class or one of its bases).
 		public Component GetComponent(string type)
 		{
-			foreach (Component c in m_Components)
+			foreach (Component c in _components)
 			{
-				if (c.m_Destroyed)
+				if (c._destroyed)
 				{
 					continue;
 				}
@@ -229,9 +229,9 @@ namespace UnityEngine
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
-			foreach (Component c in m_Components)
+			foreach (Component c in _components)
 			{
-				if (c is T && !c.m_Destroyed)
+				if (c is T && !c._destroyed)
 				{
 					list.Add((T)(object)c);
 				}
@@ -247,7 +247,7 @@ namespace UnityEngine
 
 		static T FindInChildren<T>(GameObject go)
 		{
-			if (!go.m_ActiveInHierarchy)
+			if (!go._activeInHierarchy)
 			{
 				return default(T);
 			}
@@ -256,9 +256,9 @@ namespace UnityEngine
 			{
 				return own;
 			}
-			foreach (Transform child in go.m_Transform.m_Children)
+			foreach (Transform child in go._transform._children)
 			{
-				T found = FindInChildren<T>(child.m_GameObject);
+				T found = FindInChildren<T>(child._gameObject);
 				if (found != null)
 				{
 					return found;
@@ -281,20 +281,20 @@ namespace UnityEngine
 
 		static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> list)
 		{
-			if (!includeInactive && !go.m_ActiveInHierarchy)
+			if (!includeInactive && !go._activeInHierarchy)
 			{
 				return;
 			}
-			foreach (Component c in go.m_Components)
+			foreach (Component c in go._components)
 			{
-				if (c is T && !c.m_Destroyed)
+				if (c is T && !c._destroyed)
 				{
 					list.Add((T)(object)c);
 				}
 			}
-			foreach (Transform child in go.m_Transform.m_Children)
+			foreach (Transform child in go._transform._children)
 			{
-				CollectInChildren<T>(child.m_GameObject, includeInactive, list);
+				CollectInChildren<T>(child._gameObject, includeInactive, list);
 			}
 		}
 
@@ -309,10 +309,10 @@ namespace UnityEngine
 		// This object's or a parent's, among the active objects.
 		public T GetComponentInParent<T>()
 		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			for (Transform t = _transform; t != null; t = t._parent)
 			{
-				GameObject go = t.m_GameObject;
-				if (!go.m_ActiveInHierarchy)
+				GameObject go = t._gameObject;
+				if (!go._activeInHierarchy)
 				{
 					continue;
 				}
@@ -363,12 +363,12 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
-			if (m_ActiveInHierarchy && !m_Destroyed)
+			if (_activeInHierarchy && !_destroyed)
 			{
-				foreach (Component c in m_Components.ToArray())
+				foreach (Component c in _components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_Destroyed)
+					if (mb != null && !mb._destroyed)
 					{
 						received |= MessageTable.Send(mb, methodName, value);
 					}
@@ -376,7 +376,7 @@ namespace UnityEngine
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver)
 			{
-				Debug.LogError("SendMessage: nothing on " + m_Name + " takes " + methodName);
+				Debug.LogError("SendMessage: nothing on " + _name + " takes " + methodName);
 			}
 		}
 
@@ -396,23 +396,23 @@ namespace UnityEngine
 				int slash = path.IndexOf('/');
 				string firstName = slash < 0 ? path : path.Substring(0, slash);
 				string rest = slash < 0 ? null : path.Substring(slash + 1);
-				foreach (GameObject first in fromRoot ? EngineWorld.s_Roots : EngineWorld.s_GameObjects)
+				foreach (GameObject first in fromRoot ? EngineWorld._roots : EngineWorld._gameObjects)
 				{
-					if (first.m_Destroyed || !first.m_ActiveInHierarchy || first.m_Name != firstName)
+					if (first._destroyed || !first._activeInHierarchy || first._name != firstName)
 					{
 						continue;
 					}
-					Transform t = rest == null ? first.m_Transform : first.m_Transform.Find(rest);
-					if (t != null && t.m_GameObject.m_ActiveInHierarchy)
+					Transform t = rest == null ? first._transform : first._transform.Find(rest);
+					if (t != null && t._gameObject._activeInHierarchy)
 					{
-						return t.m_GameObject;
+						return t._gameObject;
 					}
 				}
 				return null;
 			}
-			foreach (GameObject go in EngineWorld.s_GameObjects)
+			foreach (GameObject go in EngineWorld._gameObjects)
 			{
-				if (!go.m_Destroyed && go.m_ActiveInHierarchy && go.m_Name == name)
+				if (!go._destroyed && go._activeInHierarchy && go._name == name)
 				{
 					return go;
 				}

@@ -8,23 +8,23 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool m_Awoken;
+		internal bool _awoken;
 		// OnEnable has run and OnDisable not since: the behaviour gets its per-frame messages.
-		internal bool m_Live;
-		internal bool m_Started;
-		internal bool m_StartQueued;
-		internal List<Coroutine> m_Coroutines;
-		MessageTable m_Messages;
+		internal bool _live;
+		internal bool _startCalled;
+		internal bool _startQueued;
+		internal List<Coroutine> _coroutines;
+		MessageTable _messages;
 
 		internal MessageTable Messages
 		{
 			get
 			{
-				if (m_Messages == null)
+				if (_messages == null)
 				{
-					m_Messages = MessageTable.For(GetType());
+					_messages = MessageTable.For(GetType());
 				}
-				return m_Messages;
+				return _messages;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace UnityEngine
 				Debug.LogError("StartCoroutine on " + name + ": no routine");
 				return null;
 			}
-			if (m_Destroyed || m_GameObject == null || !m_GameObject.m_ActiveInHierarchy)
+			if (_destroyed || _gameObject == null || !_gameObject._activeInHierarchy)
 			{
 				Debug.LogError("StartCoroutine on " + name + ": the object is inactive or destroyed");
 				return null;
@@ -64,15 +64,15 @@ namespace UnityEngine
 		internal MethodInfo OnDestroy;
 		internal MethodInfo OnApplicationQuit;
 
-		static readonly Dictionary<Type, MessageTable> s_Tables = new Dictionary<Type, MessageTable>();
-		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_Receivers = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
+		static readonly Dictionary<Type, MessageTable> _tables = new Dictionary<Type, MessageTable>();
+		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> _receivers = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
 
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		internal static MessageTable For(Type type)
 		{
 			MessageTable table;
-			if (!s_Tables.TryGetValue(type, out table))
+			if (!_tables.TryGetValue(type, out table))
 			{
 				table = new MessageTable();
 				table.Awake = Find(type, "Awake", Type.EmptyTypes);
@@ -85,7 +85,7 @@ namespace UnityEngine
 				table.OnDisable = Find(type, "OnDisable", Type.EmptyTypes);
 				table.OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes);
 				table.OnApplicationQuit = Find(type, "OnApplicationQuit", Type.EmptyTypes);
-				s_Tables[type] = table;
+				_tables[type] = table;
 			}
 			return table;
 		}
@@ -153,10 +153,10 @@ namespace UnityEngine
 		static MethodInfo[] Receivers(Type type, string methodName)
 		{
 			Dictionary<string, MethodInfo[]> byName;
-			if (!s_Receivers.TryGetValue(type, out byName))
+			if (!_receivers.TryGetValue(type, out byName))
 			{
 				byName = new Dictionary<string, MethodInfo[]>();
-				s_Receivers[type] = byName;
+				_receivers[type] = byName;
 			}
 			MethodInfo[] found;
 			if (!byName.TryGetValue(methodName, out found))

@@ -15,12 +15,12 @@ namespace UnityEngine
 
 	public class Object
 	{
-		internal string m_Name;
-		internal HideFlags m_HideFlags;
+		internal string _name;
+		internal HideFlags _hideFlags;
 		// Set once the object is destroyed: from then on it compares equal to null.
-		internal bool m_Destroyed;
+		internal bool _destroyed;
 		// Set by Destroy until the end of the frame destroys it.
-		internal bool m_DestroyPending;
+		internal bool _destroyPending;
 
 		public Object()
 		{
@@ -39,18 +39,18 @@ namespace UnityEngine
 
 		internal virtual string GetName()
 		{
-			return m_Name;
+			return _name;
 		}
 
 		internal virtual void SetName(string value)
 		{
-			m_Name = value;
+			_name = value;
 		}
 
 		public HideFlags hideFlags
 		{
-			get { return m_HideFlags; }
-			set { m_HideFlags = value; }
+			get { return _hideFlags; }
+			set { _hideFlags = value; }
 		}
 
 		public override string ToString()
@@ -60,7 +60,7 @@ namespace UnityEngine
 
 		internal static bool IsNull(Object o)
 		{
-			return ReferenceEquals(o, null) || o.m_Destroyed;
+			return ReferenceEquals(o, null) || o._destroyed;
 		}
 
 		// A destroyed object equals null; two live objects are equal only when they are the same object.
@@ -102,7 +102,7 @@ namespace UnityEngine
 		// Destroys the object at the end of the current frame (with OnDisable/OnDestroy; a GameObject takes its children and components with it).
 		public static void Destroy(Object obj)
 		{
-			if (IsNull(obj) || obj.m_DestroyPending)
+			if (IsNull(obj) || obj._destroyPending)
 			{
 				return;
 			}
@@ -111,8 +111,8 @@ namespace UnityEngine
 				Debug.LogError("Destroy: the transform of " + obj.name + " goes only with its object");
 				return;
 			}
-			obj.m_DestroyPending = true;
-			EngineWorld.s_PendingDestroy.Add(obj);
+			obj._destroyPending = true;
+			EngineWorld._pendingDestroy.Add(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -143,7 +143,7 @@ namespace UnityEngine
 			}
 			if (go != null)
 			{
-				go.m_DontDestroyOnLoad = true;
+				go._dontDestroyOnLoad = true;
 			}
 		}
 

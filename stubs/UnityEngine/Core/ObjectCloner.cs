@@ -10,8 +10,8 @@ namespace UnityEngine
 	{
 		const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
-		static readonly Dictionary<Type, bool> s_StructHasReferences = new Dictionary<Type, bool>();
+		static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
+		static readonly Dictionary<Type, bool> _structHasReferences = new Dictionary<Type, bool>();
 
 		// The engine's own classes: their state is copied by hand (name, enabled, transform values), not field by field.
 		static bool IsCoreType(Type t)
@@ -31,7 +31,7 @@ namespace UnityEngine
 			GameObject sourceRoot = original as GameObject;
 			if (sourceRoot == null && original is Component)
 			{
-				sourceRoot = ((Component)original).m_GameObject;
+				sourceRoot = ((Component)original)._gameObject;
 			}
 			if (sourceRoot == null)
 			{
@@ -42,19 +42,19 @@ namespace UnityEngine
 			GameObject root = CloneTree(sourceRoot, null, map, components);
 			foreach (KeyValuePair<Component, Component> pair in components)
 			{
-				pair.Value.m_HideFlags = pair.Key.m_HideFlags;
+				pair.Value._hideFlags = pair.Key._hideFlags;
 				Behaviour sourceBehaviour = pair.Key as Behaviour;
 				if (sourceBehaviour != null)
 				{
-					((Behaviour)pair.Value).m_Enabled = sourceBehaviour.m_Enabled;
+					((Behaviour)pair.Value)._enabled = sourceBehaviour._enabled;
 				}
 				CopyFields(pair.Key, pair.Value, map);
 			}
-			root.m_Name = sourceRoot.m_Name + "(Clone)";
+			root._name = sourceRoot._name + "(Clone)";
 			if (place)
 			{
-				root.m_Transform.m_LocalPosition = position;
-				root.m_Transform.m_LocalRotation = rotation;
+				root._transform._localPosition = position;
+				root._transform._localRotation = rotation;
 			}
 
 			// The copy is built: it joins the scene, and its scripts wake up (Awake, then OnEnable) where active.
@@ -62,9 +62,9 @@ namespace UnityEngine
 			Collect(root, built);
 			foreach (GameObject go in built)
 			{
-				go.m_Building = false;
+				go._building = false;
 			}
-			EngineWorld.s_Roots.Add(root);
+			EngineWorld._roots.Add(root);
 			EngineWorld.UpdateActive(root);
 
 			object copy;
@@ -74,40 +74,40 @@ namespace UnityEngine
 		static void Collect(GameObject go, List<GameObject> into)
 		{
 			into.Add(go);
-			foreach (Transform child in go.m_Transform.m_Children)
+			foreach (Transform child in go._transform._children)
 			{
-				Collect(child.m_GameObject, into);
+				Collect(child._gameObject, into);
 			}
 		}
 
 		// The GameObjects, their transforms and empty components of the same classes; the fields are filled afterwards.
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> components)
 		{
-			GameObject copy = new GameObject(source.m_Name, true);
+			GameObject copy = new GameObject(source._name, true);
 			map[source] = copy;
-			map[source.m_Transform] = copy.m_Transform;
-			copy.m_ActiveSelf = source.m_ActiveSelf;
+			map[source._transform] = copy._transform;
+			copy._activeSelf = source._activeSelf;
 			copy.tag = source.tag;
 			copy.layer = source.layer;
 			copy.isStatic = source.isStatic;
-			copy.m_HideFlags = source.m_HideFlags;
-			Transform t = copy.m_Transform;
-			t.m_LocalPosition = source.m_Transform.m_LocalPosition;
-			t.m_LocalRotation = source.m_Transform.m_LocalRotation;
-			t.m_LocalScale = source.m_Transform.m_LocalScale;
+			copy._hideFlags = source._hideFlags;
+			Transform t = copy._transform;
+			t._localPosition = source._transform._localPosition;
+			t._localRotation = source._transform._localRotation;
+			t._localScale = source._transform._localScale;
 			if (parent != null)
 			{
-				t.m_Parent = parent;
-				parent.m_Children.Add(t);
+				t._parent = parent;
+				parent._children.Add(t);
 			}
-			foreach (Component c in source.m_Components)
+			foreach (Component c in source._components)
 			{
-				if (c is Transform || c.m_Destroyed)
+				if (c is Transform || c._destroyed)
 				{
 					continue;
 				}
 				Component cc = Component.Create(c.GetType(), copy);
-				copy.m_Components.Add(cc);
+				copy._components.Add(cc);
 				map[c] = cc;
 				components.Add(new KeyValuePair<Component, Component>(c, cc));
 				MonoBehaviour mb = cc as MonoBehaviour;
@@ -116,9 +116,9 @@ namespace UnityEngine
 					EngineWorld.RegisterBehaviour(mb);
 				}
 			}
-			foreach (Transform child in source.m_Transform.m_Children)
+			foreach (Transform child in source._transform._children)
 			{
-				CloneTree(child.m_GameObject, t, map, components);
+				CloneTree(child._gameObject, t, map, components);
 			}
 			return copy;
 		}
@@ -138,9 +138,9 @@ namespace UnityEngine
 				EngineWorld.RegisterAsset(copy);
 			}
 			map[original] = copy;
-			copy.m_HideFlags = original.m_HideFlags;
+			copy._hideFlags = original._hideFlags;
 			CopyFields(original, copy, map);
-			copy.m_Name = original.m_Name + "(Clone)";
+			copy._name = original._name + "(Clone)";
 			return copy;
 		}
 
@@ -148,7 +148,7 @@ namespace UnityEngine
 		static FieldInfo[] FieldsOf(Type type)
 		{
 			FieldInfo[] fields;
-			if (!s_Fields.TryGetValue(type, out fields))
+			if (!_fields.TryGetValue(type, out fields))
 			{
 				List<FieldInfo> list = new List<FieldInfo>();
 				for (Type t = type; t != null && t != typeof(object) && !IsCoreType(t); t = t.BaseType)
@@ -162,7 +162,7 @@ namespace UnityEngine
 					}
 				}
 				fields = list.ToArray();
-				s_Fields[type] = fields;
+				_fields[type] = fields;
 			}
 			return fields;
 		}
@@ -291,10 +291,10 @@ namespace UnityEngine
 				return false;
 			}
 			bool has;
-			if (!s_StructHasReferences.TryGetValue(type, out has))
+			if (!_structHasReferences.TryGetValue(type, out has))
 			{
 				// assumed false while looking, for self-referencing layouts
-				s_StructHasReferences[type] = false;
+				_structHasReferences[type] = false;
 				has = false;
 				for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
 				{
@@ -310,7 +310,7 @@ namespace UnityEngine
 						}
 					}
 				}
-				s_StructHasReferences[type] = has;
+				_structHasReferences[type] = has;
 			}
 			return has;
 		}

@@ -10,21 +10,21 @@ namespace UnityEngine
 	{
 		const string FileName = "PlayerPrefs.txt";
 
-		static Dictionary<string, string> s_Values;
+		static Dictionary<string, string> _values;
 		// The file that the values were read from (the data folder can be pointed elsewhere).
-		static string s_File;
+		static string _file;
 
 		static Dictionary<string, string> Values
 		{
 			get
 			{
 				string file = Path.Combine(Application.persistentDataPath, FileName);
-				if (s_Values == null || file != s_File)
+				if (_values == null || file != _file)
 				{
-					s_File = file;
-					s_Values = Read(file);
+					_file = file;
+					_values = Read(file);
 				}
-				return s_Values;
+				return _values;
 			}
 		}
 
@@ -58,9 +58,9 @@ namespace UnityEngine
 			{
 				sb.Append(Escape(pair.Key)).Append('=').Append(Escape(pair.Value)).Append('\n');
 			}
-			string temp = s_File + ".tmp";
+			string temp = _file + ".tmp";
 			File.WriteAllText(temp, sb.ToString(), new UTF8Encoding(false));
-			File.Move(temp, s_File, true);
+			File.Move(temp, _file, true);
 		}
 
 		// One "key=value" a line; backslash, '=' and line breaks escaped.

@@ -8,22 +8,22 @@ namespace UnityEngine
 	public static class Resources
 	{
 		// Loaded assets by path, so that a path loads one asset as the engine does.
-		static readonly Dictionary<string, TextAsset> s_Loaded = new Dictionary<string, TextAsset>();
+		static readonly Dictionary<string, TextAsset> _loaded = new Dictionary<string, TextAsset>();
 
 		// Host API (not the engine's): assets that the built game holds under Resources/ and no data file gives
 		// (a designer's ScriptableObject, a prefab), set by a test or the start; they outlive UnloadUnusedAssets, as files do.
-		static readonly Dictionary<string, Object> s_HeldAssets = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Object> _heldAssets = new Dictionary<string, Object>();
 
 		// Resources.Load(path) gives this asset from now on; null takes it back.
 		public static void SetAsset(string path, Object asset)
 		{
 			if (asset == null)
 			{
-				s_HeldAssets.Remove(path);
+				_heldAssets.Remove(path);
 			}
 			else
 			{
-				s_HeldAssets[path] = asset;
+				_heldAssets[path] = asset;
 			}
 		}
 
@@ -40,12 +40,12 @@ namespace UnityEngine
 				return null;
 			}
 			Object held;
-			if (s_HeldAssets.TryGetValue(path, out held) && !held.m_Destroyed)
+			if (_heldAssets.TryGetValue(path, out held) && !held._destroyed)
 			{
 				return held;
 			}
 			TextAsset asset;
-			if (s_Loaded.TryGetValue(path, out asset) && !asset.m_Destroyed)
+			if (_loaded.TryGetValue(path, out asset) && !asset._destroyed)
 			{
 				return asset;
 			}
@@ -55,7 +55,7 @@ namespace UnityEngine
 				return null;
 			}
 			asset = new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
-			s_Loaded[path] = asset;
+			_loaded[path] = asset;
 			return asset;
 		}
 
@@ -111,11 +111,11 @@ namespace UnityEngine
 			{
 				return;
 			}
-			foreach (KeyValuePair<string, TextAsset> pair in new List<KeyValuePair<string, TextAsset>>(s_Loaded))
+			foreach (KeyValuePair<string, TextAsset> pair in new List<KeyValuePair<string, TextAsset>>(_loaded))
 			{
 				if (ReferenceEquals(pair.Value, assetToUnload))
 				{
-					s_Loaded.Remove(pair.Key);
+					_loaded.Remove(pair.Key);
 				}
 			}
 			EngineWorld.UnregisterAsset(assetToUnload);
@@ -124,7 +124,7 @@ namespace UnityEngine
 		// Lets go of the loaded assets; those still referenced stay alive where they are used.
 		public static AsyncOperation UnloadUnusedAssets()
 		{
-			s_Loaded.Clear();
+			_loaded.Clear();
 			EngineWorld.PruneAssets();
 			AsyncOperation op = new AsyncOperation();
 			op.Complete();

@@ -7,13 +7,13 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		readonly byte[] m_Bytes;
-		string m_Text;
+		readonly byte[] _bytes;
+		string _text;
 
 		internal TextAsset(string name, byte[] bytes)
 		{
-			m_Name = name;
-			m_Bytes = bytes;
+			_name = name;
+			_bytes = bytes;
 		}
 
 		// The file's text (UTF-8 unless a byte order mark says otherwise).
@@ -21,20 +21,20 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Text == null)
+				if (_text == null)
 				{
-					using (StreamReader reader = new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true))
+					using (StreamReader reader = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true))
 					{
-						m_Text = reader.ReadToEnd();
+						_text = reader.ReadToEnd();
 					}
 				}
-				return m_Text;
+				return _text;
 			}
 		}
 
 		public byte[] bytes
 		{
-			get { return (byte[])m_Bytes.Clone(); }
+			get { return (byte[])_bytes.Clone(); }
 		}
 
 		public override string ToString()

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float s_FixedDeltaTime = 0.02f;
+		static float _fixedDeltaTime = 0.02f;
 
 		// Seconds that the current frame (or the current fixed step, during FixedUpdate) covers.
 		public static float deltaTime { get; internal set; }
@@ -21,8 +21,8 @@ namespace UnityEngine
 		// The step between two FixedUpdate calls.
 		public static float fixedDeltaTime
 		{
-			get { return s_FixedDeltaTime; }
-			set { s_FixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
+			get { return _fixedDeltaTime; }
+			set { _fixedDeltaTime = value > 0.0001f ? value : 0.0001f; }
 		}
 
 		internal static void Clear()

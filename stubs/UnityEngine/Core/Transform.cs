@@ -7,11 +7,11 @@ namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
-		internal Vector3 m_LocalPosition = Vector3.zero;
-		internal Quaternion m_LocalRotation = Quaternion.identity;
-		internal Vector3 m_LocalScale = Vector3.one;
-		internal Transform m_Parent;
-		internal readonly List<Transform> m_Children = new List<Transform>();
+		internal Vector3 _localPosition = Vector3.zero;
+		internal Quaternion _localRotation = Quaternion.identity;
+		internal Vector3 _localScale = Vector3.one;
+		internal Transform _parent;
+		internal readonly List<Transform> _children = new List<Transform>();
 
 		internal Transform()
 		{
@@ -22,7 +22,7 @@ namespace UnityEngine
 		// Setting the parent keeps the world position, rotation and scale.
 		public Transform parent
 		{
-			get { return m_Parent; }
+			get { return _parent; }
 			set { SetParentKeepingWorld(value); }
 		}
 
@@ -32,7 +32,7 @@ namespace UnityEngine
 			{
 				value = null;
 			}
-			if (ReferenceEquals(value, m_Parent) || m_Destroyed)
+			if (ReferenceEquals(value, _parent) || _destroyed)
 			{
 				return;
 			}
@@ -44,33 +44,33 @@ namespace UnityEngine
 			Vector3 worldPosition = position;
 			Quaternion worldRotation = rotation;
 			Vector3 worldScale = ScaleProduct();
-			if (m_Parent != null)
+			if (_parent != null)
 			{
-				m_Parent.RemoveChild(this);
+				_parent.RemoveChild(this);
 			}
 			else
 			{
-				EngineWorld.RemoveRoot(m_GameObject);
+				EngineWorld.RemoveRoot(_gameObject);
 			}
-			m_Parent = value;
+			_parent = value;
 			if (value != null)
 			{
-				value.m_Children.Add(this);
+				value._children.Add(this);
 			}
-			else if (!m_GameObject.m_Building)
+			else if (!_gameObject._building)
 			{
-				EngineWorld.s_Roots.Add(m_GameObject);
+				EngineWorld._roots.Add(_gameObject);
 			}
 			position = worldPosition;
 			rotation = worldRotation;
-			Vector3 parentScale = m_Parent != null ? m_Parent.ScaleProduct() : Vector3.one;
-			m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-			EngineWorld.UpdateActive(m_GameObject);
+			Vector3 parentScale = _parent != null ? _parent.ScaleProduct() : Vector3.one;
+			_localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+			EngineWorld.UpdateActive(_gameObject);
 		}
 
 		internal bool IsUnder(Transform ancestor)
 		{
-			for (Transform t = m_Parent; t != null; t = t.m_Parent)
+			for (Transform t = _parent; t != null; t = t._parent)
 			{
 				if (ReferenceEquals(t, ancestor))
 				{
@@ -82,11 +82,11 @@ namespace UnityEngine
 
 		internal void RemoveChild(Transform child)
 		{
-			for (int i = 0; i < m_Children.Count; i++)
+			for (int i = 0; i < _children.Count; i++)
 			{
-				if (ReferenceEquals(m_Children[i], child))
+				if (ReferenceEquals(_children[i], child))
 				{
-					m_Children.RemoveAt(i);
+					_children.RemoveAt(i);
 					return;
 				}
 			}
@@ -94,21 +94,21 @@ namespace UnityEngine
 
 		public int childCount
 		{
-			get { return m_Children.Count; }
+			get { return _children.Count; }
 		}
 
 		public int GetChildCount()
 		{
-			return m_Children.Count;
+			return _children.Count;
 		}
 
 		public Transform GetChild(int index)
 		{
-			if (index < 0 || index >= m_Children.Count)
+			if (index < 0 || index >= _children.Count)
 			{
 				throw new UnityException("GetChild: " + name + " has no child " + index);
 			}
-			return m_Children[index];
+			return _children[index];
 		}
 
 		// A direct child by name, or a path of names ("a/b/c"); inactive ones too.
@@ -126,9 +126,9 @@ namespace UnityEngine
 					continue;
 				}
 				Transform next = null;
-				foreach (Transform child in current.m_Children)
+				foreach (Transform child in current._children)
 				{
-					if (child.m_GameObject.m_Name == part)
+					if (child._gameObject._name == part)
 					{
 						next = child;
 						break;
@@ -146,7 +146,7 @@ namespace UnityEngine
 		// Unparents every child (each keeps its world pose).
 		public void DetachChildren()
 		{
-			foreach (Transform child in m_Children.ToArray())
+			foreach (Transform child in _children.ToArray())
 			{
 				child.parent = null;
 			}
@@ -160,28 +160,28 @@ namespace UnityEngine
 
 		sealed class ChildEnumerator : IEnumerator
 		{
-			readonly Transform m_Outer;
-			int m_Index = -1;
+			readonly Transform _outer;
+			int _index = -1;
 
 			internal ChildEnumerator(Transform outer)
 			{
-				m_Outer = outer;
+				_outer = outer;
 			}
 
 			public object Current
 			{
-				get { return m_Outer.m_Children[m_Index]; }
+				get { return _outer._children[_index]; }
 			}
 
 			public bool MoveNext()
 			{
-				m_Index++;
-				return m_Index < m_Outer.m_Children.Count;
+				_index++;
+				return _index < _outer._children.Count;
 			}
 
 			public void Reset()
 			{
-				m_Index = -1;
+				_index = -1;
 			}
 		}
 
@@ -189,34 +189,34 @@ namespace UnityEngine
 
 		public Vector3 localPosition
 		{
-			get { return m_LocalPosition; }
-			set { m_LocalPosition = value; }
+			get { return _localPosition; }
+			set { _localPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
-			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; }
+			get { return _localRotation; }
+			set { _localRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
-			get { return m_LocalScale; }
-			set { m_LocalScale = value; }
+			get { return _localScale; }
+			set { _localScale = value; }
 		}
 
 		// ---- world values ----
 
 		public Vector3 position
 		{
-			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+			set { _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
 		{
-			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+			get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+			set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		}
 
 		public Vector3 forward
@@ -240,10 +240,10 @@ namespace UnityEngine
 		// The product of the scales up the hierarchy (the world scale, leaving rotation aside).
 		Vector3 ScaleProduct()
 		{
-			Vector3 s = m_LocalScale;
-			for (Transform t = m_Parent; t != null; t = t.m_Parent)
+			Vector3 s = _localScale;
+			for (Transform t = _parent; t != null; t = t._parent)
 			{
-				s = new Vector3(s.x * t.m_LocalScale.x, s.y * t.m_LocalScale.y, s.z * t.m_LocalScale.z);
+				s = new Vector3(s.x * t._localScale.x, s.y * t._localScale.y, s.z * t._localScale.z);
 			}
 			return s;
 		}
@@ -252,8 +252,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
-				return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
+				Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+				return _parent == null ? local : _parent.localToWorldMatrix * local;
 			}
 		}
 
@@ -267,16 +267,16 @@ namespace UnityEngine
 		// A point in this transform's space to world space (scale, rotate, move, then the same for each parent).
 		public Vector3 TransformPoint(Vector3 localPoint)
 		{
-			Vector3 p = new Vector3(localPoint.x * m_LocalScale.x, localPoint.y * m_LocalScale.y, localPoint.z * m_LocalScale.z);
-			p = m_LocalRotation * p + m_LocalPosition;
-			return m_Parent == null ? p : m_Parent.TransformPoint(p);
+			Vector3 p = new Vector3(localPoint.x * _localScale.x, localPoint.y * _localScale.y, localPoint.z * _localScale.z);
+			p = _localRotation * p + _localPosition;
+			return _parent == null ? p : _parent.TransformPoint(p);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 worldPoint)
 		{
-			Vector3 p = m_Parent == null ? worldPoint : m_Parent.InverseTransformPoint(worldPoint);
-			p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
-			return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
+			Vector3 p = _parent == null ? worldPoint : _parent.InverseTransformPoint(worldPoint);
+			p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
+			return new Vector3(Divide(p.x, _localScale.x), Divide(p.y, _localScale.y), Divide(p.z, _localScale.z));
 		}
 
 		static float Divide(float a, float b)
@@ -310,7 +310,7 @@ namespace UnityEngine
 		// Turns by these euler angles (degrees) about the local axes.
 		public void Rotate(Vector3 eulerAngles)
 		{
-			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
+			_localRotation = _localRotation * Quaternion.Euler(eulerAngles);
 		}
 
 		// The smallest rotation taking one direction onto another.

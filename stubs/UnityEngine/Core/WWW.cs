@@ -12,14 +12,14 @@ namespace UnityEngine
 {
 	public sealed class WWW : IDisposable
 	{
-		static readonly HttpClient s_Client = new HttpClient();
+		static readonly HttpClient _client = new HttpClient();
 
-		readonly string m_Url;
-		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
-		volatile bool m_Done;
-		byte[] m_Bytes;
-		string m_Error;
-		string m_Text;
+		readonly string _url;
+		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
+		volatile bool _done;
+		byte[] _bytes;
+		string _error;
+		string _text;
 
 		public WWW(string url) : this(url, null, null)
 		{
@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
-			m_Url = url;
+			_url = url;
 			Task.Run(() => Fetch(postData, headers));
 		}
 
@@ -38,13 +38,13 @@ namespace UnityEngine
 			try
 			{
 				Uri uri;
-				if (!Uri.TryCreate(m_Url, UriKind.Absolute, out uri))
+				if (!Uri.TryCreate(_url, UriKind.Absolute, out uri))
 				{
-					error = "Invalid URL: " + m_Url;
+					error = "Invalid URL: " + _url;
 				}
 				else if (uri.IsFile)
 				{
-					result = await File.ReadAllBytesAsync(uri.LocalPath, m_Cancel.Token);
+					result = await File.ReadAllBytesAsync(uri.LocalPath, _cancel.Token);
 				}
 				else if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
 				{
@@ -55,9 +55,9 @@ namespace UnityEngine
 							request.Content = new ByteArrayContent(postData);
 						}
 						AddHeaders(request, headers);
-						using (HttpResponseMessage response = await s_Client.SendAsync(request, m_Cancel.Token))
+						using (HttpResponseMessage response = await _client.SendAsync(request, _cancel.Token))
 						{
-							result = await response.Content.ReadAsByteArrayAsync(m_Cancel.Token);
+							result = await response.Content.ReadAsByteArrayAsync(_cancel.Token);
 							if (!response.IsSuccessStatusCode)
 							{
 								error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -67,7 +67,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					error = "Unsupported URL: " + m_Url;
+					error = "Unsupported URL: " + _url;
 				}
 			}
 			catch (OperationCanceledException)
@@ -78,9 +78,9 @@ namespace UnityEngine
 			{
 				error = e.Message;
 			}
-			m_Bytes = result;
-			m_Error = error;
-			m_Done = true;
+			_bytes = result;
+			_error = error;
+			_done = true;
 		}
 
 		static void AddHeaders(HttpRequestMessage request, Hashtable headers)
@@ -116,18 +116,18 @@ namespace UnityEngine
 
 		public string url
 		{
-			get { return m_Url; }
+			get { return _url; }
 		}
 
 		public bool isDone
 		{
-			get { return m_Done; }
+			get { return _done; }
 		}
 
 		// Null unless the download failed.
 		public string error
 		{
-			get { return m_Done ? m_Error : null; }
+			get { return _done ? _error : null; }
 		}
 
 		// The downloaded bytes as text (UTF-8 unless a byte order mark says otherwise); empty until done.
@@ -135,27 +135,27 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!m_Done || m_Bytes == null)
+				if (!_done || _bytes == null)
 				{
 					return "";
 				}
-				if (m_Text == null)
+				if (_text == null)
 				{
-					using (StreamReader reader = new StreamReader(new MemoryStream(m_Bytes), Encoding.UTF8, true))
+					using (StreamReader reader = new StreamReader(new MemoryStream(_bytes), Encoding.UTF8, true))
 					{
-						m_Text = reader.ReadToEnd();
+						_text = reader.ReadToEnd();
 					}
 				}
-				return m_Text;
+				return _text;
 			}
 		}
 
 		// Stops the download if it still runs.
 		public void Dispose()
 		{
-			if (!m_Done)
+			if (!_done)
 			{
-				m_Cancel.Cancel();
+				_cancel.Cancel();
 			}
 		}
 	}

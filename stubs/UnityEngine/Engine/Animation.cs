@@ -22,54 +22,54 @@ namespace UnityEngine
 
 	public sealed class AnimationState
 	{
-		private readonly Animation m_Owner;
-		private readonly AnimationClip m_Clip;
-		private readonly string m_Name;
-		private bool m_Enabled;
-		private float m_Time;
-		private float m_Speed = 1f;
-		private float m_Weight;
-		internal WrapMode m_WrapMode;
+		private readonly Animation _owner;
+		private readonly AnimationClip _clip;
+		private readonly string _name;
+		private bool _enabled;
+		private float _time;
+		private float _speed = 1f;
+		private float _weight;
+		internal WrapMode _wrapMode;
 
 		internal AnimationState(Animation owner, AnimationClip clip, string name)
 		{
-			m_Owner = owner;
-			m_Clip = clip;
-			m_Name = name;
-			m_WrapMode = owner.m_WrapMode;
+			_owner = owner;
+			_clip = clip;
+			_name = name;
+			_wrapMode = owner._wrapMode;
 		}
 
 		// A stopped state of `owner` with the settings of `source`.
 		internal AnimationState(Animation owner, AnimationState source)
 		{
-			m_Owner = owner;
-			m_Clip = source.m_Clip;
-			m_Name = source.m_Name;
-			m_Speed = source.m_Speed;
-			m_WrapMode = source.m_WrapMode;
+			_owner = owner;
+			_clip = source._clip;
+			_name = source._name;
+			_speed = source._speed;
+			_wrapMode = source._wrapMode;
 		}
 
 		public string name
 		{
-			get { return m_Name; }
+			get { return _name; }
 		}
 
 		public float length
 		{
-			get { return m_Clip != null ? m_Clip.length : 0f; }
+			get { return _clip != null ? _clip.length : 0f; }
 		}
 
 		public bool enabled
 		{
 			get
 			{
-				m_Owner.Advance();
-				return m_Enabled;
+				_owner.Advance();
+				return _enabled;
 			}
 			set
 			{
-				m_Owner.Advance();
-				m_Enabled = value;
+				_owner.Advance();
+				_enabled = value;
 			}
 		}
 
@@ -77,70 +77,70 @@ namespace UnityEngine
 		{
 			get
 			{
-				m_Owner.Advance();
-				return m_Time;
+				_owner.Advance();
+				return _time;
 			}
 			set
 			{
-				m_Owner.Advance();
-				m_Time = value;
+				_owner.Advance();
+				_time = value;
 			}
 		}
 
 		public float speed
 		{
-			get { return m_Speed; }
+			get { return _speed; }
 			set
 			{
-				m_Owner.Advance();
-				m_Speed = value;
+				_owner.Advance();
+				_speed = value;
 			}
 		}
 
 		public float weight
 		{
-			get { return m_Weight; }
-			set { m_Weight = value; }
+			get { return _weight; }
+			set { _weight = value; }
 		}
 
 		internal bool IsEnabledNow
 		{
-			get { return m_Enabled; }
+			get { return _enabled; }
 		}
 
 		internal Animation Owner
 		{
-			get { return m_Owner; }
+			get { return _owner; }
 		}
 
 		internal void Start()
 		{
-			m_Enabled = true;
-			m_Weight = 1f;
+			_enabled = true;
+			_weight = 1f;
 		}
 
 		internal void Halt()
 		{
-			m_Enabled = false;
-			m_Time = 0f;
+			_enabled = false;
+			_time = 0f;
 		}
 
 		internal void Rewind()
 		{
-			m_Time = 0f;
+			_time = 0f;
 		}
 
 		// Plays on by `elapsed` seconds; Once stops (and rewinds) at the clip's end, Loop plays on.
 		internal void Step(float elapsed)
 		{
-			if (!m_Enabled)
+			if (!_enabled)
 			{
 				return;
 			}
-			m_Time += elapsed * m_Speed;
-			if (m_WrapMode == WrapMode.Once && elapsed > 0f && m_Speed != 0f)
+			_time += elapsed * _speed;
+			if (_wrapMode == WrapMode.Once && elapsed > 0f && _speed != 0f)
 			{
-				if ((m_Speed > 0f && m_Time >= length) || (m_Speed < 0f && m_Time <= 0f))
+				if ((_speed > 0f && _time >= length) || (_speed < 0f && _time <= 0f))
 				{
 					Halt();
 				}
@@ -150,16 +150,16 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
-		private List<AnimationState> m_States = new List<AnimationState>();
-		private AnimationClip m_Clip;
-		internal WrapMode m_WrapMode;
-		private float m_LastTime;
+		private List<AnimationState> _states = new List<AnimationState>();
+		private AnimationClip _clip;
+		internal WrapMode _wrapMode;
+		private float _lastTime;
 
 		// The default clip, played by Play().
 		public AnimationClip clip
 		{
-			get { return m_Clip; }
-			set { m_Clip = value; }
+			get { return _clip; }
+			set { _clip = value; }
 		}
 
 		// Setting it sets every state's wrap mode too.
@@ -168,10 +168,10 @@ namespace UnityEngine
 			set
 			{
 				Advance();
-				m_WrapMode = value;
-				foreach (AnimationState state in m_States)
+				_wrapMode = value;
+				foreach (AnimationState state in _states)
 				{
-					state.m_WrapMode = value;
+					state._wrapMode = value;
 				}
 			}
 		}
@@ -186,7 +186,7 @@ namespace UnityEngine
 			get
 			{
 				Advance();
-				foreach (AnimationState state in m_States)
+				foreach (AnimationState state in _states)
 				{
 					if (state.IsEnabledNow)
 					{
@@ -207,15 +207,15 @@ namespace UnityEngine
 		// Plays the default clip.
 		public bool Play()
 		{
-			if (m_Clip == null)
+			if (_clip == null)
 			{
 				return false;
 			}
-			if (Find(m_Clip.name) == null)
+			if (Find(_clip.name) == null)
 			{
-				AddClip(m_Clip, m_Clip.name);
+				AddClip(_clip, _clip.name);
 			}
-			return Play(m_Clip.name);
+			return Play(_clip.name);
 		}
 
 		// Plays the named state and stops the others; a state already playing goes on from where it is.
@@ -228,7 +228,7 @@ namespace UnityEngine
 				Debug.LogWarning("Play: " + name + " has no clip " + animation);
 				return false;
 			}
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				if (state != played)
 				{
@@ -242,7 +242,7 @@ namespace UnityEngine
 		public void Stop()
 		{
 			Advance();
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				state.Halt();
 			}
@@ -261,7 +261,7 @@ namespace UnityEngine
 		public void Rewind()
 		{
 			Advance();
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				state.Rewind();
 			}
@@ -280,31 +280,31 @@ namespace UnityEngine
 				throw new ArgumentNullException("clip");
 			}
 			Advance();
-			List<AnimationState> states = new List<AnimationState>(m_States);
+			List<AnimationState> states = new List<AnimationState>(_states);
 			states.RemoveAll(s => s.name == newName);
 			states.Add(new AnimationState(this, clip, newName));
-			m_States = states;
+			_states = states;
 		}
 
 		public void RemoveClip(string clipName)
 		{
 			Advance();
-			List<AnimationState> states = new List<AnimationState>(m_States);
+			List<AnimationState> states = new List<AnimationState>(_states);
 			states.RemoveAll(s => s.name == clipName);
-			m_States = states;
+			_states = states;
 		}
 
 		public IEnumerator GetEnumerator()
 		{
 			Advance();
-			return new List<AnimationState>(m_States).GetEnumerator();
+			return new List<AnimationState>(_states).GetEnumerator();
 		}
 
 		// A copied Animation (Instantiate) starts with fresh, stopped states of the same clips.
 		private void OwnStates()
 		{
 			bool own = true;
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				if (state.Owner != this)
 				{
@@ -317,17 +317,17 @@ namespace UnityEngine
 				return;
 			}
 			List<AnimationState> states = new List<AnimationState>();
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				states.Add(new AnimationState(this, state));
 			}
-			m_States = states;
+			_states = states;
 		}
 
 		private AnimationState Find(string name)
 		{
 			OwnStates();
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				if (state.name == name)
 				{
@@ -342,13 +342,13 @@ namespace UnityEngine
 		{
 			OwnStates();
 			float now = Time.time;
-			float elapsed = Math.Max(0f, now - m_LastTime);
-			m_LastTime = now;
+			float elapsed = Math.Max(0f, now - _lastTime);
+			_lastTime = now;
 			if (elapsed <= 0f)
 			{
 				return;
 			}
-			foreach (AnimationState state in m_States)
+			foreach (AnimationState state in _states)
 			{
 				state.Step(elapsed);
 			}

@@ -5,8 +5,8 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		private int m_Samples;
-		private int m_Frequency;
+		private int _samples;
+		private int _frequency;
 
 		public AudioClip()
 		{
@@ -16,7 +16,7 @@ namespace UnityEngine
 		// Length in seconds: samples over frequency.
 		public float length
 		{
-			get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; }
+			get { return _frequency > 0 ? (float)_samples / _frequency : 0f; }
 		}
 
 		// A clip of `lengthSamples` samples per channel at `frequency` Hz (its data stays silent here).
@@ -28,8 +28,8 @@ namespace UnityEngine
 			}
 			AudioClip clip = new AudioClip();
 			clip.name = name;
-			clip.m_Samples = lengthSamples;
-			clip.m_Frequency = frequency;
+			clip._samples = lengthSamples;
+			clip._frequency = frequency;
 			return clip;
 		}
 	}
@@ -43,32 +43,32 @@ namespace UnityEngine
 			Paused
 		}
 
-		private AudioClip m_Clip;
-		private float m_Volume = 1f;
-		private State m_State = State.Stopped;
-		private float m_Position;
-		private float m_LastTime;
+		private AudioClip _clip;
+		private float _volume = 1f;
+		private State _state = State.Stopped;
+		private float _position;
+		private float _lastTime;
 
 		public AudioClip clip
 		{
-			get { return m_Clip; }
+			get { return _clip; }
 			set
 			{
-				if (value == m_Clip)
+				if (value == _clip)
 				{
 					return;
 				}
 				// Changing the clip stops what was playing.
-				m_Clip = value;
-				m_State = State.Stopped;
-				m_Position = 0f;
+				_clip = value;
+				_state = State.Stopped;
+				_position = 0f;
 			}
 		}
 
 		public float volume
 		{
-			get { return m_Volume; }
-			set { m_Volume = value < 0f ? 0f : (value > 1f ? 1f : value); }
+			get { return _volume; }
+			set { _volume = value < 0f ? 0f : (value > 1f ? 1f : value); }
 		}
 
 		public bool loop { get; set; }
@@ -78,7 +78,7 @@ namespace UnityEngine
 			get
 			{
 				Advance();
-				return m_State == State.Playing;
+				return _state == State.Playing;
 			}
 		}
 
@@ -86,45 +86,45 @@ namespace UnityEngine
 		public void Play()
 		{
 			Advance();
-			if (m_Clip == null)
+			if (_clip == null)
 			{
 				return;
 			}
-			if (m_State != State.Paused)
+			if (_state != State.Paused)
 			{
-				m_Position = 0f;
+				_position = 0f;
 			}
-			m_State = State.Playing;
-			m_LastTime = Time.time;
+			_state = State.Playing;
+			_lastTime = Time.time;
 		}
 
 		public void Pause()
 		{
 			Advance();
-			if (m_State == State.Playing)
+			if (_state == State.Playing)
 			{
-				m_State = State.Paused;
+				_state = State.Paused;
 			}
 		}
 
 		public void Stop()
 		{
-			m_State = State.Stopped;
-			m_Position = 0f;
+			_state = State.Stopped;
+			_position = 0f;
 		}
 
 		// Moves the play position on by the frame time that has passed since the last look.
 		private void Advance()
 		{
 			float now = Time.time;
-			float elapsed = Math.Max(0f, now - m_LastTime);
-			m_LastTime = now;
-			if (m_State != State.Playing)
+			float elapsed = Math.Max(0f, now - _lastTime);
+			_lastTime = now;
+			if (_state != State.Playing)
 			{
 				return;
 			}
 			// A source on an inactive object or disabled is stopped, as the engine stops it.
-			if (!enabled || !gameObject.activeInHierarchy || m_Clip == null)
+			if (!enabled || !gameObject.activeInHierarchy || _clip == null)
 			{
 				Stop();
 				return;
@@ -133,13 +133,13 @@ namespace UnityEngine
 			{
 				return;
 			}
-			m_Position += elapsed;
-			float length = m_Clip.length;
-			if (m_Position >= length)
+			_position += elapsed;
+			float length = _clip.length;
+			if (_position >= length)
 			{
 				if (loop)
 				{
-					m_Position = length > 0f ? m_Position % length : 0f;
+					_position = length > 0f ? _position % length : 0f;
 				}
 				else
 				{

@@ -9,10 +9,10 @@ namespace UnityEngine
 		// The view's opening (degrees) and near plane.
 		private const float FieldOfView = 60f;
 		private const float NearClipPlane = 0.3f;
-		private float m_FarClipPlane = 1000f;
-		private float m_Aspect = -1f;
+		private float _farClipPlane = 1000f;
+		private float _aspect = -1f;
 		// The viewport rectangle, in 0..1 of the target.
-		private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
+		private Rect _rect = new Rect(0f, 0f, 1f, 1f);
 
 		// The enabled cameras of active objects.
 		public static Camera[] allCameras
@@ -51,8 +51,8 @@ namespace UnityEngine
 
 		public float farClipPlane
 		{
-			get { return m_FarClipPlane; }
-			set { m_FarClipPlane = value; }
+			get { return _farClipPlane; }
+			set { _farClipPlane = value; }
 		}
 
 		// Width over height of the camera's pixel area, unless set.
@@ -60,14 +60,14 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Aspect > 0f)
+				if (_aspect > 0f)
 				{
-					return m_Aspect;
+					return _aspect;
 				}
 				float h = pixelHeight;
 				return h > 0f ? pixelWidth / h : 1f;
 			}
-			set { m_Aspect = value; }
+			set { _aspect = value; }
 		}
 
 		public RenderTexture targetTexture { get; set; }
@@ -79,8 +79,8 @@ namespace UnityEngine
 			{
 				float w = TargetWidth();
 				float h = TargetHeight();
-				float x0 = Clamp01(m_Rect.xMin), x1 = Clamp01(m_Rect.xMax);
-				float y0 = Clamp01(m_Rect.yMin), y1 = Clamp01(m_Rect.yMax);
+				float x0 = Clamp01(_rect.xMin), x1 = Clamp01(_rect.xMax);
+				float y0 = Clamp01(_rect.yMin), y1 = Clamp01(_rect.yMax);
 				return new Rect(x0 * w, y0 * h, Math.Max(0f, x1 - x0) * w, Math.Max(0f, y1 - y0) * h);
 			}
 		}

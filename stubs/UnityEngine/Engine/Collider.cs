@@ -5,12 +5,12 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		private bool m_Enabled = true;
+		private bool _enabled = true;
 
 		public bool enabled
 		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
+			get { return _enabled; }
+			set { _enabled = value; }
 		}
 
 		public bool isTrigger { get; set; }
@@ -65,24 +65,24 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		private Vector3 m_Center = Vector3.zero;
-		private Vector3 m_Size = Vector3.one;
+		private Vector3 _center = Vector3.zero;
+		private Vector3 _size = Vector3.one;
 
 		public Vector3 center
 		{
-			get { return m_Center; }
-			set { m_Center = value; }
+			get { return _center; }
+			set { _center = value; }
 		}
 
 		public Vector3 size
 		{
-			get { return m_Size; }
-			set { m_Size = value; }
+			get { return _size; }
+			set { _size = value; }
 		}
 
 		public override Bounds bounds
 		{
-			get { return WorldBounds(m_Center, m_Size); }
+			get { return WorldBounds(_center, _size); }
 		}
 
 		// Slab test in the box's own space; distances stay world distances because the mapping is affine.
@@ -93,8 +93,8 @@ namespace UnityEngine
 			Matrix4x4 toLocal = transform.worldToLocalMatrix;
 			Vector3 o = toLocal.MultiplyPoint3x4(ray.origin);
 			Vector3 d = toLocal.MultiplyVector(ray.direction);
-			Vector3 lo = m_Center - m_Size * 0.5f;
-			Vector3 hi = m_Center + m_Size * 0.5f;
+			Vector3 lo = _center - _size * 0.5f;
+			Vector3 hi = _center + _size * 0.5f;
 			float[] os = { o.x, o.y, o.z };
 			float[] ds = { d.x, d.y, d.z };
 			float[] los = { lo.x, lo.y, lo.z };
@@ -148,12 +148,12 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		private float m_Radius = 0.5f;
+		private float _radius = 0.5f;
 
 		public float radius
 		{
-			get { return m_Radius; }
-			set { m_Radius = value; }
+			get { return _radius; }
+			set { _radius = value; }
 		}
 
 		public override Bounds bounds
@@ -200,7 +200,7 @@ namespace UnityEngine
 			float sx = m.MultiplyVector(new Vector3(1f, 0f, 0f)).magnitude;
 			float sy = m.MultiplyVector(new Vector3(0f, 1f, 0f)).magnitude;
 			float sz = m.MultiplyVector(new Vector3(0f, 0f, 1f)).magnitude;
-			return Math.Abs(m_Radius) * Math.Max(sx, Math.Max(sy, sz));
+			return Math.Abs(_radius) * Math.Max(sx, Math.Max(sy, sz));
 		}
 	}
 }

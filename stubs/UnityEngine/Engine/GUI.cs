@@ -21,12 +21,12 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		private GUIStyleState m_Normal = new GUIStyleState();
+		private GUIStyleState _normal = new GUIStyleState();
 
 		public GUIStyleState normal
 		{
-			get { return m_Normal; }
-			set { m_Normal = value; }
+			get { return _normal; }
+			set { _normal = value; }
 		}
 
 		public TextAnchor alignment { get; set; }
@@ -39,10 +39,10 @@ namespace UnityEngine
 	public static class GUI
 	{
 		// Texts drawn during this frame's pass.
-		private static List<string> s_Drawn = new List<string>();
+		private static List<string> _drawn = new List<string>();
 		// Presses waiting for the next pass, and those that the pass under way can still answer.
-		private static List<string> s_Queued = new List<string>();
-		private static List<string> s_Active = new List<string>();
+		private static List<string> _queued = new List<string>();
+		private static List<string> _active = new List<string>();
 
 		static GUI()
 		{
@@ -69,13 +69,13 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text)
 		{
 			Record(text);
-			return s_Active.Remove(text ?? string.Empty);
+			return _active.Remove(text ?? string.Empty);
 		}
 
 		// HOST API: presses the button that shows `text`, during the next OnGUI pass.
 		public static void Press(string text)
 		{
-			s_Queued.Add(text ?? string.Empty);
+			_queued.Add(text ?? string.Empty);
 		}
 
 		// HOST API: the texts of the labels, boxes and buttons drawn during the last frame's OnGUI pass, in drawing order (read it between frames).
@@ -83,21 +83,21 @@ namespace UnityEngine
 		{
 			get
 			{
-				return new List<string>(s_Drawn).AsReadOnly();
+				return new List<string>(_drawn).AsReadOnly();
 			}
 		}
 
 		private static void Record(string text)
 		{
-			s_Drawn.Add(text ?? string.Empty);
+			_drawn.Add(text ?? string.Empty);
 		}
 
 		// A new frame: its pass starts empty, and the presses queued so far go to it.
 		private static void BeginFrame()
 		{
-			s_Drawn = new List<string>();
-			s_Active = s_Queued;
-			s_Queued = new List<string>();
+			_drawn = new List<string>();
+			_active = _queued;
+			_queued = new List<string>();
 		}
 	}
 }

@@ -38,17 +38,17 @@ namespace UnityEngine
 		private const int MouseButtons = 3;
 
 		// What the game sees during the current frame.
-		private static Vector3 s_MousePosition;
-		private static readonly bool[] s_MouseHeld = new bool[MouseButtons];
-		private static Touch[] s_Touches = new Touch[0];
-		private static HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
-		private static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+		private static Vector3 _mousePosition;
+		private static readonly bool[] _mouseHeld = new bool[MouseButtons];
+		private static Touch[] _touches = new Touch[0];
+		private static HashSet<KeyCode> _keysHeld = new HashSet<KeyCode>();
+		private static HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
 
 		// What the host has fed in since, for the next frame.
-		private static Vector3 s_PendingMousePosition;
-		private static readonly bool[] s_PendingMouseHeld = new bool[MouseButtons];
-		private static Touch[] s_PendingTouches;
-		private static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
+		private static Vector3 _pendingMousePosition;
+		private static readonly bool[] _pendingMouseHeld = new bool[MouseButtons];
+		private static Touch[] _pendingTouches;
+		private static HashSet<KeyCode> _pendingKeys = new HashSet<KeyCode>();
 
 		static Input()
 		{
@@ -57,36 +57,36 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition
 		{
-			get { return s_MousePosition; }
+			get { return _mousePosition; }
 		}
 
 		public static bool GetMouseButton(int button)
 		{
-			return button >= 0 && button < MouseButtons && s_MouseHeld[button];
+			return button >= 0 && button < MouseButtons && _mouseHeld[button];
 		}
 
 		public static int touchCount
 		{
-			get { return s_Touches.Length; }
+			get { return _touches.Length; }
 		}
 
 		public static Touch GetTouch(int index)
 		{
-			if (index < 0 || index >= s_Touches.Length)
+			if (index < 0 || index >= _touches.Length)
 			{
 				throw new ArgumentException("no touch " + index);
 			}
-			return s_Touches[index];
+			return _touches[index];
 		}
 
 		public static bool GetKey(KeyCode key)
 		{
-			return s_KeysHeld.Contains(key);
+			return _keysHeld.Contains(key);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return s_KeysDown.Contains(key);
+			return _keysDown.Contains(key);
 		}
 
 		// The two axes of the default input settings, from the arrow keys and WASD: -1, 0 or 1.
@@ -120,44 +120,44 @@ namespace UnityEngine
 		// HOST API: the mouse is at `position` (pixels from the bottom left) with its left button down or up, from the next frame on.
 		public static void SetMouse(Vector2 position, bool buttonDown)
 		{
-			s_PendingMousePosition = new Vector3(position.x, position.y, 0f);
-			s_PendingMouseHeld[0] = buttonDown;
+			_pendingMousePosition = new Vector3(position.x, position.y, 0f);
+			_pendingMouseHeld[0] = buttonDown;
 		}
 
 		// HOST API: the touches of the next frame, as given; in the frames after, a touch that began or moved stands still, and an ended or cancelled one is gone.
 		public static void SetTouches(params Touch[] touches)
 		{
-			s_PendingTouches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
+			_pendingTouches = touches != null ? (Touch[])touches.Clone() : new Touch[0];
 		}
 
 		// HOST API: the key goes down for the next frame only, and is up again the frame after.
 		public static void PressKey(KeyCode key)
 		{
-			s_PendingKeys.Add(key);
+			_pendingKeys.Add(key);
 		}
 
 		// At the start of each frame, what was fed in becomes what the game sees.
 		private static void BeginFrame()
 		{
-			s_MousePosition = s_PendingMousePosition;
+			_mousePosition = _pendingMousePosition;
 			for (int i = 0; i < MouseButtons; i++)
 			{
-				s_MouseHeld[i] = s_PendingMouseHeld[i];
+				_mouseHeld[i] = _pendingMouseHeld[i];
 			}
 
-			s_KeysDown = s_PendingKeys;
-			s_KeysHeld = new HashSet<KeyCode>(s_PendingKeys);
-			s_PendingKeys = new HashSet<KeyCode>();
+			_keysDown = _pendingKeys;
+			_keysHeld = new HashSet<KeyCode>(_pendingKeys);
+			_pendingKeys = new HashSet<KeyCode>();
 
-			if (s_PendingTouches != null)
+			if (_pendingTouches != null)
 			{
-				s_Touches = s_PendingTouches;
-				s_PendingTouches = null;
+				_touches = _pendingTouches;
+				_pendingTouches = null;
 			}
 			else
 			{
 				List<Touch> still = new List<Touch>();
-				foreach (Touch touch in s_Touches)
+				foreach (Touch touch in _touches)
 				{
 					if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 					{
@@ -167,7 +167,7 @@ namespace UnityEngine
 					next.phase = TouchPhase.Stationary;
 					still.Add(next);
 				}
-				s_Touches = still.ToArray();
+				_touches = still.ToArray();
 			}
 		}
 	}

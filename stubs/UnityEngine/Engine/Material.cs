@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public sealed class Shader : Object
 	{
-		private int m_PassCount = 1;
+		private int _passCount = 1;
 
 		public Shader()
 		{
@@ -22,7 +22,7 @@ namespace UnityEngine
 
 		internal int passCount
 		{
-			get { return m_PassCount; }
+			get { return _passCount; }
 		}
 
 		// A shader from ShaderLab text: its name (`Shader "name"`) and the passes of its first SubShader.
@@ -70,7 +70,7 @@ namespace UnityEngine
 					passes++;
 				}
 			}
-			shader.m_PassCount = passes;
+			shader._passCount = passes;
 			return shader;
 		}
 
@@ -118,16 +118,16 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		private Shader m_Shader;
-		private int m_RenderQueue = 2000;
-		private Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-		private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		private Dictionary<string, Vector2> m_TextureOffsets = new Dictionary<string, Vector2>();
+		private Shader _shader;
+		private int _renderQueue = 2000;
+		private Dictionary<string, Color> _colors = new Dictionary<string, Color>();
+		private Dictionary<string, float> _floats = new Dictionary<string, float>();
+		private Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+		private Dictionary<string, Vector2> _textureOffsets = new Dictionary<string, Vector2>();
 
 		public Material(Shader shader)
 		{
-			m_Shader = shader;
+			_shader = shader;
 			name = string.Empty;
 		}
 
@@ -137,19 +137,19 @@ namespace UnityEngine
 			{
 				throw new ArgumentNullException("source");
 			}
-			m_Shader = source.m_Shader;
-			m_RenderQueue = source.m_RenderQueue;
-			m_Colors = new Dictionary<string, Color>(source.m_Colors);
-			m_Floats = new Dictionary<string, float>(source.m_Floats);
-			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-			m_TextureOffsets = new Dictionary<string, Vector2>(source.m_TextureOffsets);
+			_shader = source._shader;
+			_renderQueue = source._renderQueue;
+			_colors = new Dictionary<string, Color>(source._colors);
+			_floats = new Dictionary<string, float>(source._floats);
+			_textures = new Dictionary<string, Texture>(source._textures);
+			_textureOffsets = new Dictionary<string, Vector2>(source._textureOffsets);
 			name = source.name;
 		}
 
 		// A material from ShaderLab source text, as the engine of that era allowed.
 		public Material(string contents)
 		{
-			m_Shader = Shader.FromSource(contents);
+			_shader = Shader.FromSource(contents);
 			name = string.Empty;
 		}
 
@@ -161,13 +161,13 @@ namespace UnityEngine
 
 		public int renderQueue
 		{
-			get { return m_RenderQueue; }
-			set { m_RenderQueue = value; }
+			get { return _renderQueue; }
+			set { _renderQueue = value; }
 		}
 
 		public int passCount
 		{
-			get { return m_Shader != null ? m_Shader.passCount : 0; }
+			get { return _shader != null ? _shader.passCount : 0; }
 		}
 
 		// Nothing is drawn; says whether the pass exists.
@@ -178,34 +178,34 @@ namespace UnityEngine
 
 		public void SetColor(string propertyName, Color color)
 		{
-			m_Colors[propertyName] = color;
+			_colors[propertyName] = color;
 		}
 
 		public Color GetColor(string propertyName)
 		{
 			Color value;
-			return m_Colors.TryGetValue(propertyName, out value) ? value : default(Color);
+			return _colors.TryGetValue(propertyName, out value) ? value : default(Color);
 		}
 
 		public void SetFloat(string propertyName, float value)
 		{
-			m_Floats[propertyName] = value;
+			_floats[propertyName] = value;
 		}
 
 		public void SetTexture(string propertyName, Texture texture)
 		{
-			m_Textures[propertyName] = texture;
+			_textures[propertyName] = texture;
 		}
 
 		public Texture GetTexture(string propertyName)
 		{
 			Texture value;
-			return m_Textures.TryGetValue(propertyName, out value) ? value : null;
+			return _textures.TryGetValue(propertyName, out value) ? value : null;
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)
 		{
-			m_TextureOffsets[propertyName] = offset;
+			_textureOffsets[propertyName] = offset;
 		}
 	}
 }

@@ -18,13 +18,13 @@ namespace UnityEngine
 			public MeshTopology topology = MeshTopology.Triangles;
 		}
 
-		private Vector3[] m_Vertices = new Vector3[0];
-		private Vector3[] m_Normals = new Vector3[0];
-		private Vector4[] m_Tangents = new Vector4[0];
-		private Vector2[] m_Uv = new Vector2[0];
-		private Vector2[] m_Uv2 = new Vector2[0];
-		private Color[] m_Colors = new Color[0];
-		private List<SubMesh> m_SubMeshes = new List<SubMesh>();
+		private Vector3[] _vertices = new Vector3[0];
+		private Vector3[] _normals = new Vector3[0];
+		private Vector4[] _tangents = new Vector4[0];
+		private Vector2[] _uv = new Vector2[0];
+		private Vector2[] _uv2 = new Vector2[0];
+		private Color[] _colors = new Color[0];
+		private List<SubMesh> _subMeshes = new List<SubMesh>();
 
 		public Mesh()
 		{
@@ -33,38 +33,38 @@ namespace UnityEngine
 
 		public Vector3[] vertices
 		{
-			get { return (Vector3[])m_Vertices.Clone(); }
-			set { m_Vertices = Copy(value); }
+			get { return (Vector3[])_vertices.Clone(); }
+			set { _vertices = Copy(value); }
 		}
 
 		public Vector3[] normals
 		{
-			get { return (Vector3[])m_Normals.Clone(); }
-			set { m_Normals = Copy(value); }
+			get { return (Vector3[])_normals.Clone(); }
+			set { _normals = Copy(value); }
 		}
 
 		public Vector4[] tangents
 		{
-			get { return (Vector4[])m_Tangents.Clone(); }
-			set { m_Tangents = Copy(value); }
+			get { return (Vector4[])_tangents.Clone(); }
+			set { _tangents = Copy(value); }
 		}
 
 		public Vector2[] uv
 		{
-			get { return (Vector2[])m_Uv.Clone(); }
-			set { m_Uv = Copy(value); }
+			get { return (Vector2[])_uv.Clone(); }
+			set { _uv = Copy(value); }
 		}
 
 		public Vector2[] uv2
 		{
-			get { return (Vector2[])m_Uv2.Clone(); }
-			set { m_Uv2 = Copy(value); }
+			get { return (Vector2[])_uv2.Clone(); }
+			set { _uv2 = Copy(value); }
 		}
 
 		public Color[] colors
 		{
-			get { return (Color[])m_Colors.Clone(); }
-			set { m_Colors = Copy(value); }
+			get { return (Color[])_colors.Clone(); }
+			set { _colors = Copy(value); }
 		}
 
 		// The triangles of every triangle sub-mesh, one after the other; setting them leaves one sub-mesh.
@@ -73,7 +73,7 @@ namespace UnityEngine
 			get
 			{
 				List<int> all = new List<int>();
-				foreach (SubMesh subMesh in m_SubMeshes)
+				foreach (SubMesh subMesh in _subMeshes)
 				{
 					if (subMesh.topology == MeshTopology.Triangles)
 					{
@@ -84,92 +84,92 @@ namespace UnityEngine
 			}
 			set
 			{
-				m_SubMeshes.Clear();
+				_subMeshes.Clear();
 				SubMesh subMesh = new SubMesh();
 				subMesh.indices = Copy(value);
-				m_SubMeshes.Add(subMesh);
+				_subMeshes.Add(subMesh);
 			}
 		}
 
 		public int subMeshCount
 		{
-			get { return m_SubMeshes.Count; }
+			get { return _subMeshes.Count; }
 			set
 			{
 				if (value < 0)
 				{
 					value = 0;
 				}
-				while (m_SubMeshes.Count > value)
+				while (_subMeshes.Count > value)
 				{
-					m_SubMeshes.RemoveAt(m_SubMeshes.Count - 1);
+					_subMeshes.RemoveAt(_subMeshes.Count - 1);
 				}
-				while (m_SubMeshes.Count < value)
+				while (_subMeshes.Count < value)
 				{
-					m_SubMeshes.Add(new SubMesh());
+					_subMeshes.Add(new SubMesh());
 				}
 			}
 		}
 
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
-			if (submesh < 0 || submesh >= m_SubMeshes.Count)
+			if (submesh < 0 || submesh >= _subMeshes.Count)
 			{
 				Debug.LogError("SetIndices: no submesh " + submesh);
 				return;
 			}
-			m_SubMeshes[submesh].indices = Copy(indices);
-			m_SubMeshes[submesh].topology = topology;
+			_subMeshes[submesh].indices = Copy(indices);
+			_subMeshes[submesh].topology = topology;
 		}
 
 		public int[] GetIndices(int submesh)
 		{
-			if (submesh < 0 || submesh >= m_SubMeshes.Count)
+			if (submesh < 0 || submesh >= _subMeshes.Count)
 			{
 				Debug.LogError("GetIndices: no submesh " + submesh);
 				return new int[0];
 			}
-			return (int[])m_SubMeshes[submesh].indices.Clone();
+			return (int[])_subMeshes[submesh].indices.Clone();
 		}
 
 		public MeshTopology GetTopology(int submesh)
 		{
-			if (submesh < 0 || submesh >= m_SubMeshes.Count)
+			if (submesh < 0 || submesh >= _subMeshes.Count)
 			{
 				Debug.LogError("GetTopology: no submesh " + submesh);
 				return MeshTopology.Triangles;
 			}
-			return m_SubMeshes[submesh].topology;
+			return _subMeshes[submesh].topology;
 		}
 
 		// Makes this mesh hold the same data as `source` (used by MeshFilter.mesh and SkinnedMeshRenderer.BakeMesh).
 		internal void CopyFrom(Mesh source)
 		{
-			m_Vertices = (Vector3[])source.m_Vertices.Clone();
-			m_Normals = (Vector3[])source.m_Normals.Clone();
-			m_Tangents = (Vector4[])source.m_Tangents.Clone();
-			m_Uv = (Vector2[])source.m_Uv.Clone();
-			m_Uv2 = (Vector2[])source.m_Uv2.Clone();
-			m_Colors = (Color[])source.m_Colors.Clone();
-			m_SubMeshes = new List<SubMesh>();
-			foreach (SubMesh subMesh in source.m_SubMeshes)
+			_vertices = (Vector3[])source._vertices.Clone();
+			_normals = (Vector3[])source._normals.Clone();
+			_tangents = (Vector4[])source._tangents.Clone();
+			_uv = (Vector2[])source._uv.Clone();
+			_uv2 = (Vector2[])source._uv2.Clone();
+			_colors = (Color[])source._colors.Clone();
+			_subMeshes = new List<SubMesh>();
+			foreach (SubMesh subMesh in source._subMeshes)
 			{
 				SubMesh copy = new SubMesh();
 				copy.indices = (int[])subMesh.indices.Clone();
 				copy.topology = subMesh.topology;
-				m_SubMeshes.Add(copy);
+				_subMeshes.Add(copy);
 			}
 		}
 
 		internal void ClearData()
 		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Tangents = new Vector4[0];
-			m_Uv = new Vector2[0];
-			m_Uv2 = new Vector2[0];
-			m_Colors = new Color[0];
-			m_SubMeshes.Clear();
+			_vertices = new Vector3[0];
+			_normals = new Vector3[0];
+			_tangents = new Vector4[0];
+			_uv = new Vector2[0];
+			_uv2 = new Vector2[0];
+			_colors = new Color[0];
+			_subMeshes.Clear();
 		}
 
 		private static T[] Copy<T>(T[] values)

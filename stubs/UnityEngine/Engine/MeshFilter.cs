@@ -5,16 +5,16 @@ namespace UnityEngine
 {
 	public class MeshFilter : Component
 	{
-		private Mesh m_Mesh;
-		private bool m_Owned;
+		private Mesh _mesh;
+		private bool _owned;
 
 		public Mesh sharedMesh
 		{
-			get { return m_Mesh; }
+			get { return _mesh; }
 			set
 			{
-				m_Mesh = value;
-				m_Owned = false;
+				_mesh = value;
+				_owned = false;
 			}
 		}
 
@@ -22,25 +22,25 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Mesh == null)
+				if (_mesh == null)
 				{
-					m_Mesh = new Mesh();
-					m_Owned = true;
+					_mesh = new Mesh();
+					_owned = true;
 				}
-				else if (!m_Owned)
+				else if (!_owned)
 				{
 					Mesh copy = new Mesh();
-					copy.CopyFrom(m_Mesh);
-					copy.name = m_Mesh.name + " Instance";
-					m_Mesh = copy;
-					m_Owned = true;
+					copy.CopyFrom(_mesh);
+					copy.name = _mesh.name + " Instance";
+					_mesh = copy;
+					_owned = true;
 				}
-				return m_Mesh;
+				return _mesh;
 			}
 			set
 			{
-				m_Mesh = value;
-				m_Owned = true;
+				_mesh = value;
+				_owned = true;
 			}
 		}
 	}

@@ -6,19 +6,19 @@ namespace UnityEngine
 {
 	public class ParticleSystem : Component
 	{
-		private bool m_Loop = true;
-		private float m_PlaybackSpeed = 1f;
-		private bool m_Playing;
-		private float m_Time;
-		private float m_LastTime;
+		private bool _loop = true;
+		private float _playbackSpeed = 1f;
+		private bool _playing;
+		private float _time;
+		private float _lastTime;
 
 		public bool loop
 		{
-			get { return m_Loop; }
+			get { return _loop; }
 			set
 			{
 				Advance();
-				m_Loop = value;
+				_loop = value;
 			}
 		}
 
@@ -26,11 +26,11 @@ namespace UnityEngine
 
 		public float playbackSpeed
 		{
-			get { return m_PlaybackSpeed; }
+			get { return _playbackSpeed; }
 			set
 			{
 				Advance();
-				m_PlaybackSpeed = value;
+				_playbackSpeed = value;
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace UnityEngine
 			get
 			{
 				Advance();
-				return m_Playing;
+				return _playing;
 			}
 		}
 
@@ -73,8 +73,8 @@ namespace UnityEngine
 			foreach (ParticleSystem system in Systems(withChildren))
 			{
 				system.Advance();
-				system.m_Playing = false;
-				system.m_Time = 0f;
+				system._playing = false;
+				system._time = 0f;
 			}
 		}
 
@@ -102,11 +102,11 @@ namespace UnityEngine
 		private void StartPlaying()
 		{
 			Advance();
-			if (!m_Playing)
+			if (!_playing)
 			{
-				m_Time = 0f;
+				_time = 0f;
 			}
-			m_Playing = true;
+			_playing = true;
 		}
 
 		private ParticleSystem[] Systems(bool withChildren)
@@ -131,17 +131,17 @@ namespace UnityEngine
 		private void Advance()
 		{
 			float now = Time.time;
-			float elapsed = Math.Max(0f, now - m_LastTime);
-			m_LastTime = now;
-			if (!m_Playing || elapsed <= 0f)
+			float elapsed = Math.Max(0f, now - _lastTime);
+			_lastTime = now;
+			if (!_playing || elapsed <= 0f)
 			{
 				return;
 			}
-			m_Time += elapsed * m_PlaybackSpeed;
-			if (!m_Loop && m_Time >= CycleSeconds)
+			_time += elapsed * _playbackSpeed;
+			if (!_loop && _time >= CycleSeconds)
 			{
-				m_Playing = false;
-				m_Time = 0f;
+				_playing = false;
+				_time = 0f;
 			}
 		}
 	}

@@ -69,7 +69,7 @@ namespace UnityEngine
 		}
 
 		// The trigger and collider pairs in contact at the last physics step.
-		private static HashSet<KeyValuePair<Collider, Collider>> s_Contacts = new HashSet<KeyValuePair<Collider, Collider>>();
+		private static HashSet<KeyValuePair<Collider, Collider>> _contacts = new HashSet<KeyValuePair<Collider, Collider>>();
 
 		// The physics step, after FixedUpdate: an enabled trigger of an active object that comes to overlap an enabled collider
 		// sends both objects OnTriggerEnter (the other collider), and OnTriggerExit when they move apart.
@@ -98,8 +98,8 @@ namespace UnityEngine
 					}
 				}
 			}
-			HashSet<KeyValuePair<Collider, Collider>> last = s_Contacts;
-			s_Contacts = contacts;
+			HashSet<KeyValuePair<Collider, Collider>> last = _contacts;
+			_contacts = contacts;
 			foreach (KeyValuePair<Collider, Collider> pair in contacts)
 			{
 				if (!last.Contains(pair))
@@ -118,7 +118,7 @@ namespace UnityEngine
 
 		internal static void Clear()
 		{
-			s_Contacts.Clear();
+			_contacts.Clear();
 		}
 
 		private static bool Overlap(Collider trigger, Bounds box)

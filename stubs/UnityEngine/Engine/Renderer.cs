@@ -5,15 +5,15 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		private bool m_Enabled = true;
-		private Material[] m_Materials = new Material[0];
+		private bool _enabled = true;
+		private Material[] _materials = new Material[0];
 		// Which slots hold this renderer's own copy (made by `material`/`materials` or assigned through them).
-		private bool[] m_Owned = new bool[0];
+		private bool[] _owned = new bool[0];
 
 		public bool enabled
 		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
+			get { return _enabled; }
+			set { _enabled = value; }
 		}
 
 		// Nothing is batched here.
@@ -24,11 +24,11 @@ namespace UnityEngine
 
 		public Material[] sharedMaterials
 		{
-			get { return (Material[])m_Materials.Clone(); }
+			get { return (Material[])_materials.Clone(); }
 			set
 			{
-				m_Materials = value != null ? (Material[])value.Clone() : new Material[0];
-				m_Owned = new bool[m_Materials.Length];
+				_materials = value != null ? (Material[])value.Clone() : new Material[0];
+				_owned = new bool[_materials.Length];
 			}
 		}
 
@@ -37,17 +37,17 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Materials.Length == 0)
+				if (_materials.Length == 0)
 				{
 					return null;
 				}
 				MakeOwn(0);
-				return m_Materials[0];
+				return _materials[0];
 			}
 			set
 			{
-				Material[] materials = (Material[])m_Materials.Clone();
-				bool[] owned = (bool[])m_Owned.Clone();
+				Material[] materials = (Material[])_materials.Clone();
+				bool[] owned = (bool[])_owned.Clone();
 				if (materials.Length == 0)
 				{
 					materials = new Material[1];
@@ -55,8 +55,8 @@ namespace UnityEngine
 				}
 				materials[0] = value;
 				owned[0] = true;
-				m_Materials = materials;
-				m_Owned = owned;
+				_materials = materials;
+				_owned = owned;
 			}
 		}
 
@@ -65,32 +65,32 @@ namespace UnityEngine
 		{
 			get
 			{
-				for (int i = 0; i < m_Materials.Length; i++)
+				for (int i = 0; i < _materials.Length; i++)
 				{
 					MakeOwn(i);
 				}
-				return (Material[])m_Materials.Clone();
+				return (Material[])_materials.Clone();
 			}
 			set
 			{
-				m_Materials = value != null ? (Material[])value.Clone() : new Material[0];
-				m_Owned = new bool[m_Materials.Length];
-				for (int i = 0; i < m_Owned.Length; i++)
+				_materials = value != null ? (Material[])value.Clone() : new Material[0];
+				_owned = new bool[_materials.Length];
+				for (int i = 0; i < _owned.Length; i++)
 				{
-					m_Owned[i] = true;
+					_owned[i] = true;
 				}
 			}
 		}
 
 		private void MakeOwn(int index)
 		{
-			if (m_Owned[index])
+			if (_owned[index])
 			{
 				return;
 			}
 			// New arrays rather than writing into the old ones, which a copied renderer may share.
-			Material[] materials = (Material[])m_Materials.Clone();
-			bool[] owned = (bool[])m_Owned.Clone();
+			Material[] materials = (Material[])_materials.Clone();
+			bool[] owned = (bool[])_owned.Clone();
 			Material shared = materials[index];
 			if (shared != null)
 			{
@@ -99,8 +99,8 @@ namespace UnityEngine
 				materials[index] = copy;
 			}
 			owned[index] = true;
-			m_Materials = materials;
-			m_Owned = owned;
+			_materials = materials;
+			_owned = owned;
 		}
 	}
 

@@ -16,17 +16,17 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		private static int s_Width = 1280;
-		private static int s_Height = 720;
+		private static int _width = 1280;
+		private static int _height = 720;
 
 		public static int width
 		{
-			get { return s_Width; }
+			get { return _width; }
 		}
 
 		public static int height
 		{
-			get { return s_Height; }
+			get { return _height; }
 		}
 
 		// The host (start program, tests) sets the screen size here too; there is no display to make full-screen.
@@ -36,8 +36,8 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("Screen size must be positive");
 			}
-			s_Width = width;
-			s_Height = height;
+			_width = width;
+			_height = height;
 		}
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;

@@ -6,14 +6,14 @@ namespace UnityEngine
 {
 	public static class SystemInfo
 	{
-		private static string s_DeviceModel;
+		private static string _deviceModel;
 
 		// The machine's product name where the system tells it, else "PC".
 		public static string deviceModel
 		{
 			get
 			{
-				if (s_DeviceModel == null)
+				if (_deviceModel == null)
 				{
 					string model = null;
 					try
@@ -30,9 +30,9 @@ namespace UnityEngine
 					catch (UnauthorizedAccessException)
 					{
 					}
-					s_DeviceModel = string.IsNullOrEmpty(model) ? "PC" : model;
+					_deviceModel = string.IsNullOrEmpty(model) ? "PC" : model;
 				}
-				return s_DeviceModel;
+				return _deviceModel;
 			}
 		}
 

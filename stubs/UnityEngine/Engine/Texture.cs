@@ -13,8 +13,8 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		protected int m_Width;
-		protected int m_Height;
+		protected int _width;
+		protected int _height;
 
 		public Texture()
 		{
@@ -23,20 +23,20 @@ namespace UnityEngine
 
 		public virtual int width
 		{
-			get { return m_Width; }
+			get { return _width; }
 		}
 
 		public virtual int height
 		{
-			get { return m_Height; }
+			get { return _height; }
 		}
 	}
 
 	public sealed class Texture2D : Texture
 	{
-		private readonly TextureFormat m_Format;
-		private Color[] m_Pixels;
-		private bool m_Readable = true;
+		private readonly TextureFormat _format;
+		private Color[] _pixels;
+		private bool _readable = true;
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
@@ -44,20 +44,20 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("Texture2D: " + width + " x " + height);
 			}
-			m_Width = width;
-			m_Height = height;
-			m_Format = format;
-			m_Pixels = new Color[width * height];
+			_width = width;
+			_height = height;
+			_format = format;
+			_pixels = new Color[width * height];
 		}
 
 		public void SetPixel(int x, int y, Color color)
 		{
 			CheckReadable();
-			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
+			if (x < 0 || y < 0 || x >= _width || y >= _height)
 			{
 				return;
 			}
-			m_Pixels[y * m_Width + x] = color;
+			_pixels[y * _width + x] = color;
 		}
 
 		// Copies a block of the screen into the texture at (destX, destY). Nothing is ever drawn here, so the screen is black.
@@ -87,8 +87,8 @@ namespace UnityEngine
 			CheckReadable();
 			if (makeNoLongerReadable)
 			{
-				m_Readable = false;
-				m_Pixels = null;
+				_readable = false;
+				_pixels = null;
 			}
 		}
 
@@ -96,16 +96,16 @@ namespace UnityEngine
 		public byte[] EncodeToPNG()
 		{
 			CheckReadable();
-			bool alpha = m_Format != TextureFormat.RGB24;
+			bool alpha = _format != TextureFormat.RGB24;
 			int channels = alpha ? 4 : 3;
-			byte[] raw = new byte[m_Height * (1 + m_Width * channels)];
+			byte[] raw = new byte[_height * (1 + _width * channels)];
 			int p = 0;
-			for (int row = m_Height - 1; row >= 0; row--)
+			for (int row = _height - 1; row >= 0; row--)
 			{
 				raw[p++] = 0;
-				for (int x = 0; x < m_Width; x++)
+				for (int x = 0; x < _width; x++)
 				{
-					Color c = m_Pixels[row * m_Width + x];
+					Color c = _pixels[row * _width + x];
 					raw[p++] = ToByte(c.r);
 					raw[p++] = ToByte(c.g);
 					raw[p++] = ToByte(c.b);
@@ -128,8 +128,8 @@ namespace UnityEngine
 			{
 				png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
 				byte[] header = new byte[13];
-				WriteBigEndian(header, 0, (uint)m_Width);
-				WriteBigEndian(header, 4, (uint)m_Height);
+				WriteBigEndian(header, 0, (uint)_width);
+				WriteBigEndian(header, 4, (uint)_height);
 				header[8] = 8;
 				header[9] = (byte)(alpha ? 6 : 2);
 				WriteChunk(png, "IHDR", header);
@@ -141,7 +141,7 @@ namespace UnityEngine
 
 		private void CheckReadable()
 		{
-			if (!m_Readable)
+			if (!_readable)
 			{
 				throw new InvalidOperationException(name + ": pixels released by Apply");
 			}
@@ -175,11 +175,11 @@ namespace UnityEngine
 			stream.Write(crcBytes, 0, 4);
 		}
 
-		private static uint[] s_CrcTable;
+		private static uint[] _crcTable;
 
 		private static uint Crc32(byte[] data, uint crc)
 		{
-			if (s_CrcTable == null)
+			if (_crcTable == null)
 			{
 				uint[] table = new uint[256];
 				for (uint n = 0; n < 256; n++)
@@ -191,11 +191,11 @@ namespace UnityEngine
 					}
 					table[n] = c;
 				}
-				s_CrcTable = table;
+				_crcTable = table;
 			}
 			foreach (byte b in data)
 			{
-				crc = s_CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+				crc = _crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
 			}
 			return crc;
 		}

@@ -31,7 +31,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		private List<Keyframe> m_Keys = new List<Keyframe>();
+		private List<Keyframe> _keys = new List<Keyframe>();
 
 		public AnimationCurve(params Keyframe[] keys)
 		{
@@ -44,17 +44,17 @@ namespace UnityEngine
 		// The keys, kept sorted by time.
 		public Keyframe[] keys
 		{
-			get { return m_Keys.ToArray(); }
+			get { return _keys.ToArray(); }
 			set
 			{
-				m_Keys = new List<Keyframe>(value);
-				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+				_keys = new List<Keyframe>(value);
+				_keys.Sort((a, b) => a.time.CompareTo(b.time));
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
+		public int length { get { return _keys.Count; } }
 
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
+		public Keyframe this[int index] { get { return _keys[index]; } }
 
 		// A straight line from (timeStart, valueStart) to (timeEnd, valueEnd).
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
@@ -66,26 +66,26 @@ namespace UnityEngine
 		// The curve's value at time; before the first key and after the last the end values hold. An empty curve is 0.
 		public float Evaluate(float time)
 		{
-			int n = m_Keys.Count;
+			int n = _keys.Count;
 			if (n == 0)
 			{
 				return 0f;
 			}
-			if (time <= m_Keys[0].time)
+			if (time <= _keys[0].time)
 			{
-				return m_Keys[0].value;
+				return _keys[0].value;
 			}
-			if (time >= m_Keys[n - 1].time)
+			if (time >= _keys[n - 1].time)
 			{
-				return m_Keys[n - 1].value;
+				return _keys[n - 1].value;
 			}
 			int i = 1;
-			while (m_Keys[i].time < time)
+			while (_keys[i].time < time)
 			{
 				i++;
 			}
-			Keyframe k0 = m_Keys[i - 1];
-			Keyframe k1 = m_Keys[i];
+			Keyframe k0 = _keys[i - 1];
+			Keyframe k1 = _keys[i];
 			float dt = k1.time - k0.time;
 			if (dt <= 0f)
 			{

@@ -6,8 +6,8 @@ namespace UnityEngine
 	{
 		// The project's layers (its tag manager settings, not shipped here) take the slots after 0, where every object starts,
 		// in the order their names are first asked for; callers shift 1 by a layer into an int mask, so there are 32 slots.
-		private static readonly string[] s_Names = new string[32];
-		private static readonly object s_Lock = new object();
+		private static readonly string[] _names = new string[32];
+		private static readonly object _lock = new object();
 
 		// The layer index of the named layer, or -1 when the name is empty or no slot is left.
 		public static int NameToLayer(string layerName)
@@ -16,15 +16,15 @@ namespace UnityEngine
 			{
 				return -1;
 			}
-			lock (s_Lock)
+			lock (_lock)
 			{
-				for (int i = 1; i < s_Names.Length; i++)
+				for (int i = 1; i < _names.Length; i++)
 				{
-					if (s_Names[i] == null)
+					if (_names[i] == null)
 					{
-						s_Names[i] = layerName;
+						_names[i] = layerName;
 					}
-					if (s_Names[i] == layerName)
+					if (_names[i] == layerName)
 					{
 						return i;
 					}

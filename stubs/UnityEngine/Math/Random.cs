@@ -5,13 +5,13 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static readonly System.Random s_Generator = new System.Random();
+		private static readonly System.Random _generator = new System.Random();
 		private const long Steps = 1L << 24;
 
 		// A float in [0, 1], both ends included.
 		public static float value
 		{
-			get { return (float)(s_Generator.NextInt64(0, Steps + 1) / (double)Steps); }
+			get { return (float)(_generator.NextInt64(0, Steps + 1) / (double)Steps); }
 		}
 
 		// A float in [min, max], both ends included.
@@ -25,13 +25,13 @@ namespace UnityEngine
 		{
 			if (min < max)
 			{
-				return (int)s_Generator.NextInt64(min, max);
+				return (int)_generator.NextInt64(min, max);
 			}
 			if (min == max)
 			{
 				return min;
 			}
-			return (int)s_Generator.NextInt64((long)max + 1, (long)min + 1);
+			return (int)_generator.NextInt64((long)max + 1, (long)min + 1);
 		}
 	}
 }

@@ -5,28 +5,28 @@ namespace UnityEngine
 {
 	public struct Rect
 	{
-		private float m_XMin;
-		private float m_YMin;
-		private float m_Width;
-		private float m_Height;
+		private float _xMin;
+		private float _yMin;
+		private float _width;
+		private float _height;
 
 		public Rect(float left, float top, float width, float height)
 		{
-			m_XMin = left;
-			m_YMin = top;
-			m_Width = width;
-			m_Height = height;
+			_xMin = left;
+			_yMin = top;
+			_width = width;
+			_height = height;
 		}
 
-		public float x { get { return m_XMin; } set { m_XMin = value; } }
-		public float y { get { return m_YMin; } set { m_YMin = value; } }
-		public float width { get { return m_Width; } set { m_Width = value; } }
-		public float height { get { return m_Height; } set { m_Height = value; } }
+		public float x { get { return _xMin; } set { _xMin = value; } }
+		public float y { get { return _yMin; } set { _yMin = value; } }
+		public float width { get { return _width; } set { _width = value; } }
+		public float height { get { return _height; } set { _height = value; } }
 
-		public float xMin { get { return m_XMin; } }
-		public float yMin { get { return m_YMin; } }
-		public float xMax { get { return m_XMin + m_Width; } }
-		public float yMax { get { return m_YMin + m_Height; } }
+		public float xMin { get { return _xMin; } }
+		public float yMin { get { return _yMin; } }
+		public float xMax { get { return _xMin + _width; } }
+		public float yMax { get { return _yMin + _height; } }
 
 		// The min edges are inside, the max edges are not.
 		public bool Contains(Vector2 point)
