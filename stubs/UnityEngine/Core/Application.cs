@@ -3,30 +3,28 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		Android = 11,
-		LinuxPlayer = 13,
+		OSXEditor,
+		WindowsEditor,
+		Android,
+		// What runs here.
+		DesktopPlayer
 	}
 
 	public enum SystemLanguage
 	{
-		English = 10,
-		French = 14,
-		German = 15,
-		Italian = 21,
-		Portuguese = 28,
-		Russian = 30,
-		Spanish = 34,
-		Unknown = 42,
+		English,
+		French,
+		German,
+		Italian,
+		Portuguese,
+		Russian,
+		Spanish,
+		Unknown
 	}
 
 	public static class Application
@@ -70,21 +68,10 @@ namespace UnityEngine
 			get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar); }
 		}
 
-		// A desktop player of the system it runs on (never an editor, never a phone).
+		// Never an editor, never a phone.
 		public static RuntimePlatform platform
 		{
-			get
-			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-				{
-					return RuntimePlatform.WindowsPlayer;
-				}
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-				{
-					return RuntimePlatform.OSXPlayer;
-				}
-				return RuntimePlatform.LinuxPlayer;
-			}
+			get { return RuntimePlatform.DesktopPlayer; }
 		}
 
 		public static bool isEditor

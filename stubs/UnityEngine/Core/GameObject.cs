@@ -7,8 +7,8 @@ namespace UnityEngine
 {
 	public enum SendMessageOptions
 	{
-		RequireReceiver = 0,
-		DontRequireReceiver = 1,
+		RequireReceiver,
+		DontRequireReceiver
 	}
 
 	public sealed class GameObject : Object

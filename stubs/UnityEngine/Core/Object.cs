@@ -4,13 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	[Flags]
+	// 0 until set: no flag.
 	public enum HideFlags
 	{
-		HideInHierarchy = 1,
-		DontSave = 4,
-		NotEditable = 8,
-		HideAndDontSave = HideInHierarchy | DontSave | NotEditable,
+		HideAndDontSave = 1
 	}
 
 	public class Object

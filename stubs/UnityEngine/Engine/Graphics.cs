@@ -20,7 +20,7 @@ namespace UnityEngine
 
 	public static class GL
 	{
-		public const int QUADS = 7;
+		public const int QUADS = 0;
 
 		public static void PushMatrix()
 		{

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		RGB24 = 3,
-		ARGB32 = 5
+		RGB24,
+		ARGB32
 	}
 
 	public class Texture : Object
