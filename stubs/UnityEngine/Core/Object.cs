@@ -4,25 +4,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	[Flags]
+	// 0 until set: no flag.
 	public enum HideFlags
 	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSave = 4,
-		NotEditable = 8,
-		HideAndDontSave = HideInHierarchy | DontSave | NotEditable,
+		HideAndDontSave = 1
 	}
 
 	public class Object
 	{
-		internal string m_Name;
-		internal HideFlags m_HideFlags;
+		internal string _name;
+		internal HideFlags _hideFlags;
 		// Set once the object is destroyed: from then on it compares equal to null.
-		internal bool m_Destroyed;
+		internal bool _destroyed;
 		// Set by Destroy until the end of the frame destroys it.
-		internal bool m_DestroyPending;
+		internal bool _destroyPending;
 
 		public Object()
 		{
@@ -41,18 +36,18 @@ namespace UnityEngine
 
 		internal virtual string GetName()
 		{
-			return m_Name;
+			return _name;
 		}
 
 		internal virtual void SetName(string value)
 		{
-			m_Name = value;
+			_name = value;
 		}
 
 		public HideFlags hideFlags
 		{
-			get { return m_HideFlags; }
-			set { m_HideFlags = value; }
+			get { return _hideFlags; }
+			set { _hideFlags = value; }
 		}
 
 		public override string ToString()
@@ -62,7 +57,7 @@ namespace UnityEngine
 
 		internal static bool IsNull(Object o)
 		{
-			return ReferenceEquals(o, null) || o.m_Destroyed;
+			return ReferenceEquals(o, null) || o._destroyed;
 		}
 
 		// A destroyed object equals null; two live objects are equal only when they are the same object.
@@ -104,7 +99,7 @@ namespace UnityEngine
 		// Destroys the object at the end of the current frame (with OnDisable/OnDestroy; a GameObject takes its children and components with it).
 		public static void Destroy(Object obj)
 		{
-			if (IsNull(obj) || obj.m_DestroyPending)
+			if (IsNull(obj) || obj._destroyPending)
 			{
 				return;
 			}
@@ -113,8 +108,8 @@ namespace UnityEngine
 				Debug.LogError("Destroy: the transform of " + obj.name + " goes only with its object");
 				return;
 			}
-			obj.m_DestroyPending = true;
-			EngineWorld.s_PendingDestroy.Add(obj);
+			obj._destroyPending = true;
+			EngineWorld._pendingDestroy.Add(obj);
 		}
 
 		public static void DestroyImmediate(Object obj)
@@ -145,7 +140,7 @@ namespace UnityEngine
 			}
 			if (go != null)
 			{
-				go.m_DontDestroyOnLoad = true;
+				go._dontDestroyOnLoad = true;
 			}
 		}
 

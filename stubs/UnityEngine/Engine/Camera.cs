@@ -6,15 +6,15 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		private float m_FieldOfView = 60f;
-		private float m_NearClipPlane = 0.3f;
-		private float m_FarClipPlane = 1000f;
-		private float m_Aspect = -1f;
-		private float m_Depth;
+		// The view's opening (degrees) and near plane.
+		private const float FieldOfView = 60f;
+		private const float NearClipPlane = 0.3f;
+		private float _farClipPlane = 1000f;
+		private float _aspect = -1f;
 		// The viewport rectangle, in 0..1 of the target.
-		private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
+		private Rect _rect = new Rect(0f, 0f, 1f, 1f);
 
-		// The enabled cameras of active objects, lowest depth first.
+		// The enabled cameras of active objects.
 		public static Camera[] allCameras
 		{
 			get
@@ -28,24 +28,7 @@ namespace UnityEngine
 						cameras.Add(camera);
 					}
 				}
-				// A stable sort, so cameras of equal depth keep their order.
-				Camera[] sorted = cameras.ToArray();
-				int[] order = new int[sorted.Length];
-				for (int i = 0; i < order.Length; i++)
-				{
-					order[i] = i;
-				}
-				Array.Sort(order, (a, b) =>
-				{
-					int byDepth = sorted[a].m_Depth.CompareTo(sorted[b].m_Depth);
-					return byDepth != 0 ? byDepth : a.CompareTo(b);
-				});
-				Camera[] result = new Camera[sorted.Length];
-				for (int i = 0; i < order.Length; i++)
-				{
-					result[i] = sorted[order[i]];
-				}
-				return result;
+				return cameras.ToArray();
 			}
 		}
 
@@ -66,22 +49,10 @@ namespace UnityEngine
 			}
 		}
 
-		public float fieldOfView
-		{
-			get { return m_FieldOfView; }
-			set { m_FieldOfView = value; }
-		}
-
-		public float nearClipPlane
-		{
-			get { return m_NearClipPlane; }
-			set { m_NearClipPlane = value; }
-		}
-
 		public float farClipPlane
 		{
-			get { return m_FarClipPlane; }
-			set { m_FarClipPlane = value; }
+			get { return _farClipPlane; }
+			set { _farClipPlane = value; }
 		}
 
 		// Width over height of the camera's pixel area, unless set.
@@ -89,20 +60,14 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Aspect > 0f)
+				if (_aspect > 0f)
 				{
-					return m_Aspect;
+					return _aspect;
 				}
 				float h = pixelHeight;
 				return h > 0f ? pixelWidth / h : 1f;
 			}
-			set { m_Aspect = value; }
-		}
-
-		public float depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
+			set { _aspect = value; }
 		}
 
 		public RenderTexture targetTexture { get; set; }
@@ -114,8 +79,8 @@ namespace UnityEngine
 			{
 				float w = TargetWidth();
 				float h = TargetHeight();
-				float x0 = Clamp01(m_Rect.xMin), x1 = Clamp01(m_Rect.xMax);
-				float y0 = Clamp01(m_Rect.yMin), y1 = Clamp01(m_Rect.yMax);
+				float x0 = Clamp01(_rect.xMin), x1 = Clamp01(_rect.xMax);
+				float y0 = Clamp01(_rect.yMin), y1 = Clamp01(_rect.yMax);
 				return new Rect(x0 * w, y0 * h, Math.Max(0f, x1 - x0) * w, Math.Max(0f, y1 - y0) * h);
 			}
 		}
@@ -157,7 +122,7 @@ namespace UnityEngine
 		// A ray from the near plane through the viewport point (its z is not used).
 		public Ray ViewportPointToRay(Vector3 position)
 		{
-			Vector3 start = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
+			Vector3 start = ViewportToWorldPoint(new Vector3(position.x, position.y, NearClipPlane));
 			Vector3 direction = start - transform.position;
 			if (direction.sqrMagnitude == 0f)
 			{
@@ -175,7 +140,7 @@ namespace UnityEngine
 		// Half the height of the view at the given distance in front of the camera.
 		private float HalfHeightAt(float distance)
 		{
-			return (float)Math.Tan(m_FieldOfView * 0.5f * Math.PI / 180.0) * distance;
+			return (float)Math.Tan(FieldOfView * 0.5f * Math.PI / 180.0) * distance;
 		}
 
 		private Vector3 ViewportToScreen(Vector3 viewport)

@@ -5,33 +5,28 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		AutoRotation = 5
+		LandscapeLeft,
+		AutoRotation
 	}
 
 	public sealed class SleepTimeout
 	{
-		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
+		public const int NeverSleep = 1;
 	}
 
 	public static class Screen
 	{
-		private static int s_Width = 1280;
-		private static int s_Height = 720;
+		private static int _width = 1280;
+		private static int _height = 720;
 
 		public static int width
 		{
-			get { return s_Width; }
+			get { return _width; }
 		}
 
 		public static int height
 		{
-			get { return s_Height; }
+			get { return _height; }
 		}
 
 		// The host (start program, tests) sets the screen size here too; there is no display to make full-screen.
@@ -41,8 +36,8 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("Screen size must be positive");
 			}
-			s_Width = width;
-			s_Height = height;
+			_width = width;
+			_height = height;
 		}
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
@@ -55,6 +50,7 @@ namespace UnityEngine
 
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		// 0 until set: the system's setting.
+		public static int sleepTimeout { get; set; }
 	}
 }
