@@ -318,20 +318,20 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// A level played from Start's scene (LevelBuilder.Play) with that collection saved, its enemies on the layer the
+		/// A level played from Start's scene (LevelBuilder.PlayEasy) with that collection saved, its enemies on the layer the
 		/// cursor's ray looks for. With <paramref name="still"/> the turns never come, so enemies stay where they land.
 		/// </summary>
 		static Cards Play(bool still, params LootItem[] cards)
 		{
 			Cards game = new Cards();
-			game.Level = LevelBuilder.Play(cards, 8, l =>
+			game.Level = new LevelBuilder { Cells = 8, Configure = l =>
 			{
 				if (still)
 				{
 					l.TurnManager.TurnDuration = 1e6f;
 				}
 				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
-			});
+			} }.FirstLaunch(true, null, cards).PlayEasy();
 			game.Level.RunUntilPlaying();
 			game.Camera = Camera.main;
 			game.Collection = CavemenSingleton.PlayerCardManager;

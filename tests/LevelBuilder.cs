@@ -59,11 +59,21 @@ namespace Valbezo.Tests
 			get { return Path.oCellsPath; }
 		}
 
-		/// <summary>A launch of the start as a new process makes it: Start's scene booted, a second of frames.</summary>
-		public static void Launch()
+		/// <summary>The level data handed to Start's scene: its length in cells, its waves, what it sets on its prefab and the scene's tables before it loads.</summary>
+		public int Cells = 4;
+		public WaveSpec[] Waves;
+		public Action<LevelBuilder> Configure;
+
+		/// <summary>A launch of the start as a new process makes it: <paramref name="buildConfig"/> first, Start's scene booted, <paramref name="loaded"/> told of the scenes it loads, a second of frames.</summary>
+		public static void Launch(Action buildConfig = null, Action<string> loaded = null)
 		{
 			TestSetup.NewProcess();
+			if (buildConfig != null)
+			{
+				buildConfig();
+			}
 			global::Start.Scenes.Boot();
+			EngineLoop.LevelLoaded += loaded;
 			global::Start.Program.RunFrames(1f);
 		}
 
@@ -77,99 +87,167 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// This level played from Start's scene as a player reaches it: a first launch (the sign-in question declined, the
-		/// tutorial ended); with a <paramref name="collection"/>, the cards that an earlier session saved and the next launch
-		/// (without, a new player's starter cards); the menu's Play,
-		/// the easy mode and its Play. The level that the scene's LevelManager loads is built here (grid, spawn point and path,
-		/// enemy, waves) and the hut stands past the path's end. <paramref name="configure"/> runs before it loads, on the level
-		/// prefab and the scene's hut and tables (turns, difficulty, enemies' settings); then the fields hold the live level,
-		/// loaded, whose game starts in the next frames (the first wave, the hand dealt, then the HUD).
+		/// A first launch on a new save whose scene gets this level: the sign-in question declined, no cards (a test deals its own),
+		/// the tutorial ended unless said; with a <paramref name="collection"/>, those cards saved and the next launch.
 		/// </summary>
-		public static LevelBuilder Play(LootItem[] collection, int cellsLong, Action<LevelBuilder> configure, params WaveSpec[] waves)
+		public LevelBuilder FirstLaunch(bool tutorialEnded = true, Action buildConfig = null, params LootItem[] collection)
 		{
 			UserSettingsSerialization.CleanSave();
-			Launch();
+			Relaunch(buildConfig);
 			Tap("PopupConfirm(Clone)/No");
-			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
-			if (collection != null)
+			PlayerCardManager cards = CavemenSingleton.PlayerCardManager;
+			cards.CleanCardDatabase();
+			if (tutorialEnded)
 			{
-				EngineLoop.Quit();
-				TestSetup.NewProcess();
-				PlayerCardDatabase database = new PlayerCardDatabase();
+				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			}
+			if (collection.Length > 0)
+			{
 				foreach (LootItem card in collection)
 				{
 					if (card is PowerCard)
-						database._playerPowerCards.Add(Guid.NewGuid().ToString(), (PowerCard)card);
+						cards.AddPowerCard((PowerCard)card);
 					else
-						database._playerPassiveCards.Add(Guid.NewGuid().ToString(), (PassiveCard)card);
+						cards.AddPassiveCard((PassiveCard)card);
 				}
-				UserSettings.Instance.SetStoredValue(EEnvDict.GameConfig, PlayerCardManager.SAVE_ENTRY_NAME, database);
-				Assert.Equal(ESaveValbezoError.NoError, UserSettings.Instance.Save());
-				Launch();
+				cards.SetDatabaseInSave();
+				EngineLoop.Quit();
+				Relaunch();
 			}
 			Input.SetMouse(Vector2.zero, false);
-			LevelBuilder l = Prefab(cellsLong, waves);
+			return this;
+		}
+
+		/// <summary>The next launch (a new process on the same save), whose scene gets this level as it loads.</summary>
+		public LevelBuilder Relaunch(Action buildConfig = null)
+		{
+			Action<string> loaded = null;
+			loaded = scene =>
+			{
+				EngineLoop.LevelLoaded -= loaded;
+				HandIn();
+			};
+			Launch(buildConfig, loaded);
+			return this;
+		}
+
+		/// <summary>
+		/// The level that the scene's LevelManager loads for each difficulty (its inspector table) in place of Start's blank one,
+		/// with what goes with its layout: where the hut stands (past the end of the path), the camera's borders. Configure then
+		/// runs on the level's prefab and the scene's hut and tables (turns, difficulty, enemies' settings).
+		/// </summary>
+		void HandIn()
+		{
+			Build();
 			LevelManager levels = CavemenSingleton.LevelManager;
 			LevelManager.MissionData[] missions = (LevelManager.MissionData[])Get(levels, "_missionData");
 			foreach (LevelManager.MissionData data in missions)
 			{
-				data.LevelPrefab = new List<GameObject> { l.Root };
+				data.LevelPrefab = new List<GameObject> { Root };
+				data.LevelGround.transform.Find("Hut").position = new Vector3(1.5f, 0f, -8f);
+			}
+			GameModeCavemenScreen modes = (GameModeCavemenScreen)Resources.FindObjectsOfTypeAll(typeof(GameModeCavemenScreen))[0];
+			foreach (KeyValuePair<string, float> limit in new Dictionary<string, float> { { "leftLimit", 10f }, { "rightLimit", -15f }, { "topLimit", -30f }, { "botLimit", 40f } })
+			{
+				Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
 			}
 			GameObject powers = (GameObject)Get(levels, "_powerPrefab");
-			l.TurnManager = ((GameObject)Get(levels, "_turnManagerPrefab")).GetComponent<TurnManager>();
-			l.Difficulty = powers.GetComponent<DifficultyManager>();
-			l.EnemySettings = powers.GetComponent<EnemiesGlobalSettings>();
-			l.Hut = missions[(int)MissionManager.EMissionDifficulty.E_EASY].LevelGround.GetComponentsInChildren<Hut>(true)[0];
-			l.Hut.transform.position = new Vector3(1.5f, 0f, -8f);
-			if (configure != null)
+			TurnManager = ((GameObject)Get(levels, "_turnManagerPrefab")).GetComponent<TurnManager>();
+			Difficulty = powers.GetComponent<DifficultyManager>();
+			EnemySettings = powers.GetComponent<EnemiesGlobalSettings>();
+			Hut = missions[(int)MissionManager.EMissionDifficulty.E_EASY].LevelGround.transform.Find("Hut").GetComponent<Hut>();
+			if (Configure != null)
 			{
-				configure(l);
+				Configure(this);
 			}
+		}
 
+		/// <summary>The main menu's Play, the game-mode screen's easy mode, then its Play: the level loads.</summary>
+		public LevelBuilder PlayEasy()
+		{
 			Tap("MainMenu/Play");
 			Tap("GameMode/Easy/Button_Easy");
-			// Its Play: frames until the level is there.
 			UICamera.Tap(GameObject.Find("GameMode/PlayLevel"));
-			Assert.True(LevelBuilder.RunUntil(() => levels.GetLevelPrefab() != null, 10f));
-			l.Root = levels.GetLevelPrefab();
-			l.Grid = l.Root.GetComponentInChildren<HexagonalGrid>();
-			l.SpawnPoint = l.Root.GetComponentInChildren<SpawnPoint>();
-			l.Path = l.SpawnPoint.GetComponent<HexagonalPath>();
-			l.DestinationZone = l.SpawnPoint.GetComponent<DestinationZone>();
+			return Loads(null);
+		}
+
+		/// <summary>
+		/// Frames until a new level (not <paramref name="previous"/>) is loaded; then the fields hold the live level, whose game
+		/// starts in the next frames (the first wave, the hand dealt, then the HUD).
+		/// </summary>
+		public LevelBuilder Loads(GameObject previous)
+		{
+			LevelManager levels = CavemenSingleton.LevelManager;
+			Assert.True(RunUntil(() => levels.GetLevelPrefab() != null && levels.GetLevelPrefab() != previous, 10f));
+			Root = levels.GetLevelPrefab();
+			Grid = Root.GetComponentInChildren<HexagonalGrid>();
+			SpawnPoint = Root.GetComponentInChildren<SpawnPoint>();
+			Path = SpawnPoint.GetComponent<HexagonalPath>();
+			DestinationZone = SpawnPoint.GetComponent<DestinationZone>();
 			// The splines between the cells, which the editor builds into the level prefab.
-			l.Path.RebuildSpline();
-			Assert.Same(l.Hut, CavemenSingleton.Hut);
-			l.WaveManager = CavemenSingleton.WaveManagerInstance;
-			l.TurnManager = CavemenSingleton.TurnManager;
-			l.Difficulty = CavemenSingleton.DifficultyManager;
-			l.EnemySettings = CavemenSingleton.EnemiesGlobalSettings;
+			Path.RebuildSpline();
+			Hut = CavemenSingleton.Hut;
+			WaveManager = CavemenSingleton.WaveManagerInstance;
+			TurnManager = CavemenSingleton.TurnManager;
+			Difficulty = CavemenSingleton.DifficultyManager;
+			EnemySettings = CavemenSingleton.EnemiesGlobalSettings;
 			// The level's scripts have started.
-			LevelBuilder.RunFrames(2 * FrameSeconds);
-			return l;
+			RunFrames(2 * FrameSeconds);
+			return this;
 		}
 
 		/// <summary>The level's prefab (outside the scene): its grid, spawn point and path, the enemy in its wave manager's pool, the waves.</summary>
-		public static LevelBuilder Prefab(int cellsLong, params WaveSpec[] waves)
+		void Build()
 		{
-			LevelBuilder l = new LevelBuilder();
-			l.Root = TestWorld.Prefab("Level");
-			Add<MeshRenderer>(l.Root).material = new Material(new Shader());
-			l.BuildGrid(cellsLong);
-			l.BuildSpawnPoint(cellsLong);
-			l.EnemyPrefab = BuildEnemyPrefab();
-			l.WaveManager = Add<WaveManager>(Child(l.Root, "WaveManager", Vector3.zero));
+			Root = TestWorld.Prefab("Level");
+			Add<MeshRenderer>(Root).material = new Material(new Shader());
+			BuildGrid(Cells);
+			BuildSpawnPoint(Cells);
+			EnemyPrefab = BuildEnemyPrefab();
+			WaveManager = Add<WaveManager>(Child(Root, "WaveManager", Vector3.zero));
 			Pool pool = new Pool();
-			pool.Prefab = l.EnemyPrefab;
+			pool.Prefab = EnemyPrefab;
 			pool.PoolSize = 4;
-			((List<Pool>)Get(Loaded(l.WaveManager.GetComponent<CharacterPoolManager>()), "_characterPools")).Add(pool);
-			l.SetWaves(waves);
-			return l;
+			((List<Pool>)Get(Loaded(WaveManager.GetComponent<CharacterPoolManager>()), "_characterPools")).Add(pool);
+			SetWaves(Waves);
+		}
+
+		/// <summary>A screen or popup of that path is shown.</summary>
+		public static bool Shown(string screen)
+		{
+			GameObject go = GameObject.Find(screen);
+			return go != null && go.activeInHierarchy;
+		}
+
+		/// <summary>Frames until that screen is shown and the switch to it has ended (its buttons take taps).</summary>
+		public static bool WaitForScreen(string screen, float maxSeconds)
+		{
+			return RunUntil(() => Shown(screen) && !NavigationManager.IsSwitching, maxSeconds);
+		}
+
+		public static string Text(string path)
+		{
+			return GameObject.Find(path).GetComponent<UILabel>().text;
+		}
+
+		/// <summary>An enemy of the level that has landed on the path (null when none has).</summary>
+		public Character LandedEnemy()
+		{
+			foreach (GameObject go in WaveManager.ActiveEnnemies)
+			{
+				Character c = go.GetComponent<Character>();
+				if (c.CurrentGridCell != null && c.IsAlive)
+				{
+					return c;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>Frames until the game is on: the waves have started, the hand is dealt, the HUD shows and every Start has run.</summary>
 		public void RunUntilPlaying()
 		{
-			Assert.True(RunUntil(() => CavemenSingleton.HUDInGameController != null && CavemenSingleton.InGameFlow.InGame, 10f));
+			Assert.True(RunUntil(() => CavemenSingleton.HUDInGameController != null && (CavemenSingleton.InGameFlow.InGame || CavemenSingleton.InGameFlow.InTuto), 10f));
 			RunFrames(2 * FrameSeconds);
 		}
 
@@ -197,10 +275,9 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// One enemy of that type spawned at the spawn point as a wave spawns it (a one-unit wave handed to the spawn
-		/// point, through the wave manager's pool); null when the spawn point refuses (its first cell is taken).
-		/// It falls onto the first cell in 0.8 s, then walks a cell a turn. Meant for a level built without waves: the
-		/// spawn point leaves the wave it was spawning for this one.
+		/// One enemy of that type spawned at the spawn point as a wave spawns it: a one-unit wave first in the wave manager's list,
+		/// launched as a tutorial step launches one, run by the frames; null when the spawn point refuses (its first cell is taken).
+		/// It falls onto the first cell in 0.8 s, then walks a cell a turn.
 		/// </summary>
 		public Character SpawnEnemy(Character.ECharacterType type = Character.ECharacterType.E_HUMAN_STANDARD_MALE)
 		{
@@ -211,12 +288,13 @@ namespace Valbezo.Tests
 			UnityEngine.Object.Destroy(constructor.gameObject);
 
 			Character spawned = null;
+			bool ended = false;
 			Action<SpawnPoint, Character> onSpawn = (sp, ch) => spawned = ch;
 			SpawnPoint.characterIsSpawned += onSpawn;
-			SpawnPoint.SpawnWave(wave);
-			wave.Start();
-			wave.Update(); // the rank
-			wave.Update(); // the end: the spawn point is free again
+			wave.WaveEndEvent += w => ended = true;
+			((LinkedList<Wave>)Get(WaveManager, "_waveList")).AddFirst(wave);
+			WaveManager.LaunchWave();
+			Assert.True(RunUntil(() => ended, 2f));
 			SpawnPoint.characterIsSpawned -= onSpawn;
 			return spawned;
 		}

@@ -50,7 +50,7 @@ namespace Valbezo.Tests
 			int achievementCoins = achievements.TotalCoinCollected;
 			// The first enemy is killed with the card; a tap takes the coins that it drops.
 			Character enemy = null;
-			Assert.True(game.Run.WaitUntil(() => (enemy = game.Run.LandedEnemy()) != null, 10f));
+			Assert.True(LevelBuilder.RunUntil(() => (enemy = game.Level.LandedEnemy()) != null, 10f));
 			game.Wait(1f);
 			game.Tap(enemy.transform.position);
 			Assert.True(LevelBuilder.RunUntil(() => !enemy.IsAlive, 5f));
@@ -66,13 +66,13 @@ namespace Valbezo.Tests
 			Assert.False(drop.gameObject.activeSelf);
 
 			// The other enemy ends the game at the hut: the results give the game's coins again.
-			Assert.True(game.Run.WaitForScreen("Results", 40f));
+			Assert.True(LevelBuilder.WaitForScreen("Results", 40f));
 			Assert.Equal(money + 40, Shop.Instance.GetCurrentMoney(0));
-			Assert.True(game.Run.WaitUntil(() => GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled, 20f));
-			Assert.Equal("20", game.Run.Text("Results/Label_Money"));
-			Assert.Equal("+ 20", game.Run.Text("Results/DoublerOn/Label_MoneyDoubler"));
-			Assert.Equal("40", game.Run.Text("Results/Label_MoneyTotal"));
-			Assert.False(game.Run.Shown("Results/DoublerOff"));
+			Assert.True(LevelBuilder.RunUntil(() => GameObject.Find("Results/BackToMenu").GetComponent<Collider>().enabled, 20f));
+			Assert.Equal("20", LevelBuilder.Text("Results/Label_Money"));
+			Assert.Equal("+ 20", LevelBuilder.Text("Results/DoublerOn/Label_MoneyDoubler"));
+			Assert.Equal("40", LevelBuilder.Text("Results/Label_MoneyTotal"));
+			Assert.False(LevelBuilder.Shown("Results/DoublerOff"));
 		}
 
 		// ---- the stat database and the missions, read from their files ----
@@ -190,7 +190,7 @@ namespace Valbezo.Tests
 		static Game Play(bool coinsLoot, params LevelBuilder.WaveSpec[] waves)
 		{
 			Game game = new Game();
-			game.Run = LevelFlowTests.Launch(true, null, new LevelFlowTests.LevelData
+			game.Level = new LevelBuilder
 			{
 				Waves = waves,
 				Configure = l =>
@@ -202,7 +202,7 @@ namespace Valbezo.Tests
 						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, coins));
 					}
 				},
-			});
+			}.FirstLaunch();
 			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Fire3", "Mission_Easy_Coins50");
 			if (coinsLoot)
 			{
@@ -210,8 +210,7 @@ namespace Valbezo.Tests
 				Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
 			}
 			CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = PowerCard.EEffectType.FIRE, ProjectileType = PowerCard.EProjectileType.ROCK, Strength = 1, Damage = 1000 });
-			LevelFlowTests.PlayEasy(game.Run);
-			game.Level = game.Run.Live;
+			game.Level.PlayEasy().RunUntilPlaying();
 			game.Camera = Camera.main;
 			return game;
 		}
@@ -225,7 +224,6 @@ namespace Valbezo.Tests
 
 		sealed class Game : PlayedLevel
 		{
-			public LevelFlowTests.Game Run;
 			public MissionManager Missions
 			{
 				get { return CavemenSingleton.MissionManager; }
@@ -241,7 +239,7 @@ namespace Valbezo.Tests
 		// A launch of the start at that difficulty; the scene's MissionManager draws that many missions a game, those named first.
 		static MissionManager Missions(string selectedLevel, int perGame, params string[] names)
 		{
-			LevelFlowTests.Launch(true, null, new LevelFlowTests.LevelData());
+			new LevelBuilder().FirstLaunch();
 			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", selectedLevel);
 			LevelFlowTests.MissionsOfTheScene(names);
 			MissionManager manager = CavemenSingleton.MissionManager;

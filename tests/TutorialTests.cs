@@ -78,7 +78,7 @@ namespace Valbezo.Tests
 				Tutorial.Step<TutorialRareCard>(),
 				Tutorial.Step<TutorialShop2>());
 			// A new save's menu has no shop; its Play loads the tutorial's level, which starts the tutorial.
-			Assert.False(t.Game.Shown("MainMenu/Shop"));
+			Assert.False(LevelBuilder.Shown("MainMenu/Shop"));
 			t.Play();
 			Assert.Equal(MissionManager.EMissionDifficulty.E_TUTORIAL, CavemenSingleton.LevelManager.GetSelectedDifficulty());
 
@@ -186,12 +186,12 @@ namespace Valbezo.Tests
 			t.Ok("1b-Gauge");
 
 			// Back in the menu: the shop button shows, Play leads to the choice of a mode.
-			t.Game.Tap("HUDInGame(Clone)/Controls/Pause");
-			t.Game.Tap("Pause/BackToMenu");
-			Assert.True(t.Game.WaitForScreen("MainMenu", 5f));
-			Assert.True(t.Game.Shown("MainMenu/Shop"));
-			t.Game.Tap("MainMenu/Play");
-			Assert.True(t.Game.Shown("GameMode"));
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+			LevelBuilder.Tap("Pause/BackToMenu");
+			Assert.True(LevelBuilder.WaitForScreen("MainMenu", 5f));
+			Assert.True(LevelBuilder.Shown("MainMenu/Shop"));
+			LevelBuilder.Tap("MainMenu/Play");
+			Assert.True(LevelBuilder.Shown("GameMode"));
 			Assert.Equal("Easy", Stored("LevelToSelect"));
 		}
 
@@ -392,7 +392,7 @@ namespace Valbezo.Tests
 		/// </summary>
 		sealed class Tutorial : PlayedLevel
 		{
-			public LevelFlowTests.Game Game;
+			public LevelBuilder Game;
 			public TutorielPopupManager Popups;
 			public SequentialTutoManager Sequence;
 			public DeckManager Deck;
@@ -455,23 +455,22 @@ namespace Valbezo.Tests
 			public static Tutorial Build(Action earlierGame, List<Func<ConditionnalTuto>> tips, params StepPrefab[] steps)
 			{
 				Tutorial t = new Tutorial();
-				LevelFlowTests.LevelData level = new LevelFlowTests.LevelData
+				t.Game = new LevelBuilder
 				{
 					Cells = 8,
 					Configure = l =>
 					{
 						l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
+						t.HandIn(l, tips, steps);
 					},
-					Scene = game => t.HandIn(game.Parts, tips, steps),
-				};
-				t.Game = LevelFlowTests.Launch(false, null, level);
+				}.FirstLaunch(false);
 				if (earlierGame != null)
 				{
 					UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
 					earlierGame();
 					EngineLoop.Quit();
-					t.Game = LevelFlowTests.Boot(null, level);
+					t.Game.Relaunch();
 				}
 				t.Popups = CavemenSingleton.TutorielPopupManager;
 				return t;
@@ -498,16 +497,17 @@ namespace Valbezo.Tests
 				UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out ended);
 				if (ended)
 				{
-					LevelFlowTests.PlayEasy(Game);
+					Game.PlayEasy();
 				}
 				else
 				{
-					Game.Tap("MainMenu/Play");
-					LevelFlowTests.LevelLoads(Game, null);
+					LevelBuilder.Tap("MainMenu/Play");
+					Game.Loads(null);
 				}
-				Level = Game.Live;
+				Game.RunUntilPlaying();
+				Level = Game;
 				Camera = Camera.main;
-				Hud = Game.Levels.HUDInGame.GetComponentInChildren<HUDInGameController>();
+				Hud = CavemenSingleton.HUDInGameController;
 				Deck = CavemenSingleton.DeckManager;
 				Sequence = CavemenSingleton.CavemanTutorialLauncher.TutoSequence;
 			}
