@@ -105,14 +105,20 @@ namespace Start
 				target.SendMessage(method, target, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>A finger put down at (X1, Y1), moved to (X2, Y2) over a few frames and lifted (screen pixels from the bottom left).</summary>
+		/// <summary>The slide command: a finger put down at (X1, Y1), moved to (X2, Y2) and lifted.</summary>
 		static void Slide(string[] words)
 		{
-			const int moves = 10;
 			float[] p = new float[4];
 			for(int i = 0; i < 4; i++)
 				p[i] = words.Length > i + 1 ? float.Parse(words[i + 1], System.Globalization.CultureInfo.InvariantCulture) : 0.0f;
-			Vector2 from = new Vector2(p[0], p[1]), way = new Vector2(p[2], p[3]) - from;
+			Slide(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+		}
+
+		/// <summary>A finger put down at <paramref name="from"/>, moved to <paramref name="to"/> over a few frames and lifted (screen pixels from the bottom left).</summary>
+		public static void Slide(Vector2 from, Vector2 to)
+		{
+			const int moves = 10;
+			Vector2 way = to - from;
 			for(int i = 0; i <= moves + 1; i++)
 			{
 				Vector2 at = from + way * (Math.Min(i, moves) / (float)moves);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -18,27 +19,18 @@ namespace Valbezo.Tests
 			TestSetup.DropDeadListeners();
 		}
 
-		/// <summary>
-		/// A launch as a new process makes it: the world and the game's plain singletons are gone
-		/// (the save stays in PlayerPrefs), the first scene is built and runs for a second.
-		/// </summary>
-		static void Launch()
-		{
-			TestSetup.NewProcess();
-			Start.Scenes.Boot();
-			Start.Program.RunFrames(1.0f);
-		}
-
 		/// <summary>A launch on a device that has never run the game.</summary>
 		static void FirstLaunch()
 		{
 			UserSettingsSerialization.CleanSave();
-			Launch();
+			LevelBuilder.Launch();
 		}
 
-		static string Text(string path)
+		/// <summary>The player's cards: each power's effect and projectile, each passive's effect.</summary>
+		static List<string> Collection()
 		{
-			return GameObject.Find(path).GetComponent<UILabel>().text;
+			PlayerCardManager cards = CavemenSingleton.PlayerCardManager;
+			return cards.GetPowerCards().Select(c => c.EffectType + " " + c.ProjectileType).Concat(cards.GetPassiveCards().Select(c => c.PassiveEffect.ToString())).OrderBy(c => c).ToList();
 		}
 
 		static bool Stored(EEnvDict env, string key)
@@ -58,10 +50,12 @@ namespace Valbezo.Tests
 			UserSettings.Instance.GetStoredValue(EEnvDict.Player, "SelectedLevel", out level);
 			Assert.Equal("Tutorial", level);
 			Assert.True(Stored(EEnvDict.E_PROTECTED, "CavemanAlreadyLaunched"));
-			Assert.Equal(3, CavemenSingleton.PlayerCardManager.GetPowerCards().Count); // the starter cards
+			// Start's starter cards: three powers, one passive.
+			Assert.Equal(3, CavemenSingleton.PlayerCardManager.GetPowerCards().Count);
 			Assert.Single(CavemenSingleton.PlayerCardManager.GetPassiveCards());
-			Assert.Equal(ValbezoLocManager.GetLocalisation("GoogleGameServices_PopupTitle"), Text("PopupConfirm(Clone)/Title"));
-			Assert.NotEqual("GoogleGameServices_PopupTitle", Text("PopupConfirm(Clone)/Title"));
+			List<string> starter = Collection();
+			Assert.Equal(ValbezoLocManager.GetLocalisation("GoogleGameServices_PopupTitle"), LevelBuilder.Text("PopupConfirm(Clone)/Title"));
+			Assert.NotEqual("GoogleGameServices_PopupTitle", LevelBuilder.Text("PopupConfirm(Clone)/Title"));
 
 			UICamera.Tap(GameObject.Find("PopupConfirm(Clone)/No"));
 			Start.Program.RunFrames(0.1f);
@@ -72,12 +66,14 @@ namespace Valbezo.Tests
 			Assert.False(Start.Program.Execute("click Leave"));
 			EngineLoop.Quit();
 
-			Launch();
+			LevelBuilder.Launch();
 			Assert.True(CavemenSingleton.MainMenuCavemenScreen.gameObject.activeInHierarchy);
+			// The starter cards come from the save, and no more are given.
+			Assert.Equal(starter, Collection());
 			Assert.Null(GameObject.Find("PopupConfirm(Clone)"));
-			Assert.Equal("420", Text("MainMenu/Label_BestScore"));
-			Assert.Equal("30", Text("MainMenu/Label_Money"));
-			Assert.Equal("30", Text("TopBanner/Label_MoneyTop"));
+			Assert.Equal("420", LevelBuilder.Text("MainMenu/Label_BestScore"));
+			Assert.Equal("30", LevelBuilder.Text("MainMenu/Label_Money"));
+			Assert.Equal("30", LevelBuilder.Text("TopBanner/Label_MoneyTop"));
 			UserSettings.Instance.GetStoredValue(EEnvDict.Player, "LevelToSelect", out level);
 			Assert.Equal("Hard", level);
 		}
@@ -87,36 +83,42 @@ namespace Valbezo.Tests
 		{
 			FirstLaunch();
 			UICamera.Tap(GameObject.Find("PopupConfirm(Clone)/No"));
+			// No gift before the tutorial has ended; the visit of the day when it ends is counted: the gift comes the next day.
+			NextDay();
+			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
 			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			EngineLoop.Quit();
+			LevelBuilder.Launch();
+			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
 			NextDay();
 			Assert.Null(GameObject.Find("PopupConfirm(Clone)"));
 			Assert.Equal(1, DailyGiftManager.Instance.CurrentDay);
-			Assert.Equal("10", Text("TopBanner/Label_MoneyTop"));
-			Assert.EndsWith(" 10", Text("DailyGiftPopup(Clone)/Label_GiftCoins"));
+			Assert.Equal("10", LevelBuilder.Text("TopBanner/Label_MoneyTop"));
+			Assert.EndsWith(" 10", LevelBuilder.Text("DailyGiftPopup(Clone)/Label_GiftCoins"));
 			Assert.True(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay1").GetComponent<UISprite>().enabled);
 			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)/CardGift"));
-			Tap("DailyGiftPopup(Clone)/Ok");
+			LevelBuilder.Tap("DailyGiftPopup(Clone)/Ok");
 			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
 			EngineLoop.Quit();
-			Launch(); // the same day: no other gift
+			LevelBuilder.Launch(); // the same day: no other gift
 			Assert.Null(GameObject.Find("DailyGiftPopup(Clone)"));
 
 			NextDay();
-			Assert.Equal("30", Text("TopBanner/Label_MoneyTop"));
+			Assert.Equal("30", LevelBuilder.Text("TopBanner/Label_MoneyTop"));
 			Assert.True(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay2").GetComponent<UISprite>().enabled);
 			Assert.False(GameObject.Find("DailyGiftPopup(Clone)/Sprite_CheckDay1").GetComponent<UISprite>().enabled);
 			Assert.NotNull(GameObject.Find("DailyGiftPopup(Clone)/CardGift"));
-			Tap("DailyGiftPopup(Clone)/Ok");
+			LevelBuilder.Tap("DailyGiftPopup(Clone)/Ok");
 			Assert.Equal("Lottery_Title_OnlyCard", GameObject.Find("LotteryPopup(Clone)/Title").GetComponent<UILabelValbezo>().KeyLoc);
 			Assert.Null(GameObject.Find("LotteryPopup(Clone)/Receive"));
 			int cards = CavemenSingleton.PlayerCardManager.GetPowerCards().Count + CavemenSingleton.PlayerCardManager.GetPassiveCards().Count;
 
-			Tap("LotteryPopup(Clone)/Accept");
+			LevelBuilder.Tap("LotteryPopup(Clone)/Accept");
 			Assert.NotNull(GameObject.Find("LotteryPopup(Clone)/Receive"));
 			Assert.NotNull(GameObject.Find("LotteryPopup(Clone)/Receive/" + (CavemenSingleton.PlayerCardManager.GetPowerCards().Any(c => c.UniqueUse) ? "PowerCard(Clone)" : "PassiveCard(Clone)") + "/AddDeck"));
 			Assert.Equal(cards + 1, CavemenSingleton.PlayerCardManager.GetPowerCards().Count + CavemenSingleton.PlayerCardManager.GetPassiveCards().Count);
 			Assert.False(GameObject.Find("LotteryPopup(Clone)/Accept").GetComponent<Collider>().enabled);
-			Assert.Equal("30", Text("TopBanner/Label_MoneyTop"));
+			Assert.Equal("30", LevelBuilder.Text("TopBanner/Label_MoneyTop"));
 		}
 
 		/// <summary>The next launch comes a day after the last visit.</summary>
@@ -126,13 +128,7 @@ namespace Valbezo.Tests
 			Assert.True(UserSettings.Instance.GetStoredValue(EEnvDict.Global, "LastDate", out lastDate));
 			UserSettings.Instance.SetStoredValue(EEnvDict.Global, "LastDate", DateTime.FromBinary(long.Parse(lastDate)).AddDays(-1).ToBinary().ToString());
 			EngineLoop.Quit();
-			Launch();
-		}
-
-		static void Tap(string path)
-		{
-			UICamera.Tap(GameObject.Find(path));
-			Start.Program.RunFrames(0.1f);
+			LevelBuilder.Launch();
 		}
 
 		[Fact]
@@ -153,7 +149,7 @@ namespace Valbezo.Tests
 				Assert.False(TermsCOPPA.Instance.IsAgeCriteriaMet());
 				EngineLoop.Quit();
 
-				Launch();
+				LevelBuilder.Launch();
 				Assert.True(CavemenSingleton.MenuFlow.InMenu);
 				Assert.False(TermsCOPPA.Instance.IsAgeCriteriaMet());
 			}

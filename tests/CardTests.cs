@@ -162,27 +162,6 @@ namespace Valbezo.Tests
 		// ---- the rules ----
 
 		[Fact]
-		public void ANewPlayerGetsTheStarterCardsOnce()
-		{
-			UserSettingsSerialization.CleanSave();
-			LevelBuilder.Launch();
-			List<string> starter = Collection();
-			// Start's starter cards: three powers, one passive.
-			Assert.Equal(4, starter.Count);
-
-			// The next launch loads them from the save and gets no more.
-			EngineLoop.Quit();
-			LevelBuilder.Launch();
-			Assert.Equal(starter, Collection());
-		}
-
-		static List<string> Collection()
-		{
-			PlayerCardManager cards = CavemenSingleton.PlayerCardManager;
-			return cards.GetPowerCards().Select(c => c.EffectType + " " + c.ProjectileType).Concat(cards.GetPassiveCards().Select(c => c.PassiveEffect.ToString())).OrderBy(c => c).ToList();
-		}
-
-		[Fact]
 		public void CooldownsComeFromTheProjectileTableAndTheCardsGlobalCooldownAndRestartOnUse()
 		{
 			Cards game = Play(true, Power(5, global: 10f), Power(5, global: 10f), Power(5, global: 10f), Passive(PassiveCard.EPassiveEffect.SLOW, 1));

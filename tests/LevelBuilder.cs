@@ -251,13 +251,10 @@ namespace Valbezo.Tests
 			RunFrames(2 * FrameSeconds);
 		}
 
-		/// <summary>Runs frames of 1/30 s for that long.</summary>
+		/// <summary>Runs frames of 1/30 s for that long, as the start does.</summary>
 		public static void RunFrames(float seconds)
 		{
-			for (float t = 0f; t < seconds - 0.0001f; t += FrameSeconds)
-			{
-				EngineLoop.Frame(FrameSeconds);
-			}
+			global::Start.Program.RunFrames(seconds);
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or the time is out (false).</summary>

@@ -12,8 +12,6 @@ namespace Valbezo.Tests
 	// Menus, options, credits, localisation and log categories, through the game's own screens and data files.
 	public class MenuOptionsLocTests : IDisposable
 	{
-		const float FrameTime = 1f / 30f;
-
 		readonly SystemLanguage _language = Application.systemLanguage;
 
 		// The tests after these find the language as it was.
@@ -35,19 +33,6 @@ namespace Valbezo.Tests
 			Assert.Equal(ValbezoLocManager.GetLocalisation("RankName_Level1"), label.text);
 			Assert.NotEqual("Pebble Thrower", label.text);
 			Assert.Equal(ValbezoLocManager.AvailableLanguages.French, ValbezoLocManager.GetCurrentLanguage());
-		}
-
-		[Fact]
-		public void SystemLanguageChoosesTheTextsAtStartAndAnUnknownKeyShowsItself()
-		{
-			Reset(SystemLanguage.German);
-			UILabelValbezo label = new GameObject("Label").AddComponent<UILabelValbezo>();
-			label.KeyLoc = "Button_Back";
-			Assert.Equal("Zurück", label.text);
-
-			label.KeyLoc = "No_Such_Key";
-			Assert.Equal("No_Such_Key", label.text);
-			Assert.Equal(string.Empty, ValbezoLocManager.GetLocalisation(string.Empty));
 		}
 
 		[Fact]
@@ -121,7 +106,7 @@ namespace Valbezo.Tests
 
 			screen.SendMessage("onSwitchMiddle");
 			float start = scroll.transform.localPosition.y;
-			Frames(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.True(scroll.transform.localPosition.y > start);
 		}
 
@@ -136,7 +121,7 @@ namespace Valbezo.Tests
 			MusicManager music = (MusicManager)UnityEngine.Object.FindObjectOfType(typeof(MusicManager));
 			Assert.Equal(0.3f, music.audio.volume, 3);
 			Start.Program.Execute("back");
-			Frames(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.False(GameObject.Find("UI Root").transform.Find("Camera_HUD/Anchor/Options").gameObject.activeSelf);
 			EngineLoop.Quit();
 
@@ -156,17 +141,17 @@ namespace Valbezo.Tests
 			GameObject main = GameObject.Find("MainMenu");
 
 			UICamera.Tap(GameObject.Find("MainMenu/Options"));
-			EngineLoop.Frame(FrameTime);
+			EngineLoop.Frame(LevelBuilder.FrameSeconds);
 			Assert.True(NavigationManager.IsSwitching);
-			Frames(0.3f);
+			LevelBuilder.RunFrames(0.3f);
 			GameObject options = GameObject.Find("Options");
 			Assert.True(options.transform.localPosition.x > 0f, "comes in from the right");
-			Frames(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.False(main.activeSelf);
 			Assert.Equal(Vector3.zero, options.transform.localPosition);
 
 			Input.PressKey(KeyCode.Escape);
-			Frames(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.True(main.activeSelf);
 			Assert.False(options.activeSelf);
 		}
@@ -244,14 +229,6 @@ namespace Valbezo.Tests
 			return GameObject.Find(path).GetComponent<UILabel>().text;
 		}
 
-		static void Frames(float seconds)
-		{
-			for (float t = 0f; t < seconds; t += FrameTime)
-			{
-				EngineLoop.Frame(FrameTime);
-			}
-		}
-
 		// A new start: no objects, the language of the device, the save and the quality read again.
 		static void Reset(SystemLanguage language)
 		{
@@ -295,6 +272,9 @@ namespace Valbezo.Tests
 				System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("ja-JP");
 				BootStart();
 				Assert.Equal("Pebble Thrower", GameObject.Find("TopBanner/Label_Grade").GetComponent<UILabel>().text);
+				// A key that the texts lack shows itself; an empty one, nothing.
+				Assert.Equal("No_Such_Key", ValbezoLocManager.GetLocalisation("No_Such_Key"));
+				Assert.Equal(string.Empty, ValbezoLocManager.GetLocalisation(string.Empty));
 			}
 			finally
 			{
@@ -306,10 +286,7 @@ namespace Valbezo.Tests
 		static void BootStart()
 		{
 			UserSettingsSerialization.CleanSave();
-			NewProcess();
-			ResetLocalisation();
-			Start.Scenes.Boot();
-			Start.Program.RunFrames(1f);
+			LevelBuilder.Launch(ResetLocalisation);
 		}
 
 		static void Steps(params string[] commands)

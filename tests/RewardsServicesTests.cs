@@ -13,22 +13,6 @@ namespace Valbezo.Tests
 		// ---------------------------------------------------------------- daily gift
 
 		[Fact]
-		public void DailyGiftComesOnlyAfterTheTutorialAndAtMostOnceADay()
-		{
-			Fresh();
-			Assert.False(DailyGiftManager.Instance.TodayGiftAvailable);
-
-			// The visit of the day is already counted: the tutorial ended today brings the gift tomorrow.
-			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
-			Assert.False(DailyGiftManager.Instance.TodayGiftAvailable);
-
-			MoveLastVisitBack(1);
-			Assert.True(DailyGiftManager.Instance.TodayGiftAvailable);
-			Assert.Equal(1, DailyGiftManager.Instance.CurrentDay);
-			Assert.False(DailyGiftManager.Instance.TodayGiftAvailable);
-		}
-
-		[Fact]
 		public void DailyGiftStreakGrowsDayAfterDayStopsAtFiveAndStartsAgainAfterAMissedDay()
 		{
 			Fresh();

@@ -14,8 +14,6 @@ namespace Valbezo.Tests
 	/// <summary>The shop: catalogue, buying with coins, in-app purchases, promos, the daily catalogue update.</summary>
 	public class ShopTests
 	{
-		const float FrameTime = 1f / 30f;
-
 		// ---------------------------------------------------------------- helpers
 
 		/// <summary>A new player: empty world, no save, no downloaded catalogue, every shop singleton rebuilt on next use.</summary>
@@ -24,14 +22,6 @@ namespace Valbezo.Tests
 			TestSetup.NewPlayer();
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopversion"));
 			File.Delete(Path.Combine(Application.persistentDataPath, "Shopdownloaded.xml"));
-		}
-
-		static void Frames(int count)
-		{
-			for (int i = 0; i < count; i++)
-			{
-				EngineLoop.Frame(FrameTime);
-			}
 		}
 
 		/// <summary>The price entry of that offer on the screens shown (Start's scene), its price labels and buy button.</summary>
@@ -84,12 +74,12 @@ namespace Valbezo.Tests
 		/// <summary>The same, with the build config set before the scene is built.</summary>
 		internal static void StartGame(Action buildConfig, params string[] taps)
 		{
-			TestSetup.NewProcess();
-			Assert.NotNull(Shop.Instance); // the catalogue read again (an older shop's language refresh reads it)
-			if (buildConfig != null)
-				buildConfig();
-			Start.Scenes.Boot();
-			Start.Program.RunFrames(1f);
+			LevelBuilder.Launch(() =>
+			{
+				_ = Shop.Instance; // the catalogue read again (an older shop's language refresh reads it)
+				if (buildConfig != null)
+					buildConfig();
+			});
 			foreach (string tap in new[] { "PopupConfirm(Clone)/No" }.Concat(taps))
 			{
 				Assert.True(Start.Program.Execute("click " + tap));
@@ -177,7 +167,7 @@ namespace Valbezo.Tests
 			int cards = Cards();
 
 			new Offer("CommonPack").Tap();
-			Frames(3);
+			LevelBuilder.RunFrames(3 * LevelBuilder.FrameSeconds);
 
 			GameObject popup = GameObject.Find("BoostsPackPopup(Clone)");
 			Assert.Equal("Menu_Gained_Card_Pack_Bought_CommonPack", popup.transform.Find("Title").GetComponent<UILabelValbezo>().KeyLoc);
@@ -198,7 +188,7 @@ namespace Valbezo.Tests
 			int cards = Cards();
 
 			new Offer("LotteryBox").Tap();
-			Frames(3);
+			LevelBuilder.RunFrames(3 * LevelBuilder.FrameSeconds);
 			Assert.Equal(0, Owned("LotteryBox")); // opened at once
 			Assert.True(Start.Program.Execute("click LotteryPopup(Clone)/Accept"));
 
@@ -233,7 +223,7 @@ namespace Valbezo.Tests
 				pack2.Tap(); // a second purchase while the store has not answered
 				Assert.Equal(1, busy);
 
-				Frames(150); // the busy message goes first
+				LevelBuilder.RunFrames(150 * LevelBuilder.FrameSeconds); // the busy message goes first
 
 				Assert.Equal(new[] { PrivateShopInternalFacade.EPurchaseResult.CANCEL }, results);
 				Assert.False(PrivateShopInternalFacade.Instance.Buying);
@@ -257,7 +247,7 @@ namespace Valbezo.Tests
 			noAds.Tap();
 			// the store's paid reply, as its Java side sends it to the game's receiver (the stand-in's own answer is unpaid)
 			GameObject.Find("ShopManager").SendMessage("OnPurchaseCompleted", "NoAdvertisement/" + (int)PrivateShopInternalFacade.EPurchaseResult.SUCCESS);
-			Frames(3);
+			LevelBuilder.RunFrames(3 * LevelBuilder.FrameSeconds);
 
 			Assert.True(Shop.Instance.GetGameItem("NoAdvertisementItem").IsOwned);
 			Assert.False(Ads.IsEnable);
@@ -307,14 +297,14 @@ namespace Valbezo.Tests
 				BuildConfigVariables.Instance["valbezo.shop.distant.base.url"] = server.BaseUrl + "distantshop/";
 				Shop shop = Shop.Instance;
 				string versionFile = Path.Combine(Application.persistentDataPath, "Shopversion");
-				for (int i = 0; i < 500 && !File.Exists(versionFile); i++)
+				LevelBuilder.RunUntil(() =>
 				{
-					EngineLoop.Frame(FrameTime);
 					Thread.Sleep(10);
-				}
-				Frames(2);
+					return File.Exists(versionFile);
+				}, 16f);
+				LevelBuilder.RunFrames(2 * LevelBuilder.FrameSeconds);
 				Assert.Same(shop, Shop.Instance); // a later access the same day asks nothing more
-				Frames(2);
+				LevelBuilder.RunFrames(2 * LevelBuilder.FrameSeconds);
 				server.Stop();
 
 				Assert.Equal("-1", File.ReadAllText(versionFile));

@@ -594,19 +594,10 @@ namespace Valbezo.Tests
 				EngineLoop.Frame(Frame);
 			}
 
-			/// <summary>A finger down on the screen, slid for a while, then up: the camera moves.</summary>
+			/// <summary>A finger down on the screen, slid for a while, then up (the start's slide): the camera moves.</summary>
 			public void Slide()
 			{
-				Vector2 from = new Vector2(300f, 300f);
-				Input.SetMouse(from, true);
-				EngineLoop.Frame(Frame);
-				for (int i = 1; i <= 10; i++)
-				{
-					Input.SetMouse(from + new Vector2(0f, 15f * i), true);
-					EngineLoop.Frame(Frame);
-				}
-				Input.SetMouse(from + new Vector2(0f, 150f), false);
-				EngineLoop.Frame(Frame);
+				global::Start.Program.Slide(new Vector2(300f, 300f), new Vector2(300f, 450f));
 			}
 
 			/// <summary>Two fingers put down side by side, slid down the screen together, then lifted.</summary>
