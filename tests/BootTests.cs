@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>The start: the age gate, the game's boot to its main menu, the quit that saves, the next launch (issue 9).</summary>
+	/// <summary>The start: the age gate, the game's boot to its main menu, the quit that saves, the next launch, the daily gift.</summary>
 	public class BootTests : IDisposable
 	{
 		/// <summary>The world ends as the process would: nothing of it stays listening (for the tests that come next).</summary>

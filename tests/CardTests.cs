@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>Issue 15: in a level, power cards, passive cards, the draw pile and the card collection (jobs-game J6-J8, J24).</summary>
+	/// <summary>In a level: power cards and their powers, passive cards, the draw pile, the card collection and its save.</summary>
 	public class CardTests
 	{
 		const float RockCooldown = 2f;
@@ -236,7 +236,12 @@ namespace Valbezo.Tests
 		public void AutoSelectionKeepsTheBestCardsWhenTheCollectionIsFullAndUniqueCardsBeside()
 		{
 			Cards game = Play(true, Power(1, strength: 1), Power(2, strength: 2), Power(3, strength: 3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
-			LevelBuilder.Set(game.AutoSelection, "_maxPowerCards", 3);
+			// The collection filled up to the scene's most power cards, with cards better than the one of strength 1.
+			int max = (int)LevelBuilder.Get(game.AutoSelection, "_maxPowerCards");
+			for (int damage = 7; game.Collection.GetPowerCards().Count < max; damage++)
+			{
+				game.Collection.AddPowerCard(Power(damage, strength: 3));
+			}
 			PowerCard better = Power(4, PowerCard.ERarity.ELITE, 2);
 			PowerCard worse = Power(5, PowerCard.ERarity.STANDARD_1, 1);
 			PowerCard unique = Power(6, unique: true);
@@ -247,7 +252,7 @@ namespace Valbezo.Tests
 			Assert.True(result[better].Inserted);
 			Assert.False(result[worse].Inserted);
 			Assert.True(result[unique].Inserted);
-			Assert.Equal(new[] { 2, 3, 4, 6 }, game.Collection.GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
+			Assert.Equal(new[] { 2, 3, 4, 6 }.Concat(Enumerable.Range(7, max - 3)), game.Collection.GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
 		}
 
 		[Fact]
@@ -298,7 +303,7 @@ namespace Valbezo.Tests
 
 		/// <summary>
 		/// A level played from Start's scene (LevelBuilder.PlayEasy) with that collection saved, its enemies on the layer the
-		/// cursor's ray looks for. With <paramref name="still"/> the turns never come, so enemies stay where they land.
+		/// cursor's ray looks for. With <paramref name="still"/> they wait for ever between two cells, so they stay where they land.
 		/// </summary>
 		static Cards Play(bool still, params LootItem[] cards)
 		{
@@ -307,7 +312,7 @@ namespace Valbezo.Tests
 			{
 				if (still)
 				{
-					l.TurnManager.TurnDuration = 1e6f;
+					l.EnemyPrefab.GetComponent<Character>().TurnToWaitBetweenMove = 1000000;
 				}
 				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 			} }.FirstLaunch(true, null, cards).PlayEasy();
@@ -327,11 +332,12 @@ namespace Valbezo.Tests
 			public DeckManager Deck;
 			public HUDInGameController Hud;
 
-			/// <summary>The kills that powers report to missions, achievements and statistics.</summary>
+			/// <summary>The kills that powers report, as the scene's statistics receive them.</summary>
 			public List<PowerKillEventData> Kills()
 			{
 				List<PowerKillEventData> kills = new List<PowerKillEventData>();
-				new PowerKillAnalizer().Handler += (sender, data) => kills.Add((PowerKillEventData)data);
+				StatsManager stats = (StatsManager)UnityEngine.Object.FindObjectOfType(typeof(StatsManager));
+				((StatsEnnemiesKilled)LevelBuilder.Get(stats, "ennemiesKilled")).Handler += (sender, data) => kills.Add((PowerKillEventData)data);
 				return kills;
 			}
 		}

@@ -24,7 +24,7 @@ namespace Valbezo.Tests
 			ResetLocalisation();
 		}
 
-		// ---------------------------------------------------------------- stages (J12)
+		// ---------------------------------------------------------------- stages
 
 		[Fact]
 		public void BootStrapEntersTheRootStageAndItsChildrenAndAButtonSwitchesMenus()
@@ -110,7 +110,7 @@ namespace Valbezo.Tests
 			Assert.False(second.Active);
 		}
 
-		// ---------------------------------------------------------------- effects (J14) and pause signals (J13)
+		// ---------------------------------------------------------------- effects and pause signals
 
 		[Fact]
 		public void EffectPlaysUntilStoppedThenSignalsItsEnd()
@@ -191,7 +191,7 @@ namespace Valbezo.Tests
 			Assert.Equal(new[] { "hit", "hit event", "end" }, signals);
 		}
 
-		// ---------------------------------------------------------------- camera shake (J16)
+		// ---------------------------------------------------------------- camera shake
 
 		[Fact]
 		public void CameraShakeFromALoopingEffectMovesTheCameraUntilStoppedThenSettles()
@@ -220,31 +220,29 @@ namespace Valbezo.Tests
 			Assert.True((camera.transform.position - rest).magnitude < 1e-4f, "the camera did not settle: " + camera.transform.position);
 		}
 
-		// ---------------------------------------------------------------- timers (J17)
+		// ---------------------------------------------------------------- timers
 
 		[Fact]
 		public void GameplayTimerFiresAfterItsTimeAndNotWhileTheGameIsPaused()
 		{
-			Fresh();
-			CavemenSingleton.InGameFlow.Start();
-			CavemenSingleton.InGameFlow.StartingEnd();
-			HutMission mission = new HutMission();
-			mission.HutProperties = new HutMission.HutMissionProperties { Duration = 3f };
-			mission.Init();
+			// The hut mission drawn first from the scene's list: its timer runs from the game's start (the hut unhit) for the mission's duration.
+			LevelBuilder game = new LevelBuilder().FirstLaunch();
+			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Hut30");
+			game.PlayEasy().RunUntilPlaying();
+			HutMission mission = (HutMission)CavemenSingleton.MissionManager.CurrentMissions.Find(m => m is HutMission);
+			float duration = mission.HutProperties.Duration;
 			int fired = 0;
 			mission.Timer.timerEndedEvent += () => fired++;
-			mission.Timer.StartTimer();
 
-			RunWith(2f, mission.Update);
-			CavemenSingleton.InGameFlow.Pause();
-			RunWith(5f, mission.Update);
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+			Run(duration);
 			Assert.Equal(0, fired);
-			CavemenSingleton.InGameFlow.Resume();
-			RunWith(0.9f, mission.Update);
+			LevelBuilder.Tap("Pause/Resume");
+			Run(duration - mission.Timer.timerTime - 0.5f);
 			Assert.Equal(0, fired);
-			RunWith(0.2f, mission.Update);
+			Run(1f);
 			Assert.Equal(1, fired);
-			RunWith(5f, mission.Update); // one-shot
+			Run(duration - 1f); // one-shot: a new run of the timer takes its whole duration
 			Assert.Equal(1, fired);
 		}
 
@@ -281,7 +279,7 @@ namespace Valbezo.Tests
 			}
 		}
 
-		// ---------------------------------------------------------------- sound routing (J15)
+		// ---------------------------------------------------------------- sound routing
 
 		[Fact]
 		public void EffectSoundPlaysThroughTheRegisteredAudioManager()
@@ -317,7 +315,7 @@ namespace Valbezo.Tests
 			Assert.False(played.isPlaying);
 		}
 
-		// ---------------------------------------------------------------- web-page bridge (J25)
+		// ---------------------------------------------------------------- web-page bridge
 
 		[Fact]
 		public void WebBridgeCallsThePageAndKeepsItsAnswerAcrossTheSceneItLoads()
@@ -339,7 +337,7 @@ namespace Valbezo.Tests
 			Assert.True(bridge != null); // kept across the load
 		}
 
-		// ---------------------------------------------------------------- asset bundles (J31)
+		// ---------------------------------------------------------------- asset bundles
 
 		[Fact]
 		public void LoaderFetchesItsBundlesWhereTheBuildConfigSaysThenOpensTheFirstScene()
@@ -377,7 +375,7 @@ namespace Valbezo.Tests
 			}
 		}
 
-		// ---------------------------------------------------------------- debug console (J32, J35)
+		// ---------------------------------------------------------------- debug console
 
 		[Fact]
 		public void DebugConsoleIsRemovedUnlessTheBuildConfigTurnsItOn()
@@ -522,29 +520,17 @@ namespace Valbezo.Tests
 
 		static void Run(float seconds)
 		{
-			RunWith(seconds, null);
+			LevelBuilder.RunFrames(seconds);
 		}
 
-		static void RunWith(float seconds, Action eachFrame)
-		{
-			for (int i = 0; i < (int)Math.Round(seconds / Step); i++)
-			{
-				EngineLoop.Frame(Step);
-				if (eachFrame != null)
-				{
-					eachFrame();
-				}
-			}
-		}
-
+		/// <summary>Frames until it is done, each after 10 ms of real time for the local server's thread.</summary>
 		static void RunUntil(Func<bool> done)
 		{
-			for (int i = 0; i < 500 && !done(); i++)
+			Assert.True(LevelBuilder.RunUntil(() =>
 			{
-				EngineLoop.Frame(Step);
 				Thread.Sleep(10);
-			}
-			Assert.True(done(), "timed out");
+				return done();
+			}, 500 * Step), "timed out");
 		}
 
 		/// <summary>An empty world, and the static state of the parts under test set back as a new run has it.</summary>

@@ -9,10 +9,9 @@ using static Valbezo.Tests.LevelBuilder;
 namespace Valbezo.Tests
 {
 	/// <summary>
-	/// Issue 13: from the menu into a level and back (jobs-game J4, J5's flow, J11, J13–J15, J31). The game runs from
-	/// the start's scene (its HUD, its level managers); the level that the scene's LevelManager loads is built here through
-	/// the game's own types: LevelBuilder's parts (grid, spawn point and path, enemy prefab, waves), called on a prefab
-	/// instead of a live level.
+	/// From the menu into a level and back: the difficulties, pause, continue, the results and what the save keeps of a game,
+	/// the interstitial ad. The game runs from the start's scene (its HUD, its level managers); the level that the scene's
+	/// LevelManager loads is handed in by LevelBuilder (grid, spawn point and path, enemy prefab, waves).
 	/// </summary>
 	public class LevelFlowTests : IDisposable
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>In a level: loot, tokens, missions, achievements and statistics (issue 16).</summary>
+	/// <summary>In a level: loot, tokens, missions, achievements and statistics.</summary>
 	public class LootMissionTests
 	{
 		// ---- one test a job ----

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -7,7 +8,7 @@ using static Valbezo.Tests.TestSetup;
 
 namespace Valbezo.Tests
 {
-	/// <summary>Rewards and the outside services: daily gift, lottery, free coins, rate this app, game services (issue 12).</summary>
+	/// <summary>Rewards and the outside services: daily gift, lottery, free coins, rate this app, game services.</summary>
 	public class RewardsServicesTests
 	{
 		// ---------------------------------------------------------------- daily gift
@@ -45,7 +46,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void LotteryGivesCoinsToTheMoneyAndDrawsAgainWhatTheCollectionRefuses()
 		{
-			PlayerCardManager collection = Collection(1);
+			PlayerCardManager collection = Collection();
 			Lottery lottery = TheLottery();
 
 			LootItem coins = lottery.ReceiveLottery(Start.Popups.Table(Start.Popups.Coins(25), 1f));
@@ -53,18 +54,22 @@ namespace Valbezo.Tests
 			Assert.Equal(25, Shop.Instance.CurrentMoney);
 			Assert.Empty(collection.GetPowerCards());
 
-			// The only place is taken by a better card: a weaker one won is refused and the draw starts again.
-			collection.AddPowerCard((PowerCard)Power(3, false).Generate());
+			// Every place (the scene's most power cards) is taken by a better card: a weaker one won is refused and the draw starts again.
+			int max = (int)Get(CavemenSingleton.PlayerCardAutoSelection, "_maxPowerCards");
+			for (int i = 0; i < max; i++)
+			{
+				collection.AddPowerCard((PowerCard)Power(3, false).Generate());
+			}
 			LootItem again = lottery.ReceiveLottery(Start.Popups.Table(Power(1, false), 20f, Start.Popups.Coins(25), 1f));
 			Assert.IsType<StoneCoinsToken>(again);
 			Assert.Equal(50, Shop.Instance.CurrentMoney);
-			Assert.Equal(3, Assert.Single(collection.GetPowerCards()).Strength);
+			Assert.Equal(Enumerable.Repeat(3, max), collection.GetPowerCards().Select(c => c.Strength));
 		}
 
 		[Fact]
 		public void LotteryOfConsumableCardsOnlyDrawsAgainUntilAOneUseCardComes()
 		{
-			PlayerCardManager collection = Collection(25);
+			PlayerCardManager collection = Collection();
 			Lottery lottery = TheLottery();
 			lottery.OnlyConsumCard = true;
 
@@ -217,13 +222,12 @@ namespace Valbezo.Tests
 			EngineLoop.Frame(1f / 30f);
 		}
 
-		/// <summary>Start's scene with the player's card collection emptied, room for maxPowerCards power cards.</summary>
-		static PlayerCardManager Collection(int maxPowerCards)
+		/// <summary>Start's scene with the player's card collection emptied.</summary>
+		static PlayerCardManager Collection()
 		{
 			Fresh();
 			ShopTests.StartGame();
 			CavemenSingleton.PlayerCardManager.CleanCardDatabase();
-			Set(CavemenSingleton.PlayerCardAutoSelection, "_maxPowerCards", maxPowerCards);
 			return CavemenSingleton.PlayerCardManager;
 		}
 

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>Issue 17: the first-launch tutorial, the in-game tips and the tutorial popups (jobs-game J16-J18, J5's tutorial path).</summary>
+	/// <summary>The first-launch tutorial from the menu's Play through its level, the in-game tips and the tutorial popups.</summary>
 	public class TutorialTests : IDisposable
 	{
 		const float Frame = LevelBuilder.FrameSeconds;
@@ -261,7 +261,7 @@ namespace Valbezo.Tests
 
 		// ---- the rules the jobs rest on ----
 
-		/// <summary>The popup names that the tutorial's steps show (jobs-game Appendix C).</summary>
+		/// <summary>The popup names that the tutorial's steps show, each defined in the tutorial popups' file.</summary>
 		static readonly string[] PopupNames =
 		{
 			"1a-Welcome", "1b-Gauge", "2-Camera", "3-FirstGift", "4-BasicAttack", "4c-SwapCard", "5-FirstFight", "6a-FinishedCard",

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>Issue 14: in a level, waves spawn and walk the hexagonal grid to the hut (jobs-game J5).</summary>
+	/// <summary>In a level: waves spawn and walk the hexagonal grid to the hut, harder wave after wave.</summary>
 	public class WaveLevelTests
 	{
 		/// <summary>The level played (LevelBuilder.PlayEasy) with one power card in the collection, never fired: no passive acts on the waves.</summary>
@@ -152,40 +152,38 @@ namespace Valbezo.Tests
 		[Fact]
 		public void DifficultyRaisesTheHitPointsAndDamageOfLaterWaves()
 		{
-			LevelBuilder level = Play(3, l =>
+			// Ten one-enemy waves, one after the other, of enemies of 100 hit points that take 100 off the hut.
+			LevelBuilder.WaveSpec[] waves = Enumerable.Range(0, 10).Select(i => new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT)).ToArray();
+			LevelBuilder level = Play(2, l =>
 			{
-				LevelBuilder.Set(l.Difficulty, "WaveIndexesIncreaseDifficulty", new List<int> { 2 });
-				l.EnemySettings.HPPercentagePerDifficulty = new List<float> { 50f };
-				l.EnemySettings.DamagePercentagePerDifficulty = new List<float> { 100f };
-				l.EnemySettings.LoopHPPercentage = 25f;
-			},
-				new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
-				new LevelBuilder.WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_MANUAL));
+				LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_baseHp", 100);
+				LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_baseDamage", 100);
+				l.Hut.hitPointProperties.maxHitPoint = 100000;
+			}, waves);
 			List<int> hitPoints = new List<int>();
 			Action<SpawnPoint, Character> onSpawn = (sp, ch) => hitPoints.Add(ch.hitPointProperties.hitPoint);
 			SpawnPoint.characterIsSpawned += onSpawn;
-			List<int> hut = new List<int>();
+			List<int> hut = new List<int> { level.Hut.hitPointProperties.maxHitPoint };
 			level.Hut.HitPointHasChanged += h => hut.Add(h.hitPointProperties.hitPoint);
 			try
 			{
-				Assert.True(LevelBuilder.RunUntil(() => hut.Count == 2, 30f));
+				Assert.True(LevelBuilder.RunUntil(() => hut.Count == 11, 120f));
 			}
 			finally
 			{
 				SpawnPoint.characterIsSpawned -= onSpawn;
 			}
 
-			// Wave 2 raises the difficulty: +50 % hit points, +100 % damage.
-			Assert.Equal(new[] { 20, 30 }, hitPoints);
-			Assert.Equal(new[] { 15, 5 }, hut);
-
-			// Past the table, each further step adds the loop percentage: the next step comes 5 waves later (75 %).
-			for (int i = 0; i < 5; i++)
-			{
-				level.Difficulty.NewWave();
-			}
-			Assert.Equal(2, level.Difficulty.CurrentDifficulty);
-			Assert.Equal(35, level.EnemySettings.GetIncreasedHP(20));
+			// The scene's difficulty lists no wave and no percentage: it rises every few waves (its loop), and each rise
+			// past the first adds the loop's percentage to the hit points and damage.
+			int loop = (int)LevelBuilder.Get(level.Difficulty, "LoopDifficultyIncrease");
+			Assert.Empty((List<int>)LevelBuilder.Get(level.Difficulty, "WaveIndexesIncreaseDifficulty"));
+			Assert.Empty(level.EnemySettings.HPPercentagePerDifficulty);
+			Assert.Empty(level.EnemySettings.DamagePercentagePerDifficulty);
+			int[] rises = Enumerable.Range(1, 10).Select(wave => Math.Max(0, wave / loop - 1)).ToArray();
+			Assert.Equal(rises.Select(r => (int)(100 * (100f + r * level.EnemySettings.LoopHPPercentage) / 100f)), hitPoints);
+			Assert.Equal(rises.Select(r => (int)(100 * (100f + r * level.EnemySettings.LoopDamagePercentage) / 100f)), hut.Zip(hut.Skip(1), (before, after) => before - after));
+			Assert.Contains(hitPoints, hp => hp > 100);
 		}
 
 		[Fact]
