@@ -302,7 +302,7 @@ namespace Valbezo.Tests
 		}
 
 		/// <summary>
-		/// A level played from Start's scene (LevelBuilder.PlayEasy) with that collection saved, its enemies on the layer the
+		/// A level played from Start's scene (LevelBuilder.Play) with that collection saved, its enemies on the layer the
 		/// cursor's ray looks for. With <paramref name="still"/> they wait for ever between two cells, so they stay where they land.
 		/// </summary>
 		static Cards Play(bool still, params LootItem[] cards)
@@ -315,7 +315,7 @@ namespace Valbezo.Tests
 					l.EnemyPrefab.GetComponent<Character>().TurnToWaitBetweenMove = 1000000;
 				}
 				l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
-			} }.FirstLaunch(true, null, cards).PlayEasy();
+			} }.FirstLaunch(true, null, cards).Play();
 			game.Level.RunUntilPlaying();
 			game.Camera = Camera.main;
 			game.Collection = CavemenSingleton.PlayerCardManager;

@@ -228,7 +228,7 @@ namespace Valbezo.Tests
 			// The hut mission drawn first from the scene's list: its timer runs from the game's start (the hut unhit) for the mission's duration.
 			LevelBuilder game = new LevelBuilder().FirstLaunch();
 			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Hut30");
-			game.PlayEasy().RunUntilPlaying();
+			game.Play().RunUntilPlaying();
 			HutMission mission = (HutMission)CavemenSingleton.MissionManager.CurrentMissions.Find(m => m is HutMission);
 			float duration = mission.HutProperties.Duration;
 			int fired = 0;

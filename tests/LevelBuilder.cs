@@ -162,11 +162,11 @@ namespace Valbezo.Tests
 			}
 		}
 
-		/// <summary>The main menu's Play, the game-mode screen's easy mode, then its Play: the level loads.</summary>
-		public LevelBuilder PlayEasy()
+		/// <summary>The main menu's Play, the game-mode screen's mode of that name, then its Play: the level loads.</summary>
+		public LevelBuilder Play(string mode = "Easy")
 		{
 			Tap("MainMenu/Play");
-			Tap("GameMode/Easy/Button_Easy");
+			Tap("GameMode/" + mode + "/Button_" + mode);
 			UICamera.Tap(GameObject.Find("GameMode/PlayLevel"));
 			return Loads(null);
 		}

@@ -58,7 +58,7 @@ namespace Valbezo.Tests
 			HutHitPoints(10);
 			int unlock = CavemenSingleton.LevelManager.ScoreToUnlockMedium;
 			int[] steps = (int[])LevelBuilder.Get(Resources.FindObjectsOfTypeAll(typeof(ResultsCavemenScreen))[0], "_StepForRank");
-			game.PlayEasy().RunUntilPlaying();
+			game.Play().RunUntilPlaying();
 
 			// One enemy is killed on the path by a tap on it (once the card's cooldown is over), the two others reach the hut:
 			// its hit points reach zero.
@@ -118,7 +118,7 @@ namespace Valbezo.Tests
 			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT), new WaveSpec(2) } }.FirstLaunch();
 			HutHitPoints(5);
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(150);
-			game.PlayEasy();
+			game.Play();
 
 			Assert.True(WaitForScreen("Continue", 30f));
 			Tap("Continue/Continue");
@@ -142,7 +142,7 @@ namespace Valbezo.Tests
 		{
 			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(3) } }.FirstLaunch();
 			MissionsOfTheScene("Mission_Easy_Kill20", "Mission_Easy_Fire3", "Mission_Easy_Hut30");
-			game.PlayEasy().RunUntilPlaying();
+			game.Play().RunUntilPlaying();
 			Character enemy = null;
 			Assert.True(RunUntil(() => (enemy = game.LandedEnemy()) != null, 10f));
 			TurnManager turns = game.TurnManager;
@@ -191,7 +191,7 @@ namespace Valbezo.Tests
 			LevelBuilder game = new LevelBuilder().FirstLaunch();
 			PassiveCard once = new PassiveCard { PassiveEffect = PassiveCard.EPassiveEffect.SLOW, Strength = 1, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = true };
 			CavemenSingleton.PlayerCardManager.AddPassiveCard(once);
-			game.PlayEasy().RunUntilPlaying();
+			game.Play().RunUntilPlaying();
 			Assert.True(CavemenSingleton.MenuFlow.InGame);
 			Assert.True(RunUntil(() => CavemenSingleton.InGameFlow.InGame, 3f));
 			Assert.Equal(WaveManager.EDifficulty.E_DIFFICULTY_EASY, CavemenSingleton.WaveManagerInstance.CurrentDifficulty);
@@ -260,7 +260,7 @@ namespace Valbezo.Tests
 			LevelBuilder game = new LevelBuilder().FirstLaunch(true, () => BuildConfigVariables.Instance.SetOverrideVariable("valbezo.displayQuitButton", "false"));
 			try
 			{
-				game.PlayEasy().RunUntilPlaying();
+				game.Play().RunUntilPlaying();
 				Tap("HUDInGame(Clone)/Controls/Pause");
 				Assert.Null(GameObject.Find("Pause").transform.Find("PauseTuto/Leave"));
 			}
@@ -278,7 +278,7 @@ namespace Valbezo.Tests
 			EngineLoop.Quit();
 			game.Relaunch();
 			HutHitPoints(5);
-			game.PlayEasy();
+			game.Play();
 			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
 			Assert.True(WaitForScreen("Results", 40f));
 			Assert.True(RunUntil(() => GameObject.Find("Results/PlayAgain").GetComponent<Collider>().enabled, 20f));

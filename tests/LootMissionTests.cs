@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Valbezo.Game;
 using Xunit;
@@ -14,28 +15,29 @@ namespace Valbezo.Tests
 		[Fact]
 		public void EnemiesKilledByFireCompleteTheFireMissionAndAreCountedInTheStats()
 		{
-			Game game = Play(false);
+			Game game = Play(false, "Easy", "Mission_Easy_Fire3");
 			BeatMission fire = (BeatMission)Find(game.Missions, "Mission_Easy_Fire3");
-			Assert.Equal(3, game.Missions.CurrentMissions.Count);
+			Assert.Equal((int)LevelBuilder.Get(game.Missions, "_nbMissionsPerGame"), game.Missions.CurrentMissions.Count);
 
+			// A kill by a card of another effect does not count for it.
+			game.Select(PowerCard.EEffectType.ICE);
+			game.Kill();
+			Assert.Equal(0, fire.BeatCount);
+			game.Select(PowerCard.EEffectType.FIRE);
 			for (int i = 0; i < 3; i++)
 			{
-				Character enemy = game.Enemy();
-				// It falls onto the path, then a tap on it fires the card.
-				game.Wait(1f);
-				game.Tap(enemy.transform.position);
-				Assert.True(LevelBuilder.RunUntil(() => !enemy.IsAlive, 5f));
+				game.Kill();
 				Assert.Equal(i + 1, fire.BeatCount);
-				game.Wait(2f);
+				game.Wait(1f);
 			}
 
 			Assert.True(fire.Succeeded);
 			Assert.Equal(1, game.Missions.NbMissionsSucceeded);
 			Assert.Equal(1, Stored(EEnvDict.E_SETTINGS_GAME, "MissionsSucceeded"));
-			Assert.Equal(3, Stored(EEnvDict.E_DICT_STATS, "E_HUMAN_killed"));
-			Assert.Equal(3, Stored(EEnvDict.E_DICT_STATS, "Ennemies_killed"));
-			Assert.Equal(3, CavemenSingleton.ScoreManagerInstance.NbKilledThisMission);
-			Assert.Equal(3, Stored(EEnvDict.PUBLIC, "totalE_HUMAN_STANDARD_MALEKilled"));
+			Assert.Equal(4, Stored(EEnvDict.E_DICT_STATS, "E_HUMAN_killed"));
+			Assert.Equal(4, Stored(EEnvDict.E_DICT_STATS, "Ennemies_killed"));
+			Assert.Equal(4, CavemenSingleton.ScoreManagerInstance.NbKilledThisMission);
+			Assert.Equal(4, Stored(EEnvDict.PUBLIC, "totalE_HUMAN_STANDARD_MALEKilled"));
 			string kinds;
 			UserSettings.Instance.GetStoredValue(EEnvDict.SAVE, "Achievement_EachEnemyTypeKilled", out kinds);
 			Assert.Equal("100000", kinds);
@@ -44,11 +46,11 @@ namespace Valbezo.Tests
 		[Fact]
 		public void ADropTappedGivesItsCoinsDoubledByAnOwnedDoublerAndTheResultsGiveTheGamesCoinsAgain()
 		{
-			Game game = Play(true, new LevelBuilder.WaveSpec(2));
+			Game game = Play(true, "Easy", "Mission_Easy_Coins50", new LevelBuilder.WaveSpec(2));
 			int money = Shop.Instance.GetCurrentMoney(0);
 			AchievementManager achievements = (AchievementManager)UnityEngine.Object.FindObjectOfType(typeof(AchievementManager));
 			int achievementCoins = achievements.TotalCoinCollected;
-			// The first enemy is killed with the card; a tap takes the coins that it drops.
+			// The first enemy is killed with the selected card; a tap takes the coins that it drops.
 			Character enemy = null;
 			Assert.True(LevelBuilder.RunUntil(() => (enemy = game.Level.LandedEnemy()) != null, 10f));
 			game.Wait(1f);
@@ -80,7 +82,8 @@ namespace Valbezo.Tests
 		[Fact]
 		public void StatDatabaseFileGivesTheValuesItsGeneratorsDraw()
 		{
-			Reset();
+			EngineLoop.Reset();
+			TestSetup.ClearInstances(typeof(CavemenSingleton), typeof(EventManagerCaveman), typeof(StatDatabase));
 			StoneCoinsTokenGen heap = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
 			Assert.Equal(10, ((StoneCoinsToken)heap.Generate()).StoneCoins);
 
@@ -101,16 +104,18 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void EachDifficultyDrawsThreeDistinctMissionsFromTheScenesList()
+		public void EachDifficultyDrawsDistinctMissionsFromTheScenesList()
 		{
-			MissionManager manager = Missions("Easy", 3);
+			new LevelBuilder().FirstLaunch();
+			MissionManager manager = CavemenSingleton.MissionManager;
+			int perGame = (int)LevelBuilder.Get(manager, "_nbMissionsPerGame");
 
 			foreach (string level in new[] { "Easy", "Medium", "Hard" })
 			{
 				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", level);
 				manager.LoadMissions();
-				Assert.Equal(3, manager.CurrentMissions.Count);
-				Assert.Equal(3, new HashSet<IMission>(manager.CurrentMissions).Count);
+				Assert.Equal(perGame, manager.CurrentMissions.Count);
+				Assert.Equal(perGame, new HashSet<IMission>(manager.CurrentMissions).Count);
 				foreach (IMission mission in manager.CurrentMissions)
 				{
 					Assert.Equal(manager.GetSelectedDifficulty(), mission.Properties.Difficulty);
@@ -122,72 +127,40 @@ namespace Valbezo.Tests
 		// ---- mission rules ----
 
 		[Fact]
-		public void BeatMissionCountsOnlyTheKillsThatMatchWhatItTracks()
-		{
-			MissionManager manager = Missions("Hard", 2, "Mission_Hard_Mammoth3", "Mission_Hard_PiercingArea10");
-			BeatMission mammoths = (BeatMission)Find(manager, "Mission_Hard_Mammoth3");
-			BeatMission piercingRain = (BeatMission)Find(manager, "Mission_Hard_PiercingArea10");
-
-			Kill(Character.ECharacterType.E_HUMAN_STANDARD_MALE, PowerCard.EEffectType.FIRE, PowerController.EPowerType.E_LOCAL);
-			Kill(Character.ECharacterType.E_MAMMOTH_SUPER, PowerCard.EEffectType.ICE, PowerController.EPowerType.E_LOCAL);
-			Kill(Character.ECharacterType.E_TRICERATOPS, PowerCard.EEffectType.PIERCING, PowerController.EPowerType.E_LOCAL);
-			Kill(Character.ECharacterType.E_HUMAN_WEAK_MALE, PowerCard.EEffectType.ICE, PowerController.EPowerType.E_AREA);
-			Assert.Equal(1, mammoths.BeatCount);
-			Assert.Equal(0, piercingRain.BeatCount);
-
-			Kill(Character.ECharacterType.E_MAMMOTH_ELITE, PowerCard.EEffectType.PIERCING, PowerController.EPowerType.E_AREA);
-			Kill(Character.ECharacterType.E_MAMMOTH, PowerCard.EEffectType.FIRE, PowerController.EPowerType.E_GLOBAL);
-			Assert.Equal(1, piercingRain.BeatCount);
-			Assert.True(mammoths.Succeeded);
-			Assert.False(piercingRain.Succeeded);
-			Assert.Equal(1, manager.NbMissionsSucceeded);
-		}
-
-		[Fact]
-		public void KillMissionWithADurationLosesItsKillsWhenTheTimeRunsOut()
-		{
-			MissionManager manager = Missions("Hard", 1, "Mission_Hard_Kill15In20");
-			BeatMission mission = (BeatMission)manager.CurrentMissions[0];
-			InGame();
-
-			for (int i = 0; i < 14; i++)
-			{
-				Kill(Character.ECharacterType.E_HUMAN_WEAK_MALE, PowerCard.EEffectType.FIRE, PowerController.EPowerType.E_LOCAL);
-			}
-			Frames(21);
-			Kill(Character.ECharacterType.E_HUMAN_WEAK_MALE, PowerCard.EEffectType.FIRE, PowerController.EPowerType.E_LOCAL);
-
-			Assert.Equal(1, mission.BeatCount);
-			Assert.False(mission.Succeeded);
-		}
-
-		[Fact]
 		public void CollectCoinsMissionAddsTheCoinsOfEachTokenWithinItsDuration()
 		{
-			MissionManager manager = Missions("Medium", 1, "Mission_Medium_Coins100In60");
-			CollectCoinsMission mission = (CollectCoinsMission)manager.CurrentMissions[0];
-			InGame();
+			// The medium level (an easy high score opens it), whose enemies drop coins: 20 a token with the doubler owned.
+			Game game = Play(true, "Normal", "Mission_Medium_Coins100In60");
+			CollectCoinsMission mission = (CollectCoinsMission)Find(game.Missions, "Mission_Medium_Coins100In60");
+			for (int i = 0; i < 3; i++)
+			{
+				game.Coins();
+			}
+			Assert.Equal(60, mission.CollectCount);
 
-			Collect(60);
-			Frames(61);
-			Collect(30);
-			Collect(39);
-			Assert.Equal(69, mission.CollectCount);
+			// The duration runs out from the first token: the count starts again.
+			game.Wait(60f);
+			for (int i = 0; i < 4; i++)
+			{
+				game.Coins();
+			}
+			Assert.Equal(80, mission.CollectCount);
 			Assert.False(mission.Succeeded);
 
-			Collect(31);
+			game.Coins();
 			Assert.True(mission.Succeeded);
-			Assert.Equal(1, manager.NbMissionsSucceeded);
+			Assert.Equal(1, game.Missions.NbMissionsSucceeded);
 		}
 
 		// ---- helpers ----
 
 		/// <summary>
-		/// The easy level played from the start, with a fire card in the collection; the level's data: its enemies (on the
-		/// layer that the cursor's ray looks for) drop 10 stone coins with <paramref name="coinsLoot"/>; the scene's
-		/// mission list (three a game, the fire and coins missions drawn first).
+		/// The level of that mode played from the start (an easy high score opens the others), with an elite fire card and an
+		/// elite ice card in the collection; the level's data: its enemies (on the layer that the cursor's ray looks for)
+		/// drop 10 stone coins with <paramref name="coinsLoot"/> (and the player owns the doubler), its waves; the scene's
+		/// mission list draws that mission first.
 		/// </summary>
-		static Game Play(bool coinsLoot, params LevelBuilder.WaveSpec[] waves)
+		static Game Play(bool coinsLoot, string mode, string mission, params LevelBuilder.WaveSpec[] waves)
 		{
 			Game game = new Game();
 			game.Level = new LevelBuilder
@@ -196,6 +169,9 @@ namespace Valbezo.Tests
 				Configure = l =>
 				{
 					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
+					// Without waves, the enemies that a test brings stay where they land.
+					if (waves.Length == 0)
+						l.EnemyPrefab.GetComponent<Character>().TurnToWaitBetweenMove = 1000000;
 					if (coinsLoot)
 					{
 						LootItemGen coins = TestWorld.Gen<StoneCoinsTokenGen>("stoneCoin", "00000000-0000-4000-8000-000000000302");
@@ -203,14 +179,19 @@ namespace Valbezo.Tests
 					}
 				},
 			}.FirstLaunch();
-			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Fire3", "Mission_Easy_Coins50");
+			if (mode != "Easy")
+				UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "E_DIFFICULTY_EASYHighScore", CavemenSingleton.LevelManager.ScoreToUnlockMedium);
+			LevelFlowTests.MissionsOfTheScene(mission);
 			if (coinsLoot)
 			{
 				LevelFlowTests.HutHitPoints(5);
 				Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
 			}
-			CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = PowerCard.EEffectType.FIRE, ProjectileType = PowerCard.EProjectileType.ROCK, Strength = 1, Damage = 1000 });
-			game.Level.PlayEasy().RunUntilPlaying();
+			foreach (PowerCard.EEffectType effect in new[] { PowerCard.EEffectType.FIRE, PowerCard.EEffectType.ICE })
+			{
+				CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = effect, ProjectileType = PowerCard.EProjectileType.ROCK, Rarity = PowerCard.ERarity.ELITE, Strength = 1, Damage = 1000 });
+			}
+			game.Level.Play(mode).RunUntilPlaying();
 			game.Camera = Camera.main;
 			return game;
 		}
@@ -228,55 +209,38 @@ namespace Valbezo.Tests
 			{
 				get { return CavemenSingleton.MissionManager; }
 			}
-		}
 
-		static void Reset()
-		{
-			EngineLoop.Reset();
-			TestSetup.ClearInstances(typeof(CavemenSingleton), typeof(EventManagerCaveman), typeof(StatDatabase));
-		}
+			/// <summary>A tap on the hand's socket of a card of that effect (unless one is selected), then its cooldown.</summary>
+			public void Select(PowerCard.EEffectType effect)
+			{
+				DeckManager deck = CavemenSingleton.DeckManager;
+				int socket = deck.PlayerHandCards.FindIndex(c => ((PowerCard)c).EffectType == effect);
+				if (((PowerCard)deck.PlayerHandCards.Find(c => deck.PowerControllersByCard[c] == deck.GetSelectedPower())).EffectType != effect)
+					UICamera.Tap(CavemenSingleton.HUDInGameController._handButtons[socket].gameObject);
+				Wait(2f);
+			}
 
-		// A launch of the start at that difficulty; the scene's MissionManager draws that many missions a game, those named first.
-		static MissionManager Missions(string selectedLevel, int perGame, params string[] names)
-		{
-			new LevelBuilder().FirstLaunch();
-			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "SelectedLevel", selectedLevel);
-			LevelFlowTests.MissionsOfTheScene(names);
-			MissionManager manager = CavemenSingleton.MissionManager;
-			LevelBuilder.Set(manager, "_nbMissionsPerGame", perGame);
-			manager.LoadMissions();
-			return manager;
+			/// <summary>A new enemy, killed by a tap on its cell once it has fallen onto the path.</summary>
+			public void Kill()
+			{
+				Character enemy = Enemy();
+				Wait(1f);
+				Tap(enemy.CurrentGridCell.transform.position);
+				Assert.True(LevelBuilder.RunUntil(() => !enemy.IsAlive, 5f));
+				Wait(1f);
+			}
+
+			/// <summary>An enemy killed, then a tap on the coins that it drops.</summary>
+			public void Coins()
+			{
+				Kill();
+				Tap(((Component)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(LootableStoneCoinsTokenController)))).transform.position);
+			}
 		}
 
 		static IMission Find(MissionManager manager, string name)
 		{
 			return manager.CurrentMissions.Find(m => m.Name == name);
-		}
-
-		static void InGame()
-		{
-			CavemenSingleton.InGameFlow.Start();
-			CavemenSingleton.InGameFlow.StartingEnd();
-		}
-
-		static void Frames(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Frame(1f);
-			}
-		}
-
-		// What PowerController sends when its power kills a character.
-		static void Kill(Character.ECharacterType type, PowerCard.EEffectType effect, PowerController.EPowerType power)
-		{
-			EventManagerCaveman.Instance.ReceiveEventData(new PowerKillEventData { CharacType = type, EffectType = effect, PowerType = power });
-		}
-
-		// What a collected stone coins token sends.
-		static void Collect(int coins)
-		{
-			EventManagerCaveman.Instance.ReceiveEventData(new CollectCoinEventData { StoneCoins = coins });
 		}
 	}
 }

@@ -497,7 +497,7 @@ namespace Valbezo.Tests
 				UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out ended);
 				if (ended)
 				{
-					Game.PlayEasy();
+					Game.Play();
 				}
 				else
 				{

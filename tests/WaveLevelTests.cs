@@ -11,10 +11,10 @@ namespace Valbezo.Tests
 	/// <summary>In a level: waves spawn and walk the hexagonal grid to the hut, harder wave after wave.</summary>
 	public class WaveLevelTests
 	{
-		/// <summary>The level played (LevelBuilder.PlayEasy) with one power card in the collection, never fired: no passive acts on the waves.</summary>
+		/// <summary>The level played (LevelBuilder.Play) with one power card in the collection, never fired: no passive acts on the waves.</summary>
 		static LevelBuilder Play(int cellsLong, Action<LevelBuilder> configure, params LevelBuilder.WaveSpec[] waves)
 		{
-			return new LevelBuilder { Cells = cellsLong, Configure = configure, Waves = waves }.FirstLaunch(true, null, new PowerCard { Damage = 1, Strength = 1 }).PlayEasy();
+			return new LevelBuilder { Cells = cellsLong, Configure = configure, Waves = waves }.FirstLaunch(true, null, new PowerCard { Damage = 1, Strength = 1 }).Play();
 		}
 
 		static Character OnlyEnemy(LevelBuilder level)
