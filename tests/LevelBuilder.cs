@@ -59,7 +59,7 @@ namespace Valbezo.Tests
 			get { return Path.oCellsPath; }
 		}
 
-		/// <summary>The level data handed to Start's scene: its length in cells, its waves, what it sets on its prefab and the scene's tables before it loads.</summary>
+		/// <summary>The level data handed to Start's scene: its length in cells (none: no level is handed in, Start's own blank one loads), its waves, what it sets on its prefab and the scene's tables before it loads.</summary>
 		public int Cells = 4;
 		public WaveSpec[] Waves;
 		public Action<LevelBuilder> Configure;
@@ -99,7 +99,7 @@ namespace Valbezo.Tests
 			cards.CleanCardDatabase();
 			if (tutorialEnded)
 			{
-				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+				TutorialEnded();
 			}
 			if (collection.Length > 0)
 			{
@@ -125,7 +125,10 @@ namespace Valbezo.Tests
 			loaded = scene =>
 			{
 				EngineLoop.LevelLoaded -= loaded;
-				HandIn();
+				if (Cells > 0)
+				{
+					HandIn();
+				}
 			};
 			Launch(buildConfig, loaded);
 			return this;
@@ -162,13 +165,13 @@ namespace Valbezo.Tests
 			}
 		}
 
-		/// <summary>The main menu's Play, the game-mode screen's mode of that name, then its Play: the level loads.</summary>
+		/// <summary>The main menu's Play, the game-mode screen's mode of that name, then its Play: the level loads (a level handed in is then held).</summary>
 		public LevelBuilder Play(string mode = "Easy")
 		{
 			Tap("MainMenu/Play");
 			Tap("GameMode/" + mode + "/Button_" + mode);
 			UICamera.Tap(GameObject.Find("GameMode/PlayLevel"));
-			return Loads(null);
+			return Cells > 0 ? Loads(null) : this;
 		}
 
 		/// <summary>
@@ -194,6 +197,16 @@ namespace Valbezo.Tests
 			// The level's scripts have started.
 			RunFrames(2 * FrameSeconds);
 			return this;
+		}
+
+		/// <summary>What a session saves once the tutorial has ended and the tips of the scene's tutorial manager have shown.</summary>
+		public static void TutorialEnded()
+		{
+			UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
+			foreach (ConditionnalTuto tip in (List<ConditionnalTuto>)Get(CavemenSingleton.ConditionalTutoManager, "_tutoListPrefab"))
+			{
+				UserSettings.Instance.SetStoredValue(EEnvDict.eProgress, (string)Get(tip, "_saveEntry"), true);
+			}
 		}
 
 		/// <summary>The level's prefab (outside the scene): its grid, spawn point and path, the enemy in its wave manager's pool, the waves.</summary>
