@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valbezo.Tests
 {
-	/// <summary>Issue 17: the first-launch tutorial, the in-game tips and the tutorial popups (jobs-game J16-J18, J5's tutorial path).</summary>
+	/// <summary>The first-launch tutorial from the menu's Play through its level, the in-game tips and the tutorial popups.</summary>
 	public class TutorialTests : IDisposable
 	{
 		const float Frame = LevelBuilder.FrameSeconds;
@@ -78,7 +78,7 @@ namespace Valbezo.Tests
 				Tutorial.Step<TutorialRareCard>(),
 				Tutorial.Step<TutorialShop2>());
 			// A new save's menu has no shop; its Play loads the tutorial's level, which starts the tutorial.
-			Assert.False(t.Game.Shown("MainMenu/Shop"));
+			Assert.False(LevelBuilder.Shown("MainMenu/Shop"));
 			t.Play();
 			Assert.Equal(MissionManager.EMissionDifficulty.E_TUTORIAL, CavemenSingleton.LevelManager.GetSelectedDifficulty());
 
@@ -186,12 +186,12 @@ namespace Valbezo.Tests
 			t.Ok("1b-Gauge");
 
 			// Back in the menu: the shop button shows, Play leads to the choice of a mode.
-			t.Game.Tap("HUDInGame(Clone)/Controls/Pause");
-			t.Game.Tap("Pause/BackToMenu");
-			Assert.True(t.Game.WaitForScreen("MainMenu", 5f));
-			Assert.True(t.Game.Shown("MainMenu/Shop"));
-			t.Game.Tap("MainMenu/Play");
-			Assert.True(t.Game.Shown("GameMode"));
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+			LevelBuilder.Tap("Pause/BackToMenu");
+			Assert.True(LevelBuilder.WaitForScreen("MainMenu", 5f));
+			Assert.True(LevelBuilder.Shown("MainMenu/Shop"));
+			LevelBuilder.Tap("MainMenu/Play");
+			Assert.True(LevelBuilder.Shown("GameMode"));
 			Assert.Equal("Easy", Stored("LevelToSelect"));
 		}
 
@@ -229,11 +229,7 @@ namespace Valbezo.Tests
 		public void TheFirstGameAfterTheTutorialShowsTheStartPopupsPageByPageWithNextAndBackAndTheNextGameNone()
 		{
 			// Start's own level of the easy mode (the tests' levels hold no paged popups), on a new save.
-			UserSettingsSerialization.CleanSave();
-			LevelBuilder.Launch();
-			LevelBuilder.Tap("PopupConfirm(Clone)/No");
-			LevelBuilder.TutorialEnded();
-			PlayStartsEasyLevel();
+			LevelBuilder game = new LevelBuilder { Cells = 0 }.FirstLaunch().Play();
 
 			// The first page: Next only.
 			Assert.True(LevelBuilder.RunUntil(() => Page != null, 10f));
@@ -262,7 +258,7 @@ namespace Valbezo.Tests
 			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
 			LevelBuilder.Tap("Pause/BackToMenu");
 			LevelBuilder.RunFrames(3f);
-			PlayStartsEasyLevel();
+			game.Play();
 			Assert.True(LevelBuilder.RunUntil(() => CavemenSingleton.HUDInGameController != null && CavemenSingleton.InGameFlow.InGame, 10f));
 			LevelBuilder.RunFrames(1f);
 			Assert.Null(AbstractValbezoPopup.PopupOnScreen);
@@ -270,7 +266,7 @@ namespace Valbezo.Tests
 
 		// ---- the rules the jobs rest on ----
 
-		/// <summary>The popup names that the tutorial's steps show (jobs-game Appendix C).</summary>
+		/// <summary>The popup names that the tutorial's steps show, each defined in the tutorial popups' file.</summary>
 		static readonly string[] PopupNames =
 		{
 			"1a-Welcome", "1b-Gauge", "2-Camera", "3-FirstGift", "4-BasicAttack", "4c-SwapCard", "5-FirstFight", "6a-FinishedCard",
@@ -341,14 +337,6 @@ namespace Valbezo.Tests
 
 		// ---- helpers ----
 
-		/// <summary>The main menu's Play, the easy mode and its Play.</summary>
-		static void PlayStartsEasyLevel()
-		{
-			LevelBuilder.Tap("MainMenu/Play");
-			LevelBuilder.Tap("GameMode/Easy/Button_Easy");
-			LevelBuilder.Tap("GameMode/PlayLevel");
-		}
-
 		/// <summary>The page of a paged popup on screen, or null.</summary>
 		static TutoPopup Page
 		{
@@ -381,7 +369,7 @@ namespace Valbezo.Tests
 		/// </summary>
 		sealed class Tutorial : PlayedLevel
 		{
-			public LevelFlowTests.Game Game;
+			public LevelBuilder Game;
 			public TutorielPopupManager Popups;
 			public SequentialTutoManager Sequence;
 			public DeckManager Deck;
@@ -444,23 +432,22 @@ namespace Valbezo.Tests
 			public static Tutorial Build(Action earlierGame, params StepPrefab[] steps)
 			{
 				Tutorial t = new Tutorial();
-				LevelFlowTests.LevelData level = new LevelFlowTests.LevelData
+				t.Game = new LevelBuilder
 				{
 					Cells = 8,
 					Configure = l =>
 					{
 						l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, Gift(100)));
+						t.HandIn(l, steps);
 					},
-					Scene = game => t.HandIn(game.Parts, steps),
-				};
-				t.Game = LevelFlowTests.Launch(false, null, level);
+				}.FirstLaunch(false);
 				if (earlierGame != null)
 				{
 					UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
 					earlierGame();
 					EngineLoop.Quit();
-					t.Game = LevelFlowTests.Boot(null, level);
+					t.Game.Relaunch();
 				}
 				t.Popups = CavemenSingleton.TutorielPopupManager;
 				return t;
@@ -486,16 +473,17 @@ namespace Valbezo.Tests
 				UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out ended);
 				if (ended)
 				{
-					LevelFlowTests.PlayEasy(Game);
+					Game.Play();
 				}
 				else
 				{
-					Game.Tap("MainMenu/Play");
-					LevelFlowTests.LevelLoads(Game, null);
+					LevelBuilder.Tap("MainMenu/Play");
+					Game.Loads(null);
 				}
-				Level = Game.Live;
+				Game.RunUntilPlaying();
+				Level = Game;
 				Camera = Camera.main;
-				Hud = Game.Levels.HUDInGame.GetComponentInChildren<HUDInGameController>();
+				Hud = CavemenSingleton.HUDInGameController;
 				Deck = CavemenSingleton.DeckManager;
 				Sequence = CavemenSingleton.CavemanTutorialLauncher.TutoSequence;
 			}
@@ -570,19 +558,10 @@ namespace Valbezo.Tests
 				EngineLoop.Frame(Frame);
 			}
 
-			/// <summary>A finger down on the screen, slid for a while, then up: the camera moves.</summary>
+			/// <summary>A finger down on the screen, slid for a while, then up (the start's slide): the camera moves.</summary>
 			public void Slide()
 			{
-				Vector2 from = new Vector2(300f, 300f);
-				Input.SetMouse(from, true);
-				EngineLoop.Frame(Frame);
-				for (int i = 1; i <= 10; i++)
-				{
-					Input.SetMouse(from + new Vector2(0f, 15f * i), true);
-					EngineLoop.Frame(Frame);
-				}
-				Input.SetMouse(from + new Vector2(0f, 150f), false);
-				EngineLoop.Frame(Frame);
+				global::Start.Program.Slide(new Vector2(300f, 300f), new Vector2(300f, 450f));
 			}
 
 			/// <summary>Two fingers put down side by side, slid down the screen together, then lifted.</summary>
