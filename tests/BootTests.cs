@@ -158,29 +158,5 @@ namespace Valbezo.Tests
 				CultureInfo.CurrentCulture = culture;
 			}
 		}
-
-		[Fact]
-		public void AssetBundleBuildWaitsInTheLoaderForTheGameThenOpensTheMenu()
-		{
-			UserSettingsSerialization.CleanSave();
-			TestSetup.NewProcess();
-			BuildConfigVariables.Instance.SetOverrideVariable("valbezo.authoring.asset.bundle.not.used", "false");
-			// While the loader waits, the game's menu flow looks for the menu screen that the next scene holds.
-			TestSetup.ExceptionExpected = true;
-			try
-			{
-				Start.Scenes.Boot();
-				EngineLoop.Frame(Start.Program.FrameSeconds);
-				Assert.Equal("Loader", Application.loadedLevelName);
-				Assert.True(ValbezoGame.IsInitialized);
-				Start.Program.RunFrames(1.0f);
-				Assert.Equal("MainMenu", Application.loadedLevelName);
-				Assert.True(CavemenSingleton.MenuFlow.InMenu);
-			}
-			finally
-			{
-				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.authoring.asset.bundle.not.used", "true");
-			}
-		}
 	}
 }

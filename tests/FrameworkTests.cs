@@ -334,21 +334,19 @@ namespace Valbezo.Tests
 		// ---------------------------------------------------------------- asset bundles
 
 		[Fact]
-		public void LoaderFetchesItsBundlesWhereTheBuildConfigSaysThenOpensTheFirstScene()
+		public void AssetBundleBuildWaitsInTheLoaderForItsBundlesWhereTheBuildConfigSaysAndForTheGameThenOpensTheMenu()
 		{
 			Fresh();
 			using (TestWorld.LocalServer server = BundleServer(HttpStatusCode.OK))
 			{
-				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
-				Loader loader = NewLoader("levels");
+				List<string> scenes = new List<string>();
+				BundleBuild(server, scenes);
 
-				RunUntil(() => server.Requests.Count == 1 && Get(loader, "_assetBundlesAreReady").Equals(true));
+				RunUntil(() => server.Requests.Count == 1 && Application.loadedLevelName == "MainMenu");
 				Assert.Equal("/ama/index.php?key=local&file=v1levels", server.Requests[0]);
-				Assert.NotEqual("MainMenu", Application.loadedLevelName);
-
-				loader.ValbezoGameInitIsDone();
-				Run(2 * Step);
-				Assert.Equal("MainMenu", Application.loadedLevelName);
+				Assert.Equal("Loader", scenes[0]);
+				Assert.True(ValbezoGame.IsInitialized);
+				Assert.True(CavemenSingleton.MenuFlow.InMenu);
 			}
 		}
 
@@ -358,12 +356,10 @@ namespace Valbezo.Tests
 			Fresh();
 			using (TestWorld.LocalServer server = BundleServer(HttpStatusCode.NotFound, HttpStatusCode.OK))
 			{
-				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
-				Loader loader = NewLoader("levels");
-				loader.ValbezoGameInitIsDone();
+				Loader loader = BundleBuild(server, new List<string>());
 
 				RunUntil(() => server.Requests.Count == 1);
-				Run(0.5f);
+				Run((float)Get(loader, "_retryDelay") - 1.5f); // the launch's second of frames may have run since the failure
 				Assert.Single(server.Requests); // waits out the retry delay
 				RunUntil(() => server.Requests.Count == 2 && Application.loadedLevelName == "MainMenu");
 			}
@@ -443,14 +439,28 @@ namespace Valbezo.Tests
 			return grid;
 		}
 
-		static Loader NewLoader(string bundle)
+		/// <summary>
+		/// Start's scene booted with the asset-bundle build config and the bundles' server; the Loader's scene, as it loads (the
+		/// scenes it loads are added to <paramref name="scenes"/>), gets the levels' bundle, which the levels come from.
+		/// </summary>
+		static Loader BundleBuild(TestWorld.LocalServer server, List<string> scenes)
 		{
-			GameObject go = new GameObject("Loader");
-			go.SetActive(false);
-			Loader loader = go.AddComponent<Loader>();
-			Set(loader, "_assetBundleNames", new[] { bundle });
-			Set(loader, "_retryDelay", 1f);
-			go.SetActive(true);
+			Loader loader = null;
+			// While the loader waits, the game's menu flow looks for the menu screen that the next scene holds.
+			ExceptionExpected = true;
+			LevelBuilder.Launch(() =>
+			{
+				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.authoring.asset.bundle.not.used", "false");
+				BuildConfigVariables.Instance.SetOverrideVariable("valbezo.downloader.ama.base.url", server.BaseUrl + "ama");
+			}, scene =>
+			{
+				scenes.Add(scene);
+				if (scene == "Loader")
+				{
+					loader = (Loader)UnityEngine.Object.FindObjectOfType(typeof(Loader));
+					Set(loader, "_assetBundleNames", new[] { "levels" });
+				}
+			});
 			return loader;
 		}
 
