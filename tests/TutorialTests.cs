@@ -316,19 +316,21 @@ namespace Valbezo.Tests
 		[Fact]
 		public void APopupHidesWhileTheGameIsPausedUnlessItBlocksAndAnUnknownNameShowsNothing()
 		{
-			Tutorial t = Tutorial.AfterTheTutorial();
+			// A level after the tutorial, whose tips were seen in an earlier game; the pause is the HUD's, the resume the pause screen's.
+			Tutorial t = Tutorial.Build(LevelBuilder.TutorialEnded);
+			t.Play();
 			t.Popups.ShowPopupTuto("13-AreaAttack", null);
-			CavemenSingleton.InGameFlow.Pause();
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
 			Assert.Null(t.Shown);
-			CavemenSingleton.InGameFlow.Resume();
+			LevelBuilder.Tap("Pause/Resume");
 			Assert.Equal("Tuto_13-AreaAttack_Title", t.ShownKey);
 
 			// A blocking popup catches the touches around it and stays through a pause.
 			t.Popups.ShowPopupTuto("23a-Shop1", null, true);
 			Assert.NotNull(t.Shown.GetComponent<BoxCollider>());
-			CavemenSingleton.InGameFlow.Pause();
+			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
 			Assert.Equal("Tuto_23a-Shop1_Title", t.ShownKey);
-			CavemenSingleton.InGameFlow.Resume();
+			LevelBuilder.Tap("Pause/Resume");
 
 			// A name that the file does not define hides the popup on screen and shows none.
 			t.Popups.ShowPopupTuto("NoSuchPopup", null);
