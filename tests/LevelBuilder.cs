@@ -63,6 +63,8 @@ namespace Valbezo.Tests
 		public int Cells = 4;
 		public WaveSpec[] Waves;
 		public Action<LevelBuilder> Configure;
+		/// <summary>The enemy hits that bring the scene's hut down: the enemy's damage is set from the hut's hit points (none: its own damage).</summary>
+		public int HutHits;
 
 		/// <summary>A launch of the start as a new process makes it: <paramref name="buildConfig"/> first, Start's scene booted, <paramref name="loaded"/> told of the scenes it loads, a second of frames.</summary>
 		public static void Launch(Action buildConfig = null, Action<string> loaded = null)
@@ -137,7 +139,7 @@ namespace Valbezo.Tests
 		/// <summary>
 		/// The level that the scene's LevelManager loads for each difficulty (its inspector table) in place of Start's blank one,
 		/// with what goes with its layout: where the hut stands (past the end of the path), the camera's borders. Configure then
-		/// runs on the level's prefab and the scene's hut and tables (turns, difficulty, enemies' settings).
+		/// runs on the level's prefab and the scene's hut and tables (the enemy's damage set first from <see cref="HutHits"/>) (turns, difficulty, enemies' settings).
 		/// </summary>
 		void HandIn()
 		{
@@ -159,6 +161,10 @@ namespace Valbezo.Tests
 			Difficulty = powers.GetComponent<DifficultyManager>();
 			EnemySettings = powers.GetComponent<EnemiesGlobalSettings>();
 			Hut = missions[(int)MissionManager.EMissionDifficulty.E_EASY].LevelGround.transform.Find("Hut").GetComponent<Hut>();
+			if (HutHits > 0)
+			{
+				Set(EnemyPrefab.GetComponent<Character>(), "_baseDamage", (Hut.hitPointProperties.maxHitPoint + HutHits - 1) / HutHits);
+			}
 			if (Configure != null)
 			{
 				Configure(this);

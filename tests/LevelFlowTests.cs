@@ -25,15 +25,6 @@ namespace Valbezo.Tests
 			TapGesture.TapGestureEnabled = LongPressGesture.LongPressEnabled = DoubleSlideDownGesture.DoubleSlideDownEnabled = true;
 		}
 
-		/// <summary>The huts of the levels' grounds (in the scene) with that many hit points (an enemy's hit takes 5).</summary>
-		internal static void HutHitPoints(int hitPoints)
-		{
-			foreach (Hut hut in Resources.FindObjectsOfTypeAll(typeof(Hut)))
-			{
-				hut.hitPointProperties.maxHitPoint = hitPoints;
-			}
-		}
-
 		/// <summary>The missions that the scene's mission manager draws first from its list.</summary>
 		internal static void MissionsOfTheScene(params string[] names)
 		{
@@ -49,13 +40,13 @@ namespace Valbezo.Tests
 			LevelBuilder game = new LevelBuilder
 			{
 				Waves = new[] { new WaveSpec(3) },
+				HutHits = 2,
 				Configure = l =>
 				{
 					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
 					LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_basePoints", CavemenSingleton.LevelManager.ScoreToUnlockMedium);
 				},
 			}.FirstLaunch(true, null, new PowerCard { EffectType = PowerCard.EEffectType.FIRE, ProjectileType = PowerCard.EProjectileType.ROCK, Strength = 1, Damage = 1000 });
-			HutHitPoints(10);
 			int unlock = CavemenSingleton.LevelManager.ScoreToUnlockMedium;
 			int[] steps = (int[])LevelBuilder.Get(Resources.FindObjectsOfTypeAll(typeof(ResultsCavemenScreen))[0], "_StepForRank");
 			game.Play().RunUntilPlaying();
@@ -115,8 +106,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void AContinueBoughtWithCoinsRestoresTheHutAndTheWavesGoOn()
 		{
-			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT), new WaveSpec(2) } }.FirstLaunch();
-			HutHitPoints(5);
+			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(1, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT), new WaveSpec(2) }, HutHits = 1 }.FirstLaunch();
 			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(150);
 			game.Play();
 
@@ -130,11 +120,11 @@ namespace Valbezo.Tests
 			// the next continue will need two, and the second wave's enemies come to hit the hut.
 			Assert.Equal(50, Shop.Instance.CurrentMoney);
 			Assert.Equal(0, Shop.Instance.GetGameItem("Continue").OwnedCount);
-			Assert.True(RunUntil(() => game.Hut.hitPointProperties.hitPoint == 5, 5f));
+			Assert.True(RunUntil(() => game.Hut.hitPointProperties.hitPoint == game.Hut.hitPointProperties.maxHitPoint, 5f));
 			Assert.True(CavemenSingleton.InGameFlow.InGame);
 			Assert.True(CavemenSingleton.LevelManager.HUDInGame.gameObject.activeSelf);
 			Assert.Equal(2, CavemenSingleton.WaveManagerInstance.NbContinueshasNeeded);
-			Assert.True(RunUntil(() => game.Hut.hitPointProperties.hitPoint < 5, 30f));
+			Assert.True(RunUntil(() => game.Hut.hitPointProperties.hitPoint < game.Hut.hitPointProperties.maxHitPoint, 30f));
 		}
 
 		[Fact]
@@ -274,10 +264,9 @@ namespace Valbezo.Tests
 		public void EverySecondGameEndsWithAnInterstitialAlsoWhenTheContinueTimerRunsOut()
 		{
 			// Not in the first session (where the splash shows the ad).
-			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(2) } }.FirstLaunch();
+			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(2) }, HutHits = 1 }.FirstLaunch();
 			EngineLoop.Quit();
 			game.Relaunch();
-			HutHitPoints(5);
 			game.Play();
 			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
 			Assert.True(WaitForScreen("Results", 40f));

@@ -157,7 +157,7 @@ namespace Valbezo.Tests
 		/// <summary>
 		/// The level of that mode played from the start (an easy high score opens the others), with an elite fire card and an
 		/// elite ice card in the collection; the level's data: its enemies (on the layer that the cursor's ray looks for)
-		/// drop 10 stone coins with <paramref name="coinsLoot"/> (and the player owns the doubler), its waves; the scene's
+		/// drop 10 stone coins with <paramref name="coinsLoot"/> (and the player owns the doubler, and a hit of one brings the hut down), its waves; the scene's
 		/// mission list draws that mission first.
 		/// </summary>
 		static Game Play(bool coinsLoot, string mode, string mission, params LevelBuilder.WaveSpec[] waves)
@@ -166,6 +166,7 @@ namespace Valbezo.Tests
 			game.Level = new LevelBuilder
 			{
 				Waves = waves,
+				HutHits = coinsLoot ? 1 : 0,
 				Configure = l =>
 				{
 					l.EnemyPrefab.layer = LayerMask.NameToLayer("Hittable");
@@ -183,10 +184,7 @@ namespace Valbezo.Tests
 				UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "E_DIFFICULTY_EASYHighScore", CavemenSingleton.LevelManager.ScoreToUnlockMedium);
 			LevelFlowTests.MissionsOfTheScene(mission);
 			if (coinsLoot)
-			{
-				LevelFlowTests.HutHitPoints(5);
 				Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
-			}
 			foreach (PowerCard.EEffectType effect in new[] { PowerCard.EEffectType.FIRE, PowerCard.EEffectType.ICE })
 			{
 				CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = effect, ProjectileType = PowerCard.EProjectileType.ROCK, Rarity = PowerCard.ERarity.ELITE, Strength = 1, Damage = 1000 });
