@@ -227,10 +227,11 @@ namespace Valbezo.Tests
 		[Fact]
 		public void GameplayTimerFiresAfterItsTimeAndNotWhileTheGameIsPaused()
 		{
-			// The hut mission drawn first from the scene's list: its timer runs from the game's start (the hut unhit) for the mission's duration.
-			LevelBuilder game = new LevelBuilder().FirstLaunch();
-			LevelFlowTests.MissionsOfTheScene("Mission_Easy_Hut30");
-			game.Play().RunUntilPlaying();
+			// A game (launched again until the scene draws the hut mission for it): the mission's timer runs from the game's start (the hut unhit) for its duration.
+			LevelBuilder game = new LevelBuilder();
+			do
+				game.FirstLaunch().Play().RunUntilPlaying();
+			while (!LevelBuilder.Drawn("Mission_Easy_Hut30"));
 			HutMission mission = (HutMission)CavemenSingleton.MissionManager.CurrentMissions.Find(m => m is HutMission);
 			float duration = mission.HutProperties.Duration;
 			int fired = 0;

@@ -205,6 +205,12 @@ namespace Valbezo.Tests
 			return this;
 		}
 
+		/// <summary>The scene's mission manager (which draws a game's missions at random) has drawn that mission for the game.</summary>
+		public static bool Drawn(string mission)
+		{
+			return CavemenSingleton.MissionManager.CurrentMissions.Exists(m => m.Name == mission);
+		}
+
 		/// <summary>What a session saves once the tutorial has ended and the tips of the scene's tutorial manager have shown.</summary>
 		public static void TutorialEnded()
 		{

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Valbezo.Game;
@@ -23,12 +22,6 @@ namespace Valbezo.Tests
 			ValbezoChartboostAndroidManager._callbackShowInterstitial = null;
 			// The tutorial's first step turns the power gestures off: a new process has them on.
 			TapGesture.TapGestureEnabled = LongPressGesture.LongPressEnabled = DoubleSlideDownGesture.DoubleSlideDownEnabled = true;
-		}
-
-		/// <summary>The missions that the scene's mission manager draws first from its list.</summary>
-		internal static void MissionsOfTheScene(params string[] names)
-		{
-			LevelBuilder.Set(CavemenSingleton.MissionManager, "_missionNameToLoad", new List<string>(names));
 		}
 
 		// ================================================================ the tests
@@ -131,7 +124,6 @@ namespace Valbezo.Tests
 		public void PauseStopsTheGamesClocksAndShowsTheMissionsUntilResumedAndItsLeaveQuitsOnceConfirmed()
 		{
 			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(3) } }.FirstLaunch();
-			MissionsOfTheScene("Mission_Easy_Kill20", "Mission_Easy_Fire3", "Mission_Easy_Hut30");
 			game.Play().RunUntilPlaying();
 			Character enemy = null;
 			Assert.True(RunUntil(() => (enemy = game.LandedEnemy()) != null, 10f));
@@ -142,8 +134,8 @@ namespace Valbezo.Tests
 			Tap("HUDInGame(Clone)/Controls/Pause");
 			Assert.True(flow.Paused);
 			Assert.False(CavemenSingleton.LevelManager.HUDInGame.gameObject.activeSelf);
-			Assert.Equal(new[] { "Mission_Easy_Fire3", "Mission_Easy_Hut30", "Mission_Easy_Kill20" }.Select(ValbezoLocManager.GetLocalisation).OrderBy(t => t),
-				new[] { 1, 2, 3 }.Select(i => Text("Pause/PauseNormal/Label_Mission" + i)).OrderBy(t => t));
+			Assert.Equal(CavemenSingleton.MissionManager.CurrentMissions.Select(m => ValbezoLocManager.GetLocalisation(m.Name)),
+				new[] { 1, 2, 3 }.Select(i => Text("Pause/PauseNormal/Label_Mission" + i)));
 			Assert.Equal("0 / 3  x1", Text("Pause/PauseNormal/Label_TitleInfos"));
 			float played = flow.Timer, withPause = flow.TimerWithPause, mission = score.MissionTime;
 			int turn = turns.NBTurnElapsed;

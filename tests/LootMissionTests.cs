@@ -157,8 +157,8 @@ namespace Valbezo.Tests
 		/// <summary>
 		/// The level of that mode played from the start (an easy high score opens the others), with an elite fire card and an
 		/// elite ice card in the collection; the level's data: its enemies (on the layer that the cursor's ray looks for)
-		/// drop 10 stone coins with <paramref name="coinsLoot"/> (and the player owns the doubler, and a hit of one brings the hut down), its waves; the scene's
-		/// mission list draws that mission first.
+		/// drop 10 stone coins with <paramref name="coinsLoot"/> (and the player owns the doubler, and a hit of one brings the hut down), its waves; launched
+		/// anew until the scene draws that mission for the game.
 		/// </summary>
 		static Game Play(bool coinsLoot, string mode, string mission, params LevelBuilder.WaveSpec[] waves)
 		{
@@ -179,17 +179,21 @@ namespace Valbezo.Tests
 						LevelBuilder.Set(l.EnemyPrefab.GetComponent<Character>(), "_lootTableSet", LevelBuilder.Drops(l.Root, coins));
 					}
 				},
-			}.FirstLaunch();
-			if (mode != "Easy")
-				UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "E_DIFFICULTY_EASYHighScore", CavemenSingleton.LevelManager.ScoreToUnlockMedium);
-			LevelFlowTests.MissionsOfTheScene(mission);
-			if (coinsLoot)
-				Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
-			foreach (PowerCard.EEffectType effect in new[] { PowerCard.EEffectType.FIRE, PowerCard.EEffectType.ICE })
+			};
+			do
 			{
-				CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = effect, ProjectileType = PowerCard.EProjectileType.ROCK, Rarity = PowerCard.ERarity.ELITE, Strength = 1, Damage = 1000 });
+				game.Level.FirstLaunch();
+				if (mode != "Easy")
+					UserSettings.Instance.SetStoredValue(EEnvDict.PUBLIC, "E_DIFFICULTY_EASYHighScore", CavemenSingleton.LevelManager.ScoreToUnlockMedium);
+				if (coinsLoot)
+					Shop.Instance.GetGameItem("CoinMultiplierItem1").Give(1);
+				foreach (PowerCard.EEffectType effect in new[] { PowerCard.EEffectType.FIRE, PowerCard.EEffectType.ICE })
+				{
+					CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { EffectType = effect, ProjectileType = PowerCard.EProjectileType.ROCK, Rarity = PowerCard.ERarity.ELITE, Strength = 1, Damage = 1000 });
+				}
+				game.Level.Play(mode).RunUntilPlaying();
 			}
-			game.Level.Play(mode).RunUntilPlaying();
+			while (!LevelBuilder.Drawn(mission));
 			game.Camera = Camera.main;
 			return game;
 		}
