@@ -30,9 +30,10 @@ namespace Valbezo.Tests
 		[Fact]
 		public void WavesWalkTheGridCellByCellToTheHutUntilItDiesAndTheLevelEnds()
 		{
-			LevelBuilder level = Play(4, l => l.Hut.hitPointProperties.maxHitPoint = 15,
+			LevelBuilder level = new LevelBuilder { Cells = 4, HutHits = 3, Waves = new[] {
 				new LevelBuilder.WaveSpec(2, Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT),
-				new LevelBuilder.WaveSpec(1));
+				new LevelBuilder.WaveSpec(1) } }.FirstLaunch(true, null, new PowerCard { Damage = 1, Strength = 1 }).Play();
+			int max = level.Hut.hitPointProperties.maxHitPoint, damage = (max + 2) / 3;
 			List<string> log = new List<string>();
 			level.WaveManager.newWaveHappened += () => log.Add("wave");
 			Action<SpawnPoint, Character> onSpawn = (sp, ch) => log.Add("spawn");
@@ -65,10 +66,10 @@ namespace Valbezo.Tests
 				Assert.Equal(new[] { 0, 1, 2, 3 }, cells);
 				Assert.Equal(Enumerable.Range(turns[1], 3), turns.Skip(1));
 
-				// Each enemy that reaches the hut takes its damage (5) off the hut's 15 hit points; the second wave
+				// Each enemy that reaches the hut takes its damage (a third of the hut's hit points) off the hut; the second wave
 				// starts as the last enemy of the first arrives; the third hit kills the hut and the level ends in defeat.
 				Assert.True(LevelBuilder.RunUntil(() => victory != null, 60f));
-				Assert.Equal(new[] { "wave", "spawn", "spawn", "hut 10", "wave", "hut 5", "spawn", "hut 0" }, log);
+				Assert.Equal(new[] { "wave", "spawn", "spawn", "hut " + (max - damage), "wave", "hut " + (max - 2 * damage), "spawn", "hut 0" }, log);
 				Assert.False(victory.Value);
 				Assert.True(CavemenSingleton.InGameFlow.InContinueMode);
 			}
