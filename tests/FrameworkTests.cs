@@ -60,14 +60,14 @@ namespace Valbezo.Tests
 			Assert.Same(menus, menuA.ParentStage);
 			Assert.False(button.GetComponent<Collider>().enabled); // buttons wait for the slide in
 
-			Run(0.5f);
+			LevelBuilder.RunFrames(0.5f);
 			Assert.True(button.GetComponent<Collider>().enabled);
 			UICamera.Tap(button);
 			Assert.False(menuA.Active);
 			Assert.True(menuB.Active && menuB.gameObject.activeSelf);
 			Assert.True(menuA.gameObject.activeSelf); // still sliding out
 
-			Run(0.5f);
+			LevelBuilder.RunFrames(0.5f);
 			Assert.False(menuA.gameObject.activeSelf);
 			Assert.Equal(manager.CameraWidth, menuA.transform.localPosition.x, 3); // slid out one camera width to the right
 			Assert.True(manager.CameraWidth > 0f);
@@ -126,7 +126,7 @@ namespace Valbezo.Tests
 			Assert.True(fx.Playing);
 			Assert.True(particles.gameObject.activeSelf && particles.isPlaying);
 
-			Run(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.True(fx.Playing);
 			Assert.Equal(0, ended);
 
@@ -151,12 +151,12 @@ namespace Valbezo.Tests
 			InGameStageHelper.Pause();
 			Assert.True(InGameStageHelper.Paused);
 			Assert.Equal(0f, particles.playbackSpeed);
-			Run(10f); // twice the particles' own duration
+			LevelBuilder.RunFrames(10f); // twice the particles' own duration
 			Assert.True(fx.Playing);
 
 			InGameStageHelper.Resume();
 			Assert.Equal(1f, particles.playbackSpeed);
-			Run(5.2f);
+			LevelBuilder.RunFrames(5.2f);
 			Assert.False(fx.Playing);
 			Assert.Equal(1, ended);
 
@@ -184,7 +184,7 @@ namespace Valbezo.Tests
 			stone.fXHitEvent += go => signals.Add("hit event");
 			stone.StartFx(go => signals.Add("end"), go => signals.Add("hit"));
 
-			Run(4 * Step);
+			LevelBuilder.RunFrames(4 * Step);
 			Assert.Empty(signals);
 			Assert.Equal(4f, stone.transform.position.x, 3);
 			EngineLoop.Frame(Step);
@@ -200,7 +200,7 @@ namespace Valbezo.Tests
 			// The scene's camera over a level, the game running.
 			new LevelBuilder { Cells = 2 }.FirstLaunch().Play().RunUntilPlaying();
 			CameraController camera = Camera.main.GetComponent<CameraController>();
-			Run(2f); // the camera's move to the hut
+			LevelBuilder.RunFrames(2f); // the camera's move to the hut
 			Vector3 rest = camera.transform.position;
 
 			SimpleFx fx = NewFx("Quake", "CameraShakeInfo", "_cameraShakeAtStart", "_inheritLooping", true);
@@ -218,7 +218,7 @@ namespace Valbezo.Tests
 			fx.StopFx();
 			EngineLoop.Frame(Step);
 			Assert.False(fx.Playing);
-			Run(1.2f); // the shake's duration to die out
+			LevelBuilder.RunFrames(1.2f); // the shake's duration to die out
 			Assert.True((camera.transform.position - rest).magnitude < 1e-4f, "the camera did not settle: " + camera.transform.position);
 		}
 
@@ -238,14 +238,14 @@ namespace Valbezo.Tests
 			mission.Timer.timerEndedEvent += () => fired++;
 
 			LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
-			Run(duration);
+			LevelBuilder.RunFrames(duration);
 			Assert.Equal(0, fired);
 			LevelBuilder.Tap("Pause/Resume");
-			Run(duration - mission.Timer.timerTime - 0.5f);
+			LevelBuilder.RunFrames(duration - mission.Timer.timerTime - 0.5f);
 			Assert.Equal(0, fired);
-			Run(1f);
+			LevelBuilder.RunFrames(1f);
 			Assert.Equal(1, fired);
-			Run(duration - 1f); // one-shot: a new run of the timer takes its whole duration
+			LevelBuilder.RunFrames(duration - 1f); // one-shot: a new run of the timer takes its whole duration
 			Assert.Equal(1, fired);
 		}
 
@@ -267,13 +267,13 @@ namespace Valbezo.Tests
 				Assert.Equal(2f, ValbezoGlobalTimeManager.TimeFactor);
 				ValbezoGlobalTimeManager.StopTimer(stopped);
 
-				Run(1.8f);
+				LevelBuilder.RunFrames(1.8f);
 				Assert.Equal(0, fired);
-				Run(0.3f); // 4 game seconds pass in 2 real ones
+				LevelBuilder.RunFrames(0.3f); // 4 game seconds pass in 2 real ones
 				Assert.Equal(1, fired);
 				Assert.Equal(0, stoppedFired);
 				Assert.Empty(elapsed);
-				Run(3.1f); // past 10 game seconds
+				LevelBuilder.RunFrames(3.1f); // past 10 game seconds
 				Assert.Equal(new[] { 10 }, elapsed);
 			}
 			finally
@@ -303,9 +303,9 @@ namespace Valbezo.Tests
 			Assert.True(played.isPlaying);
 			Assert.Equal(3f, played.transform.position.x, 3);
 
-			Run(0.8f);
+			LevelBuilder.RunFrames(0.8f);
 			Assert.Equal(0, ended);
-			Run(0.4f);
+			LevelBuilder.RunFrames(0.4f);
 			Assert.Equal(1, ended);
 			Assert.False(played.isPlaying);
 		}
@@ -360,7 +360,7 @@ namespace Valbezo.Tests
 				Loader loader = BundleBuild(server, new List<string>());
 
 				RunUntil(() => server.Requests.Count == 1);
-				Run((float)Get(loader, "_retryDelay") - 1.5f); // the launch's second of frames may have run since the failure
+				LevelBuilder.RunFrames((float)Get(loader, "_retryDelay") - 1.5f); // the launch's second of frames may have run since the failure
 				Assert.Single(server.Requests); // waits out the retry delay
 				RunUntil(() => server.Requests.Count == 2 && Application.loadedLevelName == "MainMenu");
 			}
@@ -497,11 +497,6 @@ namespace Valbezo.Tests
 			Set(named, "_name", name);
 			Set(named, "_stage", stage);
 			((IList)Get(parent, "_subStages")).Add(named);
-		}
-
-		static void Run(float seconds)
-		{
-			LevelBuilder.RunFrames(seconds);
 		}
 
 		/// <summary>Frames until it is done, each after 10 ms of real time for the local server's thread.</summary>
