@@ -59,7 +59,7 @@ namespace Valbezo.Tests
 			get { return Path.oCellsPath; }
 		}
 
-		/// <summary>The level data handed to Start's scene: its length in cells (none: no level is handed in, Start's own blank one loads), its waves, what it sets on its prefab and the scene's tables before it loads.</summary>
+		/// <summary>The level data handed to Start's scene: its length in cells (none: no level is handed in, Start's own blank one loads), its waves, what it sets on its prefab and the scene's hut before it loads.</summary>
 		public int Cells = 4;
 		public WaveSpec[] Waves;
 		public Action<LevelBuilder> Configure;
@@ -139,7 +139,7 @@ namespace Valbezo.Tests
 		/// <summary>
 		/// The level that the scene's LevelManager loads for each difficulty (its inspector table) in place of Start's blank one,
 		/// with what goes with its layout: where the hut stands (past the end of the path), the camera's borders. Configure then
-		/// runs on the level's prefab and the scene's hut and tables (the enemy's damage set first from <see cref="HutHits"/>) (turns, difficulty, enemies' settings).
+		/// runs on the level's prefab and the scene's hut (the enemy's damage set first from <see cref="HutHits"/>).
 		/// </summary>
 		void HandIn()
 		{
@@ -156,10 +156,6 @@ namespace Valbezo.Tests
 			{
 				Set(modes, limit.Key, new[] { limit.Value, limit.Value, limit.Value });
 			}
-			GameObject powers = (GameObject)Get(levels, "_powerPrefab");
-			TurnManager = ((GameObject)Get(levels, "_turnManagerPrefab")).GetComponent<TurnManager>();
-			Difficulty = powers.GetComponent<DifficultyManager>();
-			EnemySettings = powers.GetComponent<EnemiesGlobalSettings>();
 			Hut = missions[(int)MissionManager.EMissionDifficulty.E_EASY].LevelGround.transform.Find("Hut").GetComponent<Hut>();
 			if (HutHits > 0)
 			{
