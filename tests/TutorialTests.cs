@@ -371,7 +371,6 @@ namespace Valbezo.Tests
 		/// </summary>
 		sealed class Tutorial : PlayedLevel
 		{
-			public LevelBuilder Game;
 			public TutorielPopupManager Popups;
 			public SequentialTutoManager Sequence;
 			public DeckManager Deck;
@@ -434,7 +433,7 @@ namespace Valbezo.Tests
 			public static Tutorial Build(Action earlierGame, params StepPrefab[] steps)
 			{
 				Tutorial t = new Tutorial();
-				t.Game = new LevelBuilder
+				t.Level = new LevelBuilder
 				{
 					Cells = 8,
 					Configure = l =>
@@ -449,7 +448,7 @@ namespace Valbezo.Tests
 					UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
 					earlierGame();
 					EngineLoop.Quit();
-					t.Game.Relaunch();
+					t.Level.Relaunch();
 				}
 				t.Popups = CavemenSingleton.TutorielPopupManager;
 				return t;
@@ -475,15 +474,14 @@ namespace Valbezo.Tests
 				UserSettings.Instance.GetStoredValue(EEnvDict.Player, "TutorialEnded", out ended);
 				if (ended)
 				{
-					Game.Play();
+					Level.Play();
 				}
 				else
 				{
 					LevelBuilder.Tap("MainMenu/Play");
-					Game.Loads(null);
+					Level.Loads(null);
 				}
-				Game.RunUntilPlaying();
-				Level = Game;
+				Level.RunUntilPlaying();
 				Camera = Camera.main;
 				Hud = CavemenSingleton.HUDInGameController;
 				Deck = CavemenSingleton.DeckManager;
