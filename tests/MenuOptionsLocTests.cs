@@ -161,10 +161,10 @@ namespace Valbezo.Tests
 		{
 			Launch(SystemLanguage.English, () => UserSettings.Instance.SetStoredValue(EEnvDict.Options, "QualitySettings", "NormalConfig"), "Options");
 			GameObject options = GameObject.Find("Options");
-			Assert.Equal("Normal", Text("Options/Quality/Label_Quality"));
+			Assert.Equal("Normal", LevelBuilder.Text("Options/Quality/Label_Quality"));
 
 			options.SendMessage("OnQualityPlusClick");
-			Assert.Equal("Normal+", Text("Options/Quality/Label_Quality"));
+			Assert.Equal("Normal+", LevelBuilder.Text("Options/Quality/Label_Quality"));
 			string saved;
 			UserSettings.Instance.GetStoredValue(EEnvDict.Options, "QualitySettings", out saved);
 			Assert.Equal("NormalPlusConfig", saved);
@@ -175,7 +175,7 @@ namespace Valbezo.Tests
 			string other;
 			UserSettings.Instance.GetStoredValue(EEnvDict.Options, "ScreenControl", out other);
 			Assert.NotEqual(side, other);
-			Assert.Equal(other == "Left" ? "Cards on the left" : "Cards on the right", Text("Options/Label_HudControl"));
+			Assert.Equal(other == "Left" ? "Cards on the left" : "Cards on the right", LevelBuilder.Text("Options/Label_HudControl"));
 
 			options.SendMessage("OnSupportGARTAROClick");
 			Assert.StartsWith("mailto:", Application.LastOpenedURL);
@@ -189,8 +189,8 @@ namespace Valbezo.Tests
 				UserSettingsSerialization.CleanSave();
 				UserSettings.Instance.SetStoredValue(EEnvDict.Player, "TutorialEnded", true);
 			}, "MainMenu/Play");
-			Assert.Equal("Score 800 points to unlock", Text("GameMode/Normal/Availibility/Label_Unlock"));
-			Assert.Equal("Score 1000 points to unlock", Text("GameMode/Hard/Availibility/Label_Unlock"));
+			Assert.Equal("Score 800 points to unlock", LevelBuilder.Text("GameMode/Normal/Availibility/Label_Unlock"));
+			Assert.Equal("Score 1000 points to unlock", LevelBuilder.Text("GameMode/Hard/Availibility/Label_Unlock"));
 		}
 
 		[Fact]
@@ -222,11 +222,6 @@ namespace Valbezo.Tests
 		static UISlider Slider(string name)
 		{
 			return GameObject.Find("Options/" + name).GetComponent<UISlider>();
-		}
-
-		static string Text(string path)
-		{
-			return GameObject.Find(path).GetComponent<UILabel>().text;
 		}
 
 		// A new start: no objects, the language of the device, the save and the quality read again.
