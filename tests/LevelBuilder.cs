@@ -35,7 +35,7 @@ namespace Valbezo.Tests
 		public const float CellWidth = 2f;
 		public const float InnerRectWidth = 1f;
 		public const float CellHeight = 1.732f;
-		public const float FrameSeconds = 1f / 30f;
+		public const float FrameSeconds = global::Start.Program.FrameSeconds;
 		public const string WaveCategory = "Assets/Level/Resources/Waves/Test";
 		const string PatternListPath = "Waves/WavePatterns/WavePatternList";
 		const string PatternPath = "Waves/Test/Pattern";
