@@ -8,7 +8,7 @@ using Valbezo.Game;
 
 namespace Valbezo.Tests
 {
-	/// <summary>What several tests build alike outside a level: objects and prefabs, the UI root, data assets, a local server.</summary>
+	/// <summary>What several tests build alike outside a level: objects and prefabs, data assets, a local server.</summary>
 	public static class TestWorld
 	{
 		static GameObject s_Prefabs;
@@ -34,24 +34,6 @@ namespace Valbezo.Tests
 				go.AddComponent(type);
 			}
 			return go;
-		}
-
-		/// <summary>An NGUI button of that name (with those components first) that sends that function to the target when tapped.</summary>
-		public static GameObject Button(GameObject parent, string name, GameObject target, string function, params Type[] components)
-		{
-			GameObject button = Child(parent, name, components);
-			UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-			message.target = target;
-			message.functionName = function;
-			return button;
-		}
-
-		/// <summary>The top of the UI, as NGUI's scenes hold it.</summary>
-		public static GameObject UiRoot()
-		{
-			GameObject root = new GameObject("UI Root");
-			root.AddComponent<UIRoot>();
-			return root;
 		}
 
 		/// <summary>What the engine's logger writes to the standard output (and the error output with <paramref name="errorsToo"/>) while the action runs.</summary>
