@@ -223,15 +223,28 @@ public class DebugConsoleFacebook : MonoBehaviour {
 			Facebook.Instance.ShowPostMessageDialogWithOptions("http://www.studio.example", "Valbezo Productions", "http://prime31.com/assets/images/banners/tweetsBannerLogo.png", "image caption here" );
 		}
 		else if (subcommand == "PostImage") {
-			//capture screenshot
-			Application.CaptureScreenshot(screenshotFilename);
-			// The relative name given to CaptureScreenshot is resolved under persistentDataPath.
-			// File.ReadAllBytes throws FileNotFoundException if no file exists at that path.
-			string screenshotPath = Application.persistentDataPath+"/" + screenshotFilename;
-			byte[] imageBytes = File.ReadAllBytes( screenshotPath );
-			//post that image
-			Facebook.Instance.PostImage( imageBytes, "im an image posted", completionHandler );
+			StartCoroutine(PostScreenshotImage());
 		}
+	}
+
+	private IEnumerator PostScreenshotImage()
+	{
+		// The relative name given to CaptureScreenshot is resolved under persistentDataPath.
+		// File.ReadAllBytes throws FileNotFoundException if no file exists at that path.
+		string screenshotPath = Application.persistentDataPath+"/" + screenshotFilename;
+		if (File.Exists(screenshotPath)) {
+			File.Delete(screenshotPath);
+		}
+		//capture screenshot
+		Application.CaptureScreenshot(screenshotFilename);
+		// The screenshot is written at the end of the frame, so wait until the file exists.
+		yield return new WaitForEndOfFrame();
+		while (!File.Exists(screenshotPath)) {
+			yield return null;
+		}
+		byte[] imageBytes = File.ReadAllBytes( screenshotPath );
+		//post that image
+		Facebook.Instance.PostImage( imageBytes, "im an image posted", completionHandler );
 	}
 
 	public void FacebookWebDialogAppRequest(params object[] args)
