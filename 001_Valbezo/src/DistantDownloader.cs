@@ -11,6 +11,7 @@ public class DistantDownloader
 {
     private GameObject _coroutineDownloaderGameObject;
     private System.Action<WWW> _callback;
+    private int _pendingRequests;
 
     public DistantDownloader(System.Action<WWW> callback)
     {
@@ -21,6 +22,12 @@ public class DistantDownloader
 
     public void Download(string fileURL)
     {
+        if (_coroutineDownloaderGameObject == null)
+        {
+            _coroutineDownloaderGameObject = new GameObject("DistantDownloaderCoroutine");
+            _coroutineDownloaderGameObject.AddComponent<CoroutineDownloader>();
+        }
+        _pendingRequests++;
         WWW www = new WWW(fileURL);
         _coroutineDownloaderGameObject.GetComponent<CoroutineDownloader>().StartCoroutine(WaitForRequest(www));
     }
@@ -30,7 +37,19 @@ public class DistantDownloader
         // Yielding the WWW resumes once the request ends, whether it succeeded or failed. The
         // callback gets the WWW and must check its outcome.
         yield return www;
-        _callback(www);
+        try
+        {
+            _callback(www);
+        }
+        finally
+        {
+            _pendingRequests--;
+            if (_pendingRequests == 0)
+            {
+                GameObject.Destroy(_coroutineDownloaderGameObject);
+                _coroutineDownloaderGameObject = null;
+            }
+        }
     }
 }
 public class CoroutineDownloader : MonoBehaviour { }
