@@ -53,6 +53,8 @@ public class EditableTransformArray : MonoBehaviour , System.Collections.IEnumer
 	#endregion
 
 	
+	[HideInInspector]
+	[SerializeField]
 	bool m_bGameObjectChildren = true;
 	
 	[System.Serializable]
