@@ -321,12 +321,13 @@ public class Facebook
 
         foreach (WaitingGraphRequest waiting in _pendingRequests)
         {
-            if (waiting.graphPath != graphPath || waiting.parameters.Count != parameters.Count)
+            if (waiting.graphPath != graphPath || (waiting.parameters == null) != (parameters == null)
+                || (parameters != null && waiting.parameters.Count != parameters.Count))
                 continue;
 
             // Except yields the pending pairs missing from the new set; any such pair means the
             // two requests differ.
-            if (waiting.parameters.Except(parameters).Any())
+            if (parameters != null && waiting.parameters.Except(parameters).Any())
                 continue;
 
             value = true;
@@ -425,7 +426,7 @@ public class Facebook
                 }
                 else
                 {
-                    ValbezoDebug.LogError("[Facebook] SlashMe - type error = " + result.GetType());
+                    ValbezoDebug.LogError("[Facebook] SlashMe - type error = " + (result == null ? "null" : result.GetType().ToString()));
                     onComplete("error");
                 }
             }
@@ -469,7 +470,7 @@ public class Facebook
                 }
                 else
                 {
-                    ValbezoDebug.LogError("[Facebook] DetailedSlashMe - type error = " + result.GetType());
+                    ValbezoDebug.LogError("[Facebook] DetailedSlashMe - type error = " + (result == null ? "null" : result.GetType().ToString()));
                     if (onComplete != null) { onComplete(null); }
                 }
             }
@@ -753,7 +754,7 @@ public class Facebook
                 ValbezoDebug.LogWarning("[Facebook][GetAndSaveFriendsInfos] GetAndSaveFriendsInfos failed. Error : " +
                                       obj.ToString());
             }
-            completionHandler(false);
+            if (!(obj is IList<string>) || obj.Count == 0) completionHandler(false);
         }));
     }
 
@@ -820,7 +821,7 @@ public class Facebook
                 ValbezoDebug.LogWarning("[Facebook][GetAndSaveFriendsPicturesURL] GetFriendsInfos failed. Error : " +
                                       obj.ToString());
             }
-            completionHandler(false);
+            if (!(obj is IList<string>) || obj.Count == 0) completionHandler(false);
         }));
     }
 
@@ -1190,16 +1191,17 @@ public class Facebook
             {
                 // Recorded before prompting so that asks arriving while the dialog is open see the
                 // overlap.
-                _permissionApprovalList.Add(new WaitingPermission(requiredReadPermissions, requiredPublishPermissions, completionHandler, errorHandler));               
+                WaitingPermission approval = new WaitingPermission(requiredReadPermissions, requiredPublishPermissions, completionHandler, errorHandler);
+                _permissionApprovalList.Add(approval);               
                 GetNewPermissionsApproval(requiredReadPermissions, requiredPublishPermissions, () => 
                                           { 
                                               // Stacked asks are released before the caller's
                                               // handler runs, so their retries start first.
-                                              NewPermissionsArrived(new WaitingPermission(requiredReadPermissions, requiredPublishPermissions, completionHandler, errorHandler)); 
+                                              NewPermissionsArrived(approval); 
                                               if (completionHandler != null) completionHandler(); 
                                           }, (result) => 
                                           { 
-                                              NewPermissionsArrived(new WaitingPermission(requiredReadPermissions, requiredPublishPermissions, completionHandler, errorHandler)); 
+                                              NewPermissionsArrived(approval); 
                                               if (errorHandler != null) errorHandler(result); 
                                           });
             }
@@ -1393,8 +1395,8 @@ public class Facebook
         public Action<string> errorHandler;
         public WaitingPermission(string[] inRequiredReadPermissions, string[] inRequiredPublishPermissions, Action inCompletionHandler, Action<string> inErrorHandler)
         {
-            // Each construction, including the temporary copies built in ManagePermissions, takes
-            // the next number, so two copies of the same ask carry different ids.
+            // Each construction takes the next number, so two separately built asks carry
+            // different ids.
             ++Count;
             id = Count; 
             requiredReadPermissions = inRequiredReadPermissions;
