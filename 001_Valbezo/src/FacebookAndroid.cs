@@ -147,25 +147,31 @@ public class FacebookAndroid : FacebookDriver
 				{
 					ValbezoDebug.Log ("Transforming to a byte array of length : " + ((byte[])entry.Value).Length);
 					args[1] = entry.Value;
-					AndroidJNI.CallObjectMethod
+					jvalue[] jniArgs = AndroidJNIHelper.CreateJNIArgArray(args);
+					AndroidJNI.CallVoidMethod
 					(
 						bundle.GetRawObject(),
 						byteArray,
-						AndroidJNIHelper.CreateJNIArgArray(args)
-					); 
+						jniArgs
+					);
+					AndroidJNIHelper.DeleteJNIArgArray(args, jniArgs);
 				}
 				else
 				{
 					ValbezoDebug.Log ("Transforming to String ...");
 					args[1] = new AndroidJavaObject("java.lang.String", entry.Value.ToString());
 					
-					AndroidJNI.CallObjectMethod
+					jvalue[] jniArgs = AndroidJNIHelper.CreateJNIArgArray(args);
+					AndroidJNI.CallVoidMethod
 					(
 						bundle.GetRawObject(),
 						putString,
-						AndroidJNIHelper.CreateJNIArgArray(args)
+						jniArgs
 					);
+					AndroidJNIHelper.DeleteJNIArgArray(args, jniArgs);
+					((AndroidJavaObject)args[1]).Dispose();
 				}
+				((AndroidJavaObject)args[0]).Dispose();
 			}
 		}
 	}

@@ -18,6 +18,10 @@ namespace UnityEngine
 		{
 			return IntPtr.Zero;
 		}
+
+		public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args)
+		{
+		}
 	}
 
 	public static class AndroidJNIHelper
@@ -26,6 +30,11 @@ namespace UnityEngine
 		public static jvalue[] CreateJNIArgArray(object[] args)
 		{
 			return new jvalue[args == null ? 0 : args.Length];
+		}
+
+		// The arguments hold no references to free.
+		public static void DeleteJNIArgArray(object[] args, jvalue[] jniArgs)
+		{
 		}
 	}
 }
