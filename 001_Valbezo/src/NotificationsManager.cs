@@ -41,7 +41,7 @@ public class NotificationsManager
     private static List<WaitingPopup> _waitingPopup = new List<WaitingPopup>();
     /// <summary>
     /// Popups pushed aside by forcePriority, still alive but moved off-screen; they are restored
-    /// from index 0, so after two forced swaps the oldest parked popup comes back first.
+    /// from the last index, so after two forced swaps the most recently parked popup comes back first.
     /// </summary>
     private static List<AbstractValbezoPopup> _activatedpopup = new List<AbstractValbezoPopup>();
 
@@ -244,9 +244,10 @@ public class NotificationsManager
 
         if (_activatedpopup.Count > 0)
         {
-            _activatedpopup[0].transform.localPosition = _activatedpopup[0].startPos;
-            _CurrentPopup = _activatedpopup[0];
-            _activatedpopup.RemoveAt(0);
+            int last = _activatedpopup.Count - 1;
+            _activatedpopup[last].transform.localPosition = _activatedpopup[last].startPos;
+            _CurrentPopup = _activatedpopup[last];
+            _activatedpopup.RemoveAt(last);
         }
         else if (_waitingPopup.Count > 0)
         {
