@@ -111,6 +111,12 @@ public partial class PromoItem : MonoBehaviour
                         promoInfo.additionalSprites.Add(spriteInfo);
                 }
             }
+            else
+            {
+                promoInfo.title = new LabelInfo(shopEntryName + "_Title", -1f);
+                promoInfo.subtitle = new LabelInfo(shopEntryName + "_SubTitle", -1f);
+                promoInfo.description = new LabelInfo(shopEntryName + "_Desc", -1f);
+            }
 
             return promoInfo;
         }
