@@ -651,7 +651,7 @@ public class SimpleFx : AbstractStoppableFx
 
         protected override bool IsGoodInternal(string sGameObjectName)
         {
-            return _tweens.GetComponents<UITweener>().Length > 0;
+            return _tweens != null && _tweens.GetComponents<UITweener>().Length > 0;
         }
 
         public override void Play(Transform t, bool loop)
