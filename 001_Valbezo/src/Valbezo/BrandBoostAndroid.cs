@@ -68,9 +68,9 @@ public class BrandBoostAndroid
             ValbezoDebug.Log("[BrandBoost] JNI call IsOfferAvailable");
             return _javaInstance.Call<bool> ("isOfferAvailable");
         }
-        // Without a plugin instance this reports true, whereas the Applifier driver reports false
+        // Without a plugin instance this reports false, as the Applifier driver does
         // in the same case.
-        return true;
+        return false;
     }
 }
 }
