@@ -388,7 +388,7 @@ namespace Valbezo
 				}
 				else
 				{
-					ValbezoDebug.LogWarning( "[HandleReward] Problem with reward): success=" + result["success"].ToString() + " and error=" + result["error"] );
+					ValbezoDebug.LogWarning( "[HandleReward] Problem with reward): " + ( result == null ? "result is null" : "success=" + result["success"].ToString() + " and error=" + result["error"] ) );
 				}
 			}
 			else
