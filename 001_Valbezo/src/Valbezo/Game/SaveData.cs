@@ -40,7 +40,7 @@ namespace Valbezo.Game
 
 				foreach(string key in dict.Keys)
 				{
-					res += "  " + key + ": " + dict[key].ToString() + "\n";
+					res += "  " + key + ": " + (dict[key] == null ? "null" : dict[key].ToString()) + "\n";
 				}
 			}
 			return res;
