@@ -70,7 +70,7 @@ namespace Valbezo.Game
 			bool success = dict.TryGetValue(key, out obj);
 			// The type check is exact: a key holding any non-string value reads as missing, with
 			// an empty string as the result.
-			if(success && obj.GetType() == typeof(string))
+			if(success && obj != null && obj.GetType() == typeof(string))
 			{
 				val = (string)obj;
 				return true;
@@ -89,7 +89,7 @@ namespace Valbezo.Game
             bool success = dict.TryGetValue(key, out obj);
             // Only a stored float is accepted, so an int stored under the key returns false and 0
             // here, although the int and long getters do convert floats.
-            if (success && obj.GetType() == typeof(float))
+            if (success && obj != null && obj.GetType() == typeof(float))
             {
                 val = (float)obj;
                 return true;
@@ -111,7 +111,7 @@ namespace Valbezo.Game
             GetEnvironnementDict(env, out dict);
             object obj;
             bool success = dict.TryGetValue(key, out obj);
-            if (success)
+            if (success && obj != null)
             {
                 if (obj.GetType() == typeof(float))
                 {
@@ -146,7 +146,7 @@ namespace Valbezo.Game
             GetEnvironnementDict(env, out dict);
             object obj;
             bool success = dict.TryGetValue(key, out obj);
-            if (success)
+            if (success && obj != null)
             {
                 if (obj.GetType() == typeof(float))
                 {
@@ -182,7 +182,7 @@ namespace Valbezo.Game
             GetEnvironnementDict(env, out dict);
             object obj;
             bool success = dict.TryGetValue(key, out obj);
-            if (success && obj.GetType() == typeof(bool))
+            if (success && obj != null && obj.GetType() == typeof(bool))
             {
                 val = (bool)obj;
                 return true;
