@@ -123,8 +123,8 @@ namespace Valbezo.Game
 		/// <summary>
 		/// Clears the flag and stamps saveTime through the wrapper directly, so the stamp neither
 		/// re-marks the data nor raises EventValueHasChanged. With no pending change it returns
-		/// NoError without writing. If the write fails, the flag is already false, so the next Save
-		/// writes only after another change.
+		/// NoError without writing. If the write fails, the flag is set again, so the next Save
+		/// writes again.
 		/// </summary>
 		public ESaveValbezoError Save()
 		{
@@ -134,6 +134,10 @@ namespace Valbezo.Game
 				_saveDataRWWrapper.SetStoredValue(EEnvDict.Version, "saveTime", System.DateTime.Now);
 				
 				ESaveValbezoError res = UserSettingsSerialization.Save<SaveData>(_saveDataRWWrapper.SaveDataObject);
+				if(res != ESaveValbezoError.NoError)
+				{
+					changeDone = true;
+				}
 				return res;
 			}
 			return ESaveValbezoError.NoError;
