@@ -111,12 +111,12 @@ namespace Valbezo.Game
 				}
 			}
 			_lastSaveTime = Time.time;
+			Stream stream = null;
 
 			
 			try
 			{	           
 				// Open a file
-				Stream stream = null;
 				if( bUsePlayerPref )
 				{
 					stream = new MemoryStream();
@@ -160,6 +160,8 @@ namespace Valbezo.Game
 			catch (Exception e)
 			{
                 ValbezoDebug.LogError("[Save] An exception has occurred while saving data: " + e.Message);
+				if( stream != null )
+					stream.Close();
 				return ESaveValbezoError.UnknowError;
 			}
             ValbezoDebug.Log("[Save] Successfully saved data.");
@@ -183,6 +185,7 @@ namespace Valbezo.Game
 				}
 			}
 			_lastloadTime = Time.time;
+			Stream myFileStream = null;
 			
 			// Initialize return data
 			T dataRetrieved = default(T);
@@ -190,7 +193,6 @@ namespace Valbezo.Game
 			try
 			{
 				// Open the file
-				Stream myFileStream = null;
 				
 				if( bUsePlayerPref)
 				{
@@ -261,6 +263,8 @@ namespace Valbezo.Game
 			catch( Exception e)
 			{
                 ValbezoDebug.LogError("[Save] An exception occurred while loading data: " + e.Message );
+				if( myFileStream != null )
+					myFileStream.Close();
 				hasLoaded = false;
 			}			
 			
