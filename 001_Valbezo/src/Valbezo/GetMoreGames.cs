@@ -45,6 +45,7 @@ namespace Valbezo
 				ValbezoDebug.Log("[GMG] JNI call displayGMG");
 				// The result is the native displayGMG answer.
 				bDisplayed = jGMG.Call<bool>("displayGMG");
+				jGMG.Dispose();
 
 			}
 			
