@@ -26,6 +26,7 @@ namespace Valbezo
                 jniDLPluginFacade = jniBehaviour.CallStatic<AndroidJavaObject>("instance");
             }
             ValbezoDebug.Log( "[LoaderGooglePlay] JNI call getLocalPathToExpansionFile" );
+            using( jniDLPluginFacade )
             // get the path
             abi.sUrl   		= jniDLPluginFacade.Call<string>("getLocalPathToExpansionFile", sAssetBundleName);
             abi.isDistant 	= true;
@@ -47,6 +48,7 @@ namespace Valbezo
                 jniDLPluginFacade = jniBehaviour.CallStatic<AndroidJavaObject>("instance");
             }
             ValbezoDebug.Log( "[LoaderGooglePlay] JNI call retryDownload" );
+            using( jniDLPluginFacade )
             jniDLPluginFacade.Call( "retryDownload" ); 
 
             // Every thing is driver managed, nothing to do here
