@@ -105,8 +105,8 @@ namespace Valbezo {
 				ValbezoDebug.Log("[Metaps] JNI call IsOfferAvailable");
 				return _javaInstance.Call<bool>("isOfferAvailable");
 			}
-			// Without a Java instance this reports an offer as available.
-			return true;
+			// Without a Java instance this reports no offer as available.
+			return false;
 		}
 		
 		/// <summary>
