@@ -82,7 +82,7 @@ public class PocketChangeAndroid : PocketChangeDriver
 	{
 		ValbezoDebug.Log("[PocketChange] JNI call acknowledgeProductTransactions");
 		// The C# string array is passed across as a single Java array argument.
-		_plugin.Call ("acknowledgeProductTransactions", transactionIds);
+		_plugin.Call ("acknowledgeProductTransactions", new object[] { transactionIds });
 	}
 }
 }
