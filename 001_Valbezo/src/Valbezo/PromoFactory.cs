@@ -19,7 +19,7 @@ namespace Valbezo
 				}
 
 				//Recognize either a number followed by '%' or '2For1', otherwise there are no reserved words as nothing make sense for the class Promo to know by itsef about how it is the next generation of a VirtualPrice or a Quantity
-				static Regex _promoTypeExpression = new Regex(@"^(?<twoForOne>2For1$)|(?<replacingPrice>(([0-9]+(:[a-zA-Z]+)?)|([0-9]+(:[a-zA-Z]+)(,[0-9]+:[a-zA-Z]+)*))$)|((?<percentageNumber>[0-9]+(\.[0-9]+)?)\%$)");
+				static Regex _promoTypeExpression = new Regex(@"^(?:(?<twoForOne>2For1$)|(?<replacingPrice>(([0-9]+(:[a-zA-Z]+)?)|([0-9]+(:[a-zA-Z]+)(,[0-9]+:[a-zA-Z]+)*))$)|((?<percentageNumber>[0-9]+(\.[0-9]+)?)\%$))");
 				/// <summary>
 				/// Creates a promo : every valid ID is registered within the interface, invalid IDs are programmer's error ...
 				/// </summary>
