@@ -158,12 +158,14 @@ namespace Valbezo
                     // The loop spins until the request reports done, so the caller is blocked for
                     // the whole load. An exception here leaves the string empty and leads to the
                     // resource fallback below.
-                    WWW wwwConf = new WWW(optionsResourceName);
+                    using (WWW wwwConf = new WWW(optionsResourceName))
+                    {
                 	while (wwwConf.isDone == false)
 					{
 						// wait
 					}
                     configFileString = wwwConf.text;
+                    }
                 }
                 catch (Exception)
                 {
