@@ -33,6 +33,11 @@ namespace Valbezo
 		private QuantityPromo _quantityPromo;
 
 		/// <summary>
+		/// True once the proxy's own price ratio has been assigned.
+		/// </summary>
+		private bool _ratioSetLocally;
+
+		/// <summary>
 		/// Only stores the entry and does not subscribe to its events. Call InitLink before relying
 		/// on PurchaseCompleted or SomethingHasChanged.
 		/// </summary>
@@ -317,7 +322,7 @@ namespace Valbezo
 			get
 			{
 				//If the ratio has been changed locally we need to return the local price ratio
-				if (_ratio != _shopEntry.PriceRatio)
+				if (_ratioSetLocally)
 				{
 					return _ratio;
 				}
@@ -326,6 +331,7 @@ namespace Valbezo
 			set
 			{
 				_ratio = value;
+				_ratioSetLocally = true;
 			}
 		}
 
