@@ -228,8 +228,8 @@ public class AmaAdsAndroid : IAdsInterstialProvider, IAdsBannerProvider, IAdsOff
     
     public bool IsOfferAvailable()
     {
-        // Always true, because availability is never queried from the plugin.
-        return true;
+        // True whenever the plugin is there, because availability is never queried from it.
+        return _javaInstance != null;
     }
     
     public void CacheOffer(Action<bool> completionAction)

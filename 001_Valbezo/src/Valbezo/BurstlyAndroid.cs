@@ -42,8 +42,8 @@ public class BurstlyAndroid : IAdsOfferProvider {
     
     public bool IsOfferAvailable()
     {
-        // Always true, because the plugin is never asked.
-        return true; // Cannot know
+        // True whenever the plugin is there, because the plugin is never asked.
+        return _javaInstance != null; // Cannot know
     }
     
     public void CacheOffer(Action<bool> completionAction)

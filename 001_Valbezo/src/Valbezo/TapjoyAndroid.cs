@@ -90,8 +90,8 @@ namespace Valbezo
 				ValbezoDebug.Log("[Tapjoy] JNI call IsOfferAvailable");
 				return _javaInstance.Call<bool>("isOfferAvailable");
 			}
-			// With no Java object, an offer is reported as available.
-			return true;
+			// With no Java object, an offer is reported as unavailable.
+			return false;
 		}
 
 		public	void	CacheOffer(Action<bool> completionAction)
