@@ -265,7 +265,7 @@ namespace Valbezo
             // because the second call finds the flag true.
             if (UserSettings.Instance.GetStoredValue(EEnvDict.Player, achievementName, out isAchievementUnlockedOnDataStructure) == false || isAchievementUnlockedOnDataStructure == false)
             {
-				UserGameCenter.onAchievementUnlocked(achievementId);
+				if (UserGameCenter.onAchievementUnlocked != null) UserGameCenter.onAchievementUnlocked(achievementId);
                 UserSettings.Instance.SetStoredValue(EEnvDict.Player, achievementName, true);
             }
 		}
