@@ -52,9 +52,8 @@ namespace Valbezo
 				//unlock it!
 				AGSAchievementsClient.UpdateAchievementProgress(_config.AchievementsGameCircleCorrespondance[achievementId], 100f);
 
-				AGSAchievementsClient.UpdateAchievementFailedEvent += delegate(string id, string error) {
-					ValbezoDebug.LogError("[UserGameCenterGameCircle]Could not update achievement id " + id + " due to the following error: " + error);
-				};
+				AGSAchievementsClient.UpdateAchievementFailedEvent -= OnUpdateAchievementFailed;
+				AGSAchievementsClient.UpdateAchievementFailedEvent += OnUpdateAchievementFailed;
 			}
 			else
 			{
@@ -79,19 +78,27 @@ namespace Valbezo
 			if(leaderboardId >= 0 && leaderboardId < numesOfRankings)
 			{
 				AGSLeaderboardsClient.SubmitScore(_config.LeaderboardsGameCircleCorrespondance[ leaderboardId ], score);
-				AGSLeaderboardsClient.SubmitScoreFailedEvent += delegate(string id, string error) {
+				System.Action<string, string> onFailed = null;
+				System.Action<string> onSucceeded = null;
+				onFailed = delegate(string id, string error) {
+					AGSLeaderboardsClient.SubmitScoreFailedEvent -= onFailed;
+					AGSLeaderboardsClient.SubmitScoreSucceededEvent -= onSucceeded;
 					ValbezoDebug.LogError("[UserGameCenterGameCircle]Could not submit score: " + error);
 					if (completionCallback != null)
 					{
 						completionCallback(EUserGameCenterResult.ErrorUnknown);
 					}
 				};
-				AGSLeaderboardsClient.SubmitScoreSucceededEvent += delegate(string id) {
+				onSucceeded = delegate(string id) {
+					AGSLeaderboardsClient.SubmitScoreFailedEvent -= onFailed;
+					AGSLeaderboardsClient.SubmitScoreSucceededEvent -= onSucceeded;
 					if (completionCallback != null)
 					{
 						completionCallback(EUserGameCenterResult.Success);
 					}
 				};
+				AGSLeaderboardsClient.SubmitScoreFailedEvent += onFailed;
+				AGSLeaderboardsClient.SubmitScoreSucceededEvent += onSucceeded;
 			}
 			else
 			{
@@ -105,6 +112,11 @@ namespace Valbezo
 			
 			return result;
 			
+		}
+
+		private void OnUpdateAchievementFailed(string id, string error)
+		{
+			ValbezoDebug.LogError("[UserGameCenterGameCircle]Could not update achievement id " + id + " due to the following error: " + error);
 		}
 
 		public void ShowGameCenterUI()
