@@ -262,7 +262,20 @@ namespace Valbezo
 								foreach (string unParsedPair in values)
 								{
 										string[] pair = unParsedPair.Split(separatorIntKey);
-										vp.AddConsumable(pair[1], int.Parse(pair[0]));
+										int count;
+										if (pair.Length < 2)
+										{
+												// Money by default
+												vp.AddConsumable(Shop.Instance.GetMoneyName(0), int.Parse(pair[0]));
+										}
+										else if (int.TryParse(pair[0], out count))
+										{
+												vp.AddConsumable(pair[1], count);
+										}
+										else
+										{
+												vp.AddConsumable(pair[0], int.Parse(pair[1]));
+										}
 								}
 						}
 						else
