@@ -37,7 +37,7 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
        
 		if ( timeFactor != null && timeFactor != string.Empty )
 		{
-			_fTimeFactor = float.Parse( timeFactor ); 
+			_fTimeFactor = float.Parse( timeFactor, System.Globalization.CultureInfo.InvariantCulture ); 
 		}
 		
 	}

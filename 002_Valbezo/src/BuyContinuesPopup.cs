@@ -62,21 +62,21 @@ public class BuyContinuesPopup : AbstractValbezoPopup {
 
         // A missing or unparsable font size tag yields -1 for that label. The label keys are the
         // item name plus _Title, _SubTitle or _Desc.
-        if (!entry.HasTag("TitleFontSize") || !float.TryParse(entry.GetTagValue("TitleFontSize"), out val))
+        if (!entry.HasTag("TitleFontSize") || !float.TryParse(entry.GetTagValue("TitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
         {
             val = -1f;
         }
 
         info.title = new PromoItem.LabelInfo(name + "_Title", val);
 
-        if (!entry.HasTag("SubTitleFontSize") || !float.TryParse(entry.GetTagValue("SubTitleFontSize"), out val))
+        if (!entry.HasTag("SubTitleFontSize") || !float.TryParse(entry.GetTagValue("SubTitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
         {
             val = -1f;
         }
 
         info.subtitle = new PromoItem.LabelInfo(name + "_SubTitle", val);
 
-        if (!entry.HasTag("DescFontSize") || !float.TryParse(entry.GetTagValue("DescFontSize"), out val))
+        if (!entry.HasTag("DescFontSize") || !float.TryParse(entry.GetTagValue("DescFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out val))
         {
             val = -1f;
         }

@@ -56,15 +56,15 @@ public class OffersCavemenScreen : MonoBehaviour
 
         float fontSize;
 
-        if (!shopEntry.HasTag("TitleFontSize") || !float.TryParse(shopEntry.GetTagValue("TitleFontSize"), out fontSize))
+        if (!shopEntry.HasTag("TitleFontSize") || !float.TryParse(shopEntry.GetTagValue("TitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize))
             fontSize = -1f;
         promoInfo.title = new PromoItem.LabelInfo(shopEntryName + "_Title", fontSize);
 
-        if (!shopEntry.HasTag("SubTitleFontSize") || !float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), out fontSize))
+        if (!shopEntry.HasTag("SubTitleFontSize") || !float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize))
             fontSize = -1f;
         promoInfo.subtitle = new PromoItem.LabelInfo(shopEntryName + "_SubTitle", fontSize);
 
-        if (!shopEntry.HasTag("DescFontSize") || !float.TryParse(shopEntry.GetTagValue("DescFontSize"), out fontSize))
+        if (!shopEntry.HasTag("DescFontSize") || !float.TryParse(shopEntry.GetTagValue("DescFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize))
             fontSize = -1f;
         promoInfo.description = new PromoItem.LabelInfo(shopEntryName + "_Desc", fontSize);
 

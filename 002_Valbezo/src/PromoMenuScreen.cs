@@ -69,15 +69,15 @@ public class PromoMenuScreen : MonoBehaviour
 			// Load data from shopEntry
 			promoInfo.shopEntryName = shopEntryName;
 
-			if (!(shopEntry.HasTag("TitleFontSize") && float.TryParse(shopEntry.GetTagValue("TitleFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("TitleFontSize") && float.TryParse(shopEntry.GetTagValue("TitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.title = new PromoItem.LabelInfo(shopEntryName + "_Title", fontSize);
 
-			if (!(shopEntry.HasTag("SubTitleFontSize") && float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("SubTitleFontSize") && float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.subtitle = new PromoItem.LabelInfo(shopEntryName + "_SubTitle", fontSize);
 
-			if (!(shopEntry.HasTag("DescFontSize") && float.TryParse(shopEntry.GetTagValue("DescFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("DescFontSize") && float.TryParse(shopEntry.GetTagValue("DescFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.description = new PromoItem.LabelInfo(shopEntryName + "_Desc", fontSize);
 

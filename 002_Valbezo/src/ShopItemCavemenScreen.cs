@@ -230,19 +230,19 @@ public class ShopItemCavemenScreen : SerializedPriceEntry
         info.shopEntryName = shopEntryName;
 
         float result;
-        if (!shopEntry.HasTag("TitleFontSize") || !float.TryParse(shopEntry.GetTagValue("TitleFontSize"), out result))
+        if (!shopEntry.HasTag("TitleFontSize") || !float.TryParse(shopEntry.GetTagValue("TitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out result))
         {
             result = -1;
         }
         info.title = new PromoItem.LabelInfo(shopEntryName + "_Title", result);
 
-        if (!shopEntry.HasTag("SubTitleFontSize") || !float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), out result))
+        if (!shopEntry.HasTag("SubTitleFontSize") || !float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out result))
         {
             result = -1;
         }
         info.subtitle = new PromoItem.LabelInfo(shopEntryName + "_SubTitle", result);
 
-        if (!shopEntry.HasTag("DescFontSize") || !float.TryParse(shopEntry.GetTagValue("DescFontSize"), out result))
+        if (!shopEntry.HasTag("DescFontSize") || !float.TryParse(shopEntry.GetTagValue("DescFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out result))
         {
             result = -1;
         }
@@ -250,7 +250,7 @@ public class ShopItemCavemenScreen : SerializedPriceEntry
 
         float level;
 
-        if (!shopEntry.HasTag("Upgrade") || !float.TryParse(shopEntry.GetTagValue("Upgrade"), out level))
+        if (!shopEntry.HasTag("Upgrade") || !float.TryParse(shopEntry.GetTagValue("Upgrade"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out level))
         {
             level = 0f;
         }

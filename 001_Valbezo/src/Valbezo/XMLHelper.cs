@@ -4,6 +4,7 @@
  * helper writes the caller's default to the out parameter. The numeric and boolean helpers let the
  * caller decide whether a missing attribute counts as success.
  */
+using System.Globalization;
 using Valbezo.Utils;
 namespace Valbezo
 {
@@ -59,9 +60,9 @@ namespace Valbezo
 				return (!returnFalseIfNotFound); //If not found, we return a default value and consider that everything is fine
 			}
 
-			// float.TryParse uses the current culture, so the decimal separator it accepts depends
-			// on the device settings.
-			if (!float.TryParse(attribute.Value.value, out attributeValue))
+			// float.TryParse uses the invariant culture, so the decimal separator it accepts does
+			// not depend on the device settings.
+			if (!float.TryParse(attribute.Value.value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out attributeValue))
 			{
 				attributeValue = defaultValue;
 				return false;
