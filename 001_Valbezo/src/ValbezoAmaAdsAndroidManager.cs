@@ -27,8 +27,9 @@ public class ValbezoAmaAdsAndroidManager : MonoBehaviour
 		if( _callbackShowInterstitial != null )
 		{
 			bool result = (status == "success");
-			_callbackShowInterstitial( result );
+			Action<bool> callback = _callbackShowInterstitial;
 			_callbackShowInterstitial = null;
+			callback( result );
 		}
 	}
 	
@@ -38,8 +39,9 @@ public class ValbezoAmaAdsAndroidManager : MonoBehaviour
 		if( _callbackCacheInterstitial != null )
 		{
 			bool result = (status == "success");
-			_callbackCacheInterstitial( result );
+			Action<bool> callback = _callbackCacheInterstitial;
 			_callbackCacheInterstitial = null;
+			callback( result );
 		}
 	}
 

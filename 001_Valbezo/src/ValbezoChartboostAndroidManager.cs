@@ -29,8 +29,9 @@ public class ValbezoChartboostAndroidManager : MonoBehaviour {
         if (_callbackShowInterstitial != null)
         {
             bool success = (status == "success");
-            _callbackShowInterstitial(success);
+            Action<bool> callback = _callbackShowInterstitial;
             _callbackShowInterstitial = null;
+            callback(success);
         }
 	}
     
@@ -40,8 +41,9 @@ public class ValbezoChartboostAndroidManager : MonoBehaviour {
         if (_callbackCacheInterstitial != null)
         {
             bool success = (status == "success");
-            _callbackCacheInterstitial(success);
+            Action<bool> callback = _callbackCacheInterstitial;
             _callbackCacheInterstitial = null;
+            callback(success);
         }
 	}
 }

@@ -23,8 +23,9 @@ public class ValbezoMillenialMediaAndroidManager : MonoBehaviour {
 		if( _callbackShowInterstitial != null )
 		{
 			bool result = status=="success";
-			_callbackShowInterstitial(result);
+			System.Action<bool> callback = _callbackShowInterstitial;
 			_callbackShowInterstitial = null;
+			callback(result);
 		}
 	}
 
@@ -34,8 +35,9 @@ public class ValbezoMillenialMediaAndroidManager : MonoBehaviour {
 		if( _callbackCacheInterstitial != null )
 		{
 			bool result = status=="success";
-			_callbackCacheInterstitial(result);
+			System.Action<bool> callback = _callbackCacheInterstitial;
 			_callbackCacheInterstitial = null;
+			callback(result);
 		}
 	}
 }
