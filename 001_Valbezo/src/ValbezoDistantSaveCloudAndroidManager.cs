@@ -31,8 +31,9 @@ public class ValbezoDistantSaveCloudAndroidManager : MonoBehaviour
             javaLocalstateResult = _javaInstance.Call<byte[]>("retrieveConflictState", 1);
             SaveDataReadOnlyWrapper distantStateResult = new SaveDataReadOnlyWrapper(SaveData.ByteArrayToSaveData(javaLocalstateResult));
             
-            _onStateConflict (localStateResult, distantStateResult, new ConflictIdentityAndroid(versionToken));
+            var onStateConflict = _onStateConflict;
             _onStateConflict = null;
+            onStateConflict (localStateResult, distantStateResult, new ConflictIdentityAndroid(versionToken));
         }
         else
         {
