@@ -59,8 +59,9 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
 			}
 			
 			
-			foreach(ValbezoTimer timer in _TimerList)
+			foreach(ValbezoTimer timer in _TimerList.ToArray())
 			{
+				if(!_TimerList.Contains(timer)) continue;
 				timer.Counter -= dt;
 				if(timer.Counter <= 0)
 				{
@@ -69,7 +70,6 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
 						timer.CallBack(timer);
                     }
 					_TimerList.Remove(timer);
-					break;
 				}
 			}
 		}
