@@ -103,9 +103,9 @@ public class ValbezoLocManager
 
 
         string xmlString = textassetXml.text;
-        xmlString.Replace("{", string.Empty);
-        xmlString.Replace("}", string.Empty);
-        var xmlParser = new XMLParser(textassetXml.text);
+        xmlString = xmlString.Replace("{", string.Empty);
+        xmlString = xmlString.Replace("}", string.Empty);
+        var xmlParser = new XMLParser(xmlString);
         XMLElement rootNode = xmlParser.Parse();
 
         // A new map replaces the old one, so entries added through AddEntry are lost on every
