@@ -313,6 +313,29 @@ namespace Valbezo.Tests
 			}
 		}
 
+		[Fact]
+		public void ANewerCatalogueNotFoundLeavesItsVersionUnrecorded()
+		{
+			Fresh();
+			// A newer version is published, but its catalogue is not found.
+			using (TestWorld.LocalServer server = new TestWorld.LocalServer(System.Text.Encoding.UTF8.GetBytes("5"), HttpStatusCode.OK, HttpStatusCode.NotFound))
+			{
+				List<string> requested = server.Requests;
+				BuildConfigVariables.Instance["valbezo.shop.distant.base.url"] = server.BaseUrl + "distantshop/";
+				_ = Shop.Instance;
+				LevelBuilder.RunUntil(() =>
+				{
+					Thread.Sleep(10);
+					lock (requested) { return requested.Count == 2; }
+				}, 16f);
+				LevelBuilder.RunFrames(2 * LevelBuilder.FrameSeconds);
+				server.Stop();
+
+				Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Shopversion")));
+				Assert.Equal("100", Shop.Instance.GetShopItem("Continue").DisplayedPrice);
+			}
+		}
+
 		// ---------------------------------------------------------------- rules the shop rests on
 
 		[Fact]

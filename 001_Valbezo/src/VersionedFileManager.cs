@@ -116,15 +116,15 @@ public class VersionedFileManager
 					//Download new file, except if we have the same one
 					if(localVersion != distantVersion)
 					{
-						WriteInFile(downloadedVersion.text, _localFolder + _versionFileName);
-						
 						if(distantVersion < 0)
 						{
+							WriteInFile(downloadedVersion.text, _localFolder + _versionFileName);
 							_isVersionNegative = true;
 							_callbackDownloaded();
 						}
 						else
 						{
+							_pendingVersionText = downloadedVersion.text;
 							DistantDownloader distantDownloader = new DistantDownloader(DownloadFileCallback);
 							distantDownloader.Download(_serverUrl + _saveFileName);
 						}
@@ -155,6 +155,12 @@ public class VersionedFileManager
 			{
 				ValbezoDebug.Log("[VersionedFileManager] New Downloaded File OK");
 				WriteInFile(downloadedFile.text, _localFolder + _saveFileName);
+				if(_pendingVersionText != null)
+				{
+					WriteInFile(_pendingVersionText, _localFolder + _versionFileName);
+					_pendingVersionText = null;
+				}
+				_isVersionNegative = false;
 				
 				_callbackDownloaded();
 			}
@@ -259,4 +265,6 @@ public class VersionedFileManager
 	private GameObject _coroutineDownloaderGameObject;
 	
 	private bool _isVersionNegative = false;
+	
+	private string _pendingVersionText = null; //Version text to store once its data file is saved
 }
