@@ -190,6 +190,11 @@ public class AchievementManager : MonoBehaviour
 		CavemenSingleton.InGameFlow.InGameFlowHasChangeState -= OnChangedState;
 	}
 	
+	private void OnDestroy()
+	{
+		Destroy();
+	}
+	
 	private void OnChangedState( CavemenInGameFlow.E_INGAME_STATE newState )
 	{
 		if (newState == CavemenInGameFlow.E_INGAME_STATE.DISABLED )
