@@ -202,6 +202,16 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void AOneUseCardLootedInTheLevelIsShownAsConsumableAtTheResults()
+		{
+			LevelBuilder game = new LevelBuilder { Waves = new[] { new WaveSpec(2) }, HutHits = 1 }.FirstLaunch();
+			game.Play().RunUntilPlaying();
+			CavemenSingleton.DeckManager.AddCardToDeck(new PassiveCard { PassiveEffect = PassiveCard.EPassiveEffect.SLOW, Strength = 1, Rarity = PowerCard.ERarity.STANDARD_1, UniqueUse = true });
+			Assert.True(RunUntil(() => Shown("BoostsPackPopup(Clone)"), 40f));
+			Assert.Equal("Duration_Consumable", GameObject.Find("BoostsPackPopup(Clone)/Label_Permanent").GetComponent<UILabelValbezo>().KeyLoc);
+		}
+
+		[Fact]
 		public void ALockedDifficultyRefusesItsButtonUntilTheScoreOfTheLevelBeforeOpensIt()
 		{
 			LevelBuilder game = new LevelBuilder().FirstLaunch();

@@ -212,7 +212,6 @@ public class BoostsPackPopup : AbstractValbezoPopup {
 			}else{
 				_permanentLabel.GetComponent<UILabelValbezo>().KeyLoc = "Duration_Permanent";
 			}
-			_permanentLabel.GetComponent<UILabelValbezo>().KeyLoc = "Duration_Permanent";
 			desc = ValbezoLocManager.GetLocalisation(CardsSpriteInfo.LockKeyPassiveEffect[(int)(loot as PassiveCard).PassiveEffect]);
             desc = desc.Replace("@Number@",GetNumberPassiveCard(loot as PassiveCard));
 		}
