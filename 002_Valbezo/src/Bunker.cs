@@ -58,6 +58,7 @@ public class Bunker : Hittable
     {
         if (_registeredOnExitScene)
             OnStartExitScene();
+        Crate.RewardHasBeenEarnedEvent -= HealBunker;
         _accessor.DismissAccessor();
         _accessor = null;
     }
