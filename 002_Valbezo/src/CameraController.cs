@@ -218,6 +218,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
 
                     if (_advancement >= 1.0f)
                     {
+                        this._baseCamPos = this._destPos;
                         _useCustomMoveToCefficient = false;
                         this._cameraControlState = ECameraControlState.E_INPUTS;
                         this.CallCallback();
@@ -236,6 +237,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
                     Animation animation = (this._animation == null) ? this.animation : this._animation;
                     if (animation != null && !animation.isPlaying)
                     {
+                        this._cameraControlState = ECameraControlState.E_INPUTS;
                         this.CallCallback();
                     }
                 }
@@ -304,7 +306,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
         if (_clampInLimits)
         {
             this._destPos = this.ReallyClampInLimits(this._destPos);
-            this._destPos.y = this.transform.position.y;
+            this._destPos.y = this._baseCamPos.y;
         }
 
         this._frameDisplacement = Vector3.zero;
@@ -341,7 +343,9 @@ public class CameraController : MonoBehaviour, IShackableCameraController
 
     public void StopCutscene()
     {
-        this.animation.Stop();
+        Animation animation = (this._animation == null) ? this.animation : this._animation;
+        if (animation != null)
+            animation.Stop();
         this._cameraControlState = ECameraControlState.E_INPUTS;
         MoveCamera();
         this.CallCallback();
