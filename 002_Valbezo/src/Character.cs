@@ -228,7 +228,9 @@ public class Character : Hittable
 		if (_enemyRenderer != null && _baseMaterial != null)
 		{
 			_enemyRenderer.enabled = true;
-			_enemyRenderer.materials[0] = _baseMaterial;
+			Material[] materials = _enemyRenderer.materials;
+			materials[0] = _baseMaterial;
+			_enemyRenderer.materials = materials;
 			_baseMaterial.SetColor("_Color", _baseColor);
 		}
 	}
