@@ -60,6 +60,8 @@ public class CharacterControllerIceDeath : AbstractCharacterController
 	
 	void OnEnable()
 	{
+		_iceCover = null;
+		_rendererMaterial = null;
 		GameObject cover = CavemenSingleton.FXManagerInstance.GetInstanceByPrefab(_iceCoverPrefab);
 		if(cover != null)
 		{

@@ -37,6 +37,8 @@ public class CharacterIceHitFeedback : AbstractCharacterHitFeedback
     private void InitIce()
     {
         _hasAlreadyStop = false;
+        _iceCover = null;
+        _rendererMaterial = null;
         var iceCover = CavemenSingleton.FXManagerInstance.GetInstanceByPrefab(_iceCoverPrefab);
         if (iceCover != null)
         {
