@@ -21,6 +21,7 @@ public class CharacterControllerSimpleDeath : AbstractCharacterController
 	void OnEnable()
 	{
 		_currentAnimTime = 0.0f;
+		_animTime = animation[animationName].length;
 		_animating = true;
 
 		Character.CharacterState = Character.ECharacterState.E_CHARACTER_STATE_DYING;
