@@ -36,6 +36,8 @@ public class CharacterIceHitFeedback : AbstractCharacterHitFeedback
 
     private void InitIce()
     {
+        if (_inEffect)
+            Stop();
         _hasAlreadyStop = false;
         _iceCover = null;
         _rendererMaterial = null;
