@@ -135,6 +135,25 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void AnEnemyOnAForestCellShowsItsForestIconAgainOnceTheSlowedTurnsEnd()
+		{
+			Cards game = Play(false, Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.FOOD_REGEN, 1));
+			foreach (GridCell cell in game.Level.PathCells)
+			{
+				LevelBuilder.Set(cell, "_CellTerrainType", Assets.CavemanWars.Scripts.TowerDefence.Player.Grid.TerrainType.eForest);
+			}
+			Character enemy = game.Enemy();
+			GameObject forest = enemy.transform.Find("ForestIcon").gameObject;
+			Assert.True(LevelBuilder.RunUntil(() => forest.activeSelf, 3f));
+
+			// A slow of one turn, as the slow passive locks them: the slowed icon shows, then the forest's again.
+			game.Level.TurnManager.LockTurns(1);
+			Assert.False(forest.activeSelf);
+			game.Wait(2f);
+			Assert.True(forest.activeSelf);
+		}
+
+		[Fact]
 		public void ALootedCardJoinsTheCollectionAndIsLoadedBackFromTheSave()
 		{
 			Cards game = Play(false, Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));

@@ -69,8 +69,8 @@ public class CharacterIconsFeedback : MonoBehaviour
 
     public void DeactivateSlowFeedback()
     {
-        _forestIcone.SetActive(false);
-        _desertIcone.SetActive(false);
+        _forestIcone.SetActive(Character.CurrentGridCell != null && Character.CurrentGridCell.CellTerrainType == TerrainType.eForest);
+        _desertIcone.SetActive(Character.CurrentGridCell != null && Character.CurrentGridCell.CellTerrainType == TerrainType.eDesert);
         PrintTerrainFeedback();
     }
 
