@@ -55,7 +55,7 @@ public class CharacterPoolManager : MonoBehaviour
             {
                 Debug.LogWarning("[WaveManager] There is no pool associated with the character type " + type + ". defaulting to an existing pool.");
                 CharacterPool secureResult = new CharacterPool();
-                secureResult.characterPool = _characterPools[index];
+                if (index >= 0) { secureResult.characterPool = _characterPools[index]; }
                 secureResult.isGood = false;
                 Pools[type] = secureResult;
                 
