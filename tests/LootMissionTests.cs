@@ -152,6 +152,30 @@ namespace Valbezo.Tests
 			Assert.Equal(1, game.Missions.NbMissionsSucceeded);
 		}
 
+		[Fact]
+		public void ATimedCoinMissionDrawnAgainAfterTryAgainTimesItsDurationAnew()
+		{
+			Game game = Play(true, "Normal", "Mission_Medium_Coins100In60");
+			CollectCoinsMission mission = (CollectCoinsMission)Find(game.Missions, "Mission_Medium_Coins100In60");
+			game.Coins();
+
+			// Try again before the duration runs out, until the scene draws the mission again.
+			do
+			{
+				GameObject previous = game.Level.Root;
+				LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+				LevelBuilder.Tap("Pause/TryAgain");
+				game.Level.Loads(previous).RunUntilPlaying();
+			}
+			while (!LevelBuilder.Drawn(mission.Name));
+
+			// The duration runs from the new game's first token: the count starts again after it.
+			game.Coins();
+			game.Wait(60f);
+			game.Coins();
+			Assert.Equal(20, mission.CollectCount);
+		}
+
 		// ---- helpers ----
 
 		/// <summary>

@@ -23,6 +23,7 @@ public class CollectCoinsMission : Mission, IUpdatable
     {
         base.Init();
         _collectCount = 0;
+        _timerStarted = false;
 
         if (CollectCoinsProperties.UseDuration)
         {
