@@ -226,6 +226,23 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void ATipWhoseConditionOccursTwiceWhileAnotherShowsComesOnce()
+		{
+			Tutorial t = Tutorial.AfterTheTutorial();
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 5f));
+			// Paused twice while the multiplier's tip is on screen: the pause's tip waits, then shows once.
+			for (int i = 0; i < 2; i++)
+			{
+				LevelBuilder.Tap("HUDInGame(Clone)/Controls/Pause");
+				LevelBuilder.Tap("Pause/Resume");
+			}
+			t.Ok("Multiplier");
+			t.Ok("10-PauseShop");
+			t.Wait(1f);
+			Assert.Null(t.Shown);
+		}
+
+		[Fact]
 		public void TheFirstGameAfterTheTutorialShowsTheStartPopupsPageByPageWithNextAndBackAndTheNextGameNone()
 		{
 			// Start's own level of the easy mode (the tests' levels hold no paged popups), on a new save.

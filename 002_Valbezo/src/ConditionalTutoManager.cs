@@ -64,7 +64,8 @@ public class ConditionalTutoManager : MonoBehaviour
     }
     else
     {
-      _waitingTutoToStart.Enqueue( tuto );
+      if ( !_waitingTutoToStart.Contains( tuto ) )
+        _waitingTutoToStart.Enqueue( tuto );
       Debug.Log( "Wait another tuto !" );
     }
   }
