@@ -22,6 +22,11 @@ public class ContinueDeck : MonoBehaviour {
         CavemenSingleton.ContinueDeckInstance = null;
     }
 
+    void OnDestroy()
+    {
+        Destroy();
+    }
+
 	private void GiveNewDeck(){
 		int passCardScore = CavemenSingleton.PlayerCardAutoSelection.GetPassiveCardsScore();
     	int powerCardScore = CavemenSingleton.PlayerCardAutoSelection.GetPowerCardsScore();
@@ -33,7 +38,7 @@ public class ContinueDeck : MonoBehaviour {
 
     	// The tier comes from integer division; for example, a score of 350 against a max of 800
     	// over 8 tables gives index 3.
-    	int meanStrength = score/stepScore;
+    	int meanStrength = Mathf.Min(score/stepScore, _continueLootTable.Length - 1);
 		
 		List<LootItem> objPassList = _continueLootTable[meanStrength].GenerateList();
 		
