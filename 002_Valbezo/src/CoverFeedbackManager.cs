@@ -51,7 +51,7 @@ public class CoverFeedbackManager : MonoBehaviour
 
     public bool IsCoverFeedbackFinished(float t)
     {
-        return t >= _outlineAnimation.length;
+        return _outlineAnimation.length == 0 || t >= _outlineAnimation[_outlineAnimation.length - 1].time;
     }
     #endregion
 }
