@@ -40,7 +40,7 @@ public class DestinationPathArray : MonoBehaviour, IEnumerable
         if (hexPath != null && hexPath.oCellsPath.Count > 0)
         {
             tempAPos = hexPath.oCellsPath[hexPath.oCellsPath.Count - 1].transform.position;
-            tempAPos = transform.worldToLocalMatrix.MultiplyPoint(tempAPos);
+            if (m_bGameObjectChildren) tempAPos = transform.worldToLocalMatrix.MultiplyPoint(tempAPos);
         }
 
             /* DISPLAY LINES */
