@@ -177,8 +177,8 @@ public class DestinationZone: MonoBehaviour
     
     _availableShootSpots.Remove(firstAvailableShootSpot);
     
+    m_shootSpots[firstAvailableShootSpot].character = character;
     ShootSpot spot = m_shootSpots[firstAvailableShootSpot];
-    spot.character = character;
     
     return spot.position;
   }

@@ -60,8 +60,8 @@ public class NoStopShootZone : DestinationZone {
 
         _availableShootSpots.Remove(firstAvailableShootSpot);
 
+        m_shootSpots[firstAvailableShootSpot].character = character;
         ShootSpot spot = m_shootSpots[firstAvailableShootSpot];
-        spot.character = character;
 
         return spot.position;
     }
