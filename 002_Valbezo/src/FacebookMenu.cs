@@ -44,11 +44,14 @@ public class FacebookMenu : MonoBehaviour {
             if(FB.IsSessionValid()) {
 				OnFacebookLogin();
             }
-            else {
-                FacebookManager.loginSucceededEvent += OnFacebookLogin;
-            }
+            FacebookManager.loginSucceededEvent += OnFacebookLogin;
             FacebookManager.loggedOutEvent  += OnFacebookLogout;
         }
+    }
+
+    void OnDestroy() {
+        FacebookManager.loginSucceededEvent -= OnFacebookLogin;
+        FacebookManager.loggedOutEvent  -= OnFacebookLogout;
     }
 
     void OnEnable() {
