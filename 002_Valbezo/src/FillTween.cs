@@ -16,6 +16,7 @@ public class FillTween : MonoBehaviour
     {
         _sprite = GetComponent<UIFilledSprite>();
 
+        _sprite.fillAmount = fFrom;
         _speed = (fTo - fFrom) / time;
         _to = fTo;
         run = true;
@@ -26,7 +27,7 @@ public class FillTween : MonoBehaviour
         if (run)
         {
             _sprite.fillAmount += Time.deltaTime * _speed;
-            if (_sprite.fillAmount >= _to)
+            if (_speed >= 0f ? _sprite.fillAmount >= _to : _sprite.fillAmount <= _to)
             {
                 run = false;
             }
