@@ -148,6 +148,10 @@ public class HUDInGameBFFControl : MonoBehaviour
     _registeredOnExitScene = true;
     }
     void OnStartExitScene() {
+    InGameScene.PauseEvent -= new InGameScene.func(OnPause);
+    InGameScene.ResumeEvent -= new InGameScene.func(OnResume);
+    InGameScene.StartExitInGameSceneEvent -= new InGameScene.func(OnStartExitScene);
+    _registeredOnExitScene = false;
     }
 
     bool hasAtLeastOneAirSupport() {
