@@ -43,38 +43,50 @@ public class HUDInGameCardEffectManager : MonoBehaviour
 		
 		foreach (GameObject key in keysFromAppear)
 		{
-			ScaleEffectData data = _appearingCards[key];
+			ScaleEffectData data;
+			if (!_appearingCards.TryGetValue(key, out data))
+			{
+				continue;
+			}
 			bool transitionIsOver = UpdateScale(key, data, _appearScaleCurve, _appearDuration);
 			
 			if (transitionIsOver == true)
 			{
-				data.TriggerCallback(key);
 				_appearingCards.Remove(key);
+				data.TriggerCallback(key);
 			}
 		}
 		
 		foreach (GameObject key in keysFromDisappear)
 		{
-			ScaleEffectData data = _disappearingCards[key];
+			ScaleEffectData data;
+			if (!_disappearingCards.TryGetValue(key, out data))
+			{
+				continue;
+			}
 			bool transitionIsOver = UpdateScale(key, data, _disappearScaleCurve, _disappearDuration);
 			
 			if (transitionIsOver == true)
 			{
-				data.TriggerCallback(key);
 				_disappearingCards.Remove(key);
+				data.TriggerCallback(key);
 			}
 		}
 		
 		foreach (GameObject key in keysFromTurnOver)
 		{
-			TurnOverEffectData data = _turnOverCards[key];
+			TurnOverEffectData data;
+			if (!_turnOverCards.TryGetValue(key, out data))
+			{
+				continue;
+			}
 			
 			bool transitionIsOver = UpdateTurnOverEffect(data);
 			
 			if (transitionIsOver == true)
 			{
-				data.TriggerCallback(key);
 				_turnOverCards.Remove(key);
+				data.TriggerCallback(key);
 			}
 		}
 	}
@@ -349,6 +361,13 @@ public class HUDInGameCardEffectManager : MonoBehaviour
 			cardData.FaceUpCard.SetActive(true);
 
 			cardData.FaceDownCardVisible = false;
+		}
+		else if (percent <= 0.5f && !cardData.FaceDownCardVisible)
+		{
+			cardData.FaceUpCard.SetActive(false);
+			cardData.FaceDownCard.SetActive(true);
+
+			cardData.FaceDownCardVisible = true;
 		}
 
 		GameObject obj = null;
