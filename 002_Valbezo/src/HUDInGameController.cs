@@ -388,8 +388,11 @@ public class HUDInGameController : MonoBehaviour
         WaveManager.MissionHasFinishedEvent                   -= this.LaunchContinueScreen;
         HUDPowerControllerView.GlobalPowerReady               -= OnGlobalPowerReady;
 
-        CavemenSingleton.DeckManager.OnCardAdded            -= CardAddedToDeck;
-        CavemenSingleton.DeckManager.OnCardTopHasChangedWithPack -= CardAddedFromPackEffect;
+        if (CavemenSingleton.DeckManager != null)
+        {
+            CavemenSingleton.DeckManager.OnCardAdded            -= CardAddedToDeck;
+            CavemenSingleton.DeckManager.OnCardTopHasChangedWithPack -= CardAddedFromPackEffect;
+        }
     }
     #endregion
 
@@ -997,7 +1000,7 @@ public class HUDInGameController : MonoBehaviour
             SetPassiveCardForView(_passiveViews[cardIndex], controller as PassiveCardController);
             if (AnimationEnabled)
             {
-                CavemenSingleton.HUDInGameCardEffectManager.MakeCardDisappear(_passiveViews[cardIndex].gameObject, (GameObject obj) => {
+                CavemenSingleton.HUDInGameCardEffectManager.MakeCardAppear(_passiveViews[cardIndex].gameObject, (GameObject obj) => {
                     _cardsAnimState[cardIndex] = CardAnimationState.Idle;
                 });
                 _cardsAnimState[cardIndex] = CardAnimationState.Appearing;
