@@ -57,6 +57,8 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
                     pair.Value.pool.DisposeInstance(pair.Key);
                 }
                 _activeCardsIcons.Clear();
+                _cardsIconsPower.Clear();
+                _cardsIconsPassive.Clear();
             }
 
             _displayBorderIcons = value;
@@ -327,7 +329,8 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
                             continue;
                         }
                         float timeSinceLastShot = characterControllerShooting.TimeSinceLastShot;
-                        float ratio = timeSinceLastShot >= _redDotBumbAnimation.length
+                        float ratio = _redDotBumbAnimation.length == 0 ||
+                                      timeSinceLastShot >= _redDotBumbAnimation[_redDotBumbAnimation.length - 1].time
                                           ? 1
                                           : 1 + _redDotBumbAnimation.Evaluate(timeSinceLastShot);
 
@@ -589,7 +592,7 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
                 angle = worldY > 0 ? angle : -angle;
                 icon.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
             }
-            icon.transform.position = new Vector3(worldX, worldY, 0) + _baseHudCameraPosition;
+            icon.transform.position = new Vector3(worldX, worldY, zValue) + _baseHudCameraPosition;
         }
         else
         {
