@@ -29,7 +29,10 @@ public class HUDPassiveControllerView : MonoBehaviour
 		if (controller is PassiveSlowController)
 		{
 			PassiveSlowController passiveSlowController = controller as PassiveSlowController;
-			_passiveFeedback.Loop = false;
+			if (_passiveFeedback != null)
+			{
+				_passiveFeedback.Loop = false;
+			}
 			InternalDeactivatePassiveFB();
 			_isSlowPassive = true;
 			
