@@ -24,6 +24,11 @@ public class HUDPowerControllerView : MonoBehaviour
 	private bool _globalCoooldownUp = false;
 	
 	/// <summary>
+	/// True once the power timer reached 10 and the event has been raised.
+	/// </summary>
+	private bool _powerCooldown10Raised = false;
+	
+	/// <summary>
 	/// GUI element that display the feedback when changing power.
 	/// </summary>
 	[SerializeField]
@@ -242,9 +247,15 @@ public class HUDPowerControllerView : MonoBehaviour
 				_glow.callWhenFinished = "Blink";
 			}
 			
-			if (PowerCooldownReached10 != null && _powerController.GetPowerTimer() >= 10)
+			if (PowerCooldownReached10 != null && _powerController.GetPowerTimer() >= 10 && _powerCooldown10Raised == false)
 			{
 				PowerCooldownReached10();
+				_powerCooldown10Raised = true;
+			}
+			
+			if (_powerController.GetPowerTimer() < 10)
+			{
+				_powerCooldown10Raised = false;
 			}
 		}
     }
