@@ -87,6 +87,10 @@ public class HUDScoreView : MonoBehaviour
 
     public void ScoreChanged(int nbPoints, int currentMultipler, Hittable deadObject)
     {
+        if (_startScoreEffect != _aimedScore)
+        {
+            _startScoreEffect = (int)Mathf.Lerp(_startScoreEffect, _aimedScore, Mathf.InverseLerp(0, _scoreIncrementDuration, _currentTimeEffect));
+        }
         _aimedScore = CavemenSingleton.ScoreManagerInstance.NbPoints;
         _currentTimeEffect = 0.0f;
         if (_scoreLabelScale != null)

@@ -88,6 +88,12 @@ namespace UnityEngine
 			return from + (to - from) * Clamp01(t);
 		}
 
+		// Where value lies between from and to, clamped to [0, 1].
+		public static float InverseLerp(float from, float to, float value)
+		{
+			return from == to ? 0f : Clamp01((value - from) / (to - from));
+		}
+
 		// From from to to along an S-curve that starts and ends flat; t is clamped to [0, 1].
 		public static float SmoothStep(float from, float to, float t)
 		{
