@@ -78,6 +78,7 @@ public class Hut : Hittable
 
     private int _foodRegenPassiveCount = 0;
     private bool _shouldDisplayFeedbackPassive = false;
+    private int _pendingFoodRegenPassiveCount = 0;
 
     #region UnityInterface
 
@@ -296,6 +297,7 @@ public class Hut : Hittable
             {
                 localScale = Vector3.one;
                 effect.State = OnomatopoeiaEffect.OnomatopoeiaState.Idle;
+                effect.Timer = 0f;
             }
 
             effect.Sprite.transform.localScale = localScale;
@@ -346,7 +348,11 @@ public class Hut : Hittable
         if (_shouldDisplayFeedbackPassive && CavemenSingleton.HUDInGameCardEffectManager != null && CavemenSingleton.HUDInGameCardEffectManager.enabled)
         {
             _shouldDisplayFeedbackPassive = false;
-            StartFoodRegenFeedback();
+            while (_pendingFoodRegenPassiveCount > 0)
+            {
+                --_pendingFoodRegenPassiveCount;
+                StartFoodRegenFeedback();
+            }
         }
 
         UpdateOnomatopoeiaList();
@@ -446,6 +452,7 @@ public class Hut : Hittable
 
     void ShouldDisplayFeedbackPassive()
     {
+        ++_pendingFoodRegenPassiveCount;
         _shouldDisplayFeedbackPassive = true;
     }
 
@@ -461,6 +468,13 @@ public class Hut : Hittable
 
     void StopFoodRegenFeedback()
     {
+        if (_pendingFoodRegenPassiveCount > 0)
+        {
+            --_pendingFoodRegenPassiveCount;
+            _shouldDisplayFeedbackPassive = _pendingFoodRegenPassiveCount > 0;
+            return;
+        }
+
         --_foodRegenPassiveCount;
 
         if (_foodRegenPassiveCount == 0 && _foodRegenFeedback != null)
