@@ -301,7 +301,7 @@ public class InGameCursor {
 	/// </value>
 	public Vector2 CameraSpaceMove {
 		get {
-			return ScreenSpaceToCameraSpace( _screenSpaceMove );
+			return ScreenSpaceToCameraSpace( _screenSpaceMove ) + Vector2.one;
 		}
 	}
 	
@@ -313,7 +313,7 @@ public class InGameCursor {
 	/// </value>
 	public Vector2 CenteredScreenSpaceMove {
 		get {
-			return ScreenSpaceToCenteredScreenSpace( _screenSpaceMove );
+			return _screenSpaceMove;
 		}
 	}
 	
