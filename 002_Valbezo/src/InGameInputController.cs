@@ -117,9 +117,9 @@ public class InGameInputController : MonoBehaviour
 	
 	private void OnStartExitScene()
 	{
-		InGameScene.PauseEvent -= ResetContext;
-		InGameScene.ResumeEvent -= OnResume;
-		InGameScene.StartExitInGameSceneEvent -= OnStartExitScene;
+		CavemenSingleton.InGameFlow.PauseEvent -= ResetContext;
+		CavemenSingleton.InGameFlow.ResumeEvent -= OnResume;
+		CavemenSingleton.MenuFlow.StartExitInGameSceneEvent -= OnStartExitScene;
 		_registeredOnExitScene = false;
 		
 		ResetContext();
