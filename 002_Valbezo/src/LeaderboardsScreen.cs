@@ -142,7 +142,7 @@ public class LeaderboardsScreen : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if (nextPageToLoad != -1) //-1 is no more scores left
+		if (nextPageToLoad != -1 && _loading != null) //-1 is no more scores left
 		{
 			UIDraggablePanel uiPanel = _SlidingPanel.GetComponent<UIDraggablePanel>();
 			
