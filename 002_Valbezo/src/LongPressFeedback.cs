@@ -82,13 +82,19 @@ public class LongPressFeedback : MonoBehaviour
 		{
 			CavemenSingleton.InGameInputController.weaponSimpleLongPressEvents.end -= LaunchPower;
 			CavemenSingleton.InGameInputController.weaponSimpleLongPressEvents.cancel -= EndFeedBack;
-			Gesture.OnGestureFailure -= EndFeedBack;
 		}
+		Gesture.OnGestureFailure -= EndFeedBack;
     }
 
     public void StartFeedback(PowerController power, Vector2 position)
     {
         
+        if (_waitForDisapear)
+        {
+            _waitForDisapear = false;
+            _currentTimeBeforeDisapear = 0;
+            EndFeedBack();
+        }
         _mainCell = power.GetTouchedCell(position);
         _power = power;
         _startPosition = position;
