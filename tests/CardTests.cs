@@ -80,6 +80,27 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void ALongPressStillRainsAfterOneEndedWithNoPowerLeftSelected()
+		{
+			Cards game = Play(true, Fire(50), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
+			// The only power's time runs out during a long press: that press ends with no power selected.
+			game.Wait(StandardDuration - game.Deck.GetSelectedPower().GetPowerTimer() - 1f);
+			game.LongPress(game.Level.PathCells[1].transform.position, 2.5f);
+			Assert.Null(game.Deck.GetSelectedPower());
+
+			game.Deck.AddCardToDeck(Elite(50));
+			game.Deck.PutTopCardInHand(0);
+			Assert.True(game.Deck.SelectHandCard(0));
+			Character enemy = game.Enemy();
+			game.Level.TurnManager.LockTurns(1000);
+			bool died = false;
+			enemy.onHittableDiedEvent += h => died = true;
+			game.LongPress(enemy.CurrentGridCell.transform.position, 2.5f);
+			game.Wait(4f);
+			Assert.True(died);
+		}
+
+		[Fact]
 		public void TheTopCardOfThePileChangesOnItsTimerAndCanBePutIntoTheHand()
 		{
 			Cards game = Play(false, Elite(1), Elite(2), Elite(3), Elite(4), Elite(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));

@@ -191,7 +191,7 @@ public class LongPressGesture : Gesture
     {
 		if (IsGestureFailed || _state == LongPressState.E_LOADING)
 			return;
-        _lastOneHasEnded = false;
+        _lastOneHasEnded = _deck.GetSelectedPower() == null;
         SetState(LongPressState.E_FINISHED);
         if (_deck.GetSelectedPower() != null)
         {
