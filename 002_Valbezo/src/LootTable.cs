@@ -57,7 +57,7 @@ public class LootTable : LootItemGen
     {
         NoLootPercentage = toCopy.NoLootPercentage;
         NumberOfDraws = toCopy.NumberOfDraws;
-        _lootTable = new List<LootTableEntry>(toCopy._lootTable);
+        _lootTable = toCopy._lootTable.ConvertAll(entry => new LootTableEntry(entry));
         _lootTableWeightSum = new List<float>(toCopy._lootTableWeightSum);
         _totalEntryWeight = toCopy._totalEntryWeight;
     }
