@@ -98,7 +98,12 @@ public class LootableFoodTokenController : LootableItemController<FoodToken>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
+			Material glowMaterial = _glowRenderer.sharedMaterial;
 			_glowRenderer.material = _baseMaterial;
+			if (glowMaterial != null && glowMaterial != _baseMaterial)
+			{
+				Destroy(glowMaterial);
+			}
 		}
 	}
 }

@@ -32,6 +32,12 @@ namespace UnityEngine
 			}
 		}
 
+		// The first material, as it stands.
+		public Material sharedMaterial
+		{
+			get { return _materials.Length == 0 ? null : _materials[0]; }
+		}
+
 		// The first material, copied for this renderer the first time it is asked for.
 		public Material material
 		{
