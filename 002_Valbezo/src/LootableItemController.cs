@@ -195,7 +195,7 @@ public abstract class LootableItemController<T> : ILootableItemController where 
             Vector3 newPosition = Vector3.Lerp(_startPosition, _endPosition, _timer / _droppingDuration);
             
             float altFromBaq = ComputeAltitude(_timer);
-            newPosition.y = altFromBaq;
+            newPosition.y += altFromBaq;
 
             transform.position = newPosition;
         }
