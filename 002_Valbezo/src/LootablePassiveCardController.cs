@@ -134,7 +134,14 @@ public class LootablePassiveCardController : LootableItemController<PassiveCard>
 
 		_currentColor = CavemenSingleton.PowerManager.GetPowerRarityColor(_itemToLoot.Rarity);
 
-		_baseMaterial = _glowRenderer.material;
+		if (_baseMaterial == null)
+		{
+			_baseMaterial = _glowRenderer.material;
+		}
+		else if (_glowRenderer.material != _baseMaterial)
+		{
+			Destroy(_glowRenderer.material);
+		}
 		_glowRenderer.material = new Material(_baseMaterial);
 
 		_glowRenderer.material.SetColor("_Color", _currentColor);
@@ -163,7 +170,12 @@ public class LootablePassiveCardController : LootableItemController<PassiveCard>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
+			Material glowMaterial = _glowRenderer.material;
 			_glowRenderer.material = _baseMaterial;
+			if (glowMaterial != _baseMaterial)
+			{
+				Destroy(glowMaterial);
+			}
 		}
 	}
 
@@ -211,10 +223,13 @@ public class LootablePassiveCardController : LootableItemController<PassiveCard>
 		if (_lastCardLooted)
 		{
 			Transform transformText = base.transform;
+			Vector3 cardPosition = base.transform.position;
 
 			transformText.position = new Vector3(base.transform.position.x, base.transform.position.y + 0.5f * _iteratorMissions, base.transform.position.z);
 
 			CavemenSingleton.AnimatedTextManager.WriteText(progress + " / " + mission.CollectCardsProperties.NbCard, "MissionProgressFeedback", transformText);
+
+			transformText.position = cardPosition;
 
 			_iteratorMissions += 1;
 		}
