@@ -134,7 +134,14 @@ public class LootablePowerCardController : LootableItemController<PowerCard>
 
 		_currentColor = CavemenSingleton.PowerManager.GetPowerRarityColor(_itemToLoot.Rarity);
 
-		_baseMaterial = _glowRenderer.material;
+		if (_baseMaterial == null)
+		{
+			_baseMaterial = _glowRenderer.material;
+		}
+		else if (_glowRenderer.sharedMaterial != _baseMaterial)
+		{
+			Destroy(_glowRenderer.sharedMaterial);
+		}
 		_glowRenderer.material = new Material(_baseMaterial);
 
 		_glowRenderer.material.SetColor("_Color", _currentColor);
@@ -163,7 +170,12 @@ public class LootablePowerCardController : LootableItemController<PowerCard>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
+			Material glowMaterial = _glowRenderer.sharedMaterial;
 			_glowRenderer.material = _baseMaterial;
+			if (glowMaterial != _baseMaterial)
+			{
+				Destroy(glowMaterial);
+			}
 		}
 	}
 
@@ -218,10 +230,13 @@ public class LootablePowerCardController : LootableItemController<PowerCard>
 		if (_lastCardLooted)
 		{
 			Transform transformText = base.transform;
+			Vector3 originalPosition = base.transform.position;
 
 			transformText.position = new Vector3(base.transform.position.x, base.transform.position.y + 0.5f * _iteratorMissions, base.transform.position.z);
 
 			CavemenSingleton.AnimatedTextManager.WriteText(progress + " / " + mission.CollectCardsProperties.NbCard, "MissionProgressFeedback", transformText);
+
+			base.transform.position = originalPosition;
 
 			_iteratorMissions += 1;
 		}
