@@ -74,10 +74,13 @@ public class LootableStoneCoinsTokenController : LootableItemController<StoneCoi
 		if (_lastTokenLooted)
 		{
 			Transform transformText = base.transform;
+			Vector3 originalPosition = transformText.position;
 
 			transformText.position = new Vector3(base.transform.position.x, base.transform.position.y + 0.5f * _iteratorMissions, base.transform.position.z);
 
 			CavemenSingleton.AnimatedTextManager.WriteText(progress + " / " + mission.CollectCoinsProperties.NbCoins, "MissionProgressFeedback", transformText);
+
+			transformText.position = originalPosition;
 
 			_iteratorMissions += 1;
 		}
@@ -125,6 +128,10 @@ public class LootableStoneCoinsTokenController : LootableItemController<StoneCoi
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
+			if (_glowRenderer.sharedMaterial != _baseMaterial)
+			{
+				Destroy(_glowRenderer.sharedMaterial);
+			}
 			_glowRenderer.material = _baseMaterial;
 		}
 	}
