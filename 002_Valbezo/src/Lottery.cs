@@ -12,6 +12,9 @@ public class Lottery : MonoBehaviour
     [SerializeField]
     private bool _onlyConsumCard;
 
+    private const int MaxRedraws = 100;
+    private int _redrawDepth;
+
     /// <summary>
     /// Draw a card only
     /// </summary>
@@ -41,7 +44,7 @@ public class Lottery : MonoBehaviour
             }
             else
             {
-                return ReceiveLottery();
+                return Redraw();
             }
         }
         else
@@ -63,6 +66,21 @@ public class Lottery : MonoBehaviour
         return ReceiveLottery(null);
     }
 
+    private LootItem Redraw()
+    {
+        if (_redrawDepth >= MaxRedraws)
+            return null;
+        _redrawDepth++;
+        try
+        {
+            return ReceiveLottery();
+        }
+        finally
+        {
+            _redrawDepth--;
+        }
+    }
+
     private LootItem ReceiveCard(LootItem item)
     {
         var list = new System.Collections.Generic.List<LootItem>();
@@ -75,6 +93,6 @@ public class Lottery : MonoBehaviour
             return item;
         }
         Debug.Log("[Lottery] Card can not be add to deck. Try a new draw.");
-        return ReceiveLottery();
+        return Redraw();
     }
 }

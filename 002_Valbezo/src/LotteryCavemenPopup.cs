@@ -65,7 +65,7 @@ public class LotteryCavemenPopup : AbstractValbezoPopup
             card.SetCard(item as PowerCard);
             card.HandleAddToDeck(true);
         }
-        else
+        else if (item is StoneCoinsToken)
         {
             UILabel label = NGUITools.AddChild(_receive.gameObject, _coinsPrefab.gameObject).GetComponentInChildren<UILabel>();
             label.text = (item as StoneCoinsToken).StoneCoins.ToString();
