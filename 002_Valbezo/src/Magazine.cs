@@ -269,6 +269,7 @@ public class TimeMagazineController : AbstractMagazine
         magazineReloadCooldown.TimerDuration = _localTimer;
         magazineReloadCooldown.Init();
         magazineReloadCooldown.StartTimer();
+        magazineReloadCooldown.timerEndedEvent -= endMagazineCooldown;
         magazineReloadCooldown.timerEndedEvent += endMagazineCooldown;
     }
 
