@@ -71,6 +71,9 @@ public class MainMenuCavemenScreen : MonoBehaviour
     private bool _bShouldLaunchPopupGoogle = false;
     private bool _bRegisterdToInitializationDone = false;
 
+    private TweenPosition _tweenerDest = null;
+    private TweenPosition _tweenerOrigin = null;
+
     void Awake()
     {
         // public reference
@@ -148,6 +151,11 @@ public class MainMenuCavemenScreen : MonoBehaviour
     private void Destroy()
     {
         CavemenSingleton.MainMenuCavemenScreen = null;
+    }
+
+    void OnDestroy()
+    {
+        Destroy();
     }
 
     public void EnableMenu(bool enabled)
@@ -412,6 +420,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
 
         dest.transform.localPosition.Set(0, -h, 0);
         TweenPosition tweenerDest = dest.gameObject.AddComponent<TweenPosition>() as TweenPosition;
+        _tweenerDest = tweenerDest;
         tweenerDest.duration = time;
         tweenerDest.from = start;
         tweenerDest.to = end;
@@ -421,6 +430,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
         tweenerDest.method = method;
 
         TweenPosition tweener2 = this.GetComponent<UIPanel>().gameObject.AddComponent<TweenPosition>() as TweenPosition;
+        _tweenerOrigin = tweener2;
         tweener2.duration = time;
         tweener2.from = startOrigin;
         tweener2.to = endOrigin;
@@ -431,6 +441,12 @@ public class MainMenuCavemenScreen : MonoBehaviour
     void FinishTransition()
     {
         NavigationManager.SetActiveState(this.GetComponent<UIPanel>().transform, false);
+        if (_tweenerDest != null)
+            Destroy(_tweenerDest);
+        if (_tweenerOrigin != null)
+            Destroy(_tweenerOrigin);
+        _tweenerDest = null;
+        _tweenerOrigin = null;
     }
 
     void Start()
