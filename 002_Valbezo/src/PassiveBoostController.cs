@@ -55,7 +55,11 @@ public class PassiveBoostController : PassiveCardController
 
     void DecreaseDamageBoost(float percent)
     {
-        PowerController.BoostFactorsByType[_effectToBoost] = 1;
+        PowerController.BoostFactorsByType[_effectToBoost] -= Mathf.Clamp(percent, 0, 100f) / 100;
         PowerController.BoostNumberByType[_effectToBoost]--;
+        if (PowerController.BoostNumberByType[_effectToBoost] <= 0)
+        {
+            PowerController.BoostFactorsByType[_effectToBoost] = 1;
+        }
     }
 }
