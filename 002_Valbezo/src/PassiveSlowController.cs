@@ -34,7 +34,7 @@ public class PassiveSlowController : PassiveCardController
     void OnNewTurn()
     {
         int roll = Random.Range(0, 100);
-        if (roll <= _percentWeight)
+        if (roll < _percentWeight)
         {
             Slow();
         }
