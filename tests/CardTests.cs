@@ -296,6 +296,27 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void AutoSelectionPutsTheBestNewCardsIntoTheFreeSlots()
+		{
+			Cards game = Play(true, Power(1, strength: 3), Power(2, strength: 3), Power(3, strength: 3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
+			// One slot left free, beside cards better than both new ones.
+			int max = (int)LevelBuilder.Get(game.AutoSelection, "_maxPowerCards");
+			for (int damage = 7; game.Collection.GetPowerCards().Count < max - 1; damage++)
+			{
+				game.Collection.AddPowerCard(Power(damage, strength: 3));
+			}
+			PowerCard better = Power(4, strength: 2);
+			PowerCard worse = Power(5, strength: 1);
+
+			Dictionary<LootItem, PlayerCardAutoSelection.CardInsertionResult> result =
+				game.AutoSelection.AddLootListInPlayerCards(new List<LootItem> { better, worse });
+
+			Assert.True(result[better].Inserted);
+			Assert.False(result[worse].Inserted);
+			Assert.Contains(better, game.Collection.GetPowerCards());
+		}
+
+		[Fact]
 		public void UniqueUseCardsLeaveTheCollectionOnceUsedInALevel()
 		{
 			Cards game = Play(true, Power(1, unique: true), Power(2, unique: true), Power(3, unique: true), Power(4, unique: true), Passive(PassiveCard.EPassiveEffect.SLOW, 1));

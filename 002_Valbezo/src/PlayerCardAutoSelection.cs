@@ -220,12 +220,12 @@ public class PlayerCardAutoSelection : MonoBehaviour
         for (int i = playerCards.Count; i < _maxPowerCards; i++)
 		{
 			if(index < newScores.Count){
-				_manager.AddPowerCard(newScores[index].Item as PowerCard);
-				currentCards.Add(newScores[index]);
+				_manager.AddPowerCard(newScores[newScores.Count - 1 - index].Item as PowerCard);
+				currentCards.Add(newScores[newScores.Count - 1 - index]);
 				index++;
 			}
 		}
-		newScores.RemoveRange(0, index);
+		newScores.RemoveRange(newScores.Count - index, index);
 
 		playerCards = _manager.GetPlayerPowerCards(); //update the current playercards to contains player total card
         wholeCards = powerCardsScores; //whole card verify each card that is good or not
@@ -260,7 +260,7 @@ public class PlayerCardAutoSelection : MonoBehaviour
 			_manager.AddPowerCard(card.Item as PowerCard);
 		}
 
-		PowerCardScore = GetTotalScoreInList(wholeCards, 0);
+		PowerCardScore = GetTotalScoreInList(wholeCards, 0) + GetTotalScoreInList(currentCards.GetRange(0, index), 0);
 
         //contruct the result after inserting the cards in database
         Dictionary<LootItem, CardInsertionResult> finalresult = ContructResultInfoPower(currentCards, newCards, uniqueCards);
@@ -294,12 +294,12 @@ public class PlayerCardAutoSelection : MonoBehaviour
         {
             if (index < newScores.Count)
             {
-                _manager.AddPassiveCard(newScores[index].Item as PassiveCard);
-                currentCards.Add(newScores[index]);
+                _manager.AddPassiveCard(newScores[newScores.Count - 1 - index].Item as PassiveCard);
+                currentCards.Add(newScores[newScores.Count - 1 - index]);
                 index++;
             }
         }
-        newScores.RemoveRange(0, index);
+        newScores.RemoveRange(newScores.Count - index, index);
 
         playerCards = _manager.GetPlayerPassiveCards(); //update the current playercards to contains player total card
         wholeCards = passiveCardsScores; //whole card verify each card that is good or not
@@ -334,7 +334,7 @@ public class PlayerCardAutoSelection : MonoBehaviour
             _manager.AddPassiveCard(card.Item as PassiveCard);
         }
 
-        PassiveCardScore = GetTotalScoreInList(wholeCards, 0);
+        PassiveCardScore = GetTotalScoreInList(wholeCards, 0) + GetTotalScoreInList(currentCards.GetRange(0, index), 0);
 
         //contruct the result after inserting the cards in database
         Dictionary<LootItem, CardInsertionResult> finalresult = ContructResultInfoPassive(currentCards, newCards, uniqueCards);
