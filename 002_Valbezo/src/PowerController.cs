@@ -107,6 +107,8 @@ public class PowerController : LootItemController
 		foreach (EPowerType type in PowerTypes())
 		{
 			_cooldowns.Add(type, new GameplayTimer());
+			EPowerType timerType = type;
+			_cooldowns[type].timerEndedEvent += ()=> { if (OnPowerCooldownFinished != null) { OnPowerCooldownFinished(timerType); } };
 			SynchronizeCooldown(type);
 		}
 
@@ -170,11 +172,6 @@ public class PowerController : LootItemController
 			timer.TimerDuration = _powerManager.Infos.PowerCooldowns.Find(
 				assoc => assoc.Type == Card.ProjectileType).FloatValue;
 		}
-
-        if (OnPowerCooldownFinished != null)
-        {
-            timer.timerEndedEvent += ()=> { OnPowerCooldownFinished(type); };
-        }
 
         timer.StartTimer();
     }
@@ -448,14 +445,13 @@ public class PowerController : LootItemController
         if (gridCell != null)
         {
             atLeastOneFX &= StartRainEffect(gridCell, type, radius, duration, nbBullet);
+            CavemenSingleton.ProjectilesRainManager.RainHasEnded += RainHasEnded;
+            _hasSubscribeRainEnd = true;
         }
         else
         {
             atLeastOneFX = false;
         }
-
-        CavemenSingleton.ProjectilesRainManager.RainHasEnded += RainHasEnded;
-        _hasSubscribeRainEnd = true;
 
         return atLeastOneFX;
     }
@@ -521,13 +517,19 @@ public class PowerController : LootItemController
             if (_cameraShakeFX != null && !_cameraShakeFX.Playing)
             {
                 _cameraShakeFX.StartFx();
-                _cameraShakeFX.fXEndEvent += (GameObject go) =>
-                {
-                    _powerManager.ReleaseCameraShakeFx(go, Card.ProjectileType);
-                    _cameraShakeFX = null;
-                };
+                _cameraShakeFX.fXEndEvent += OnCameraShakeFxEnd;
             }
         }
+    }
+
+    private void OnCameraShakeFxEnd(GameObject go)
+    {
+        if (_cameraShakeFX != null)
+        {
+            _cameraShakeFX.fXEndEvent -= OnCameraShakeFxEnd;
+        }
+        _powerManager.ReleaseCameraShakeFx(go, Card.ProjectileType);
+        _cameraShakeFX = null;
     }
 
     private void Explosion(GameObject pos, EPowerType type)
