@@ -288,6 +288,14 @@ public class PowerManager : MonoBehaviour
         GameObject powerMesh = powerMeshPool.GetInstance();
         if (powerMesh == null || (powerEffect == null && effectType != PowerCard.EEffectType.PIERCING))
         {
+            if (powerEffect != null)
+            {
+                powerEffectPool.DisposeInstance(powerEffect);
+            }
+            if (powerMesh != null)
+            {
+                powerMeshPool.DisposeInstance(powerMesh);
+            }
             return null;
         }
         powerMesh.transform.localScale = size;
@@ -389,7 +397,7 @@ public class PowerManager : MonoBehaviour
     /// <returns>The transform of the played particle system. Null if none is available.</returns>
     public Transform GetPowerCollectFxToDeck(PowerCard.ERarity rarity, Vector3 startPosition)
     {
-        GameObject obj = _cardLootedParticlesFX.GetInstance();
+        GameObject obj = _cardLootedParticlesFX != null ? _cardLootedParticlesFX.GetInstance() : null;
         if (obj == null)
         {
             return null;
