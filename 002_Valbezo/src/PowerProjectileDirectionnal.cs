@@ -85,7 +85,6 @@ public class PowerProjectileDirectionnal : AbstractProjectileFx
         _scalingDown = false;
         _scalingUp = false;
 
-        _registeredOnExitScene = false;
         _noTargetForward = Vector3.one;
 
         base.OnEndFxEvent();
@@ -133,6 +132,7 @@ public class PowerProjectileDirectionnal : AbstractProjectileFx
 
         Vector3 localScale = transform.localScale;
         localScale.z = 0.01f;
+        transform.localScale = localScale;
 
         _moving = true;
         _scalingUp = true;
