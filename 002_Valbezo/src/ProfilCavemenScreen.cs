@@ -24,6 +24,9 @@ public class ProfilCavemenScreen : MonoBehaviour
     private bool _firstGame = true;
     private int _currentPanel = 1;
 
+    private TweenPosition _menuTween;
+    private TweenPosition _shopTween;
+
     public void OnBack()
     {
       if (NavigationManager.IsSwitching)
@@ -61,8 +64,10 @@ public class ProfilCavemenScreen : MonoBehaviour
       float duration = 0.5f;
       UITweener.Method method = UITweener.Method.EaseInOut;
 
-      _mainMenu.transform.localPosition.Set(0, -height, 0);
-      UITweener tween = _mainMenu.gameObject.AddComponent<TweenPosition>();
+      _mainMenu.transform.localPosition = new Vector3(0, -height, 0);
+      if (_menuTween != null) Destroy(_menuTween);
+      _menuTween = _mainMenu.gameObject.AddComponent<TweenPosition>();
+      UITweener tween = _menuTween;
       tween.duration = duration;
       ((TweenPosition)tween).from = fromMenu;
       ((TweenPosition)tween).to = toMenu;
@@ -71,7 +76,9 @@ public class ProfilCavemenScreen : MonoBehaviour
       tween.Play(true);
       tween.method = method;
 
-      UITweener tweenShop = _profilPanel.gameObject.AddComponent<TweenPosition>();
+      if (_shopTween != null) Destroy(_shopTween);
+      _shopTween = _profilPanel.gameObject.AddComponent<TweenPosition>();
+      UITweener tweenShop = _shopTween;
       tweenShop.duration = duration;
       ((TweenPosition)tweenShop).from = fromShop;
       ((TweenPosition)tweenShop).to = toShop;
