@@ -142,6 +142,8 @@ public class ProjectilesRain : MonoBehaviour
     /// </summary>
     public void MakeRainFall(PowerController powerControl, float radius, GridCell centerCell, float duration, int nbBullet, PowerController.EPowerType type)
     {
+        if (_launching)
+            return;
         _type = type;
         _durationRain = duration;
         _nbBulletRain = nbBullet;
