@@ -134,7 +134,7 @@ public class OffersCavemenScreen : MonoBehaviour
             int yvalue = -1;
 
             if (!int.TryParse(x.GetTagValue(_appear), out xvalue))
-                return 1;
+                return int.TryParse(y.GetTagValue(_appear), out yvalue) ? 1 : 0;
             if (!int.TryParse(y.GetTagValue(_appear), out yvalue))
                 return -1;
 

@@ -48,9 +48,10 @@ public class PromoMenuScreen : MonoBehaviour
 		tagValues.Sort((x,y) =>
 		{
 			int valueForItemX;
-			if (!Int32.TryParse(x.GetTagValue("AppearInOffersMenu"), out valueForItemX)) return 1;
+			bool parsedX = Int32.TryParse(x.GetTagValue("AppearInOffersMenu"), out valueForItemX);
 			int valueForItemY;
-			if (!Int32.TryParse(y.GetTagValue("AppearInOffersMenu"), out valueForItemY)) return -1;
+			bool parsedY = Int32.TryParse(y.GetTagValue("AppearInOffersMenu"), out valueForItemY);
+			if (!parsedX || !parsedY) return parsedX == parsedY ? 0 : (parsedX ? -1 : 1);
 			return valueForItemX < valueForItemY ? -1 : (valueForItemX == valueForItemY) ? 0 : 1;
 		});
 		for (int i = 0; i < tagValues.Count; i++)
