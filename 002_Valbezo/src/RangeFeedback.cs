@@ -182,7 +182,7 @@ public class RangeFeedback : MonoBehaviour
     {
         if (_blinking && !InGameScene.Paused)
         {
-            _blinkingTime += Time.deltaTime * _blinkingInverseDuration;
+            _blinkingTime += Time.deltaTime;
 
             if (_blinkingTime >= _blinkingDuration)
             {
@@ -199,6 +199,8 @@ public class RangeFeedback : MonoBehaviour
 
     void SetColor(float ratio)
     {
+        if (_sharedMaterial == null)
+            return;
         _sharedMaterial.SetColor("_TintColor", Color.Lerp(_unblinkingColor, _maxblinkingColor, ratio));
     }
 
