@@ -138,6 +138,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 
 	void OnBuyCoinsDoubler() {
 		_hasSubscribed = true;
+		Shop.Instance.GetGameItem("CoinMultiplierItem1").OwnedCountHasChanged -= BuyCoinsDoubler;
 		Shop.Instance.GetGameItem("CoinMultiplierItem1").OwnedCountHasChanged += BuyCoinsDoubler;
 		NotificationsManager.AskForPopup(_buyCoinsDoubler, new string[]{"CoinDoubler", "Cavemen_Shop_Icon_CoinsDoubler"}, true);
 	}
@@ -390,7 +391,7 @@ public class ResultsCavemenScreen : MonoBehaviour {
 
 		int iCycle = int.MaxValue;
 
-		_currentTextCounter = tcTotal;
+		_currentTextCounter = tc3;
 		tc3.StartCounting(0, CavemenSingleton.StoneCoinsTokenManager.LevelStoneCoins, _countingTime, iCycle);
 		tcTotal.StartCounting(Shop.Instance.CurrentMoney - CavemenSingleton.StoneCoinsTokenManager.LevelStoneCoins, Shop.Instance.CurrentMoney, _countingTime, iCycle);
 	}
