@@ -10,7 +10,7 @@ public class RifleBulletRaycast
         Vector3 hitPosition = result.position;
         target = result.target;
 
-        if ((aimPosition - hitPosition).sqrMagnitude >= 1)
+        if (result.hittedCollider != null && (aimPosition - hitPosition).sqrMagnitude >= 1)
         {
             // get occlus fdb
             var occlusFdb = GetComponentInParents<OcclusionFeedback>(result.hittedCollider.transform);
