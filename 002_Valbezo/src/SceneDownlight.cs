@@ -170,6 +170,8 @@ public class SceneDownlight : MonoBehaviour
                                           "\t}" +
                                           "}");
 
+        Destroy(_materialHighLightWithTexture.shader);
+        Destroy(_materialHighLightWithTexture);
         _materialHighLightWithTexture = new Material("Shader \"Hidden/SetAlpha3\"" +
                                          "{" +
                                          "\tProperties" +

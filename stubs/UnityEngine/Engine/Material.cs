@@ -153,6 +153,11 @@ namespace UnityEngine
 			name = string.Empty;
 		}
 
+		public Shader shader
+		{
+			get { return _shader; }
+		}
+
 		public Color color
 		{
 			get { return GetColor("_Color"); }
