@@ -283,6 +283,7 @@ public class ScoreManager : MonoBehaviour {
 		WaveManager.MissionHasBeenSurrendered -= MissionHasBeenSurrendered;
 
 		CavemenSingleton.MenuFlow.StartExitInGameSceneEvent -= OnStartExitScene;
+		WaveManager.SceneIsReadyEvent -= HandleSceneIsReady;
 
 		_registeredOnExitScene = false;
 
@@ -570,7 +571,7 @@ public class ScoreManager : MonoBehaviour {
 
 	public static string CurrentMissionName()
 	{
-		int currentIndex = CurrentMissionIndex();
+		int currentIndex = Mathf.Min( CurrentMissionIndex(), StaticGameData.mapInfos.Length - 1 );
 		return StaticGameData.mapInfos[ currentIndex ].mapName;
 	}
 
