@@ -46,6 +46,8 @@ public class ShopCavemenScreen : MonoBehaviour
     private bool _isPremium;
     private string _itemToOpenFirst = string.Empty;
     private bool _firstGame = true;
+    private TweenPosition _destTween;
+    private TweenPosition _shopPanelTween;
     private Vector3 _positionOnBegan = new Vector3(0.0f, 0.0f, 0.0f);
     private Vector3 _positionOnEnd = new Vector3(0.0f, 0.0f, 0.0f);
 
@@ -150,9 +152,11 @@ public class ShopCavemenScreen : MonoBehaviour
 
         UITweener.Method tweeneMethod = UITweener.Method.EaseOut;
 
-        dest.transform.localPosition.Set(0, -displayHeight, 0);
+        dest.transform.localPosition = new Vector3(0, -displayHeight, 0);
 
-        UITweener shopTween = dest.gameObject.AddComponent<TweenPosition>();
+        if (_destTween != null) Destroy(_destTween);
+        _destTween = dest.gameObject.AddComponent<TweenPosition>();
+        UITweener shopTween = _destTween;
         shopTween.duration = duration;
         (shopTween as TweenPosition).from = shopPanelBeginPosition;
         (shopTween as TweenPosition).to = nextPanelBeginPosition;
@@ -161,7 +165,9 @@ public class ShopCavemenScreen : MonoBehaviour
         shopTween.Play(true);
         shopTween.method = tweeneMethod;
 
-        UITweener currentPanel = _shopPanel.gameObject.AddComponent<TweenPosition>();
+        if (_shopPanelTween != null) Destroy(_shopPanelTween);
+        _shopPanelTween = _shopPanel.gameObject.AddComponent<TweenPosition>();
+        UITweener currentPanel = _shopPanelTween;
         currentPanel.duration = duration;
         (currentPanel as TweenPosition).from = nextPanelEndPosition;
         (currentPanel as TweenPosition).to = shopPanelEndPosition;
@@ -249,6 +255,11 @@ public class ShopCavemenScreen : MonoBehaviour
             {
                 _spriteButton[i].enabled = false;
             }
+
+            if (buttons[i] != null)
+            {
+                buttons[i].enabled = true;
+            }
         }
 
         buttons[0].enabled = false;
@@ -305,7 +316,7 @@ public class ShopCavemenScreen : MonoBehaviour
     /// <param name="state"></param>
     private void OnSwitchShop(int state)
     {
-        if (_currentPanel != state && state > -1 && state < 4)
+        if (_currentPanel != state && state > -1 && state < 4 && !NavigationManager.IsSwitching)
         {
             _spriteButton[state].enabled = true;
             _buttonNameLabel[state].color = _colorEnableButtons[state];
