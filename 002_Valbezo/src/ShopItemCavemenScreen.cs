@@ -339,13 +339,11 @@ public class ShopItemCavemenScreen : SerializedPriceEntry
         _listShopEntries.RemoveAll(ShouldBeRemoved);
         _listShopEntries.Sort((x, y) => {
             int xTagAppearInt, yTagAppearInt;
-            if (!Int32.TryParse(x.GetTagValue(_appear), out xTagAppearInt))
+            bool xParsed = Int32.TryParse(x.GetTagValue(_appear), out xTagAppearInt);
+            bool yParsed = Int32.TryParse(y.GetTagValue(_appear), out yTagAppearInt);
+            if (!xParsed || !yParsed)
             {
-                return 1;
-            }
-            if (!Int32.TryParse(y.GetTagValue(_appear), out yTagAppearInt))
-            {
-                return -1;
+                return xParsed == yParsed ? 0 : (xParsed ? -1 : 1);
             }
 
             return xTagAppearInt < yTagAppearInt ? -1 : (xTagAppearInt == yTagAppearInt ? 0 : 1);
