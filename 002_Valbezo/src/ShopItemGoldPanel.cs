@@ -43,11 +43,13 @@ public class ShopItemGoldPanel : MonoBehaviour
         listShopEntries.RemoveAll(ShouldBeRemoved);
         listShopEntries.Sort((x, y) => {
             int xTagAppearInt, yTagAppearInt;
-            if (!Int32.TryParse(x.GetTagValue(_appear), out xTagAppearInt))
+            bool xParsed = Int32.TryParse(x.GetTagValue(_appear), out xTagAppearInt);
+            bool yParsed = Int32.TryParse(y.GetTagValue(_appear), out yTagAppearInt);
+            if (!xParsed)
             {
-                return 1;
+                return yParsed ? 1 : 0;
             }
-            if (!Int32.TryParse(y.GetTagValue(_appear), out yTagAppearInt))
+            if (!yParsed)
             {
                 return -1;
             }
