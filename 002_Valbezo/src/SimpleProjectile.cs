@@ -46,6 +46,11 @@ public class SimpleProjectile : AbstractProjectileFx
  
     private void OnDestroy()
     {
+        if (_hittable != null)
+        {
+            _hittable.onHittableDiedEvent -= HandleHittableDiedEvent;
+            _hittable = null;
+        }
         if (_registeredOnExitScene)
         {
             OnStartExitScene();
