@@ -132,7 +132,7 @@ public class StatDatabase
             FillMapWithList(statList);
 
         }
-        catch (System.IO.FileNotFoundException e)
+        catch (NullReferenceException e)
         {
             Debug.Log(e.Message + "\n");
         }
@@ -155,6 +155,6 @@ public class StatDatabase
 
     string GetSaveFileName2()
     {
-        return LootSystemPath.PathBase + "/StatDatabase.xml";
+        return LootSystemPath.PathBase + "/StatDatabase";
     }
 }
