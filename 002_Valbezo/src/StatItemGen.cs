@@ -259,7 +259,7 @@ public class StatItemGen : LootItemGen
 
         foreach (string key in _statsDictionaryByName.Keys)
         {
-            Type type = _statsDictionaryByName[key].Type;
+            Type type = _statsDictionaryByName[key].ContentType;
 
             if (type == typeof(int))
             {
