@@ -246,7 +246,10 @@ public class StatsManager : MonoBehaviour
     //when a mission had been failed
     private void EndMission(bool bVictory, WaveManager.EDifficulty difficulty)
     {
-        Analytics.instance.LogEvent("gameplayLoseGame", EndGameInfo());
+        if (!bVictory)
+        {
+            Analytics.instance.LogEvent("gameplayLoseGame", EndGameInfo());
+        }
     }
 
     //when the more game button is clicked
