@@ -122,6 +122,7 @@ public class TopBannerScreenEvents : MonoBehaviour
         
         NotificationsManager.AllPopupAreFinished -= RelaunchAds;
         NotificationsManager.AllFloatingTextAreFinished -= RelaunchAds;
+        Valbezo.Shop.Instance.moneyHasChangedEvent -= MoneyHasChanged;
     }
 
     void Awake()
@@ -252,6 +253,7 @@ public class TopBannerScreenEvents : MonoBehaviour
     /// </summary>
     void XpBarAnimation()
     {
+        ((TextCounter)_xpStats.GetComponent<TextCounter>()).EndTextCounting -= EndXpUpdate;
         ((TextCounter)_xpStats.GetComponent<TextCounter>()).EndTextCounting += EndXpUpdate;
     }
 
