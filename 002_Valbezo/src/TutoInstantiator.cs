@@ -242,6 +242,7 @@ public class TutoInstantiator : MonoBehaviour {
 			{
 				Debug.Log ("[TutoInstantiator] Tuto Deactivated!");
 				CavemenSingleton.WaveManagerInstance.LaunchWave();
+				return;
 			}
 
 			hasFinished = UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_VALUE_STORED, "hasFinishTutoMachineGun", out hasFinished) && hasFinished;
