@@ -34,7 +34,7 @@ public class TutoPopup : AbstractValbezoPopup
             
             _callBackNext = CavemenSingleton.TutoPopupsManager.CurrentTutoController.OnClickNextButton;
         }
-        if (args.Length >= 2)
+        if (args.Length >= 2 && !string.IsNullOrEmpty(args[1] as string))
         {
             if (_buttonBack != null)
             {
