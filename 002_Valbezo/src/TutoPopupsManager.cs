@@ -39,6 +39,11 @@ public class TutoPopupsManager : MonoBehaviour {
 	{
 		CavemenSingleton.TutoPopupsManager = null;
 	}
+	
+	private void OnDestroy()
+	{
+		Destroy();
+	}
 
 	private void OnEnable()
 	{
