@@ -121,6 +121,9 @@ public class TutorialAreaAttackUse : AbstractTuto
 
     public void EnemyDying(Character ch)
     {
+        if (!_characterInstanceList.Contains(ch))
+            return;
+
         _enemiesDying++;
         if (_enemiesDying >= _characterInstanceList.Count)
         {
