@@ -72,12 +72,14 @@ public class TutorialCardTypeIntro : AbstractTuto
 	
 	private void StartCardChangeFeedback()
 	{
-		_cardChangeFeedbackInstance.gameObject.SetActive(true);
+		if (_cardChangeFeedbackInstance != null)
+			_cardChangeFeedbackInstance.gameObject.SetActive(true);
 	}
 	
 	private void StopCardChangeFeedback()
 	{
-		_cardChangeFeedbackInstance.gameObject.SetActive(false);
+		if (_cardChangeFeedbackInstance != null)
+			_cardChangeFeedbackInstance.gameObject.SetActive(false);
 	}
 	
 	public void SelectionModeChange(bool inSelection)
@@ -101,7 +103,8 @@ public class TutorialCardTypeIntro : AbstractTuto
 						
 		StopTopCardFeedback();
 		StopCardChangeFeedback();
-		Destroy(_cardChangeFeedbackInstance.gameObject);
+		if (_cardChangeFeedbackInstance != null)
+			Destroy(_cardChangeFeedbackInstance.gameObject);
 		
 		EnablePowers(true);
 		
