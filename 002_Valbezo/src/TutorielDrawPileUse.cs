@@ -58,12 +58,14 @@ public class TutorielDrawPileUse : AbstractTuto
 
     private void StartCardChangeFeedback()
     {
-        _cardChangeFeedbackInstance.gameObject.SetActive(true);
+        if (_cardChangeFeedbackInstance != null)
+            _cardChangeFeedbackInstance.gameObject.SetActive(true);
     }
 
     private void StopCardChangeFeedback()
     {
-        _cardChangeFeedbackInstance.gameObject.SetActive(false);
+        if (_cardChangeFeedbackInstance != null)
+            _cardChangeFeedbackInstance.gameObject.SetActive(false);
     }
 
     public void SelectionModeChange(bool inSelection)
@@ -88,7 +90,8 @@ public class TutorielDrawPileUse : AbstractTuto
         StopTopCardFeedback();
         StopCardChangeFeedback();
 
-        Destroy(_cardChangeFeedbackInstance.gameObject); 
+        if (_cardChangeFeedbackInstance != null)
+            Destroy(_cardChangeFeedbackInstance.gameObject); 
 
         if (_endCallback != null)
         {
