@@ -74,7 +74,17 @@ namespace Valbezo
 				Mesh instanceMesh = ci.mesh;
 				Vector3[] instanceVertices = instanceMesh.vertices;
 				Vector3[] instanceNormals = instanceMesh.normals;
+				if(instanceNormals.Length != instanceVertices.Length) instanceNormals = new Vector3[instanceVertices.Length];
 				Vector4[] instanceTangents = instanceMesh.tangents;
+				if(instanceTangents.Length != instanceVertices.Length) instanceTangents = new Vector4[instanceVertices.Length];
+				Color[] instanceColors = instanceMesh.colors;
+				if(instanceColors.Length != instanceVertices.Length)
+				{
+					instanceColors = new Color[instanceVertices.Length];
+					for(int j = 0;j < instanceColors.Length;++j) instanceColors[j] = Color.white;
+				}
+				Vector2[] instanceUv = instanceMesh.uv;
+				if(instanceUv.Length != instanceVertices.Length) instanceUv = new Vector2[instanceVertices.Length];
 				Vector2[] instanceUv2 = instanceMesh.uv2;
 
 				// If no uv2 found, then create a bad uv2 :)
@@ -91,7 +101,8 @@ namespace Valbezo
 				{
 					instanceVertices[j] = matrix.MultiplyPoint3x4(instanceVertices[j]);
 					instanceNormals[j] = normalMatrix.MultiplyPoint3x4(instanceNormals[j]).normalized;
-					instanceTangents[j] = (normalMatrix * instanceTangents[j]).normalized;
+					Vector3 tDir = matrix.MultiplyVector(instanceTangents[j]).normalized;
+					instanceTangents[j] = new Vector4(tDir.x, tDir.y, tDir.z, instanceTangents[j].w);
 					
 					if(separateUv2)
 					{
@@ -103,8 +114,8 @@ namespace Valbezo
 				vertices.AddRange(instanceVertices);
 				normals.AddRange(instanceNormals);
 				tangents.AddRange(instanceTangents);
-				colors.AddRange(instanceMesh.colors);
-				uv.AddRange(instanceMesh.uv);
+				colors.AddRange(instanceColors);
+				uv.AddRange(instanceUv);
 				uv2.AddRange(instanceUv2);
 
 				// For each mesh submesh indices
@@ -181,7 +192,7 @@ namespace Valbezo
 
 					Vector3 avgVertice = vAvg / avgCount;
 					Vector3 avgNormal = (nAvg / avgCount).normalized;
-					Vector3 avgTangent = (Vector3)(tAvg / avgCount).normalized;
+					Vector3 avgTangent = ((Vector3)(tAvg / avgCount)).normalized;
 					Color avgColor = (cAvg / avgCount).ToColor();
 
 					foreach(int index in nIndices)
@@ -189,7 +200,7 @@ namespace Valbezo
 						vertices[index] = avgVertice;
 						colors[index] = avgColor;
 						normals[index] = avgNormal;
-						tangents[index] = avgTangent;			
+						tangents[index] = new Vector4(avgTangent.x, avgTangent.y, avgTangent.z, tangents[index].w);
 					}
 				}
 			}
