@@ -55,6 +55,8 @@ public class ValbezoGame : MonoBehaviour
 		else
 		{
 			ValbezoDebug.LogError("[HUD] ValbezoGame must be unique and activated!");
+			Destroy(gameObject);
+			return;
 		}
 		ValbezoDebug.Log ("[ValbezoGame] Awake ");
 		Init();
@@ -284,6 +286,7 @@ public class ValbezoGame : MonoBehaviour
 			if(!isNumber)
 			{
 				ValbezoDebug.Log("[Shop] Can't parse value of \"com.valbezo.game.debug.moneyOnStart\" build config variable, can't give money");
+				return;
 			}
 
 			bool alreadyHadFreeCoins;
