@@ -95,6 +95,18 @@ public class ValbezoPath : MonoBehaviour {
     {
         if (m_aDijkstraGraph == null)
         {
+            Object[] allPaths = FindSceneObjectsOfType(typeof(ValbezoPath));
+            foreach (ValbezoPath CurCmp in allPaths)
+                if (CurCmp.m_DijsktraId >= m_IdCounter)
+                    m_IdCounter = CurCmp.m_DijsktraId + 1;
+            if (m_PathsByStartAndEndIndexes == null)
+                m_PathsByStartAndEndIndexes = new Dictionary<int, ValbezoPath>();
+            foreach (ValbezoPath CurCmp in allPaths)
+            {
+                if (CurCmp.m_DijsktraId < 0)
+                    CurCmp.m_DijsktraId = m_IdCounter++;
+                m_PathsByStartAndEndIndexes[CurCmp.m_DijsktraId] = CurCmp;
+            }
             m_aDijkstraGraph = new float[m_IdCounter, m_IdCounter];
         }
         else
@@ -119,6 +131,7 @@ public class ValbezoPath : MonoBehaviour {
             if (pathCmp != null)
             {
                 m_aDijkstraGraph[CurCmp.m_DijsktraId, pathCmp.m_DijsktraId] = CurCmp.Spline.Length;
+                m_PathsByStartAndEndIndexes[CurCmp.m_DijsktraId + MAXPOSSIBLENODE * pathCmp.m_DijsktraId] = pathCmp;
                 if (!pathCmp.m_bVisited)
                 {
                     CheckChildrenForDijkstra(pathCmp);
@@ -308,7 +321,7 @@ public class ValbezoPath : MonoBehaviour {
         int nNextNodeId = nDestId;
         if (Dijkstra.path[nNextNodeId] == m_DijsktraId)
         {
-            nNextNodeId = Dijkstra.path[nNextNodeId];
+            nNextNodeId = nDestId;
         }
         else
         {
