@@ -110,7 +110,7 @@ public class WarGoodiesManager : MonoBehaviour
 
             float currentProba = 0;
             int index = -1;
-            while (currentProba < probability)
+            while (currentProba < probability || index < 0 || _warGoodies[index].Probability == 0)
             {
                 index++;
                 currentProba += _warGoodies[index].Probability;
@@ -186,6 +186,11 @@ public class WarGoodiesManager : MonoBehaviour
         Crate.RewardHasBeenEarnedEvent += CrateRewardHasBeenEarned;
     }
 
+    private void OnDestroy()
+    {
+        Crate.RewardHasBeenEarnedEvent -= CrateRewardHasBeenEarned;
+    }
+
     public WarGoodyCollection GetWarGoodyCollectionByName(string name)
     {
         return _warGoodyCollections.Find(obj => obj.Name == name);
@@ -214,7 +219,7 @@ public class WarGoodiesManager : MonoBehaviour
 
             float currentProba = 0;
             int collectionIndex = -1;
-            while (currentProba < probability)
+            while (currentProba < probability || collectionIndex < 0 || _warGoodyCollections[collectionIndex].Probability == 0)
             {
                 collectionIndex++;
                 currentProba += _warGoodyCollections[collectionIndex].Probability;
