@@ -177,7 +177,7 @@ public class Wave {
 		if( fWaveTimer >= fNextSpawnTime ) {
 			
 			if( virtualCurrentNumberOfSpawnedUnits >= _totalNumberOfUnits ) {
-				if( WaveEndEvent != null ) {
+				if( !bFinished && WaveEndEvent != null ) {
 					bFinished = true;
 					WaveEndEvent( this );
 					
@@ -185,7 +185,7 @@ public class Wave {
 						FireTriggerNextWaveEvent();
 					}
 				}
-			}
+			} else {
 			
 			int nextNumberOfChar = Mathf.Clamp( numberOfCharInARank, 1, _totalNumberOfUnits - virtualCurrentNumberOfSpawnedUnits );
 			
@@ -194,6 +194,7 @@ public class Wave {
 			
 			if( WaveSpawnEvent != null )
 				WaveSpawnEvent( this, nextNumberOfChar );
+			}
 			
 		}
 		
