@@ -298,6 +298,7 @@ public class WaveManager : MonoBehaviour
     {
         Character.SomethingHappenToAnyCharacter -= ACharacterHasDied;
         Crate.RewardHasBeenEarnedEvent -= ACrateRewardHasBeenEarned;
+        SpawnPoint.spawnPointIsAvailableEvent -= SpawnPointIsAvailable;
         if (CavemenSingleton.Hut != null)
         {
             CavemenSingleton.Hut.onHittableDiedEvent -= HutHasDied;
@@ -858,9 +859,9 @@ public class WaveManager : MonoBehaviour
 
         _continueHasBeenUsedDuringThisMission = true;
 
+        ++_nbContinueshasNeeded;
         if(ContinueHasBeenUsedEvent != null)
         {
-            ++_nbContinueshasNeeded;
             ContinueHasBeenUsedEvent();
         }
 
@@ -969,7 +970,7 @@ public class WaveManager : MonoBehaviour
                 sender.TriggerEvent -= LaunchNextWave;
 
             // remove the wave from the list if it is not needed anymore
-            if (currentWave.CanBeDisposed)
+            if (sender.CanBeDisposed)
                 _toBeRemovedWaves.Add(sender);
         }
         else
