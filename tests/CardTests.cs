@@ -80,6 +80,27 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void ALongPressStillRainsAfterOneEndedWithNoPowerLeftSelected()
+		{
+			Cards game = Play(true, Fire(50), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
+			// The only power's time runs out during a long press: that press ends with no power selected.
+			game.Wait(StandardDuration - game.Deck.GetSelectedPower().GetPowerTimer() - 1f);
+			game.LongPress(game.Level.PathCells[1].transform.position, 2.5f);
+			Assert.Null(game.Deck.GetSelectedPower());
+
+			game.Deck.AddCardToDeck(Elite(50));
+			game.Deck.PutTopCardInHand(0);
+			Assert.True(game.Deck.SelectHandCard(0));
+			Character enemy = game.Enemy();
+			game.Level.TurnManager.LockTurns(1000);
+			bool died = false;
+			enemy.onHittableDiedEvent += h => died = true;
+			game.LongPress(enemy.CurrentGridCell.transform.position, 2.5f);
+			game.Wait(4f);
+			Assert.True(died);
+		}
+
+		[Fact]
 		public void TheTopCardOfThePileChangesOnItsTimerAndCanBePutIntoTheHand()
 		{
 			Cards game = Play(false, Elite(1), Elite(2), Elite(3), Elite(4), Elite(5), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
@@ -132,6 +153,25 @@ namespace Valbezo.Tests
 			Assert.Equal(moves[0] + 2, moves[1]);
 			Assert.Equal(moves[1] + 2, moves[2]);
 			Assert.Equal(turns, locks);
+		}
+
+		[Fact]
+		public void AnEnemyOnAForestCellShowsItsForestIconAgainOnceTheSlowedTurnsEnd()
+		{
+			Cards game = Play(false, Power(5), Power(5), Power(5), Passive(PassiveCard.EPassiveEffect.FOOD_REGEN, 1));
+			foreach (GridCell cell in game.Level.PathCells)
+			{
+				LevelBuilder.Set(cell, "_CellTerrainType", Assets.CavemanWars.Scripts.TowerDefence.Player.Grid.TerrainType.eForest);
+			}
+			Character enemy = game.Enemy();
+			GameObject forest = enemy.transform.Find("ForestIcon").gameObject;
+			Assert.True(LevelBuilder.RunUntil(() => forest.activeSelf, 3f));
+
+			// A slow of one turn, as the slow passive locks them: the slowed icon shows, then the forest's again.
+			game.Level.TurnManager.LockTurns(1);
+			Assert.False(forest.activeSelf);
+			game.Wait(2f);
+			Assert.True(forest.activeSelf);
 		}
 
 		[Fact]
@@ -253,6 +293,27 @@ namespace Valbezo.Tests
 			Assert.False(result[worse].Inserted);
 			Assert.True(result[unique].Inserted);
 			Assert.Equal(new[] { 2, 3, 4, 6 }.Concat(Enumerable.Range(7, max - 3)), game.Collection.GetPowerCards().Select(c => c.Damage).OrderBy(d => d));
+		}
+
+		[Fact]
+		public void AutoSelectionPutsTheBestNewCardsIntoTheFreeSlots()
+		{
+			Cards game = Play(true, Power(1, strength: 3), Power(2, strength: 3), Power(3, strength: 3), Passive(PassiveCard.EPassiveEffect.SLOW, 1));
+			// One slot left free, beside cards better than both new ones.
+			int max = (int)LevelBuilder.Get(game.AutoSelection, "_maxPowerCards");
+			for (int damage = 7; game.Collection.GetPowerCards().Count < max - 1; damage++)
+			{
+				game.Collection.AddPowerCard(Power(damage, strength: 3));
+			}
+			PowerCard better = Power(4, strength: 2);
+			PowerCard worse = Power(5, strength: 1);
+
+			Dictionary<LootItem, PlayerCardAutoSelection.CardInsertionResult> result =
+				game.AutoSelection.AddLootListInPlayerCards(new List<LootItem> { better, worse });
+
+			Assert.True(result[better].Inserted);
+			Assert.False(result[worse].Inserted);
+			Assert.Contains(better, game.Collection.GetPowerCards());
 		}
 
 		[Fact]

@@ -37,7 +37,7 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
        
 		if ( timeFactor != null && timeFactor != string.Empty )
 		{
-			_fTimeFactor = float.Parse( timeFactor ); 
+			_fTimeFactor = float.Parse( timeFactor, System.Globalization.CultureInfo.InvariantCulture ); 
 		}
 		
 	}
@@ -59,8 +59,9 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
 			}
 			
 			
-			foreach(ValbezoTimer timer in _TimerList)
+			foreach(ValbezoTimer timer in _TimerList.ToArray())
 			{
+				if(!_TimerList.Contains(timer)) continue;
 				timer.Counter -= dt;
 				if(timer.Counter <= 0)
 				{
@@ -69,7 +70,6 @@ public class ValbezoGlobalTimeManager : MonoBehaviour {
 						timer.CallBack(timer);
                     }
 					_TimerList.Remove(timer);
-					break;
 				}
 			}
 		}

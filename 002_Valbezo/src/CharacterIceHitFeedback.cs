@@ -36,7 +36,11 @@ public class CharacterIceHitFeedback : AbstractCharacterHitFeedback
 
     private void InitIce()
     {
+        if (_inEffect)
+            Stop();
         _hasAlreadyStop = false;
+        _iceCover = null;
+        _rendererMaterial = null;
         var iceCover = CavemenSingleton.FXManagerInstance.GetInstanceByPrefab(_iceCoverPrefab);
         if (iceCover != null)
         {

@@ -48,9 +48,10 @@ public class PromoMenuScreen : MonoBehaviour
 		tagValues.Sort((x,y) =>
 		{
 			int valueForItemX;
-			if (!Int32.TryParse(x.GetTagValue("AppearInOffersMenu"), out valueForItemX)) return 1;
+			bool parsedX = Int32.TryParse(x.GetTagValue("AppearInOffersMenu"), out valueForItemX);
 			int valueForItemY;
-			if (!Int32.TryParse(y.GetTagValue("AppearInOffersMenu"), out valueForItemY)) return -1;
+			bool parsedY = Int32.TryParse(y.GetTagValue("AppearInOffersMenu"), out valueForItemY);
+			if (!parsedX || !parsedY) return parsedX == parsedY ? 0 : (parsedX ? -1 : 1);
 			return valueForItemX < valueForItemY ? -1 : (valueForItemX == valueForItemY) ? 0 : 1;
 		});
 		for (int i = 0; i < tagValues.Count; i++)
@@ -69,15 +70,15 @@ public class PromoMenuScreen : MonoBehaviour
 			// Load data from shopEntry
 			promoInfo.shopEntryName = shopEntryName;
 
-			if (!(shopEntry.HasTag("TitleFontSize") && float.TryParse(shopEntry.GetTagValue("TitleFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("TitleFontSize") && float.TryParse(shopEntry.GetTagValue("TitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.title = new PromoItem.LabelInfo(shopEntryName + "_Title", fontSize);
 
-			if (!(shopEntry.HasTag("SubTitleFontSize") && float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("SubTitleFontSize") && float.TryParse(shopEntry.GetTagValue("SubTitleFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.subtitle = new PromoItem.LabelInfo(shopEntryName + "_SubTitle", fontSize);
 
-			if (!(shopEntry.HasTag("DescFontSize") && float.TryParse(shopEntry.GetTagValue("DescFontSize"), out fontSize)))
+			if (!(shopEntry.HasTag("DescFontSize") && float.TryParse(shopEntry.GetTagValue("DescFontSize"), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out fontSize)))
 				fontSize = -1;
 			promoInfo.description = new PromoItem.LabelInfo(shopEntryName + "_Desc", fontSize);
 
