@@ -136,9 +136,9 @@ public class COPPAManager : MonoBehaviour
 
         if (_buttons != null)
         {
-            foreach (UIButton b1 in _buttons)
+            foreach (UIButton button in _buttons)
             {
-                b1.gameObject.SetActive(false);
+                button.gameObject.SetActive(false);
             }
         }
 

@@ -109,7 +109,7 @@ namespace Valbezo
 				// checking both covers one case.
 				if (match.Groups["value"].Success && match.Groups["operation"].Success)
 				{
-					int num;
+					int firstOperation;
 					// A fractional part alone decides the type, so "3" compares as an int and
 					// "3.0" as a float.
 					if (match.Groups["decimalPart"].Success)
@@ -118,7 +118,7 @@ namespace Valbezo
 						// locale.
 						_floatCompareValue = float.Parse(match.Groups["value"].Value, CultureInfo.InvariantCulture);
 						_eValueType = EValueType.E_VALUE_TYPE_FLOAT;
-						num = 6;
+						firstOperation = 6;
 					}
 					else
 					{
@@ -126,36 +126,36 @@ namespace Valbezo
 						// OverflowException, and the exception leaves the constructor.
 						_intCompareValue = int.Parse(match.Groups["value"].Value);
 						_eValueType = EValueType.E_VALUE_TYPE_INT;
-						num = 1;
+						firstOperation = 1;
 					}
 					string value = match.Groups["operation"].Value;
-					int num2;
+					int operatorOffset;
 					switch (value)
 					{
 					case ">":
-						num2 = 0;
+						operatorOffset = 0;
 						break;
 					case ">=":
-						num2 = 1;
+						operatorOffset = 1;
 						break;
 					case "<":
-						num2 = 2;
+						operatorOffset = 2;
 						break;
 					case "<=":
-						num2 = 3;
+						operatorOffset = 3;
 						break;
 					case "==":
-						num2 = 4;
+						operatorOffset = 4;
 						break;
 					default:
 						Valbezo.ValbezoDebug.LogError("[Shop] Invalid dependency expression ( unknown operator \"" + value + "\" )!");
-						num2 = 0;
+						operatorOffset = 0;
 						break;
 					}
 					// For example, "lives<=3" gives 1 + 3 = 4, which is
 					// E_OPERATION_INT_LESS_OR_EQUAL, and "ratio==0.5" gives 6 + 4 = 10, which is
 					// E_OPERATION_FLOAT_EQUAL.
-					_eOperation = (EOperation)(num + num2);
+					_eOperation = (EOperation)(firstOperation + operatorOffset);
 				}
 				else
 				{

@@ -202,10 +202,10 @@ namespace Valbezo.Game
                     int iSavePrefKey = 0;
 					do
 					{
-                        string sarPrefKey = GetSavePlayerPrefName( iSavePrefKey );
-						if( PlayerPrefs.HasKey(sarPrefKey) )
+                        string savePrefKey = GetSavePlayerPrefName( iSavePrefKey );
+						if( PlayerPrefs.HasKey(savePrefKey) )
 						{ 
-                            string myData = PlayerPrefs.GetString(sarPrefKey);
+                            string myData = PlayerPrefs.GetString(savePrefKey);
 							byte[] myBinaryData = System.Convert.FromBase64String(myData);
                             dataArrayList.Add(myBinaryData);
                             iSavePrefKey++;
