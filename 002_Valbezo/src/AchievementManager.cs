@@ -318,9 +318,9 @@ public class AchievementManager : MonoBehaviour
 		EachEnemyTypeKilled = enemyKilled;
 		
 		bool allTypeKilled = true;
-		foreach (bool kille in enemyKilled)
+		foreach (bool killed in enemyKilled)
 		{
-			allTypeKilled &= kille;
+			allTypeKilled &= killed;
 		}
 		if (allTypeKilled)
 		{

@@ -46,10 +46,10 @@ public class ConditionalTutoManager : MonoBehaviour
   public void InitializeTuto()
   {
     InstantiateTutorials();
-    foreach ( ConditionnalTuto bsreTuto in _tutoList )
+    foreach ( ConditionnalTuto tuto in _tutoList )
     {
-      bsreTuto.Init();
-      bsreTuto.SetManager( this );
+      tuto.Init();
+      tuto.SetManager( this );
     }
   }
 
@@ -101,17 +101,17 @@ public class ConditionalTutoManager : MonoBehaviour
 
   public void ResetAllTuto()
   {
-    foreach ( ConditionnalTuto bsreTuto in _tutoList )
+    foreach ( ConditionnalTuto tuto in _tutoList )
     {
-      bsreTuto.ResetTuto();
+      tuto.ResetTuto();
     }
   }
   
   public void DisabledAllTuto()
   {
-    foreach ( ConditionnalTuto bsreTuto in _tutoList )
+    foreach ( ConditionnalTuto tuto in _tutoList )
     {
-      bsreTuto.DisableTuto();
+      tuto.DisableTuto();
     }
   }
 }

@@ -122,10 +122,10 @@ public class CrateManager : MonoBehaviour {
 		activeCrates.Remove(crate);
 	}
 
-	private void ACrateRewardHasBeenEarned(Crate arg1, CratePattern.ERewardType arg2, int arg3)
+	private void ACrateRewardHasBeenEarned(Crate sender, CratePattern.ERewardType eRewardType, int amount)
 	{
 		List<AudioClip> clipToPlay = null;
-		switch(arg2)
+		switch(eRewardType)
 		{
 			case CratePattern.ERewardType.REWARD_TYPE_AMMO:
 				clipToPlay = _crateAmmoSounds;
@@ -143,7 +143,7 @@ public class CrateManager : MonoBehaviour {
 				break;
 		}
 		if(CavemenSingleton.AudioManagerInstance != null)
-			CavemenSingleton.AudioManagerInstance.PlaySoundAtPos(clipToPlay, arg1.transform.position);
+			CavemenSingleton.AudioManagerInstance.PlaySoundAtPos(clipToPlay, sender.transform.position);
 	}
 	
 	private void ACrateHasDisappeared(Crate crate)

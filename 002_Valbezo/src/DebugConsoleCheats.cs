@@ -31,11 +31,11 @@ public class DebugConsoleCheats : MonoBehaviour
 
     public void Achievement(object[] args)
     {
-        string arg1 = args[0] as string;
+        string achievementName = args[0] as string;
         // If the second argument is not a boxed long, the "as" cast gives null and the log shows
         // nothing after the text.
         long? idMission = args[1] as long?;
-        Debug.Log("Achievement: " + arg1 + " " + idMission);
+        Debug.Log("Achievement: " + achievementName + " " + idMission);
     }
 	
 	public void GoToLevel(object[] args)

@@ -383,12 +383,12 @@ public class Hut : Hittable
 
     public Vector3 GetRandomHitPosition(Vector3 vFrom)
     {
-        Vector2 RDI = new Vector2(
+        Vector2 randomPoint = new Vector2(
             UnityEngine.Random.Range(_enemyTargetTopRight.x, _enemyTargetBottomLeft.x),
             UnityEngine.Random.Range(_enemyTargetTopRight.y, _enemyTargetBottomLeft.y));
 
         //Calculate the wanted position with the target position
-        Vector3 newPos = FromRightUpPlanToWorld(RDI);
+        Vector3 newPos = FromRightUpPlanToWorld(randomPoint);
 
         return newPos;
     }

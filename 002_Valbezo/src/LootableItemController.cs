@@ -194,8 +194,8 @@ public abstract class LootableItemController<T> : ILootableItemController where 
         {
             Vector3 newPosition = Vector3.Lerp(_startPosition, _endPosition, _timer / _droppingDuration);
             
-            float altFromBaq = ComputeAltitude(_timer);
-            newPosition.y += altFromBaq;
+            float altitude = ComputeAltitude(_timer);
+            newPosition.y += altitude;
 
             transform.position = newPosition;
         }

@@ -147,9 +147,9 @@ public class OffersCavemenScreen : MonoBehaviour
         });
 
         // Adds to panel
-        for (int currentIzi = 0; currentIzi < _listShopEntries.Count; currentIzi++)
+        for (int i = 0; i < _listShopEntries.Count; i++)
         {
-            var current = _listShopEntries[currentIzi];
+            var current = _listShopEntries[i];
 
             PromoItem obj = null;
             obj = NGUITools.AddChild(_tablePannel.gameObject, _promoItemPrefab.gameObject).GetComponent<PromoItem>();

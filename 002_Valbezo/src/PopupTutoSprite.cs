@@ -140,11 +140,11 @@ public partial class PopupTutoSprite : PopupTuto
 
     private void ChangeDepthOrder(GameObject go, int pos)
     {
-        foreach (Transform tpar in go.transform)
+        foreach (Transform child in go.transform)
         {
-            foreach (Transform ttemp in tpar.transform)
+            foreach (Transform grandChild in child.transform)
             {
-                UISprite sprite = ttemp.gameObject.GetComponent<UISprite>();
+                UISprite sprite = grandChild.gameObject.GetComponent<UISprite>();
                 sprite.depth = sprite.depth + (pos * 10);
             }
         }

@@ -62,7 +62,7 @@ public class RifleBulletRaycast
     {
         RaycastHit result = new RaycastHit();
 
-        float maxSerDist = float.MaxValue;
+        float closestSqrDist = float.MaxValue;
 
         for (int i = 0; i < hitResults.Length; ++i)
         {
@@ -86,9 +86,9 @@ public class RifleBulletRaycast
                 float sqrDist = (hit.point - startPoint).sqrMagnitude;
 
                 // if it's the closer wall, keep it
-                if (sqrDist < maxSerDist)
+                if (sqrDist < closestSqrDist)
                 {
-                    maxSerDist = sqrDist;
+                    closestSqrDist = sqrDist;
                     result = hit;
                 }
             }

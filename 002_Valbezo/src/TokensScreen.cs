@@ -11,20 +11,20 @@ public class TokensScreen : ShopItemCavemenScreen
             _listItemCurrentPower.Remove(Valbezo.Shop.Instance.GetShopEntry(gameItem.Name));
         }
         gameItem.OwnedCountHasChanged -= new Valbezo.GameItem.OwnedCountHasChangedEvent(Refresh);
-        List<Valbezo.ShopEntry> list = Valbezo.Shop.Instance.GetShopEntriesWithTag("TypeName").ToList<Valbezo.ShopEntry>();
-        List<Valbezo.ShopEntry> list2 = new List<Valbezo.ShopEntry>();
-        for (int i = 0; i < list.Count; i++)
+        List<Valbezo.ShopEntry> typedEntries = Valbezo.Shop.Instance.GetShopEntriesWithTag("TypeName").ToList<Valbezo.ShopEntry>();
+        List<Valbezo.ShopEntry> sameTypeEntries = new List<Valbezo.ShopEntry>();
+        for (int i = 0; i < typedEntries.Count; i++)
         {
-            if (list[i].HasTag("TypeName") && Valbezo.Shop.Instance.GetShopItem(gameItem.Name).HasTag("TypeName") && list[i].GetTagValue("TypeName") == Valbezo.Shop.Instance.GetShopItem(gameItem.Name).GetTagValue("TypeName"))
+            if (typedEntries[i].HasTag("TypeName") && Valbezo.Shop.Instance.GetShopItem(gameItem.Name).HasTag("TypeName") && typedEntries[i].GetTagValue("TypeName") == Valbezo.Shop.Instance.GetShopItem(gameItem.Name).GetTagValue("TypeName"))
             {
-                list2.Add(list[i]);
+                sameTypeEntries.Add(typedEntries[i]);
             }
         }
-        list2.RemoveAll(ShouldBeRemoved);
-        for (int j = 0; j < list2.Count; j++)
+        sameTypeEntries.RemoveAll(ShouldBeRemoved);
+        for (int j = 0; j < sameTypeEntries.Count; j++)
         {
-            Valbezo.ShopEntry shopEntry = list2[j];
-            _listItemCurrentPower.Add(list2[j]);
+            Valbezo.ShopEntry shopEntry = sameTypeEntries[j];
+            _listItemCurrentPower.Add(sameTypeEntries[j]);
             if (shopEntry.IsShopItem)
             {
                 Valbezo.Shop.Instance.GetGameItem(shopEntry.Name).OwnedCountHasChanged += new Valbezo.GameItem.OwnedCountHasChangedEvent(Refresh);

@@ -81,12 +81,12 @@ public class WeaponShotgun : WeaponTapProjectile {
             
             // Spherical cap check
             float targetCircleArea = 2.0f * Mathf.PI * targetRadius * targetRadius; // Area of a half-sphere is PI * radius * radius, multiplied by 2 since we want shots from under the target with no penalty
-            float sqrtdistance = (targetCenter - shootPos).sqrMagnitude;
-            float sqrtdistanceOffset = Vector3.Dot(targetCenter - shootPos, forward);
-            float finalDistance = Mathf.Sqrt(Mathf.Max(0.0f, sqrtdistance - sqrtdistanceOffset * sqrtdistanceOffset));
-            float num1 = -2.0f / 3.0f * Mathf.PI * targetRadius;
-            float num2 = -num1 * (targetRadius + radius);
-            float hitNumber = Mathf.Clamp(num1 * finalDistance + num2, 0.0f, targetCircleArea < circleArea ? targetCircleArea : circleArea);
+            float sqrDistance = (targetCenter - shootPos).sqrMagnitude;
+            float forwardDistance = Vector3.Dot(targetCenter - shootPos, forward);
+            float finalDistance = Mathf.Sqrt(Mathf.Max(0.0f, sqrDistance - forwardDistance * forwardDistance));
+            float slope = -2.0f / 3.0f * Mathf.PI * targetRadius;
+            float intercept = -slope * (targetRadius + radius);
+            float hitNumber = Mathf.Clamp(slope * finalDistance + intercept, 0.0f, targetCircleArea < circleArea ? targetCircleArea : circleArea);
             
             // Final hit chance
             float finalHitChance = hitNumber * circleAreaInverted * _wideShotConfiguration.HitProbabilityMultiplier;
