@@ -212,12 +212,12 @@ public class WaveManager : MonoBehaviour
     }
 
     private bool _aWarGoodyHasAlreadyBeenEarnedThisMission = false;
-    private bool _maxNumberOfWarGoodyHasAlreadyBeenEarnedThisLevel;
+    private bool _warGoodyCanStillBeEarnedThisLevel;
     public bool CanGiveAWarGoody
     {
         get
         {
-            return !_aWarGoodyHasAlreadyBeenEarnedThisMission && _maxNumberOfWarGoodyHasAlreadyBeenEarnedThisLevel;
+            return !_aWarGoodyHasAlreadyBeenEarnedThisMission && _warGoodyCanStillBeEarnedThisLevel;
         }
     }
 
@@ -291,7 +291,7 @@ public class WaveManager : MonoBehaviour
         int nbGoodieEarnedInThisLevel;
         if (!Valbezo.Game.UserSettings.Instance.GetStoredValue(Valbezo.Game.EEnvDict.E_GLOBAL_USER_SETTINGS, "NumberOfEarnedWarGoodyIn" + LoadingSceneManager.CurrentLevelName, out nbGoodieEarnedInThisLevel))
             nbGoodieEarnedInThisLevel = 0;
-        _maxNumberOfWarGoodyHasAlreadyBeenEarnedThisLevel = nbGoodieEarnedInThisLevel < StaticGameData.maxNumberOfWarGoodyPerLevel;
+        _warGoodyCanStillBeEarnedThisLevel = nbGoodieEarnedInThisLevel < StaticGameData.maxNumberOfWarGoodyPerLevel;
     }
 
     void OnStartExitScene()
@@ -677,7 +677,7 @@ public class WaveManager : MonoBehaviour
                 nbGoodieEarnedInThisLevel = 0;
             ++nbGoodieEarnedInThisLevel;
             Valbezo.Game.UserSettings.Instance.SetStoredValue(Valbezo.Game.EEnvDict.E_GLOBAL_USER_SETTINGS, "NumberOfEarnedWarGoodyIn" + LoadingSceneManager.CurrentLevelName, nbGoodieEarnedInThisLevel);
-            _maxNumberOfWarGoodyHasAlreadyBeenEarnedThisLevel = nbGoodieEarnedInThisLevel < StaticGameData.maxNumberOfWarGoodyPerLevel;
+            _warGoodyCanStillBeEarnedThisLevel = nbGoodieEarnedInThisLevel < StaticGameData.maxNumberOfWarGoodyPerLevel;
         }
     }
 
