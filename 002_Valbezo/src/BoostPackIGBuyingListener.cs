@@ -28,7 +28,7 @@ public class BoostPackIGBuyingListener : BuyingListener
 
 		int increment = scoreMax / _lootTablesPower.Length;
 
-		int indexLootTableGenerator = (int)(score / increment);
+		int indexLootTableGenerator = score / increment;
 		indexLootTableGenerator = Mathf.Min(indexLootTableGenerator, _lootTablesPower.Length - 1);
 
 

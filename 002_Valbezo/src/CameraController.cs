@@ -48,7 +48,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController
 
     public static CameraController Instance
     {
-        get { return (CameraController)CavemenSingleton.CameraControllerInstance; }
+        get { return CavemenSingleton.CameraControllerInstance; }
     }
 
     private void OnPause()

@@ -87,7 +87,7 @@ public class CharacterControllerWalking : AbstractCharacterController {
 		{
 			if(iCurrentShootZone == -1)
 			{
-				DestinationZone destZone = ((Component)AssociatedPath).GetComponent<DestinationZone>();
+				DestinationZone destZone = AssociatedPath.GetComponent<DestinationZone>();
 				destZone.CharacterEntersTheDestinationZone(Character.gameObject);
 					
 				iCurrentShootZone = Character.ShootProperties.shootSpot;
@@ -108,7 +108,7 @@ public class CharacterControllerWalking : AbstractCharacterController {
 			m_CursorOnSpline += (Character.speedProperties.Speed * Time.deltaTime);
 					
 			iterator.SetOffset(m_CursorOnSpline);
-			iterator.SetTransform(((Component)AssociatedPath).transform);
+			iterator.SetTransform(AssociatedPath.transform);
 			Vector3 pos = iterator.GetPosition();
 			transform.position = pos;
 
@@ -136,7 +136,7 @@ public class CharacterControllerWalking : AbstractCharacterController {
 			m_CursorOnSpline += (Character.speedProperties.Speed * Time.deltaTime);
 					
 			iterator.SetOffset(m_CursorOnSpline);
-			iterator.SetTransform(((Component)AssociatedPath).transform);
+			iterator.SetTransform(AssociatedPath.transform);
 			Vector3 pos = iterator.GetPosition();
 			transform.position = pos;
 					

@@ -1031,9 +1031,9 @@ public class HUDInGameController : MonoBehaviour
     {
         if (_textLife != null)
         {
-            if (((UILabel)_textLife.GetComponentInChildren<UILabel>()) != null)
+            if (_textLife.GetComponentInChildren<UILabel>() != null)
             {
-                ((UILabel)_textLife.GetComponentInChildren<UILabel>()).text = text;
+                _textLife.GetComponentInChildren<UILabel>().text = text;
                 _textLife.LaunchSpecific("StyleLife", EndPlayTextRegenLife);
             }
         }
@@ -1043,9 +1043,9 @@ public class HUDInGameController : MonoBehaviour
     {
         if (_textLife != null)
         {
-            if (((UILabel)_textLife.GetComponentInChildren<UILabel>()) != null)
+            if (_textLife.GetComponentInChildren<UILabel>() != null)
             {
-                ((UILabel)_textLife.GetComponentInChildren<UILabel>()).text = string.Empty; ;
+                _textLife.GetComponentInChildren<UILabel>().text = string.Empty; ;
             }
         }
     }

@@ -419,7 +419,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
         UITweener.Method method = UITweener.Method.EaseOut;
 
         dest.transform.localPosition.Set(0, -h, 0);
-        TweenPosition tweenerDest = dest.gameObject.AddComponent<TweenPosition>() as TweenPosition;
+        TweenPosition tweenerDest = dest.gameObject.AddComponent<TweenPosition>();
         _tweenerDest = tweenerDest;
         tweenerDest.duration = time;
         tweenerDest.from = start;
@@ -429,7 +429,7 @@ public class MainMenuCavemenScreen : MonoBehaviour
         tweenerDest.Play(true);
         tweenerDest.method = method;
 
-        TweenPosition tweener2 = this.GetComponent<UIPanel>().gameObject.AddComponent<TweenPosition>() as TweenPosition;
+        TweenPosition tweener2 = this.GetComponent<UIPanel>().gameObject.AddComponent<TweenPosition>();
         _tweenerOrigin = tweener2;
         tweener2.duration = time;
         tweener2.from = startOrigin;

@@ -142,7 +142,7 @@ public class TextCounter : MonoBehaviour
 
             // The float is rounded for display only. _current keeps its fraction, so small
             // per-frame steps still add up.
-            _counterLabel.text = (_formatter == null) ? ((int)Mathf.RoundToInt(_current)).ToString() : _formatter.Format((int)Mathf.RoundToInt(_current));
+            _counterLabel.text = (_formatter == null) ? Mathf.RoundToInt(_current).ToString() : _formatter.Format(Mathf.RoundToInt(_current));
 
             // The comparison is strict, and nothing here resets the colour, so the label stays
             // green for later counts.

@@ -253,8 +253,8 @@ public class TopBannerScreenEvents : MonoBehaviour
     /// </summary>
     void XpBarAnimation()
     {
-        ((TextCounter)_xpStats.GetComponent<TextCounter>()).EndTextCounting -= EndXpUpdate;
-        ((TextCounter)_xpStats.GetComponent<TextCounter>()).EndTextCounting += EndXpUpdate;
+        _xpStats.GetComponent<TextCounter>().EndTextCounting -= EndXpUpdate;
+        _xpStats.GetComponent<TextCounter>().EndTextCounting += EndXpUpdate;
     }
 
     /** Displays the XP won during the run and plays its scale animation */
