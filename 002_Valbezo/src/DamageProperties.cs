@@ -29,8 +29,7 @@ public class DamageProperties
     {
         get
         {
-            int lultVal = UnityEngine.Random.Range(_damageMin, _damageMax + 1);
-            return lultVal;
+            return UnityEngine.Random.Range(_damageMin, _damageMax + 1);
 }
     }
 
