@@ -118,7 +118,7 @@ namespace Valbezo
 						// locale.
 						_floatCompareValue = float.Parse(match.Groups["value"].Value, CultureInfo.InvariantCulture);
 						_eValueType = EValueType.E_VALUE_TYPE_FLOAT;
-						firstOperation = 6;
+						firstOperation = (int)EOperation.E_OPERATION_FLOAT_GREATER;
 					}
 					else
 					{
@@ -126,7 +126,7 @@ namespace Valbezo
 						// OverflowException, and the exception leaves the constructor.
 						_intCompareValue = int.Parse(match.Groups["value"].Value);
 						_eValueType = EValueType.E_VALUE_TYPE_INT;
-						firstOperation = 1;
+						firstOperation = (int)EOperation.E_OPERATION_INT_GREATER;
 					}
 					string value = match.Groups["operation"].Value;
 					int operatorOffset;
