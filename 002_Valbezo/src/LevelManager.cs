@@ -219,7 +219,7 @@ public class LevelManager : MonoBehaviour
         MissionManager.EMissionDifficulty difficulty = GetSelectedDifficulty();
         List<GameObject> gameObjectsInstaciated = new List<GameObject>();
 
-        // Hack #Task 6058 : reset hp.
+        // Hack: reset hp.
         CavemenSingleton.Hut.hitPointProperties.hitPoint = CavemenSingleton.Hut.hitPointProperties.maxHitPoint;
 
         MissionData missionData = GetSelectedMissionData();
