@@ -107,8 +107,7 @@ public class PowerController : LootItemController
 		foreach (EPowerType type in PowerTypes())
 		{
 			_cooldowns.Add(type, new GameplayTimer());
-			EPowerType timerType = type;
-			_cooldowns[type].timerEndedEvent += ()=> { if (OnPowerCooldownFinished != null) { OnPowerCooldownFinished(timerType); } };
+			_cooldowns[type].timerEndedEvent += ()=> { if (OnPowerCooldownFinished != null) { OnPowerCooldownFinished(type); } };
 			SynchronizeCooldown(type);
 		}
 
