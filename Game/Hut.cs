@@ -77,7 +77,6 @@ public class Hut : Hittable
     private GameplayTimer _timerImpact;
 
     private int _foodRegenPassiveCount = 0;
-    private bool _shouldDisplayFeedbackPassive = false;
     private int _pendingFoodRegenPassiveCount = 0;
 
     #region UnityInterface
@@ -345,9 +344,8 @@ public class Hut : Hittable
             _timerImpact.Update();
         }
 
-        if (_shouldDisplayFeedbackPassive && CavemenSingleton.HUDInGameCardEffectManager != null && CavemenSingleton.HUDInGameCardEffectManager.enabled)
+        if (_pendingFoodRegenPassiveCount > 0 && CavemenSingleton.HUDInGameCardEffectManager != null && CavemenSingleton.HUDInGameCardEffectManager.enabled)
         {
-            _shouldDisplayFeedbackPassive = false;
             while (_pendingFoodRegenPassiveCount > 0)
             {
                 --_pendingFoodRegenPassiveCount;
@@ -453,7 +451,6 @@ public class Hut : Hittable
     void ShouldDisplayFeedbackPassive()
     {
         ++_pendingFoodRegenPassiveCount;
-        _shouldDisplayFeedbackPassive = true;
     }
 
     void StartFoodRegenFeedback()
@@ -471,7 +468,6 @@ public class Hut : Hittable
         if (_pendingFoodRegenPassiveCount > 0)
         {
             --_pendingFoodRegenPassiveCount;
-            _shouldDisplayFeedbackPassive = _pendingFoodRegenPassiveCount > 0;
             return;
         }
 
