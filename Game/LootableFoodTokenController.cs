@@ -98,12 +98,7 @@ public class LootableFoodTokenController : LootableItemController<FoodToken>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
-			Material glowMaterial = _glowRenderer.sharedMaterial;
-			_glowRenderer.material = _baseMaterial;
-			if (glowMaterial != null && glowMaterial != _baseMaterial)
-			{
-				Destroy(glowMaterial);
-			}
+			RestoreGlowMaterial(_glowRenderer, _baseMaterial);
 		}
 	}
 }

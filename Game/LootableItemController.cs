@@ -340,6 +340,19 @@ public abstract class LootableItemController<T> : ILootableItemController where 
     protected virtual void SpecificReset()
     { }
 
+    /// <summary>
+    /// Puts the base material back on the glow renderer and destroys the coloured copy it replaces.
+    /// </summary>
+    protected void RestoreGlowMaterial(Renderer glowRenderer, Material baseMaterial)
+    {
+        Material glowMaterial = glowRenderer.sharedMaterial;
+        glowRenderer.material = baseMaterial;
+        if (glowMaterial != null && glowMaterial != baseMaterial)
+        {
+            Destroy(glowMaterial);
+        }
+    }
+
     private void Update()
     {
         if (!CavemenSingleton.InGameFlow.InGame)

@@ -105,12 +105,7 @@ public class LootableLongerPowerTokenController : LootableItemController<LongerP
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
-			Material glowMaterial = _glowRenderer.material;
-			_glowRenderer.material = _baseMaterial;
-			if (glowMaterial != _baseMaterial)
-			{
-				Destroy(glowMaterial);
-			}
+			RestoreGlowMaterial(_glowRenderer, _baseMaterial);
 		}
 	}
 }

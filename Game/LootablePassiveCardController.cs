@@ -170,12 +170,7 @@ public class LootablePassiveCardController : LootableItemController<PassiveCard>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
-			Material glowMaterial = _glowRenderer.material;
-			_glowRenderer.material = _baseMaterial;
-			if (glowMaterial != _baseMaterial)
-			{
-				Destroy(glowMaterial);
-			}
+			RestoreGlowMaterial(_glowRenderer, _baseMaterial);
 		}
 	}
 

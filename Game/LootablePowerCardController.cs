@@ -170,12 +170,7 @@ public class LootablePowerCardController : LootableItemController<PowerCard>
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
-			Material glowMaterial = _glowRenderer.sharedMaterial;
-			_glowRenderer.material = _baseMaterial;
-			if (glowMaterial != _baseMaterial)
-			{
-				Destroy(glowMaterial);
-			}
+			RestoreGlowMaterial(_glowRenderer, _baseMaterial);
 		}
 	}
 

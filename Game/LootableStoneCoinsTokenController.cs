@@ -128,11 +128,7 @@ public class LootableStoneCoinsTokenController : LootableItemController<StoneCoi
 	{
 		if (_glowRenderer != null && _baseMaterial != null)
 		{
-			if (_glowRenderer.sharedMaterial != _baseMaterial)
-			{
-				Destroy(_glowRenderer.sharedMaterial);
-			}
-			_glowRenderer.material = _baseMaterial;
+			RestoreGlowMaterial(_glowRenderer, _baseMaterial);
 		}
 	}
 
