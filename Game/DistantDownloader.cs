@@ -16,8 +16,6 @@ public class DistantDownloader
     public DistantDownloader(System.Action<WWW> callback)
     {
         _callback = callback;
-        _coroutineDownloaderGameObject = new GameObject("DistantDownloaderCoroutine");
-        _coroutineDownloaderGameObject.AddComponent<CoroutineDownloader>();
     }
 
     public void Download(string fileURL)
