@@ -433,11 +433,11 @@ public class DeckManager : MonoBehaviour
     {
         InternalChangeTopCard(null);
 
-        for (int i = 0; i > _playerHand.Count; i++)
+        for (int i = 0; i < _playerHand.Count; i++)
         {
             DiscardHandCard(i);
         }
-        for (int i = 0; i > _playerPile.Count; i++)
+        for (int i = 0; i < _playerPile.Count; i++)
         {
             DiscardPileCard(i);
         }

@@ -196,6 +196,17 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void ATutorialStartedAgainAfterItsGiftsWereSavedBeginsWithAnEmptyHand()
+		{
+			Tutorial t = Tutorial.Build(null);
+			// An earlier launch left the tutorial after a gift, which the collection kept.
+			CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { Damage = 7, ProjectileType = PowerCard.EProjectileType.ROCK, EffectType = PowerCard.EEffectType.FIRE });
+			t.Play();
+			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 10f));
+			Assert.All(t.Deck.PlayerHandCards, c => Assert.Null(c));
+		}
+
+		[Fact]
 		public void AfterTheTutorialTheScenesTipsShowTheFirstTimeTheirConditionOccursAndAreSavedAsSeen()
 		{
 			// A level after the tutorial, which ended in an earlier game.
