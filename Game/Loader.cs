@@ -48,6 +48,16 @@ public class Loader : MonoBehaviour
         LaunchNextLevelIfReady();
     }
 
+    // The Google Play driver's retry goes on when the app comes back from the plugin's download.
+    private void OnApplicationPause(bool pause)
+    {
+        LoaderGooglePlay googlePlayDriver = _driver as LoaderGooglePlay;
+        if (googlePlayDriver != null)
+        {
+            googlePlayDriver.OnApplicationPause(pause);
+        }
+    }
+
     private static ILoaderDriver CreateDriver()
     {
         if (PlatformBridge.Instance.IsPluginEnabled("com.valbezo.google.downloader"))

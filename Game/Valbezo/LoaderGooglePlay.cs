@@ -58,8 +58,8 @@ namespace Valbezo
 
         #region private Members
 
-        // Application pause/resume hook
-        private void OnApplicationPause(bool bPause)
+        // Application pause/resume hook (a plain class gets no engine callback: the Loader hands it on)
+        internal void OnApplicationPause(bool bPause)
         {
             if( !bPause && _resumeCallback != null )
             {
