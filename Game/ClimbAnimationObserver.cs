@@ -2,9 +2,9 @@ using UnityEngine;
 
 public class ClimbAnimationObserver : MonoBehaviour {
 	
-	Animation _characterAnimation;
+	[SerializeField] Animation _characterAnimation;
 	AnimationState _climbAnimationState;
-    private Transform _boneRootTransform;
+    [SerializeField] private Transform _boneRootTransform;
 	
 	// Use this for initialization
 	void Start () {
