@@ -437,7 +437,7 @@ public class DeckManager : MonoBehaviour
         {
             DiscardHandCard(i);
         }
-        for (int i = 0; i < _playerPile.Count; i++)
+        for (int i = _playerPile.Count - 1; i >= 0; i--)
         {
             DiscardPileCard(i);
         }
@@ -469,7 +469,7 @@ public class DeckManager : MonoBehaviour
         }
 
         _playerDiscard.Add(card);
-        _playerPile[index] = null;
+        _playerPile.RemoveAt(index);
     }
 
     void InternalAddCard(LootItem card)

@@ -199,11 +199,15 @@ namespace Valbezo.Tests
 		public void ATutorialStartedAgainAfterItsGiftsWereSavedBeginsWithAnEmptyHand()
 		{
 			Tutorial t = Tutorial.Build(null);
-			// An earlier launch left the tutorial after a gift, which the collection kept.
-			CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { Damage = 7, ProjectileType = PowerCard.EProjectileType.ROCK, EffectType = PowerCard.EEffectType.FIRE });
+			// An earlier launch left the tutorial after its gifts, which the collection kept: more than a hand.
+			for (int i = 0; i < 6; i++)
+			{
+				CavemenSingleton.PlayerCardManager.AddPowerCard(new PowerCard { Damage = 7, ProjectileType = PowerCard.EProjectileType.ROCK, EffectType = PowerCard.EEffectType.FIRE });
+			}
 			t.Play();
 			Assert.True(LevelBuilder.RunUntil(() => t.Shown != null, 10f));
 			Assert.All(t.Deck.PlayerHandCards, c => Assert.Null(c));
+			Assert.Equal(0, t.Deck.CardRemainingInPile);
 		}
 
 		[Fact]
