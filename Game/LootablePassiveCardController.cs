@@ -138,9 +138,9 @@ public class LootablePassiveCardController : LootableItemController<PassiveCard>
 		{
 			_baseMaterial = _glowRenderer.material;
 		}
-		else if (_glowRenderer.material != _baseMaterial)
+		else if (_glowRenderer.sharedMaterial != _baseMaterial)
 		{
-			Destroy(_glowRenderer.material);
+			Destroy(_glowRenderer.sharedMaterial);
 		}
 		_glowRenderer.material = new Material(_baseMaterial);
 
